@@ -1,0 +1,197 @@
+using System;
+using UnityEngine;
+using System.Text.RegularExpressions;
+
+public abstract class BuildableObject : MonoBehaviour
+{
+  [Header("Info")]
+  public string type;
+  public bool showIDNumber;
+  public Sprite icon;
+  [Header("Build Settings")]
+  public bool isBuildable;
+  [TextArea]
+  public string description = string.Empty;
+  public float proficiencyBonus = 5f;
+  [Tooltip("Order to add to the list displayed to the player. Anything zero or less will default to the end of the list")]
+  public int buildPriority;
+  public bool defaultToPrivateOwnership;
+  public float interactThreshold = 4f;
+  public ItemPair[] build;
+  public int proficiencyLevelRequirement;
+  public bool dontSaveToDatabase;
+  [Header("Build References")]
+  public BuildableObjectSoundController soundController;
+  [Tooltip("If specialName is set, then it will override the default naming logic of formatting \'type\' into a display string.")]
+  public string specialName = string.Empty;
+  [Header("Realtime Info")]
+  public ulong ID;
+  public ulong avatarID;
+  public uint colonyID;
+  public string ownerName = string.Empty;
+  public string colonyName = string.Empty;
+  public AvatarFaction faction;
+  public string inventory = string.Empty;
+  protected PhotonView photonView;
+
+  public string displayName
+  {
+    get
+    {
+      if (!string.IsNullOrEmpty(this.specialName))
+        return this.specialName;
+      return Regex.Replace(this.type, "[A-Z]", " $0").Trim();
+    }
+  }
+
+  public string worldName
+  {
+    get
+    {
+      if (this.showIDNumber)
+        return this.displayName + " " + (object) this.ID;
+      return this.displayName;
+    }
+  }
+
+  public bool saveToDatabase
+  {
+    get
+    {
+      if (!this.dontSaveToDatabase)
+        return God.Me.loadPersistantObjects;
+      return false;
+    }
+  }
+
+  public bool isOwned
+  {
+    get
+    {
+      return (long) this.avatarID != 0L;
+    }
+  }
+
+  public bool hasColonyOwner
+  {
+    get
+    {
+      return (int) this.colonyID != 0;
+    }
+  }
+
+  public string colonyDisplayString
+  {
+    get
+    {
+      if (!string.IsNullOrEmpty(this.colonyName))
+        return this.colonyName;
+      return "Colony " + (object) this.colonyID;
+    }
+  }
+
+  public bool canControl
+  {
+    get
+    {
+      if (this.hasColonyOwner)
+        return this.IsOwnedByColony(UserStats.ColonyID);
+      return this.IsOwnedByAvatar(UserStats.AvatarID);
+    }
+  }
+
+  public string ownershipString
+  {
+    get
+    {
+      if (this.hasColonyOwner)
+        return "Owned by " + this.colonyDisplayString;
+      if (!this.isOwned)
+        return "Unowned";
+      if (this.IsOwnedByAvatar(UserStats.AvatarID))
+        return "Owned by Me";
+      string str;
+      if (!string.IsNullOrEmpty(this.ownerName))
+        str = "Owned by " + this.ownerName;
+      else
+        str = "Owned by Avatar " + (object) this.avatarID;
+      return str;
+    }
+  }
+
+  protected virtual void Awake()
+  {
+    this.photonView = this.GetComponent<PhotonView>();
+  }
+
+  public void InitializeBuildable(bool isNewObject, ulong ID, ulong avatarID, uint colonyID, string ownerName, AvatarFaction faction, string inventory)
+  {
+    this.ID = ID;
+    this.avatarID = avatarID;
+    if (isNewObject && this.defaultToPrivateOwnership)
+      this.colonyID = 0U;
+    else
+      this.colonyID = colonyID;
+    this.ownerName = ownerName;
+    this.faction = faction;
+    this.inventory = inventory;
+  }
+
+  public virtual void ConvertToColony(uint colonyID, string colonyName)
+  {
+    this.photonView.RPC("SendConvertToColony", PhotonTargets.All, (object) colonyID, (object) colonyName);
+  }
+
+  public bool IsOwnedByAvatar(ulong avatarID)
+  {
+    if (this.isOwned)
+      return (long) this.avatarID == (long) avatarID;
+    return false;
+  }
+
+  public bool IsOwnedByColony(uint colonyID)
+  {
+    if (this.hasColonyOwner)
+      return (int) this.colonyID == (int) colonyID;
+    return false;
+  }
+
+  public bool IsInFaction(AvatarFaction faction)
+  {
+    return this.faction == faction;
+  }
+
+  public void OnBuild()
+  {
+    if (!((UnityEngine.Object) this.soundController != (UnityEngine.Object) null))
+      return;
+    this.soundController.OnBuild();
+  }
+
+  [PunRPC]
+  public void SendConvertToColony(uint colonyID, string colonyName)
+  {
+    this.colonyID = colonyID;
+    this.colonyName = colonyName;
+  }
+
+  public virtual void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
+  {
+    if (stream.isWriting)
+    {
+      stream.SendNext((object) this.ID);
+      stream.SendNext((object) this.avatarID);
+      stream.SendNext((object) this.colonyID);
+      stream.SendNext((object) this.ownerName);
+      stream.SendNext((object) (int) this.faction);
+    }
+    else
+    {
+      this.ID = (ulong) stream.ReceiveNext();
+      this.avatarID = (ulong) stream.ReceiveNext();
+      this.colonyID = (uint) stream.ReceiveNext();
+      this.ownerName = (string) stream.ReceiveNext();
+      this.faction = (AvatarFaction) (int) stream.ReceiveNext();
+    }
+  }
+}

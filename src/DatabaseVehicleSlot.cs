@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DatabaseVehicleSlot : MonoBehaviour 
+{
+	public int state;
+}

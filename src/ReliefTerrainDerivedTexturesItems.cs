@@ -1,0 +1,7 @@
+public enum ReliefTerrainDerivedTexturesItems
+{
+	Atlasing,
+	Heightmaps,
+	Bumpmaps,
+	Globalnormal
+}

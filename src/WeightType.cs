@@ -1,0 +1,9 @@
+/// <summary>
+/// None is zero, so weighting is off unless it is set.
+/// </summary>
+public enum WeightType
+{
+	None,
+	FromCenter,
+	NeighborAverage
+}
