@@ -1,0 +1,137 @@
+// The start: loads the splash scene as the game's player would, then runs frames at 60 per second
+// of game time while it reads the typed commands that stand in for the player's keyboard, mouse
+// and UI clicks, one a line, from standard input or from the file given with --script.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		TextReader input = Console.In;
+		for (int i = 0; i < args.Length; i++)
+			if (args[i] == "--script" && i + 1 < args.Length) input = new StreamReader(args[++i]);
+
+		StandIn.Reset();
+		Scenes.Register();
+		SceneManager.LoadScene(Scenes.First);
+		StandIn.Step(StandIn.FrameTime);
+
+		string line;
+		while (!StandIn.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			List<string> words = Split(line);
+			if (words.Count == 0 || words[0].StartsWith("#")) continue;
+			try
+			{
+				Run(words);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("Command failed: " + line + ": " + e.Message);
+			}
+		}
+		Application.Quit();
+		return 0;
+	}
+
+	static void Run(List<string> words)
+	{
+		switch (words[0])
+		{
+			case "wait":
+				StandIn.Run(Number(words[1]));
+				break;
+			case "call":
+				Call(words[1], words.Count > 2 ? words[2] : null);
+				StandIn.Step(StandIn.FrameTime);
+				break;
+			case "press":
+				SetPressed(words[1], true);
+				StandIn.Run(words.Count > 2 ? Number(words[2]) : StandIn.FrameTime);
+				SetPressed(words[1], false);
+				StandIn.Step(StandIn.FrameTime);
+				break;
+			case "axis":
+				StandIn.SetAxis(words[1], Number(words[2]));
+				if (words.Count > 3)
+				{
+					StandIn.Run(Number(words[3]));
+					StandIn.SetAxis(words[1], 0f);
+				}
+				StandIn.Step(StandIn.FrameTime);
+				break;
+			case "quit":
+				Application.Quit();
+				break;
+			default:
+				Console.WriteLine("Unknown command: " + words[0]);
+				break;
+		}
+	}
+
+	static void SetPressed(string name, bool down)
+	{
+		KeyCode key;
+		if (Enum.TryParse(name, out key))
+		{
+			StandIn.SetKey(key, down);
+			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) StandIn.SetMouseButton(key - KeyCode.Mouse0, down);
+		}
+		else StandIn.SetButton(name, down);
+	}
+
+	// What a UI button's persistent listener does: calls the public method on the active object of
+	// that type.
+	static void Call(string target, string argument)
+	{
+		int dot = target.LastIndexOf('.');
+		Type type = typeof(SplashScreen).Assembly.GetType(target.Substring(0, dot), true);
+		string methodName = target.Substring(dot + 1);
+		UnityEngine.Object receiver = UnityEngine.Object.FindObjectOfType(type);
+		if (receiver == null) throw new InvalidOperationException("no active " + type.Name);
+		int count = argument == null ? 0 : 1;
+		MethodInfo method = Array.Find(type.GetMethods(BindingFlags.Instance | BindingFlags.Public), m => m.Name == methodName && m.GetParameters().Length == count);
+		if (method == null) throw new MissingMethodException(type.Name, methodName);
+		object[] values = count == 0 ? null : new[] { Convert(argument, method.GetParameters()[0].ParameterType) };
+		method.Invoke(receiver, values);
+	}
+
+	static object Convert(string text, Type type)
+	{
+		if (type == typeof(string)) return text;
+		if (type.IsEnum) return Enum.Parse(type, text, true);
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
+
+	// Words split on spaces; a quoted word may hold spaces ("Move Vertical").
+	static List<string> Split(string line)
+	{
+		var words = new List<string>();
+		var word = new StringBuilder();
+		bool quoted = false, any = false;
+		foreach (char c in line.Trim())
+		{
+			if (c == '"') { quoted = !quoted; any = true; continue; }
+			if (c == ' ' && !quoted)
+			{
+				if (any) words.Add(word.ToString());
+				word.Clear();
+				any = false;
+				continue;
+			}
+			word.Append(c);
+			any = true;
+		}
+		if (any) words.Add(word.ToString());
+		return words;
+	}
+}
