@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	internal static class InputState
+	internal static class StandInInput
 	{
 		internal class Control
 		{
@@ -57,24 +57,24 @@ namespace UnityEngine
 
 	public sealed class Input
 	{
-		public static Vector3 mousePosition { get { return InputState.MousePosition; } }
-		public static bool anyKey { get { foreach (var c in InputState.Controls.Values) if (c.held) return true; return false; } }
-		public static bool anyKeyDown { get { foreach (var c in InputState.Controls.Values) if (c.downFrame == Engine.frameCount) return true; return false; } }
+		public static Vector3 mousePosition { get { return StandInInput.MousePosition; } }
+		public static bool anyKey { get { foreach (var c in StandInInput.Controls.Values) if (c.held) return true; return false; } }
+		public static bool anyKeyDown { get { foreach (var c in StandInInput.Controls.Values) if (c.downFrame == Engine.frameCount) return true; return false; } }
 
-		public static bool GetKey(KeyCode key) { return InputState.Held(InputState.Key(key)); }
-		public static bool GetKeyDown(KeyCode key) { return InputState.Down(InputState.Key(key)); }
-		public static bool GetKeyUp(KeyCode key) { return InputState.Up(InputState.Key(key)); }
+		public static bool GetKey(KeyCode key) { return StandInInput.Held(StandInInput.Key(key)); }
+		public static bool GetKeyDown(KeyCode key) { return StandInInput.Down(StandInInput.Key(key)); }
+		public static bool GetKeyUp(KeyCode key) { return StandInInput.Up(StandInInput.Key(key)); }
 		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-		public static bool GetMouseButton(int button) { return InputState.Held(InputState.Mouse(button)); }
-		public static bool GetMouseButtonDown(int button) { return InputState.Down(InputState.Mouse(button)); }
-		public static bool GetMouseButtonUp(int button) { return InputState.Up(InputState.Mouse(button)); }
-		public static bool GetButton(string buttonName) { return InputState.Held(buttonName); }
-		public static bool GetButtonDown(string buttonName) { return InputState.Down(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return InputState.Up(buttonName); }
-		public static float GetAxis(string axisName) { return InputState.Axis(axisName); }
-		public static float GetAxisRaw(string axisName) { float v = InputState.Axis(axisName); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
+		public static bool GetMouseButton(int button) { return StandInInput.Held(StandInInput.Mouse(button)); }
+		public static bool GetMouseButtonDown(int button) { return StandInInput.Down(StandInInput.Mouse(button)); }
+		public static bool GetMouseButtonUp(int button) { return StandInInput.Up(StandInInput.Mouse(button)); }
+		public static bool GetButton(string buttonName) { return StandInInput.Held(buttonName); }
+		public static bool GetButtonDown(string buttonName) { return StandInInput.Down(buttonName); }
+		public static bool GetButtonUp(string buttonName) { return StandInInput.Up(buttonName); }
+		public static float GetAxis(string axisName) { return StandInInput.Axis(axisName); }
+		public static float GetAxisRaw(string axisName) { float v = StandInInput.Axis(axisName); return v > 0f ? 1f : v < 0f ? -1f : 0f; }
 
 		static KeyCode KeyFromName(string name)
 		{

@@ -12,7 +12,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Engine.Reset();
-			InputState.Reset();
+			StandInInput.Reset();
 		}
 
 		public static void RegisterScene(string name, Action build) { SceneManagement.SceneData.Table[name] = build; }
@@ -29,14 +29,14 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get { return Engine.QuitRequested; } }
 
-		public static void SetKey(KeyCode key, bool down) { InputState.Set(InputState.Key(key), down); }
-		public static void SetMouseButton(int button, bool down) { InputState.Set(InputState.Mouse(button), down); }
-		public static void SetMousePosition(Vector3 position) { InputState.MousePosition = position; }
+		public static void SetKey(KeyCode key, bool down) { StandInInput.Set(StandInInput.Key(key), down); }
+		public static void SetMouseButton(int button, bool down) { StandInInput.Set(StandInInput.Mouse(button), down); }
+		public static void SetMousePosition(Vector3 position) { StandInInput.MousePosition = position; }
 
 		// A named button: an Input button or a Rewired action.
-		public static void SetButton(string name, bool down) { InputState.Set(name, down); }
+		public static void SetButton(string name, bool down) { StandInInput.Set(name, down); }
 
 		// A named axis: an Input axis or a Rewired action.
-		public static void SetAxis(string name, float value) { InputState.Axes[name] = value; }
+		public static void SetAxis(string name, float value) { StandInInput.Axes[name] = value; }
 	}
 }

@@ -258,6 +258,18 @@ namespace UnityEngine
 			else position += translation;
 		}
 
+		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
+
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get
+			{
+				Vector3 s = lossyScale;
+				Matrix4x4 unscale = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(Div(1f, s.x), Div(1f, s.y), Div(1f, s.z)));
+				return unscale * Matrix4x4.TRS(Vector3.zero, Quaternion.Inverse(rotation), Vector3.one) * Matrix4x4.TRS(-position, Quaternion.identity, Vector3.one);
+			}
+		}
+
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 	}
 }
