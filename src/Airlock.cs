@@ -105,7 +105,7 @@ public class Airlock : MonoBehaviour
       this.airlockTrigger.canvas = this.airlockDestroyedCanvas;
       return false;
     }
-    if (this.outerDoor.state != StructureDoor.EDoorState.CLOSED)
+    if (this.outerDoor.state != 0)
     {
       this.airlockTrigger.canvas = this.closeOuterDoorCanvas;
       return false;

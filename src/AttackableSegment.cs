@@ -54,7 +54,7 @@ public class AttackableSegment : MonoBehaviour, IDamageable, IHUDable
     }
     public Relationship hudRelationship
     {
-        get { return healthController.isTamed ? Relationship.yourFriend : Relationship.yourEnemy; }
+        get { return healthController.isTamed ? Relationship.FRIENDLY : Relationship.ENEMY; }
     }
     public bool hudHasSecondary
     {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 /// <summary>
 /// Attacks the nearest hostile creature that is engaging prey, firing the gun modules one after

@@ -126,7 +126,7 @@ public class DroidHealth : MonoBehaviour, IDamageable, IHUDable
         {
             // Controllers see the droid as a friend, others in its faction as an ally, and
             // everyone else as an enemy.
-            return canControl ? Relationship.FRIEND : IsInFaction(UserStats.Faction) ? Relationship.ALLY : Relationship.ENEMY;
+            return canControl ? Relationship.FRIENDLY : IsInFaction(UserStats.Faction) ? Relationship.NEUTRAL : Relationship.ENEMY;
         }
     }
     public bool hudHasSecondary

@@ -520,7 +520,7 @@ public class God : MonoBehaviour
 //================================================== WORLD =================================================
 #region World
 
-    public void SavePlayerLocation(Vector3 position, Quaternion rotation, bool isSafeLocation, bool showMessage)
+    public void SavePlayerLocation(Vector3 position, Quaternion rotation, bool isSafeLocation = false, bool showMessage = false)
     {
 		if (quickLevelTest || UserStats.PlayerAvatar == null || MainMenu.CurrentGameMode == GameMode.ONLINE_COLONYDEFENSE)
         {
@@ -614,7 +614,7 @@ public class God : MonoBehaviour
         InstantiateDroid(type, pos, rot, UserStats.AvatarID, UserStats.ColonyID, UserStats.Name, UserStats.Faction);
     }
 
-    public void SpawnNewItem(string item, Vector3 pos, Quaternion rot, int amount, float durability, string storageItem, bool tossUp = false, bool runLocalPhysics = false)
+    public void SpawnNewItem(string item, Vector3 pos, Quaternion rot, int amount, float durability = 1f, string storageItem = "", bool tossUp = false, bool runLocalPhysics = false)
     {
         photonView.RPC("SendSpawnNewItem", PhotonTargets.All, item, pos, rot, amount, durability, storageItem, tossUp, runLocalPhysics);
     }

@@ -207,15 +207,15 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 		{
 			if (playerControl.IsInColony(UserStats.ColonyID))
 			{
-				return Relationship.COLONY;
+				return Relationship.FRIENDLY;
 			}
 			else if (isDead || playerControl.IsInFaction(UserStats.Faction))
 			{
-				return Relationship.FACTION;
+				return Relationship.NEUTRAL;
 			}
 			else
 			{
-				return Relationship.GENERIC;
+				return Relationship.ENEMY;
 			}
 		}
 	}

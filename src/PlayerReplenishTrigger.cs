@@ -10,7 +10,7 @@ using Core.Network;
 /// Station the player activates to restore health, hunger, thirst and oxygen and optionally save;
 /// the world-space panel lists what it gives and whether it is ready.
 /// </summary>
-public class PlayerReplenishTrigger : MonoBehaviour, IHUDable, IInteractable
+public class PlayerReplenishTrigger : UnityEngine.MonoBehaviour, IHUDable, IInteractable
 {
     [Header("Special Details")]
     public bool isInflatableDome;

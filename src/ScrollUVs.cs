@@ -13,7 +13,7 @@ public class ScrollUVs : MonoBehaviour {
 	private float nextUpdate;
 	private float currentTime;
 	
-	public TextureType Type = TextureType.MainTexture;
+	public TextureType Type = TextureType._MainTex;
 
 	private Material[] materials;
 	

@@ -155,7 +155,7 @@ public class SteeringBehaviours : MonoBehaviour
 
         brain.state.lookPos = lookPos;
 	}
-	public void Seek(AIBrain brain, Vector3 position, bool run)
+	public void Seek(AIBrain brain, Vector3 position, bool run = false)
 	{
 		brain.baseMovement.moveMode = AIMovementBase.MoveMode.Directional; 
 		brain.state.steer = SeekResult (position);

@@ -123,9 +123,9 @@ public class StructureFragment : MonoBehaviour, IDamageable, ICustomizable, IHUD
     }
     public Relationship hudRelationship {
         get {
-            return structureObject.canControl ? Relationship.Mine :
-                   (structureObject.IsInFaction(UserStats.Faction) ? Relationship.Friendly :
-                   Relationship.Hostile);
+            return structureObject.canControl ? Relationship.FRIENDLY :
+                   (structureObject.IsInFaction(UserStats.Faction) ? Relationship.NEUTRAL :
+                   Relationship.ENEMY);
         }
     }
     public bool hudHasSecondary {

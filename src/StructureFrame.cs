@@ -49,9 +49,9 @@ public class StructureFrame : MonoBehaviour, IDamageable, IHUDable, IInteractabl
     }
     public Relationship hudRelationship {
         get {
-            return structure.canControl ? Relationship.Mine :
-                   (structure.IsInFaction(UserStats.Faction) ? Relationship.Friendly :
-                   Relationship.Hostile);
+            return structure.canControl ? Relationship.FRIENDLY :
+                   (structure.IsInFaction(UserStats.Faction) ? Relationship.NEUTRAL :
+                   Relationship.ENEMY);
         }
     }
     public bool hudHasSecondary {

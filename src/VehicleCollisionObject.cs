@@ -54,7 +54,7 @@ public class VehicleCollisionObject : MonoBehaviour, IHUDable, IInteractable
 
     public float hudHealthAmount => PlayerTargetHUDDisplay.Me.toolMode ? damageableSystem.systemCondition.healthPercentage : damageableSystem.vehicleManager.sync.overallVehicleHealthPercentage;
 
-    public Relationship hudRelationship => (!damageableSystem.databaseVehicle.canControl) ? ((!damageableSystem.databaseVehicle.IsInFaction(UserStats.Faction)) ? Relationship.Enemy : Relationship.FactionMember) : Relationship.LocalPlayer;
+    public Relationship hudRelationship => (!damageableSystem.databaseVehicle.canControl) ? ((!damageableSystem.databaseVehicle.IsInFaction(UserStats.Faction)) ? Relationship.ENEMY : Relationship.NEUTRAL) : Relationship.FRIENDLY;
 
     public bool hudHasSecondary => !PlayerTargetHUDDisplay.Me.toolMode;
 
