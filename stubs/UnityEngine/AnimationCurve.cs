@@ -49,10 +49,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Curve.Length; } }
-
-		public Keyframe this[int index] { get { return m_Curve[index]; } }
-
 		public float Evaluate(float time)
 		{
 			Keyframe[] k = m_Curve;

@@ -189,7 +189,7 @@ namespace UnityEngine
 		internal Vector3 NormalAt(float localX, float localZ)
 		{
 			int last = Mathf.Max(1, m_resolution - 1);
-			float ex = Mathf.Max(1E-03f, m_size.x / last), ez = Mathf.Max(1E-03f, m_size.z / last);
+			float ex = Mathf.Max(1E-03f, 0.25f * m_size.x / last), ez = Mathf.Max(1E-03f, 0.25f * m_size.z / last);
 			float dx = (HeightAt(localX + ex, localZ) - HeightAt(localX - ex, localZ)) / (2f * ex);
 			float dz = (HeightAt(localX, localZ + ez) - HeightAt(localX, localZ - ez)) / (2f * ez);
 			return new Vector3(-dx, 1f, -dz).normalized;
