@@ -105,7 +105,7 @@ public class CharacterStatsPanel : MonoBehaviour {
         health.text = "+" + PlayerLevel.Me.GetStatBonus(StatType.HEALTH).ToString("D2") + "%";
         stamina.text = "+" + PlayerLevel.Me.GetStatBonus(StatType.STAMINA).ToString("D2") + "%";
         strength.text = "+" + PlayerLevel.Me.GetStatBonus(StatType.STRENGTH).ToString("D2") + "%";
-        movementSpeed.text = "+" + PlayerLevel.Me.GetStatBonus(StatType.MOVEMENT_SPEED).ToString("D2") + "%";
+        movementSpeed.text = "+" + PlayerLevel.Me.GetStatBonus(StatType.SPEED).ToString("D2") + "%";
         statPoints.text = PlayerLevel.Me.statPoints.ToString("D2");
     }
 
@@ -148,7 +148,7 @@ public class CharacterStatsPanel : MonoBehaviour {
     }
 
     public void IncreaseMovementSpeedStat() {
-        if(PlayerLevel.Me.TransferStatBonus(StatType.MOVEMENT_SPEED)) {
+        if(PlayerLevel.Me.TransferStatBonus(StatType.SPEED)) {
             UpdateStats();
         }
     }

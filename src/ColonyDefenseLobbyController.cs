@@ -121,7 +121,7 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 			{
 				return AvatarFaction.UNE;
 			}
-			return AvatarFaction.Outlanders;
+			return AvatarFaction.OUTLANDER;
 		}
 	}
 
@@ -255,12 +255,12 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 
 	public void ChangeToOutlandersFaction() {
 
-		if (selectedFaction == AvatarFaction.Outlanders)
+		if (selectedFaction == AvatarFaction.OUTLANDER)
 		{
 			return;
 		}
 
-		photonView.RPC ("SendRequestFactionChange", PhotonTargets.All, (int)AvatarFaction.Outlanders);
+		photonView.RPC ("SendRequestFactionChange", PhotonTargets.All, (int)AvatarFaction.OUTLANDER);
 	}
 
 	public void SetFactionButtons(bool value) {
@@ -332,7 +332,7 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 			cameraTarget = teamUNECameraTarget;
 			cursor.transform.position = buttonUNE.transform.position;
 			break;
-		case AvatarFaction.Outlanders:
+		case AvatarFaction.OUTLANDER:
 			cameraTarget = teamOutlandersCameraTarget;
 			cursor.transform.position = buttonOutlanders.transform.position;
 			break;
@@ -399,21 +399,21 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 		isMine = player1OutlandersOwner == PhotonNetwork.player.name;
 		if (isMine)
 		{
-			ActivateFaction (AvatarFaction.Outlanders);
+			ActivateFaction (AvatarFaction.OUTLANDER);
 		}
 		UpdateViewer(player1Outlanders, player1OutlandersOwner, isMine, !string.IsNullOrEmpty(player1OutlandersOwner), player1OutlandersReady);
 
 		isMine = player2OutlandersOwner == PhotonNetwork.player.name;
 		if (isMine)
 		{
-			ActivateFaction (AvatarFaction.Outlanders);
+			ActivateFaction (AvatarFaction.OUTLANDER);
 		}
 		UpdateViewer(player2Outlanders, player2OutlandersOwner, isMine, !string.IsNullOrEmpty(player2OutlandersOwner), player2OutlandersReady);
 
 		isMine = player3OutlandersOwner == PhotonNetwork.player.name;
 		if (isMine)
 		{
-			ActivateFaction (AvatarFaction.Outlanders);
+			ActivateFaction (AvatarFaction.OUTLANDER);
 		}
 		UpdateViewer(player3Outlanders, player3OutlandersOwner, isMine, !string.IsNullOrEmpty(player3OutlandersOwner), player3OutlandersReady);
 	}
@@ -450,7 +450,7 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 	/// </summary>
 	void RegisterNewPlayer(string playerName) {
 
-		if (teamWithLeastPlayers == AvatarFaction.Outlanders)
+		if (teamWithLeastPlayers == AvatarFaction.OUTLANDER)
 		{
 			if (string.IsNullOrEmpty(player1OutlandersOwner))
 			{
@@ -507,7 +507,7 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 				player3UNEOwner = playerName;
 			}
 			break;
-		case AvatarFaction.Outlanders:
+		case AvatarFaction.OUTLANDER:
 			if (string.IsNullOrEmpty(player1OutlandersOwner))
 			{
 				UnregisterPlayer(playerName);
@@ -749,7 +749,7 @@ public class ColonyDefenseLobbyController : MonoBehaviour {
 		UserStats.PlayerAvatar = new AvatarSettings(0, UserStats.Username)
 		{
 			faction = selectedFaction,
-			avatarClass = selectedFaction == AvatarFaction.UNE ? AvatarClass.Marine : AvatarClass.Vassa,
+			avatarClass = selectedFaction == AvatarFaction.UNE ? AvatarClass.MARINE : AvatarClass.Vassa,
 			teamMemberID = teamMemberID
 		};
 		

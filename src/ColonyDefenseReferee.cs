@@ -183,7 +183,7 @@ public class ColonyDefenseReferee : MonoBehaviour
                 }
                 break;
 
-            case AvatarFaction.Outlander:
+            case AvatarFaction.OUTLANDER:
                 switch (playerHealth.playerControl.avatarSettings.teamMemberID)
                 {
                     case 1:
@@ -314,7 +314,7 @@ public class ColonyDefenseReferee : MonoBehaviour
         {
             print("UNE Structure Destroyed -- OUTLANDERS win");
 
-            m_winningTeam = AvatarFaction.Outlander;
+            m_winningTeam = AvatarFaction.OUTLANDER;
                 
 
             gameState = GameState.GAMEOVER;
@@ -400,7 +400,7 @@ public class ColonyDefenseReferee : MonoBehaviour
         switch (m_winningTeam)
         {
             case AvatarFaction.UNE : Narator.Me.Announce("U.N.E. Win!"); break;
-            case AvatarFaction.Outlander : Narator.Me.Announce("Outlanders Win!"); break;
+            case AvatarFaction.OUTLANDER : Narator.Me.Announce("Outlanders Win!"); break;
         }
 
         // Starts the 5 s game-over delay used in Update.
@@ -426,7 +426,7 @@ public class ColonyDefenseReferee : MonoBehaviour
             // UNE is checked first, so if both teams are gone Outlanders win.
             if (uneTeamLeft)
             {
-                m_winningTeam = AvatarFaction.Outlander;
+                m_winningTeam = AvatarFaction.OUTLANDER;
 
                 gameState = GameState.GAMEOVER;
 

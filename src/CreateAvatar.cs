@@ -533,7 +533,7 @@ public class CreateAvatar : MonoBehaviour, ICustomizable
 	{
 		switch (colorPkt.colorType)
 		{
-			case ColorType.PRIMARY:				
+			case ColorType.Primary:				
 				// The viewer is redrawn only when the id really changes; the whole settings object
 				// is passed for any one colour.
 				if (primaryColor != colorPkt.id)
@@ -543,7 +543,7 @@ public class CreateAvatar : MonoBehaviour, ICustomizable
 				}
 				break;
 
-			case ColorType.SECONDARY:			
+			case ColorType.Secondary:			
 				if (secondaryColor != colorPkt.id)
 				{
 					secondaryColor = colorPkt.id;
@@ -551,7 +551,7 @@ public class CreateAvatar : MonoBehaviour, ICustomizable
 				}
 				break;
 
-			case ColorType.DETAIL:				
+			case ColorType.Detail:				
 				if (detailColor != colorPkt.id)
 				{
 					detailColor = colorPkt.id;

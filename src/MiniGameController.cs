@@ -103,7 +103,7 @@ public class MiniGameController : MonoBehaviour {
 
 		// Maps proficiency level 1..toolLevelMax to 0..1; with max 10, level 4 gives 3/9 ≈ 0.33.
 		// toolLevelMax must not be 1.
-		sliderProficiency.fillAmount = (float)(PlayerLevel.Me.GetProficiencyLevel(ProficiencyType.SMITHING)-1)/(toolLevelMax-1);
+		sliderProficiency.fillAmount = (float)(PlayerLevel.Me.GetProficiencyLevel(ProficiencyType.TOOL)-1)/(toolLevelMax-1);
 		sliderSpeed = Vector2.Lerp( sliderSpeedMin, sliderSpeedMax, sliderProficiency.fillAmount );
 
 		UpdateSlider( 0f );

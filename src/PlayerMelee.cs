@@ -218,7 +218,7 @@ public class PlayerMelee : PlayerWeapon{
 				PlayerGUI.SpawnDamageUI(dp);
 				
 				// add proficiency
-				PlayerLevel.Me.AddProficiency(ProficiencyType.Melee, proficiencyXPOnHit);
+				PlayerLevel.Me.AddProficiency(ProficiencyType.MELEE, proficiencyXPOnHit);
 				// consume melee durability
 				PlayerInventory.Me.ConsumeDurability();
 			}

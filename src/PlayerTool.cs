@@ -299,7 +299,7 @@ public class PlayerTool : PlayerWeapon {
 		{
 			int buildToID = BuildTreePanel.Me.selectedBuildID;
 			m_tempFragment.Rebuild(buildToID,percentage);
-			PlayerLevel.Me.AddProficiency(ProficiencyType.SCHEMATIC, proficiencyXPOnFragmentBuild);
+			PlayerLevel.Me.AddProficiency(ProficiencyType.TOOL, proficiencyXPOnFragmentBuild);
 			PlayerInventory.Me.ConsumeDurability();
 		}
 	}
@@ -353,7 +353,7 @@ public class PlayerTool : PlayerWeapon {
 				toolRotate[i].StartTimedRotate(300f, useDelay / 2f);
 			}
 
-			PlayerLevel.Me.AddProficiency(ProficiencyType.SCHEMATIC, proficiencyXPOnUse);
+			PlayerLevel.Me.AddProficiency(ProficiencyType.TOOL, proficiencyXPOnUse);
 			PlayerInventory.Me.ConsumeDurability();
 		}
 	}
@@ -406,7 +406,7 @@ public class PlayerTool : PlayerWeapon {
 		if (Physics.Raycast(ray, out hit, detectDistance, (int)interactMask) && hit.collider.gameObject.layer == LayerMask.NameToLayer("Ground"))
 		{
 			PlayerInventory.Me.AddInventory("Sand", useAmount, true);
-			PlayerLevel.Me.AddProficiency(ProficiencyType.SCHEMATIC, proficiencyXPOnUse);
+			PlayerLevel.Me.AddProficiency(ProficiencyType.TOOL, proficiencyXPOnUse);
 			PlayerInventory.Me.ConsumeDurability();
 			base.GetComponent<AudioSource>().PlayOneShot(useTool);
 		}

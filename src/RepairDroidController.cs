@@ -1285,13 +1285,13 @@ public class RepairDroidController : AIBrain, ICustomizable, IInteractable {
     public void SetColor(ColorPacket colorPkt)
     {
 			switch(colorPkt.colorType) {
-				case ColorType.PRIMARY:
+				case ColorType.Primary:
 					primaryColor = colorPkt.id;
 					break;
-				case ColorType.SECONDARY:
+				case ColorType.Secondary:
 					secondaryColor = colorPkt.id;
 					break;
-				case ColorType.DETAIL:
+				case ColorType.Detail:
 					detailColor = colorPkt.id;
 					break;
 			}
