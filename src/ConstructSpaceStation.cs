@@ -482,7 +482,7 @@ public class ConstructSpaceStation : MonoBehaviour
 			}
 			
 			// determine the amount of modules to be used in branch
-			int branchLength = Random.Range((int)branchLengthLimits.x, (int)branchLengthLimits.y);
+			int branchLength = Random.Range((int)branchLengthLimits.x, (int)branchLengthLimits.y + 1);
 			int randomIdx = 0;
 			DynamicModule selectedDynamicModule = null;
 			SpaceStationModule selectedCentrifugeModule = null;

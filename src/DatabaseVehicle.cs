@@ -174,6 +174,7 @@ public class DatabaseVehicle : MonoBehaviour
 
     void SaveNewLocalVehicle()
     {
+        FormatInfoArrays();
         string info = type + ":" +
             transform.position.x + "|" + transform.position.y + "|" + transform.position.z + ":" +
             transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w + ":" +

@@ -57,7 +57,7 @@ public class FlashlightController : MonoBehaviour {
 			flashlight.intensity = currentCurve.Evaluate(Time.time - startTime)*targetIntensity;
 			// Adds a noise term toward a random value in noiseMin..noiseMax on top of the curve,
 			// so intensity flickers around it and can drop below the curve.
-			flashlight.intensity += Mathf.Lerp(flashlight.intensity, Random.Range(noiseMin, noiseMax), Time.deltaTime * noiseSmooth);
+			flashlight.intensity += Mathf.Lerp(0f, Random.Range(noiseMin, noiseMax), Time.deltaTime * noiseSmooth);
 			// Shutdown needs the end curve to evaluate to exactly 0; a curve that never ends at 0
 			// keeps the component running.
 			if ( currentCurve.Evaluate(Time.time - startTime) == 0 && currentCurve == lightEndCurve ) {

@@ -237,12 +237,13 @@ public class MissionSystem : MonoBehaviour {
     }
 
     void SkipMission() {
+        int skippedIdx = currentMissionIdx;
         missions[currentMissionIdx].completed = true;
         // The mission is marked done without granting its XP.
         PreviousProgress[currentMissionIdx] = true;
         
         if (ActivateNextMission()) {
-            PlayerGUI.Me.SpawnCenterMessage( "Mission Complete", missions[currentMissionIdx].description );
+            PlayerGUI.Me.SpawnCenterMessage( "Mission Complete", missions[skippedIdx].description );
             PlayerGUI.Me.PlayAudio( missionCompleteAudioClip );
 
             // For a scavenge mission, inventory is checked 3 s later, so items already held can

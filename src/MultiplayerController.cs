@@ -281,12 +281,12 @@ public class MultiplayerController : MonoBehaviour {
             m_waitingToRetrieveFriends = true;
             float startTime = Time.time;
 
-            // Waits at most 5 seconds for FriendListUpdated; on timeout m_waitingToRetrieveFriends
-            // stays true and later calls return at once.
+            // Waits at most 5 seconds for FriendListUpdated.
             while (!HaveFriendList)
             {
                 if (Time.time > startTime + 5)
                 {
+                    m_waitingToRetrieveFriends = false;
                     yield break;
                 }
                 yield return null;

@@ -344,6 +344,7 @@ public class OptionsMenu : MonoBehaviour
 		Slider_TerrainDetail.value = optionsTerrainDetail;
 		
 		SetViewDistance( optionsViewDistance );
+		Slider_ViewDistance.value = optionsViewDistance;
 		
 		SetShadows( optionsShadows );
 		Slider_Shadows.value = optionsShadows;

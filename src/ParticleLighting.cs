@@ -40,11 +40,17 @@ public class ParticleLighting : MonoBehaviour {
 
 	void Start ()
 	{
-		// Moves the object onto the render mask's layer if it is not already on one of them; the
-		// mask value is assigned as a layer index, which matches only for a single-bit mask value
-		// that is a valid index.
+		// Moves the object onto the render mask's first layer if it is not already on one of them.
 		if ((particleRenderMask.value & 1<<this.gameObject.layer) == 0)
-			this.gameObject.layer = particleRenderMask.value;
+			this.gameObject.layer = FirstLayerInMask();
+	}
+
+	int FirstLayerInMask()
+	{
+		int layer = 0;
+		while (layer < 31 && (particleRenderMask.value & 1<<layer) == 0)
+			layer++;
+		return layer;
 	}
 
 	void Update ()
@@ -73,7 +79,7 @@ public class ParticleLighting : MonoBehaviour {
 			
 
 		if ((particleRenderMask.value & 1<<this.gameObject.layer) == 0)
-			this.gameObject.layer = particleRenderMask.value;
+			this.gameObject.layer = FirstLayerInMask();
 		
 		// Sets the throttle before the sampling work, so the next refresh is due updateRate
 		// seconds from now.

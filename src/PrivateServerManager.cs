@@ -141,8 +141,7 @@ public class PrivateServerManager : MonoBehaviour
 	{
 		if(success)
 		{
-			// The same handler also answers the delete request and the "cancel creation"
-			// confirmation.
+			// The same handler also answers the delete request.
 			MainMenu.Me.BringInServer();
 		}
 	}
@@ -309,9 +308,9 @@ public class PrivateServerManager : MonoBehaviour
 		if(serverSelection == null)
 		{
 			// With no selection the universe is still being created, so leaving needs
-			// confirmation. The handler is passed by name.
-			MainMenu.Me.confirmBoxManager.Activate(	this.gameObject,
-													"OnCompleteUpdateUniverse",
+			// confirmation; Yes returns to the server screen.
+			MainMenu.Me.confirmBoxManager.Activate(	MainMenu.Me.gameObject,
+													"BringInServer",
 													string.Empty,
 													"Do you want to cancel creation of this universe?",
 													"Yes",

@@ -86,16 +86,17 @@ public class ProceduralLegHub : MonoBehaviour {
         if (Mathf.Approximately(this.pitchModifier, newDesiredPitch))
             return;
 
-        // Stopping by name only halts coroutines started by name, and the one below is started by
-        // reference.
-        StopCoroutine("TransitionToNewPitch");
+        if (m_pitchTransition != null)
+            StopCoroutine(m_pitchTransition);
 
         // A transition that would finish within one frame snaps straight to the target.
         if (transitionTime <= Time.deltaTime)
             this.pitchModifier = newDesiredPitch;
         else
-            StartCoroutine(TransitionToNewPitch(newDesiredPitch, transitionTime));
+            m_pitchTransition = StartCoroutine(TransitionToNewPitch(newDesiredPitch, transitionTime));
     }
+
+    private Coroutine m_pitchTransition;
 
     // uses a lerp to smoothly transition between pitches
     private System.Collections.IEnumerator TransitionToNewPitch(float newDesiredPitch, float transitionTime)

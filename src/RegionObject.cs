@@ -45,7 +45,7 @@ public class RegionObject : MonoBehaviour {
     /// <summary>
     /// Removes the region object.
     /// </summary>
-    void Destroy() {
+    void OnDestroy() {
         if (region >= 0) {
             World.CurrentWorld.RemoveRegionObject(this);
         }

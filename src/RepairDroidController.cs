@@ -807,7 +807,7 @@ public class RepairDroidController : AIBrain, ICustomizable, IInteractable {
 	}
 
 	void UpdateMineMineral() {
-		steeringBehaviours.RotateToTarget(this, m_mineTarget.transform.position - transform.position);
+		steeringBehaviours.RotateToTarget(this, m_mineTarget.transform.position);
 		if(Time.time > m_nextDestroyFragmentTime) {
 			MineMineralFragment();
 		}
@@ -855,7 +855,7 @@ public class RepairDroidController : AIBrain, ICustomizable, IInteractable {
 		} else if(distance > thresholdBeforeArriveFinish) {
 			steeringBehaviours.Arrive(this, currentNodePosition, arriveDistance);
 		} else {
-			steeringBehaviours.RotateToTarget(this, m_depositoryTarget.transform.position - transform.position);
+			steeringBehaviours.RotateToTarget(this, m_depositoryTarget.transform.position);
 			DropOffMineralsWhenReady();
 		}
 	}

@@ -41,7 +41,7 @@ public class SystemFailuresManager : MonoBehaviour
 		
 		// pick a number of modules to fail:
 		var then = Utilities.Helpers.RandomHandFromRange(0, modulesList.Length-1, NumModules, 1);
-		for (int i=0; i<NumModules; i++)
+		for (int i=0; i<then.Count; i++)
 		{
 			m_failingModules[i] = modulesList[then[i]];
 		}

@@ -59,8 +59,7 @@ public class Timer : MonoBehaviour {
 		if(seconds >= 60)
 			seconds -= 60*displayMinutes;
 		
-		// Only argument 1 is formatted, so minutes are not shown; 75.3 seconds displays as 15.3.
-		string text = string.Format("{1:00.0}", displayMinutes, seconds);
+		string text = string.Format("{0}:{1:00.0}", displayMinutes, seconds);
 
 		Display.text = text;
     }

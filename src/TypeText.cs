@@ -33,6 +33,7 @@ public class TypeText : MonoBehaviour
         // object.
         gameObject.SetActive(true);
         speed = newSpeed;
+        this.duration = duration;
         if (gameObject.activeSelf)
             StartCoroutine("Type", textToType);
     }

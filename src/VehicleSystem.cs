@@ -153,7 +153,7 @@ public abstract class VehicleSystem : MonoBehaviour, ICustomizable
 	{
 		// Any positive result re-enables the part and calls OnSystemBecomeFunctional, even if it
 		// was already enabled.
-		systemCondition.hitPoints += systemCondition.repairRate;
+		systemCondition.hitPoints = Mathf.Min(systemCondition.hitPoints + systemCondition.repairRate, systemCondition.maxHitPoints);
 
 		if (systemCondition.hitPoints > 0)
 		{

@@ -146,9 +146,7 @@ public class VitalReadout : MonoBehaviour
         {
             innerMeter.fillAmount = value2;
             changed = true;
-            // The first branch takes everything above 0.8, so the WARNING branch is reached only
-            // at exactly 0.8; below 0.8 is DANGER.
-            if (PlayerHealth.Me.suitIntegrity > 0.8f)
+            if (PlayerHealth.Me.suitIntegrity >= 1f)
             {
                 vitalState2 = VitalState.NORMAL;
                 warningText.text = string.Empty;
@@ -578,7 +576,7 @@ public class VitalReadout : MonoBehaviour
         vitalText.color = defaultColor;
     }
 
-    void OnApplicationExit()
+    void OnApplicationQuit()
     {
         SetStateDefaultStyle();
     }
