@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Application. The data paths come from the environment variable
-// GAME_DATA_PATH (default: data/ under the working directory); Quit ends the host's loop.
+// GAME_DATA_PATH (default: data/ under the working directory); Quit ends the host's loop;
+// CaptureScreenshot writes a blank one-pixel PNG, as nothing is drawn.
 using System;
 using System.IO;
 
@@ -43,5 +44,9 @@ namespace UnityEngine
 		}
 
 		public static void Quit() { Engine.Quit(); }
+
+		// The file name is relative to the working directory, as in Unity's player.
+		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 0); }
+		public static void CaptureScreenshot(string filename, int superSize) { BlankPng.Write(filename, 1, 1, new Color32(0, 0, 0, 255)); }
 	}
 }

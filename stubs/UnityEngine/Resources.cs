@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Resources, which loads the assets under src/Resources (copied
-// beside the assemblies at build) by path without extension. Text files load as TextAsset.
+// beside the assemblies at build) by path without extension. Text files load as TextAsset;
+// .json files are prefabs and other assets, built by JsonAssetLoader (which describes the format).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,7 +66,9 @@ namespace UnityEngine
 			if (s_cache.TryGetValue(path, out cached) && cached != null) return cached;
 			Object asset = null;
 			string txt = Path.Combine(Root, path + ".txt");
+			string json = Path.Combine(Root, path + ".json");
 			if (File.Exists(txt)) asset = new TextAsset(File.ReadAllText(txt)) { name = Path.GetFileName(path) };
+			else if (File.Exists(json)) asset = JsonAssetLoader.Load(path, File.ReadAllText(json), a => s_cache[path] = a);
 			if (asset != null) s_cache[path] = asset;
 			return asset;
 		}
