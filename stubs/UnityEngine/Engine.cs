@@ -26,6 +26,9 @@ namespace UnityEngine
 		internal static bool QuitRequested;
 		internal static readonly List<Action<float>> FixedStepHooks = new List<Action<float>>();
 		internal static readonly List<Action> ResetHooks = new List<Action>();
+		// Called once at the start of each frame, after the scene loads and Starts and before
+		// the fixed steps (PUN's message pump).
+		internal static readonly List<Action> FrameStartHooks = new List<Action>();
 
 		// Time, read by UnityEngine.Time.
 		internal static float time, deltaTime, unscaledTime, unscaledDeltaTime, fixedTime, timeScale = 1f, fixedDeltaTime = 0.02f;
@@ -584,6 +587,7 @@ namespace UnityEngine
 
 			SceneData.ProcessLoads();
 			RunStarts();
+			foreach (Action hook in FrameStartHooks.ToArray()) hook();
 
 			while (timeScale > 0f && fixedTime + fixedDeltaTime <= time + 1E-05f)
 			{

@@ -1,0 +1,18 @@
+// Stand-in for Photon Unity Networking (classic API): PhotonPlayer, one client in a room. Only the
+// local player exists in this one-process stand-in.
+public class PhotonPlayer
+{
+	readonly int m_id;
+	public readonly bool isLocal;
+
+	internal PhotonPlayer(bool isLocal, int id, string name)
+	{
+		this.isLocal = isLocal;
+		m_id = id;
+		this.name = name;
+	}
+
+	public int ID { get { return m_id; } }
+	public string name { get; internal set; }
+	public bool isMasterClient { get { return PhotonNetwork.IsMasterClientId(m_id); } }
+}
