@@ -222,6 +222,7 @@ namespace UnityEngine
 			point = normal = Vector3.zero;
 			distance = 0f;
 			float reach = r + radius;
+			if (reach <= 0f) return false;
 			Vector3 oc = origin - c;
 			float b = Vector3.Dot(oc, direction);
 			float inside = oc.sqrMagnitude - reach * reach;
