@@ -95,7 +95,7 @@ public class MainMenu : MonoBehaviour
 	private float m_nextAllowedGlitchFXTime;
 
 	private int playerId = 0;
-	private Player rewiredPlayer;
+	private Rewired.Player rewiredPlayer;
 	private bool VRMode = false;
 
 	private static Dictionary<string, int> apn = null;
