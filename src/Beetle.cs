@@ -56,19 +56,19 @@ public class Beetle : LandCreature
 
 		switch (newState)
 		{
-			case State.IDLE:
+			case State.Idle:
 				break;
-			case State.WANDER:
+			case State.Wander:
 				break;
-			case State.PURSUE:
+			case State.Pursue:
 				break;
-			case State.GROUND_ATTACK:
+			case State.Attack:
 				break;
-			case State.EVADE:
+			case State.Evade:
 				break;
-			case State.RECOIL:
+			case State.Recoil:
 				break;
-			case State.HIDE:
+			case State.Hide:
 				break;
 			case State.CUSTOM:
 				break;

@@ -148,8 +148,8 @@ public class CameraCompositor : MonoBehaviour
     {
         switch (Player.LocationType)
         {
-            case LocationType.Hell:
-            case LocationType.Orbit:
+            case LocationType.Planet:
+            case LocationType.LowOrbit:
                 // The blur eases toward 0.12 at rate 5. It switches off once it falls within 0.13,
                 // because Lerp only approaches its target. At 60 fps each frame moves about 8% of
                 // the remaining gap.
@@ -167,13 +167,13 @@ public class CameraCompositor : MonoBehaviour
                 cameraFX_Vignette.blur = Mathf.Lerp(cameraFX_Vignette.blur, PlayerHealth.Me.vignetteBlur, Time.deltaTime * 3f);
                 cameraFX_Vignette.chromaticAberration = Mathf.Lerp(cameraFX_Vignette.chromaticAberration, PlayerHealth.Me.vignetteChromaticAberration, Time.deltaTime * 3f);
                 break;
-            case LocationType.LOA:
+            case LocationType.SpaceEscape:
                 cameraFX_Vignette.intensity = Mathf.Lerp(cameraFX_Vignette.intensity, ThirdPersonCamera.Me.exitAtmosphere.intensity, Time.deltaTime * 5f);
                 cameraFX_Vignette.blur = Mathf.Lerp(cameraFX_Vignette.blur, ThirdPersonCamera.Me.exitAtmosphere.blur, Time.deltaTime * 5f);
                 cameraFX_Vignette.chromaticAberration = Mathf.Lerp(cameraFX_Vignette.chromaticAberration, ThirdPersonCamera.Me.exitAtmosphere.chromaticAberration, Time.deltaTime * 5f);
                 break;
-            case LocationType.Atmosphere:
-                // On re-enable the blur restarts at 0.12, the size at which the Hell/Orbit branch
+            case LocationType.PlanetEscape:
+                // On re-enable the blur restarts at 0.12, the size at which the Planet/LowOrbit branch
                 // turns it off. It then grows toward 1.
                 if (!cameraFX_BlurFocus.enabled)
                 {

@@ -115,14 +115,14 @@ public class CinemaController : MonoBehaviour {
 		print ("---CINEMATIC MANAGER - PLAYER SPAWNED "+currentlyPlayingSoundtrack);
 
 		switch (Player.LocationType) {
-		case LocationType.DEFAULT:
+		case LocationType.Planet:
 			// Surface music is left alone if it is already playing, so respawning does not restart
 			// the current track.
 			if(soundtrackSurface[currentlyPlayingSoundtrack].GetComponent<AudioSource>().isPlaying==false){
 				soundtrackSurface[currentlyPlayingSoundtrack].PlayRandomSoundtrack(2, 5);
 			}
 			break;
-		case LocationType.SPACE:
+		case LocationType.Space:
 			soundtrackSpace.PlayRandomSoundtrack(2, 5);
 			break;
 		case LocationType.CAVE:
@@ -381,7 +381,7 @@ public class CinemaController : MonoBehaviour {
 
 	public void _WeatherChange( MessageWeatherChange msg  ){
 		// Weather music only applies when both player and world are on the surface.
-		if(Player.LocationType!=LocationType.DEFAULT || World.CurrentWorld.locationType!=LocationType.DEFAULT){
+		if(Player.LocationType!=LocationType.Planet || World.CurrentWorld.locationType!=LocationType.Planet){
 			return;
 		}
 

@@ -71,11 +71,11 @@ public class CrabMonster : LandCreature
 				break;
 			case State.ReorientAfterAttack:
 				break;
-			case State.PreparingForAttack:
+			case State.Attack:
 				break;
 			case State.Recoil:
 				break;
-			case State.HideInGround:
+			case State.Hide:
 				break;
 			case State.PlayerAsTarget:
 				break;
@@ -194,7 +194,7 @@ public class CrabMonster : LandCreature
 
 	protected override void StartPreparingForAttack()
 	{
-		attackState = AttackState.Preparing;
+		attackState = AttackState.PreparingForAttack;
 		// The delay is uniform from 0.5 to 1.5 × attackRate. attackRate 2 gives 1 to 3 s.
 		m_nextAttack = Time.time + Random.Range(attackRate / 2f, attackRate + attackRate / 2f);
 	}
@@ -207,14 +207,14 @@ public class CrabMonster : LandCreature
 
 	protected override void StartAttack()
 	{
-		attackState = AttackState.Attack;
+		attackState = AttackState.Attacking;
 		legManager.StrikeTarget(false, false);
 	}
 	
 
 	protected override void StartRecover()
 	{
-		attackState = AttackState.Recover;
+		attackState = AttackState.Recovering;
         // Recovery lasts 1 s before preparing again.
         m_nextAttack = Time.time + 1f;
 	}

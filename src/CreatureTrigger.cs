@@ -14,7 +14,7 @@ public class CreatureTrigger : MonoBehaviour
             return;
         }
 
-        if (creature.state == State.DEAD)
+        if (creature.state == State.Ragdoll)
         {
             //dont do anything else here...
             return;
@@ -23,12 +23,12 @@ public class CreatureTrigger : MonoBehaviour
         //a valid prey...
         if (other.CompareTag("Player"))  
         {
-            // A tamed creature never takes a player as prey; while it is not in the TAMED state it
-            // only notifies the player.
+            // A tamed creature never takes a player as prey; while it is not in the
+            // UnderPlayerControl state it only notifies the player.
             if (creature.isTamed)
             {
                 //if creature is not in tamed state, notify the player
-                if (creature.state != State.TAMED)
+                if (creature.state != State.UnderPlayerControl)
                 {
                     other.gameObject.SendMessage("OnEnterTamedCreatureTrigger", creature.gameObject, SendMessageOptions.DontRequireReceiver);
                 }
@@ -58,7 +58,7 @@ public class CreatureTrigger : MonoBehaviour
             return;
         }
 
-        if (creature.state == State.DEAD)
+        if (creature.state == State.Ragdoll)
         {
             //dont do anything else here...
             return;
@@ -70,7 +70,7 @@ public class CreatureTrigger : MonoBehaviour
             if (creature.isTamed)
             {
                 //if player exits taming mode, send to owner 
-                if (creature.state != State.TAMED)
+                if (creature.state != State.UnderPlayerControl)
                 {
                     other.gameObject.SendMessage("OnExitTamedCreatureTrigger", SendMessageOptions.DontRequireReceiver);
                 }

@@ -18,9 +18,9 @@ public class CurvedUIManager : MonoBehaviour
 	//---------------------------------------
 	public void SetCurvedUI()
 	{
-		// Every control type other than MOUSE uses the second layout; screenSizeIndex 0 picks one
-		// position and any other index the alternate one.
-		if (Player.ControlType == ControlType.MOUSE)
+		// Every control type other than FirstPerson uses the second layout; screenSizeIndex 0
+		// picks one position and any other index the alternate one.
+		if (Player.ControlType == ControlType.FirstPerson)
 		{
 			upperCurvedUI.Angle = 60;
 			if (canvasScalerFitter.screenSizeIndex == 0)

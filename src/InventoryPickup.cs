@@ -502,7 +502,7 @@ public class InventoryPickup : MonoBehaviour, IHUDable, IInteractable
 
     public void PickUp()
     {
-		PlayerSoundController.Me.PlaySound(SoundType.ItemPickup);
+		PlayerSoundController.Me.PlaySound(SoundType.PICK_UP);
 
         if (m_isDead)
         {

@@ -379,7 +379,7 @@ public class LandCreature : MonoBehaviour {
 		case State.Ragdoll:
 			Ragdoll();
 			break;
-		case State.Mounted:
+		case State.UnderPlayerControl:
 			Mounted();
 			break;
 		}
@@ -597,7 +597,7 @@ public class LandCreature : MonoBehaviour {
 
 	protected virtual void Attack() {
 		switch (attackState) {
-		case AttackState.PreparingToAttack:
+		case AttackState.PreparingForAttack:
 			PreparingForAttack();
 			break;
 		case AttackState.Tell:
@@ -609,7 +609,7 @@ public class LandCreature : MonoBehaviour {
 		case AttackState.Recovering:
 			Recovering();
 			break;
-		case AttackState.DelayAttack:
+		case AttackState.DelayBeforeNextAttack:
 			DelayBeforeNextAttack();
 			break;
 		}
@@ -708,7 +708,7 @@ public class LandCreature : MonoBehaviour {
 	}
 	
 	protected virtual void StartPreparingForAttack() {
-		attackState = AttackState.PreparingToAttack;
+		attackState = AttackState.PreparingForAttack;
 		currentSpeed = pursueSpeed;
 		// The wait is uniform in [attackRate/2, 1.5*attackRate]; with 0.8 that is 0.4 to 1.2
 		// seconds before the tell.
@@ -743,7 +743,7 @@ public class LandCreature : MonoBehaviour {
 	}
 	
 	protected virtual void StartDelayAfterAttack() {
-		attackState = AttackState.DelayAttack;
+		attackState = AttackState.DelayBeforeNextAttack;
 	}
 
 	private void SetStrafeTarget() {

@@ -115,7 +115,7 @@ public class PlayerBuildManager : MonoBehaviour
                 }
                 UpdateBuildLocation();
                 break;
-            case InputState.DROID_CAMERA:
+            case InputState.InDroidControl:
                 FindDroidTarget();
                 break;
         }
@@ -422,13 +422,13 @@ public class PlayerBuildManager : MonoBehaviour
 
         switch (buildType)
         {
-            case BuildType.FURNITURE:
+            case BuildType.Furniture:
                 God.Me.SpawnNewPersistantFurnitureObject(buildObject, position, rotation, percentage);
                 break;
-            case BuildType.UTILITY:
+            case BuildType.Utility:
                 God.Me.SpawnNewPersistantUtilityObject(buildObject, position, rotation, percentage);
                 break;
-            case BuildType.STRUCTURE:
+            case BuildType.Structure:
                 God.Me.SpawnNewPersistantStructureObject(buildObject, position, rotation, percentage);
                 break;
         }
@@ -457,7 +457,7 @@ public class PlayerBuildManager : MonoBehaviour
     {
         PlayerGUI.Me.DismissBuildPanel();
         // Input returns to normal play only if the build state still holds input control.
-        PlayerControl.RequestInputControl(InputState.PLAYER, true, InputState.BUILD_OBJECT);
+        PlayerControl.RequestInputControl(InputState.InPlayerControl, true, InputState.BUILD_OBJECT);
         PlayerInventory.Me.ToggleEquippedWeapon();
 
         ResetBuildObject();
@@ -511,7 +511,7 @@ public class PlayerBuildManager : MonoBehaviour
         objectHit = null;
 
         // Furniture goes only into interior slots and never falls back to a ground placement.
-        if (buildType == BuildType.FURNITURE)
+        if (buildType == BuildType.Furniture)
             return SetInteriorObject();
 
         if (SetStructureObject())

@@ -114,7 +114,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
     #region PUBLIC ACCESSORS
 
 	public bool isCameraZoom {
-		get { return PlayerWeaponController.IsLookingDownSights || (Player.VehicleState != VehicleState.OnFoot && aim); }
+		get { return PlayerWeaponController.IsLookingDownSights || (Player.VehicleState != VehicleState.ON_FOOT && aim); }
 	}
 	
 	public bool isAutoWalking {
@@ -243,7 +243,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
 		InitializeLocalPlayer();
 
         SetControlType(Player.DesiredControlType);
-        SetVehicleState(null, VehicleState.OnFoot);
+        SetVehicleState(null, VehicleState.ON_FOOT);
     
     }
     
@@ -265,7 +265,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
         Player.Initialize(transform, World.CurrentWorld.locationType, GetComponent<PhotonView>().ownerId);
         
         Player.SpaceSystem = World.CurrentWorld.localSpaceSystem;
-        Player.VehicleState = VehicleState.OnFoot;
+        Player.VehicleState = VehicleState.ON_FOOT;
 		
 		if (VRSettings.enabled)
 		{
@@ -335,7 +335,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
 	                GetPlayerInput();
 	                break;
 	                
-	            case InputState.InBuildControl:
+	            case InputState.BUILD_OBJECT:
 	                GetBuildInput();
 	                break;
 	                
@@ -366,7 +366,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
     
     private void GetCameraSwitchInput()
     {
-		if (Player.VehicleState != VehicleState.OnFoot)
+		if (Player.VehicleState != VehicleState.ON_FOOT)
 			return;
 		
 		if (PlayerInput.RewiredPlayer.GetButtonDown("Camera") && !Player.IsInPressurizedStructure)
@@ -416,7 +416,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
     {
 		if (PlayerInput.RewiredPlayer.GetButtonDown("Light"))
 		{
-			if (Player.VehicleState == VehicleState.OnFoot || Player.VehicleState == VehicleState.MountedGun)
+			if (Player.VehicleState == VehicleState.ON_FOOT || Player.VehicleState == VehicleState.MountedGun)
 			{
 				playerFlashlight.ToggleFlashlight();
 			}
@@ -429,11 +429,11 @@ public class PlayerControl : MonoBehaviour, IInteractable
 	
     private void GetActivateInput()
     {
-        if (Player.VehicleState == VehicleState.OnFoot)
+        if (Player.VehicleState == VehicleState.ON_FOOT)
         {
             if (PlayerInput.RewiredPlayer.GetButtonDown("Activate") && !ActionTrigger.ConsumeAction_Activate() && !Laboratory.ConsumeAction_Activate())
 			{
-                if (PlayerInput.RewiredPlayer.GetButtonDown("Activate Joystick") && Player.LocationType == LocationType.Outdoor && Player.IsGrounded)
+                if (PlayerInput.RewiredPlayer.GetButtonDown("Activate Joystick") && Player.LocationType == LocationType.Planet && Player.IsGrounded)
                 {
                     PlayerWeaponController.Me.ReloadWeapon();
                 }
@@ -445,7 +445,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
             {
 				if (Player.Vehicle.tag == "SpaceShip")
 				{
-					if (Player.LocationType == LocationType.Outdoor)
+					if (Player.LocationType == LocationType.Planet)
 					{
 						if (Player.Vehicle.GetComponent<SpaceshipControl>().IsGrounded())
 						{
@@ -476,10 +476,10 @@ public class PlayerControl : MonoBehaviour, IInteractable
 	
     private void GetMovementInput()
     {
-        if (Player.VehicleState != VehicleState.OnFoot)
+        if (Player.VehicleState != VehicleState.ON_FOOT)
             return;
 		
-		if (Player.LocationType == LocationType.Outdoor)
+		if (Player.LocationType == LocationType.Planet)
 		{
 			if (PlayerInput.RewiredPlayer.GetButtonDown("Crouch"))
 			{
@@ -498,10 +498,10 @@ public class PlayerControl : MonoBehaviour, IInteractable
     
     private void GetWeaponSwapInput()
     {
-		if (Player.VehicleState != VehicleState.OnFoot || PlayerInventory.Me.isImmobilized || PlayerInventory.Me.isSeverelyEncumbered)
+		if (Player.VehicleState != VehicleState.ON_FOOT || PlayerInventory.Me.isImmobilized || PlayerInventory.Me.isSeverelyEncumbered)
 			return;
 		
-		if ((Player.VehicleState == VehicleState.OnFoot || Player.VehicleState == VehicleState.MountedGun) && Player.IsGrounded == false && Player.LocationType == LocationType.Outdoor)
+		if ((Player.VehicleState == VehicleState.ON_FOOT || Player.VehicleState == VehicleState.MountedGun) && Player.IsGrounded == false && Player.LocationType == LocationType.Planet)
 			return;
 		
 		if (PlayerInput.RewiredPlayer.GetButtonDown("SwapUp") && !BuildTreePanel.Me.RotateCarouselBackward())
@@ -563,11 +563,11 @@ public class PlayerControl : MonoBehaviour, IInteractable
 
     public void GetWeaponFireInput()
     {
-        if (PlayerWeaponController.Me.hasEquippedWeapon || Player.VehicleState != VehicleState.OnFoot)
+        if (PlayerWeaponController.Me.hasEquippedWeapon || Player.VehicleState != VehicleState.ON_FOOT)
         {
             aim = PlayerInput.RewiredPlayer.GetButton("Zoom");
 			
-            if (Player.VehicleState != VehicleState.OnFoot)
+            if (Player.VehicleState != VehicleState.ON_FOOT)
             	return;
 			
             if (PlayerInput.RewiredPlayer.GetButtonDown("Fire"))
@@ -592,7 +592,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
             
             if (PlayerInput.RewiredPlayer.GetButtonDown("Reload"))
             {	
-				if (Player.LocationType == LocationType.Outdoor && !Player.IsGrounded)
+				if (Player.LocationType == LocationType.Planet && !Player.IsGrounded)
 					return;
 					
                 PlayerWeaponController.Me.ReloadWeapon();
@@ -757,7 +757,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
         }
         else
         {
-            if (Player.VehicleState == VehicleState.OnFoot)
+            if (Player.VehicleState == VehicleState.ON_FOOT)
             {
                 DoPlayerMovement();
             }
@@ -847,7 +847,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
                 }
                 break;
 
-            case InputState.InBuildControl:
+            case InputState.BUILD_OBJECT:
                 if (Player.InputState == InputState.InPlayerControl)
                 {
                     Player.InputState = requestedState;
@@ -891,7 +891,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
     public void SetVehicleState(GameObject vehicleObject, VehicleState vehicleState)
     {
         Player.VehicleState = vehicleState;
-        if (Player.VehicleState == VehicleState.OnFoot)
+        if (Player.VehicleState == VehicleState.ON_FOOT)
         {
             Player.Vehicle = null;
             playerFlashlight.SetFlashLight();
@@ -913,7 +913,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
     public void ExitVehicle()
     {
 		Player.Vehicle.SendMessage("ExitVehicle");
-        SetVehicleState(null, VehicleState.OnFoot);
+        SetVehicleState(null, VehicleState.ON_FOOT);
         SetControlType(Player.DesiredControlType);
     }
     
@@ -951,7 +951,7 @@ public class PlayerControl : MonoBehaviour, IInteractable
 	
 	public void ActivateDeathSequence()
 	{
-		if (Player.VehicleState != VehicleState.OnFoot)
+		if (Player.VehicleState != VehicleState.ON_FOOT)
 		{
 			ExitVehicle();
 		}

@@ -72,7 +72,7 @@ public class PlayerFlashlight : MonoBehaviour
 	public void SetControlType()
 	{
 		smoothLookAt.enabled = false;
-		if (Player.ControlType == ControlType.FIRSTPERSON)
+		if (Player.ControlType == ControlType.FirstPerson)
 		{
 			smoothLookAt.target = firstPersonLookAt;
 			smoothLookAt.anchorPosition = firstPersonPosition;

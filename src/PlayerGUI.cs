@@ -365,7 +365,7 @@ public class PlayerGUI : MonoBehaviour {
 		TurnOnHUD();
 
 		//Turn on HUD for Vr
-		if(Player.ControlType == ControlType.Vr) {
+		if(Player.ControlType == ControlType.VR) {
 			HUDPanelVR.SetActive(true);
 		}
 		
@@ -383,7 +383,7 @@ public class PlayerGUI : MonoBehaviour {
 
     public void SetControlType()
     {
-        if (Player.ControlType == ControlType.Mouse)
+        if (Player.ControlType == ControlType.FirstPerson)
         {
             firstPersonHelmet.SetActive(true);
         }
@@ -399,11 +399,11 @@ public class PlayerGUI : MonoBehaviour {
     {
         switch (Player.VehicleState)
         {
-            case VehicleState.None:
+            case VehicleState.ON_FOOT:
                 equipSlots.SetActive(true);
                 break;
 
-            case VehicleState.LWSUTHover:
+            case VehicleState.Hovering:
                 equipSlots.SetActive(true);
                 break;
 
@@ -415,7 +415,7 @@ public class PlayerGUI : MonoBehaviour {
                 equipSlots.SetActive(false);
                 break;
 
-            case VehicleState.TurretControl:
+            case VehicleState.Turret:
                 equipSlots.SetActive(false);
                 break;
 
@@ -512,7 +512,7 @@ public class PlayerGUI : MonoBehaviour {
 	public void GetInput() {
 		if(PlayerInput.RewiredPlayer.GetButtonDown("Pause")) {
 			//Exit menu if we are using vehicle
-			if(Player.VehicleState != VehicleState.None) {
+			if(Player.VehicleState != VehicleState.ON_FOOT) {
 				SpawnPopupMessage("Cannot access menu while in vehicle", FXManager.Me.invalidColor);
 			} else if(Input.GetKey(KeyCode.LeftShift)) {
 				//Special input to auto-quit the application
@@ -540,7 +540,7 @@ public class PlayerGUI : MonoBehaviour {
 		if (PlayerInput.RewiredPlayer.GetButtonDown("Menu"))
         {
 			//Exit menu if we are using vehicle
-			if(Player.VehicleState != VehicleState.None) {
+			if(Player.VehicleState != VehicleState.ON_FOOT) {
 				SpawnPopupMessage("Cannot access menu while in vehicle", FXManager.Me.invalidColor);
 				return;
 			}
@@ -687,11 +687,11 @@ public class PlayerGUI : MonoBehaviour {
 		returnFlankingDroids.SetActive(RepairDroidController.LeftFlankingDroid != null || RepairDroidController.RightFlankingDroid != null);
 
 		//Disable specialized interaction helpers
-		if(IsInMenu || Player.VehicleState != VehicleState.None) {
+		if(IsInMenu || Player.VehicleState != VehicleState.ON_FOOT) {
 			if(droidTargetInstructions.activeSelf) {
 				droidTargetInstructions.SetActive(false);
 			}
-		} else if(Player.InputState == InputState.DroidTarget) {
+		} else if(Player.InputState == InputState.InDroidControl) {
 			//Enable droid targeting instructions
 			if(!droidTargetInstructions.activeSelf) {
 				droidTargetInstructions.SetActive(true);
@@ -877,7 +877,7 @@ public class PlayerGUI : MonoBehaviour {
 
         PlayerInput.RewiredPlayer.controllers.maps.SetMapsEnabled(true, "GUI");
 
-		if(Player.ControlType == ControlType.Vr) {
+		if(Player.ControlType == ControlType.VR) {
 			VRCursor.SetActive(true);
 		} else {
 			Cursor.lockState = CursorLockMode.None;
@@ -989,7 +989,7 @@ public class PlayerGUI : MonoBehaviour {
 
         PlayerInput.RewiredPlayer.controllers.maps.SetMapsEnabled(false, "GUI");
 
-		if(Player.ControlType == ControlType.Vr) {
+		if(Player.ControlType == ControlType.VR) {
 			VRCursor.SetActive(false);
 		} else {
 			Cursor.lockState = CursorLockMode.Locked;
@@ -1160,9 +1160,9 @@ public class PlayerGUI : MonoBehaviour {
 
 	private void SetBuildObject()
 	{
-		// Build mode needs exclusive input control, which is granted only from the Normal state.
+		// Build mode needs exclusive input control, which is granted only from the InPlayerControl state.
 		// On failure the pending build object is cleared so no stale target is left behind.
-		if(!PlayerControl.RequestInputControl(InputState.BuildMode, false, InputState.Normal)) {
+		if(!PlayerControl.RequestInputControl(InputState.BUILD_OBJECT, false, InputState.InPlayerControl)) {
 			print("Failed to gain build input control");
 			PlayerBuildManager.Me.ResetBuildObject();
 			return;
@@ -1176,9 +1176,9 @@ public class PlayerGUI : MonoBehaviour {
 			//Switch to Build Mode
             PlayerInventory.Me.ToggleEquippedWeapon();
 		} else {
-            // When the final object check fails, input control is handed back from BuildMode to
-            // Normal so the player is not left stuck in build input.
-            PlayerControl.RequestInputControl(InputState.Normal, true, InputState.BuildMode);
+            // When the final object check fails, input control is handed back from BUILD_OBJECT to
+            // InPlayerControl so the player is not left stuck in build input.
+            PlayerControl.RequestInputControl(InputState.InPlayerControl, true, InputState.BUILD_OBJECT);
             PlayerBuildManager.Me.ResetBuildObject();
 		}
 	}

@@ -148,7 +148,7 @@ public class PlayerGun : PlayerWeapon {
             return;
 
         Gizmos.color = Color.red;
-		if (Player.ControlType == ControlType.THIRDPERSON)
+		if (Player.ControlType == ControlType.ThirdPerson)
         {
             Gizmos.DrawRay(bulletTarget.position, bulletTarget.forward * 1000.0f);
         }
@@ -216,7 +216,7 @@ public class PlayerGun : PlayerWeapon {
             textAmmoRounds.text = m_ammo.ToString("D2");
 
             reloadActive = true;
-            if (Player.ControlType != ControlType.THIRDPERSON)
+            if (Player.ControlType != ControlType.ThirdPerson)
             {
                 AddSoftForce2(firstPersonReloadPosition, firstPersonReloadRotation, reloadFrames);
             }
@@ -357,7 +357,7 @@ public class PlayerGun : PlayerWeapon {
 
         //Ray cast... works in 1st person and 3rd people ring.
         endPosition = Player.Camera.transform.position + (Player.Camera.transform.forward + spread) * endPositionDistance;
-        if (Player.ControlType == ControlType.THIRDPERSON)
+        if (Player.ControlType == ControlType.ThirdPerson)
         {
             //For starters, fire a ray from our first person gaze.
             Vector3 shootDir = bulletTarget.forward;
@@ -415,11 +415,11 @@ public class PlayerGun : PlayerWeapon {
         //Camera shake
         switch (Player.ControlType)
         {
-            case ControlType.FIRSTPERSON:
+            case ControlType.FirstPerson:
                 Vector3 cameraShakeRot = new Vector3(Random.Range(cameraShakeRotationMin.x, cameraShakeRotationMax.x), Random.Range(cameraShakeRotationMin.y, cameraShakeRotationMax.y), Random.Range(cameraShakeRotationMin.z, cameraShakeRotationMax.z));
                 FirstPersonCamera.Me.AddPositionRotationForce2(cameraShakeForceFirst, cameraShakeRot);
                 break;
-            case ControlType.THIRDPERSON:
+            case ControlType.ThirdPerson:
                 ThirdPersonCamera.Me.ActivateCameraShake(cameraShakeTime, cameraShakeForceThird);
                 break;
         }
@@ -452,7 +452,7 @@ public class PlayerGun : PlayerWeapon {
             audioSource.PlayOneShot(soundDryFire);
         }
 
-        if (Player.ControlType == ControlType.THIRDPERSON)
+        if (Player.ControlType == ControlType.ThirdPerson)
 		{
 			// In third person, a dry fire kicks at one tenth of full recoil strength.
 			PlayerIKManager.Me.Apply3rdPersonWeaponRecoil(thirdPersonRecoilMagnitude * 0.1f);
@@ -475,7 +475,7 @@ public class PlayerGun : PlayerWeapon {
 	 */
 	private void ApplyRecoil()
 	{
-		if (Player.ControlType == ControlType.THIRDPERSON)
+		if (Player.ControlType == ControlType.ThirdPerson)
 		{
 			PlayerIKManager.Me.Apply3rdPersonWeaponRecoil(thirdPersonRecoilMagnitude);
 		}

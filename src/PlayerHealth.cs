@@ -496,7 +496,7 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 	{
 		float localUsage = 0.0f;
 
-		if (Player.VehicleState == VehicleState.NONE)
+		if (Player.VehicleState == VehicleState.ON_FOOT)
 		{
 			if ((PlayerInput.InputMove().sqrMagnitude > 0.9f || GetComponent<PlayerControl>().isAutoWalking == true) && GetComponent<PlayerControl>().IsSprinting())
 			{
@@ -722,7 +722,7 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 	{
 		float localBodyHeat = 0.0f;
 		
-		if(Player.VehicleState == VehicleState.NONE)
+		if(Player.VehicleState == VehicleState.ON_FOOT)
 		{
 			if (PlayerInput.InputMove().sqrMagnitude > 0.9f || GetComponent<PlayerControl>().isAutoWalking == true)
 			{
@@ -1172,10 +1172,10 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 			//Push us around the camera for added effect
 			switch (Player.ControlType)
 			{
-				case ControlType.FIRSTPERSON:
+				case ControlType.FirstPerson:
 					FirstPersonCamera.Me.AddForce2(onHitCameraShakeForce);
 					break;
-				case ControlType.THIRDPERSON:
+				case ControlType.ThirdPerson:
 					ThirdPersonCamera.Me.ActivateCameraShake(onHitCameraShakeTime, onHitCameraShakeForce);
 					break;
 			}

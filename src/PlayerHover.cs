@@ -139,7 +139,7 @@ public class PlayerHover : MonoBehaviour
         if (leftFootGlow.isStopped)
             leftFootGlow.Play();
         // Dust only starts on planets; in spacewalk it stays stopped.
-        if (Player.LocationType == LocationType.Planetary)
+        if (Player.LocationType == LocationType.Planet)
         {
             if (dustParticle.isStopped)
                 dustParticle.Play();
@@ -176,7 +176,7 @@ public class PlayerHover : MonoBehaviour
         Vector3 legRaycastPosLeft = m_StartLeftFoot;
         Vector3 legRaycastPosRight = m_StartRightFoot;
 
-        if (Player.LocationType == LocationType.Planetary)
+        if (Player.LocationType == LocationType.Planet)
         {
             RaycastHit footRaycast = new RaycastHit();
             if (Physics.Raycast(transform.position, -Vector3.up, out footRaycast, Mathf.Infinity, groundMask))
@@ -213,7 +213,7 @@ public class PlayerHover : MonoBehaviour
             rightHand.localPosition = Vector3.Lerp(rightHand.localPosition, planetHover.handPositionRight, Time.deltaTime * 3f);
             leftHand.localPosition = Vector3.Lerp(leftHand.localPosition, planetHover.handPositionLeft, Time.deltaTime * 3f);
         }
-        else if (Player.LocationType == LocationType.Spacewalk)
+        else if (Player.LocationType == LocationType.Space)
         {
             // Thruster volume follows stick deflection, from 0 at rest up to 1 on one axis, or
             // about 1.41 diagonally, which Unity clamps to 1.

@@ -98,7 +98,7 @@ public class PlayerIKManager : MonoBehaviour
     public void LateUpdate()
     {
         // Ignore if we are in a vehicle
-        if (Player.VehicleState != VehicleState.InFoot) return;
+        if (Player.VehicleState != VehicleState.ON_FOOT) return;
 
         // Order matters: aim and recoil offsets must be set before the full body solver runs, and
         // legs must set grounder weight before the solve.
@@ -127,7 +127,7 @@ public class PlayerIKManager : MonoBehaviour
         aimIK.solver.IKPositionWeight = 0;
         fullBodyIKWeight = 1f;
 
-        if (Player.LocationType == LocationType.OnGround)
+        if (Player.LocationType == LocationType.Planet)
         {
             grounder.enabled = true;
         }
@@ -292,7 +292,7 @@ public class PlayerIKManager : MonoBehaviour
     {
         // Air handling applies whenever the player is not grounded or is in the InAir location,
         // even while touching the ground.
-        if (!Player.IsGrounded || Player.LocationType == LocationType.InAir)
+        if (!Player.IsGrounded || Player.LocationType == LocationType.Space)
         {
             UpdateAir();
         } else
@@ -307,7 +307,7 @@ public class PlayerIKManager : MonoBehaviour
     {
         fullBodyIKWeight = 0f;
 
-        if (Player.LocationType == LocationType.OnGround)
+        if (Player.LocationType == LocationType.Planet)
         {
             grounder.enabled = true;
         }
@@ -343,7 +343,7 @@ public class PlayerIKManager : MonoBehaviour
         // don't pop.
         grounder.weight = Mathf.Lerp(grounder.weight, 0f, Time.deltaTime * 3f);
 
-        if (PlayerMovement.Me.IsHovering() || Player.LocationType == LocationType.InAir)
+        if (PlayerMovement.Me.IsHovering() || Player.LocationType == LocationType.Space)
         {
             playerHover.UpdateHover();
             fullBodyIK.solver.IKPositionWeight = Mathf.Lerp(fullBodyIK.solver.IKPositionWeight, 1f, Time.deltaTime * 5f);
@@ -377,14 +377,14 @@ public class PlayerIKManager : MonoBehaviour
     {
         // Leftover effector targets are cleared only on ground; in the air the hover pose keeps
         // its setup.
-        if (Player.LocationType == LocationType.OnGround)
+        if (Player.LocationType == LocationType.Planet)
         {
             ClearFullBodyIK();
         }
 
         if (!PlayerWeaponController.Me.hasEquippedWeapon)
         {
-            if(Player.LocationType == LocationType.InAir)
+            if(Player.LocationType == LocationType.Space)
             {
                 playerHover.StartHover();
             }
@@ -456,7 +456,7 @@ public class PlayerIKManager : MonoBehaviour
     {
         // On foot the solvers stay disabled because LateUpdate drives them by hand; in vehicles
         // the components run themselves with cockpit or limb targets.
-        if (Player.VehicleState == VehicleState.InFoot)
+        if (Player.VehicleState == VehicleState.ON_FOOT)
         {
             lookAt.enabled = false;
             fullBodyIK.enabled = false;

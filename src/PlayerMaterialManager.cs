@@ -22,8 +22,8 @@ public class PlayerMaterialManager : MonoBehaviour {
 	ControlType controlType {
 		get {
 			// Only the owning client follows the live Player.ControlType. A remote copy always
-			// reports ControlType.Player, so it never takes the local first-person or dead view.
-			return (m_photonView != null && m_photonView.isMine) ? Player.ControlType : ControlType.Player;
+			// reports ControlType.ThirdPerson, so it never takes the local first-person or dead view.
+			return (m_photonView != null && m_photonView.isMine) ? Player.ControlType : ControlType.ThirdPerson;
 		}
 	}
 
@@ -96,7 +96,7 @@ public class PlayerMaterialManager : MonoBehaviour {
 			snowValue = Mathf.Clamp (snowValue + TOD_WeatherManager.Me.snowAccumulationRate * Time.deltaTime, 0.0f, World.CurrentWorld.maxSnowAmount);
 			// The value is still tracked in other control types, and SetControlType pushes it when
 			// the Player view comes back.
-			if (Player.ControlType == ControlType.Player) {
+			if (Player.ControlType == ControlType.ThirdPerson) {
 				characterParts.SetSnowValue (snowValue);
 			}
 		}
@@ -122,7 +122,7 @@ public class PlayerMaterialManager : MonoBehaviour {
 
 	public void DustOff () {
 		snowValue = 0.0f;
-		if (Player.ControlType == ControlType.Player) {
+		if (Player.ControlType == ControlType.ThirdPerson) {
 			characterParts.SetSnowValue (snowValue);
 		}
 	}
@@ -143,10 +143,10 @@ public class PlayerMaterialManager : MonoBehaviour {
 
 	public void SetControlType () {
 		switch (Player.ControlType) {
-		case ControlType.AI:
+		case ControlType.FirstPerson:
 			characterParts.SetFirstPersonRenderers ();
 			break;
-		case ControlType.Player:
+		case ControlType.ThirdPerson:
 			characterParts.SetThirdPersonRenderers ();
 			// Switching to third person reassigns the stored base materials, which drops colours
 			// and snow. They are applied again straight after.

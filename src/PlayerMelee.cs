@@ -52,7 +52,7 @@ public class PlayerMelee : PlayerWeapon{
 		get{
 			// Third person detects much farther by default because the test ray starts at the
 			// camera behind the character.
-			return Player.ControlType == ControlType.firstPerson ? firstPersonDetectDistance : thirdPersonDetectDistance;
+			return Player.ControlType == ControlType.FirstPerson ? firstPersonDetectDistance : thirdPersonDetectDistance;
 		}
 	}
 	
@@ -61,7 +61,7 @@ public class PlayerMelee : PlayerWeapon{
 	protected override void WeaponFixedUpdate (){
 		// First person hits come from MeleeRaycast and DetectMeleeImpact instead, so this only
 		// runs in third person.
-		if(Player.ControlType == ControlType.thirdPerson){
+		if(Player.ControlType == ControlType.ThirdPerson){
 			if(m_isAttacking){
 				ProcessImpact();
 			}
@@ -84,7 +84,7 @@ public class PlayerMelee : PlayerWeapon{
 	
 	private void StartMelee(){
 		// Third person swings start from animation events, so fire input is ignored here.
-		if(Player.ControlType == ControlType.thirdPerson){
+		if(Player.ControlType == ControlType.ThirdPerson){
 			return;
 		}
 		// Strict comparison with swingRate as cooldown: with swingRate 1.0 and a swing at t=3.0,
@@ -237,10 +237,10 @@ public class PlayerMelee : PlayerWeapon{
 		
 		switch(Player.ControlType){
 			
-		case ControlType.firstPerson:
+		case ControlType.FirstPerson:
 			FirstPersonCamera.Me.AddForce2(cameraShakeForceFirst);
 			break;
-		case ControlType.thirdPerson:
+		case ControlType.ThirdPerson:
 			// send screen shake
 			ThirdPersonCamera.Me.ActivateCameraShake(cameraShakeTime, cameraShakeForceThird);
 			break;

@@ -202,7 +202,7 @@ public class PlayerMovement : MonoBehaviour {
             rigidbody.isKinematic = false;
             animator.enabled = true;
 
-            if (Player.LocationType == LocationType.GROUND) {
+            if (Player.LocationType == LocationType.Planet) {
                 rigidbody.constraints = RigidbodyConstraints.FreezeRotation;
                 rigidbody.angularDrag = 0.05f;
                 PlayerIKManager.Me.EnterAir();
@@ -210,7 +210,7 @@ public class PlayerMovement : MonoBehaviour {
                 fixedAngles.x = 0;
                 fixedAngles.z = 0;
                 transform.eulerAngles = fixedAngles;
-            } else if (Player.LocationType == LocationType.SPACEWALK) {
+            } else if (Player.LocationType == LocationType.Space) {
                 print("SetVehicleState");
                 animator.Play("Standing", 0, 0f);
                 rigidbody.constraints = RigidbodyConstraints.None;
@@ -244,7 +244,7 @@ public class PlayerMovement : MonoBehaviour {
         fixedDeltaPosition += animator.deltaPosition;
         fixedDeltaRotation *= animator.deltaRotation;
 
-        if (Player.LocationType == LocationType.GROUND) {
+        if (Player.LocationType == LocationType.Planet) {
             MoveFixed();
         }
     }
@@ -271,7 +271,7 @@ public class PlayerMovement : MonoBehaviour {
   
     void FixedUpdate () {
 
-        if (Player.LocationType == LocationType.GROUND) {
+        if (Player.LocationType == LocationType.Planet) {
 
             if (m_IsGrounded) {
                 HandleGroundedMovement();
@@ -285,7 +285,7 @@ public class PlayerMovement : MonoBehaviour {
 
             UpdateAnimator();
 
-        } else if (Player.LocationType == LocationType.SPACEWALK) {
+        } else if (Player.LocationType == LocationType.Space) {
 
             HandleSpaceWalkMovement();
         }
@@ -314,7 +314,7 @@ public class PlayerMovement : MonoBehaviour {
             vel -= transform.up * stickyForce * Time.deltaTime;
             rigidbody.velocity = vel;
 
-            if (Player.ControlType == ControlType.THIRD_PERSON) {
+            if (Player.ControlType == ControlType.ThirdPerson) {
                 rigidbody.velocity = Vector3.Lerp(rigidbody.velocity, vel, Time.deltaTime * 20);
             } else {
                 rigidbody.velocity = vel;
@@ -332,10 +332,10 @@ public class PlayerMovement : MonoBehaviour {
         Vector3 cameraMove = Vector3.zero;
 
         switch (Player.ControlType) {
-        case ControlType.FIRST_PERSON:
+        case ControlType.FirstPerson:
                 cameraMove = inputMove.y * transform.forward + inputMove.x * transform.right;
             break;
-        case ControlType.THIRD_PERSON:
+        case ControlType.ThirdPerson:
                 cameraMove = (inputMove.y * Player.Camera.transform.forward) + (inputMove.x * Player.Camera.transform.right);
             break;
         case ControlType.TRADITIONAL_3RD_PERSON:
@@ -354,7 +354,7 @@ public class PlayerMovement : MonoBehaviour {
 
         // With a weapon, in the air or in first person, the body turns to match the camera
         // heading. The signed angle is scaled to -1..1, so 90 degrees gives 0.5.
-        if (PlayerControl.Me.HasWeaponEquiped() || !m_IsGrounded || Player.ControlType == ControlType.FIRST_PERSON) {
+        if (PlayerControl.Me.HasWeaponEquiped() || !m_IsGrounded || Player.ControlType == ControlType.FirstPerson) {
 
             Vector3 a = Player.Transform.rotation * Vector3.forward;
             Vector3 b = Player.Camera.transform.rotation * Vector3.forward;
@@ -396,7 +396,7 @@ public class PlayerMovement : MonoBehaviour {
             // eased in at a rate of 5 per second.
             m_ForwardAmount = Mathf.Lerp(m_ForwardAmount, m_Move.z * 0.5f, Time.deltaTime * 5f);
             m_StrafeAmount = Mathf.Lerp(m_StrafeAmount, m_Move.x * 0.5f, Time.deltaTime * 5f);
-        } else if (Player.ControlType == ControlType.THIRD_PERSON) {
+        } else if (Player.ControlType == ControlType.ThirdPerson) {
             // Sprinting doubles the forward value so the blend tree can reach its run range. Being
             // encumbered turns this doubling off.
             m_ForwardAmount = Mathf.Lerp(m_ForwardAmount, (sprint && !PlayerInventory.Me.isEncumbered ? m_Move.z * 2 : m_Move.z), Time.deltaTime * 5f);
@@ -476,7 +476,7 @@ public class PlayerMovement : MonoBehaviour {
     public void UpdateAnimator() {
 
         animator.SetFloat("Forward", m_ForwardAmount);
-        if (Player.ControlType == ControlType.THIRD_PERSON) {
+        if (Player.ControlType == ControlType.ThirdPerson) {
             animator.SetFloat("Strafe", m_StrafeAmount, 0.2f, Time.deltaTime);
         } else {
             animator.SetFloat("Strafe", m_StrafeAmount);
@@ -487,7 +487,7 @@ public class PlayerMovement : MonoBehaviour {
         animator.SetFloat("InputMagnitude", m_InputMagnitude);
         animator.SetInteger("FootPlant", m_FootPlant);
         animator.SetFloat("Suffering", 1f- PlayerHealth.Me.staminaAmount(), 0.2f, Time.deltaTime);
-        animator.SetBool("FirstPerson", Player.ControlType == ControlType.FIRST_PERSON);
+        animator.SetBool("FirstPerson", Player.ControlType == ControlType.FirstPerson);
 
         // update current animation speed
         if (m_IsGrounded) {
@@ -507,7 +507,7 @@ public class PlayerMovement : MonoBehaviour {
                 moveAnimSpeed *= 1.3f;
             } else if (PlayerControl.Me.IsSprinting()) {
                 moveAnimSpeed *= m_AnimSpeedMultiplier * 1.2f;
-            } else if (PlayerWeaponController.IsLookingDownSights && Player.ControlType == ControlType.FIRST_PERSON) {
+            } else if (PlayerWeaponController.IsLookingDownSights && Player.ControlType == ControlType.FirstPerson) {
                 moveAnimSpeed *= m_AnimSpeedMultiplier * 0.65f;
             } else if (PlayerHealth.Me.IsSuffering()) {
                 moveAnimSpeed *= 1.0f;
@@ -619,7 +619,7 @@ public class PlayerMovement : MonoBehaviour {
         }
 
         if (vel.sqrMagnitude > 0.1f) {
-            if (Player.ControlType == ControlType.FIRST_PERSON) {
+            if (Player.ControlType == ControlType.FirstPerson) {
                 FirstPersonCamera.Me.EnterGround(vel.y);
             }
 
@@ -658,7 +658,7 @@ public class PlayerMovement : MonoBehaviour {
             m_FootPlant = repFloat < k_Half ? 1 : -1;
         }
 
-        if (Player.ControlType == ControlType.THIRD_PERSON) {
+        if (Player.ControlType == ControlType.ThirdPerson) {
             ApplyExtraTurnRotation();
         }
 
@@ -782,7 +782,7 @@ public class PlayerMovement : MonoBehaviour {
 
     public void PlayHitReaction() {
         if (photonView.isMine) {
-            if (Player.ControlType == ControlType.FIRST_PERSON) {
+            if (Player.ControlType == ControlType.FirstPerson) {
                 FirstPersonCamera.Me.PlayerHit();
             } else {
                 animator.Play("Hit_Strong");
@@ -800,7 +800,7 @@ public class PlayerMovement : MonoBehaviour {
 
 
     public void PlayVitalHurtReaction() {
-        if (Player.ControlType == ControlType.FIRST_PERSON) {
+        if (Player.ControlType == ControlType.FirstPerson) {
         } else {
             animator.Play("vitals_hurtReaction");
             hitReaction = true;

@@ -97,7 +97,7 @@ public class PlayerPoserControl : MonoBehaviour
 		// root from its first frame.
 		transform.parent = World.PlayerParent;
 
-		SetControlType(ControlType.THIRD_PERSON);
+		SetControlType(ControlType.ThirdPerson);
 		SetVehicleState(VehicleState.ON_FOOT, null);
 
 		playerMovement.SwapWeapon();

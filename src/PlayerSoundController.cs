@@ -430,7 +430,7 @@ public class PlayerSoundController : MonoBehaviour
     {
         // The helmet snapshot depends on ControlType, while the indoor and outdoor volume follows
         // IsInPressurizedStructure. These are separate flags.
-        if(Player.ControlType == ControlType.INSIDE_STRUCTURE)
+        if(Player.ControlType == ControlType.FirstPerson)
         {
             SetInsideHelmet();
         }
@@ -497,7 +497,7 @@ public class PlayerSoundController : MonoBehaviour
 
     public void SetControlType()
     {
-        if(Player.ControlType == ControlType.INSIDE_STRUCTURE)
+        if(Player.ControlType == ControlType.FirstPerson)
         {
             SetInsideHelmet();
         }

@@ -697,7 +697,7 @@ public class PlayerTargetHUDDisplay : MonoBehaviour
 		}
 		
 		// Interaction takes input into menu mode until OnDeactivateInteraction releases it.
-		PlayerControl.RequestInputControl(InputState.DISPLAYING_MENU);
+		PlayerControl.RequestInputControl(InputState.InDynamicMenuControl);
 		
 		if(showSingularMessage){
 			PlayerGUI.Me.ShowActionMessage (options[0].name.text);
@@ -710,8 +710,8 @@ public class PlayerTargetHUDDisplay : MonoBehaviour
 			m_currentHUDComponent.interactableComponent.OnDeactivateInteraction ();
 		}
 		
-		// Input is returned only if the current state is DISPLAYING_MENU, going by the arguments.
-		PlayerControl.RequestInputControl(InputState.AVAILABLE, true, InputState.DISPLAYING_MENU);
+		// Input is returned only if the current state is InDynamicMenuControl, going by the arguments.
+		PlayerControl.RequestInputControl(InputState.InPlayerControl, true, InputState.InDynamicMenuControl);
 		
 		PlayerGUI.Me.DismissActionMessage();
 	}

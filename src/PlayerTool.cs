@@ -54,7 +54,7 @@ public class PlayerTool : PlayerWeapon {
 	/// </summary>
 	private float detectDistance{
 		get {
-			return (Player.ControlType == ControlType.FIRST_PERSON ? firstPersonDetectDistance : thirdPersonDetectDistance);
+			return (Player.ControlType == ControlType.FirstPerson ? firstPersonDetectDistance : thirdPersonDetectDistance);
 		}		
 	}
 
@@ -318,7 +318,7 @@ public class PlayerTool : PlayerWeapon {
 			// Use
 			switch(Player.ControlType)
 			{
-				case ControlType.FIRST_PERSON:
+				case ControlType.FirstPerson:
 					positionOffset = useStartPosition;
 					rotationOffset = useStartRotation;
 
@@ -333,7 +333,7 @@ public class PlayerTool : PlayerWeapon {
 					// set above persist until then.
 					Invoke("UseToolComplete",useDuration);
 					break;
-				case ControlType.THIRD_PERSON:
+				case ControlType.ThirdPerson:
 					break;
 			}
 
@@ -378,7 +378,7 @@ public class PlayerTool : PlayerWeapon {
 
 			switch(Player.ControlType)
 			{
-				case ControlType.FIRST_PERSON:
+				case ControlType.FirstPerson:
 					positionOffset = useStartPosition;
 					rotationOffset = useStartRotation;
 
@@ -391,7 +391,7 @@ public class PlayerTool : PlayerWeapon {
 
 					Invoke("UseToolComplete",useDuration);
 					break;
-				case ControlType.THIRD_PERSON:
+				case ControlType.ThirdPerson:
 					break;
 			}	
 		}

@@ -96,7 +96,7 @@ public class PlayerWeaponController : MonoBehaviour
 	{
 		if (hasEquippedWeapon == true)
 		{
-			if (Player.ControlType == ControlType.FIRSTPERSON)
+			if (Player.ControlType == ControlType.FirstPerson)
 			{
 				currentWeapon.AttachFirstPerson();
 			}
@@ -111,7 +111,7 @@ public class PlayerWeaponController : MonoBehaviour
 
 	public void AttachWeaponToParent(Transform weaponTrans)
 	{
-		if (Player.ControlType == ControlType.FIRSTPERSON)
+		if (Player.ControlType == ControlType.FirstPerson)
 		{
 			weaponTrans.parent = firstPersonTarget;
 		}
@@ -277,7 +277,7 @@ public class PlayerWeaponController : MonoBehaviour
 		PlayerMovement.Me.SwapWeapon();
 
 		// Weapon IK is updated only when the player is not in a vehicle.
-		if (Player.VehicleState == VehicleState.NONE)
+		if (Player.VehicleState == VehicleState.ON_FOOT)
 		{
 			PlayerIKManager.Me.SetWeaponIK();
 		}

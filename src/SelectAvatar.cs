@@ -338,7 +338,7 @@ public class SelectAvatar : MonoBehaviour {
 		UserStats.PlayerAvatar = selectedAvatar.avatarSettings;
 		MainMenu.SceneToLoad = selectedAvatar.avatarSettings.planetName;
 
-		if(MainMenu.CurrentGameMode == GameMode.MULTI_PLAYER_ONLINE){
+		if(MainMenu.CurrentGameMode == GameMode.ONLINE_CAMPAIGN){
 			MultiplayerController.Me.universe = selectedAvatar.avatarSettings.universeName;
 		}
 

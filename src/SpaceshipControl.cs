@@ -217,7 +217,7 @@ public class SpaceshipControl : MonoBehaviour
 	{
 		// Throttle curves drive flight only on the planet surface. Elsewhere the last evaluated
 		// forces are kept.
-		if(Player.LocationType != LocationType.Rufenilla)
+		if(Player.LocationType != LocationType.Planet)
 		{
 			return;
 		}
@@ -253,12 +253,12 @@ public class SpaceshipControl : MonoBehaviour
 	// Change atmosphere modes depending on the ships flight.
 	void CalculateAltitude()
 	{
-		// Flight state sequence: Rufenilla, then SpaceEscape, then LowOrbit, then PlanetEscape,
-		// then back to Rufenilla. Each transition sets physics such as gravity and drag for the
+		// Flight state sequence: Planet, then SpaceEscape, then LowOrbit, then PlanetEscape,
+		// then back to Planet. Each transition sets physics such as gravity and drag for the
 		// next state.
 		switch(Player.LocationType)
 		{
-		case LocationType.Rufenilla:
+		case LocationType.Planet:
 			if(isEscapePod)
 			{
 				DetectCrash();
@@ -344,7 +344,7 @@ public class SpaceshipControl : MonoBehaviour
 				{
 					ReEntryLight[i].enabled = false;
 				}
-				Player.LocationType = LocationType.Rufenilla;
+				Player.LocationType = LocationType.Planet;
 				World.CurrentWorld.EnterPlanet();
 				TOD_WeatherManager.Me.EnterAtmosphere();
 				print(Player.LocationType);
@@ -358,7 +358,7 @@ public class SpaceshipControl : MonoBehaviour
 	{
 		switch(Player.LocationType)
 		{
-		case LocationType.Rufenilla:
+		case LocationType.Planet:
 			for(int i=0; i<vehicleEngine.Length; i++)
 			{
 				float thrust = vehicleEngine[i].thrust + (vehicleInput.TurboInput ? vehicleEngine[i].turbo : 0f);
@@ -402,7 +402,7 @@ public class SpaceshipControl : MonoBehaviour
 
         switch(Player.LocationType)
 		{
-		case LocationType.Rufenilla:
+		case LocationType.Planet:
 			// On the planet, yaw input also banks the ship, and the dot term rolls the ship back
 			// toward level wings.
 			m_Roll -= vehicleInput.YawInput * forwardForce;
@@ -430,7 +430,7 @@ public class SpaceshipControl : MonoBehaviour
 
         switch(Player.LocationType)
 		{
-		case LocationType.Rufenilla:
+		case LocationType.Planet:
 			rigidbody.AddTorque(Vector3.up * m_Yaw * yawTorque);
 			break;
 		case LocationType.LowOrbit:
@@ -450,7 +450,7 @@ public class SpaceshipControl : MonoBehaviour
 
         switch(Player.LocationType)
 		{
-		case LocationType.Rufenilla:
+		case LocationType.Planet:
 			
 			for(int i=0; i<vehicleEngine.Length; i++)
 			{
@@ -487,8 +487,8 @@ public class SpaceshipControl : MonoBehaviour
 
 	void ApplyHover()
 	{
-		// Only appy force in the Rufenilla space.
-		if(Player.LocationType != LocationType.Rufenilla)
+		// Only appy force on the planet.
+		if(Player.LocationType != LocationType.Planet)
 		{
 			return;
 		}
@@ -514,7 +514,7 @@ public class SpaceshipControl : MonoBehaviour
     void ApplyFX()
     {
     	// Update speed FX
-    	if(Player.LocationType == LocationType.Rufenilla)
+    	if(Player.LocationType == LocationType.Planet)
     	{
     		SpaceDust.startSpeed = -forwardForce * 4;
     	}

@@ -173,7 +173,7 @@ public class ThirdPersonCamera : MonoBehaviour
 
 	public void Activate()
 	{
-		Player.ControlType = ControlType.externalControlled;
+		Player.ControlType = ControlType.ThirdPerson;
 		CameraCompositor.Me.ActivateNewCamera();
 		//parent positionTarget and camera to World.Players so that we can control its forward without screwing up the player's 
 		positionTarget.parent = World.CurrentWorld.transform.Find("Players");
@@ -235,13 +235,13 @@ public class ThirdPersonCamera : MonoBehaviour
 	/// expected to be called each time player's location/vehicle state changes
 	public void SetVehicleState()
 	{
-		if(Player.VehicleState == VehicleState.NotInVehicle)
+		if(Player.VehicleState == VehicleState.ON_FOOT)
 		{
-			if(Player.LocationType == LocationType.PlanetSurface)
+			if(Player.LocationType == LocationType.Planet)
 			{
 				m_CurrentSettings = footSettings;
 			}
-			else if(Player.LocationType == LocationType.Spacewalk)
+			else if(Player.LocationType == LocationType.Space)
 			{
 				m_CurrentSettings = spacewalkSettings;
 			}
@@ -396,7 +396,7 @@ public class ThirdPersonCamera : MonoBehaviour
 	{
 		switch(Player.LocationType)
 		{
-			case LocationType.PlanetSurface:
+			case LocationType.Planet:
 			// When shakeTime is 0 this divides to infinity (or NaN at the very start), and the
 			// check below then stops shaking.
 			float normalizedTime = (Time.time-shakeStartTime)/shakeTime;
@@ -407,7 +407,7 @@ public class ThirdPersonCamera : MonoBehaviour
 			shakeAmplitude = Vector3.Lerp(shakeAmplitude,Vector3.zero,normalizedTime);
 			ShakeCamera();
 			break;
-			case LocationType.AtmosphereEnter:
+			case LocationType.PlanetEscape:
 			//no limit shake in enter atmosphere
 			shakeSpeed = Mathf.Lerp(shakeSpeed,enterAtmosphere.shakeSpeed,Time.deltaTime*3);
 			shakeAmplitude = Vector3.Lerp(shakeAmplitude,enterAtmosphere.shakeAmplitude,Time.deltaTime*3);
@@ -417,9 +417,9 @@ public class ThirdPersonCamera : MonoBehaviour
 			shakeStartTime = Time.time;
 			shakeTime = 2;
 			break;
-			case LocationType.Spacewalk:
-			goto case LocationType.PlanetSurface;
-			case LocationType.SpaceEjected:
+			case LocationType.Space:
+			goto case LocationType.Planet;
+			case LocationType.SpaceEscape:
 			shakeSpeed = Mathf.Lerp(shakeSpeed,exitAtmosphere.shakeSpeed,Time.deltaTime*5);
 			shakeAmplitude = Vector3.Lerp(shakeAmplitude,exitAtmosphere.shakeAmplitude,Time.deltaTime*5);
 			ShakeCamera();
@@ -434,9 +434,9 @@ public class ThirdPersonCamera : MonoBehaviour
 	private void UpdatePositionRotation()
 	{
 		// Movement
-		if(Player.VehicleState == VehicleState.NotInVehicle)
+		if(Player.VehicleState == VehicleState.ON_FOOT)
 		{
-			if(Player.LocationType == LocationType.PlanetSurface)
+			if(Player.LocationType == LocationType.Planet)
 			{
 				UpdateCameraPosition();
 				UpdateCameraRotation();
@@ -531,7 +531,7 @@ public class ThirdPersonCamera : MonoBehaviour
 	/// handles changing target onGround/inFlight, NOTE: also camera's height!
 	private void UpdateTargetPosition()
 	{
-		if(Player.VehicleState == VehicleState.NotInVehicle && Player.LocationType == LocationType.Spacewalk)
+		if(Player.VehicleState == VehicleState.ON_FOOT && Player.LocationType == LocationType.Space)
 		{
 			//simple attach to player with transform, because our camera is always aligned with player
 			positionTarget.position = Player.Transform.position + Player.Transform.up * spacewalkSettings.heightOffset;
@@ -544,7 +544,7 @@ public class ThirdPersonCamera : MonoBehaviour
 		//TERRAIN HEIGHT
 		//SET VERTICAL POSITION
 		Vector3 rayOrigin = Vector3.zero;
-		if(Player.VehicleState == VehicleState.NotInVehicle)
+		if(Player.VehicleState == VehicleState.ON_FOOT)
 		{
 			rayOrigin = Player.Transform.position + new Vector3(0,1.8f,0);
 		}
@@ -560,7 +560,7 @@ public class ThirdPersonCamera : MonoBehaviour
 		}
 		switch(Player.VehicleState)
 		{
-			case VehicleState.NotInVehicle:
+			case VehicleState.ON_FOOT:
 			{
 				//clamp height only when walking on ground
 				if(Player.IsGrounded)
@@ -721,7 +721,7 @@ public class ThirdPersonCamera : MonoBehaviour
 	{
 		// Requests are dropped anywhere but the planet surface; the atmosphere states drive their
 		// own shake in UpdateShake.
-		if(Player.LocationType == LocationType.PlanetSurface)
+		if(Player.LocationType == LocationType.Planet)
 		{
 			shakeStartTime = Time.time;
 			shakeTime = time;

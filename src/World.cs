@@ -124,7 +124,7 @@ public class World : MonoBehaviour
 	public static bool IsPlayingOldBuild;
 	public static float LatestVersionNumber;
 
-	public LocationType locationType = LocationType.PLANET;
+	public LocationType locationType = LocationType.Planet;
 
     [Header("World Settings")]
 	public string locationName;
@@ -281,7 +281,7 @@ public class World : MonoBehaviour
 
 		switch(locationType)
 		{
-			case LocationType.PLANET:
+			case LocationType.Planet:
 			{
 				TOD_WeatherManager.Me.locationType = locationType;
 				TOD_WeatherManager.Me.atmosphereHeight = atmosphereHeight;
@@ -290,7 +290,7 @@ public class World : MonoBehaviour
 				EnterPlanet();
 				break;
 			}
-			case LocationType.LOW_ORBIT:
+			case LocationType.LowOrbit:
 			{
 				TOD_WeatherManager.Me.locationType = locationType;
 				TOD_WeatherManager.Me.atmosphereHeight = atmosphereHeight;
@@ -299,7 +299,7 @@ public class World : MonoBehaviour
 				EnterLowOrbit();
 				break;
 			}
-			case LocationType.DEEP_SPACE:
+			case LocationType.Space:
 			{
 				TOD_WeatherManager.Me.locationType = locationType;
 				Player.SpaceSystem = localSpaceSystem;

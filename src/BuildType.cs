@@ -1,0 +1,9 @@
+/// <summary>
+/// The three build categories of the build menu.
+/// </summary>
+public enum BuildType
+{
+	Structure,
+	Utility,
+	Furniture
+}

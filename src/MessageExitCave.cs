@@ -1,0 +1,10 @@
+/// <summary>
+/// Sent when the local player leaves a cave.
+/// </summary>
+public class MessageExitCave
+{
+	public MessageExitCave()
+	{
+		Messenger.Post("gameplay", this);
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// What a broken nature fragment was made of; FXManager picks the destruction effect by it.
+/// </summary>
+public enum NatureFragmentType
+{
+	Mineral,
+	CreatureSlimeBall,
+	CreatureHusk
+}

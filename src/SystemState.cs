@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a vehicle system works. Sent over the network as an int.
+/// </summary>
+public enum SystemState
+{
+	Disabled,
+	Enabled
+}
