@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sways the helmet interior against look input and shifts it with move input, only in Strict3D
+/// Sways the helmet interior against look input and shifts it with move input, only in first-person
 /// control with no menu or chat open.
 /// </summary>
 public class HelmetMovement : MonoBehaviour {
@@ -12,7 +12,7 @@ public class HelmetMovement : MonoBehaviour {
 	
 	public void Update ()
 	{
-		if (Player.ControlType == OsirisNewDawn.ControlType.Strict3D && !PlayerGUI.IsInMenu && !ChatPanel.IsChatActive) {
+		if (Player.ControlType == ControlType.FirstPerson && !PlayerGUI.IsInMenu && !ChatPanel.IsChatActive) {
 			UpdateHelmetInterior ();
 		}
 	}
@@ -32,7 +32,7 @@ public class HelmetMovement : MonoBehaviour {
 		float mouseY = 0;
 		
 		// We move the helmet with the look input if we are controlling a vehicle OR zooming
-		if (Player.VehicleState == OsirisNewDawn.VehicleState.Controlled || PlayerInput.RewiredPlayer.GetButton ("Zoom") ) {
+		if (Player.VehicleState != VehicleState.ON_FOOT || PlayerInput.RewiredPlayer.GetButton ("Zoom") ) {
 			mouseX = PlayerInput.RewiredPlayer.GetAxis ("Mouse Look Horizontal");
 			mouseX += PlayerInput.RewiredPlayer.GetAxis ("Look Horizontal");
 			mouseY = PlayerInput.RewiredPlayer.GetAxis ("Mouse Look Vertical");
