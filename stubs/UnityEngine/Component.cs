@@ -24,6 +24,11 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
 
+		// What a built-in (non-script) component does when the engine enables or disables it: for
+		// a Behaviour on enabled/disabled, for other components when their object (de)activates.
+		internal virtual void OnEngineEnable() { }
+		internal virtual void OnEngineDisable() { }
+
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }

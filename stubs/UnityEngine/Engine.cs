@@ -25,6 +25,8 @@ namespace UnityEngine
 		internal static bool CreatingAssets;
 		internal static bool QuitRequested;
 		internal static readonly List<Action<float>> FixedStepHooks = new List<Action<float>>();
+		// Called once a frame after Update and the coroutines, before LateUpdate (the animation step).
+		internal static readonly List<Action> FrameHooks = new List<Action>();
 		internal static readonly List<Action> ResetHooks = new List<Action>();
 
 		// Time, read by UnityEngine.Time.
@@ -213,12 +215,14 @@ namespace UnityEngine
 			}
 			var b = c as Behaviour;
 			if (b != null && b.m_enabled && !b.m_live) Enable(b);
+			else if (b == null) c.OnEngineEnable();
 		}
 
 		static void Deactivate(Component c)
 		{
 			var b = c as Behaviour;
 			if (b != null && b.m_live) Disable(b);
+			else if (b == null) c.OnEngineDisable();
 			var mb = c as MonoBehaviour;
 			if (mb != null) StopCoroutines(mb, co => true);
 		}
@@ -228,6 +232,7 @@ namespace UnityEngine
 			b.m_live = true;
 			var mb = b as MonoBehaviour;
 			if (mb != null) CallMessage(mb, "OnEnable");
+			else b.OnEngineEnable();
 		}
 
 		internal static void Disable(Behaviour b)
@@ -235,6 +240,7 @@ namespace UnityEngine
 			b.m_live = false;
 			var mb = b as MonoBehaviour;
 			if (mb != null) CallMessage(mb, "OnDisable");
+			else b.OnEngineDisable();
 		}
 
 		// ---- messages ----
@@ -605,6 +611,7 @@ namespace UnityEngine
 			ForEachLive("Update");
 			RunInvokes();
 			ResumeCoroutines(false, false);
+			foreach (Action hook in FrameHooks.ToArray()) hook();
 			ForEachLive("LateUpdate");
 			ResumeCoroutines(true, false);
 			ProcessDestroyQueue();

@@ -1,0 +1,118 @@
+// Stand-in for the Unity engine: Renderer and its kinds (MeshRenderer, SkinnedMeshRenderer,
+// ParticleSystemRenderer, LineRenderer). Nothing is drawn. Materials are kept; the first read of
+// material/materials gives this renderer its own copies, as Unity does. bounds is the world box
+// around the renderer's local box (a SkinnedMeshRenderer's localBounds, a MeshRenderer's mesh, or
+// else the unit cube) placed by the transform.
+using System;
+
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		Material[] m_materials = new Material[0];
+
+		public bool enabled { get; set; } = true;
+
+		public Material[] sharedMaterials
+		{
+			get { return (Material[])m_materials.Clone(); }
+			set { m_materials = value != null ? (Material[])value.Clone() : new Material[0]; }
+		}
+
+		public Material sharedMaterial
+		{
+			get { return m_materials.Length > 0 ? m_materials[0] : null; }
+			set { SetFirst(value); }
+		}
+
+		// This renderer's own copies of its materials, made on first read.
+		public Material[] materials
+		{
+			get
+			{
+				for (int i = 0; i < m_materials.Length; i++) m_materials[i] = Own(m_materials[i]);
+				return (Material[])m_materials.Clone();
+			}
+			set { sharedMaterials = value; }
+		}
+
+		public Material material
+		{
+			get
+			{
+				if (m_materials.Length == 0) return null;
+				m_materials[0] = Own(m_materials[0]);
+				return m_materials[0];
+			}
+			set { SetFirst(value); }
+		}
+
+		void SetFirst(Material value)
+		{
+			if (m_materials.Length == 0) m_materials = new Material[1];
+			m_materials[0] = value;
+		}
+
+		Material Own(Material m)
+		{
+			if (m == null || ReferenceEquals(m.m_owner, this)) return m;
+			var copy = new Material(m);
+			copy.name = m.name + " (Instance)";
+			copy.m_owner = this;
+			return copy;
+		}
+
+		internal virtual Bounds LocalBounds
+		{
+			get
+			{
+				var filter = GetComponent<MeshFilter>();
+				if (filter != null && filter.sharedMesh != null) return filter.sharedMesh.bounds;
+				return new Bounds(Vector3.zero, Vector3.one);
+			}
+		}
+
+		// The world-space box that holds the local box's eight corners.
+		public Bounds bounds
+		{
+			get
+			{
+				Bounds local = LocalBounds;
+				Transform t = transform;
+				Vector3 min = local.min, max = local.max;
+				var world = new Bounds(t.TransformPoint(min), Vector3.zero);
+				for (int i = 1; i < 8; i++)
+					world.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
+				return world;
+			}
+		}
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Bounds localBounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
+
+		internal override Bounds LocalBounds { get { return localBounds; } }
+	}
+
+	public class ParticleSystemRenderer : Renderer
+	{
+	}
+
+	public class LineRenderer : Renderer
+	{
+		Vector3[] m_positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
+
+		public void SetPosition(int index, Vector3 position)
+		{
+			if (index < 0 || index >= m_positions.Length) throw new IndexOutOfRangeException("LineRenderer.SetPosition index out of bounds!");
+			m_positions[index] = position;
+		}
+
+		public Vector3 GetPosition(int index) { return m_positions[index]; }
+	}
+}
