@@ -807,7 +807,7 @@ public class RepairDroidController : AIBrain, ICustomizable, IInteractable {
 	}
 
 	void UpdateMineMineral() {
-		steeringBehaviours.RotateToTarget(this, m_mineTarget.transform.position - transform.position);
+		steeringBehaviours.RotateToTarget(this, m_mineTarget.transform.position);
 		if(Time.time > m_nextDestroyFragmentTime) {
 			MineMineralFragment();
 		}
@@ -855,7 +855,7 @@ public class RepairDroidController : AIBrain, ICustomizable, IInteractable {
 		} else if(distance > thresholdBeforeArriveFinish) {
 			steeringBehaviours.Arrive(this, currentNodePosition, arriveDistance);
 		} else {
-			steeringBehaviours.RotateToTarget(this, m_depositoryTarget.transform.position - transform.position);
+			steeringBehaviours.RotateToTarget(this, m_depositoryTarget.transform.position);
 			DropOffMineralsWhenReady();
 		}
 	}
@@ -1285,13 +1285,13 @@ public class RepairDroidController : AIBrain, ICustomizable, IInteractable {
     public void SetColor(ColorPacket colorPkt)
     {
 			switch(colorPkt.colorType) {
-				case ColorType.PRIMARY:
+				case ColorType.Primary:
 					primaryColor = colorPkt.id;
 					break;
-				case ColorType.SECONDARY:
+				case ColorType.Secondary:
 					secondaryColor = colorPkt.id;
 					break;
-				case ColorType.DETAIL:
+				case ColorType.Detail:
 					detailColor = colorPkt.id;
 					break;
 			}

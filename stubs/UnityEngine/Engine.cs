@@ -28,6 +28,9 @@ namespace UnityEngine
 		// Called once a frame after Update and the coroutines, before LateUpdate (the animation step).
 		internal static readonly List<Action> FrameHooks = new List<Action>();
 		internal static readonly List<Action> ResetHooks = new List<Action>();
+		// Called once at the start of each frame, after the scene loads and Starts and before
+		// the fixed steps (PUN's message pump).
+		internal static readonly List<Action> FrameStartHooks = new List<Action>();
 
 		// Time, read by UnityEngine.Time.
 		internal static float time, deltaTime, unscaledTime, unscaledDeltaTime, fixedTime, timeScale = 1f, fixedDeltaTime = 0.02f;
@@ -590,6 +593,7 @@ namespace UnityEngine
 
 			SceneData.ProcessLoads();
 			RunStarts();
+			foreach (Action hook in FrameStartHooks.ToArray()) hook();
 
 			while (timeScale > 0f && fixedTime + fixedDeltaTime <= time + 1E-05f)
 			{
