@@ -63,9 +63,8 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour
 	{
-		// The clips and their state names (kept by Instantiate); the play state of each is made on use.
-		List<AnimationClip> m_clips = new List<AnimationClip>();
-		List<string> m_names = new List<string>();
+		// The clips, as the component is saved; each plays as the state of the clip's name.
+		[SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];
 		AnimationClip m_clip;
 		readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
 
@@ -73,29 +72,10 @@ namespace UnityEngine
 		public AnimationClip clip
 		{
 			get { return m_clip; }
-			set
-			{
-				m_clip = value;
-				if (value != null && !m_names.Contains(value.name)) AddClip(value, value.name);
-			}
+			set { m_clip = value; }
 		}
 
 		public bool playAutomatically { get; set; } = true;
-
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			int i = m_names.IndexOf(newName);
-			if (i >= 0)
-			{
-				m_clips[i] = clip;
-				m_states.Remove(newName);
-			}
-			else
-			{
-				m_names.Add(newName);
-				m_clips.Add(clip);
-			}
-		}
 
 		public AnimationState this[string name]
 		{
@@ -103,9 +83,11 @@ namespace UnityEngine
 			{
 				AnimationState state;
 				if (m_states.TryGetValue(name, out state)) return state;
-				int i = m_names.IndexOf(name);
-				if (i < 0) return null;
-				return m_states[name] = new AnimationState(m_clips[i], name);
+				AnimationClip found = m_clip != null && m_clip.name == name ? m_clip : null;
+				foreach (AnimationClip c in m_Animations)
+					if (found == null && c != null && c.name == name) found = c;
+				if (found == null) return null;
+				return m_states[name] = new AnimationState(found, name);
 			}
 		}
 

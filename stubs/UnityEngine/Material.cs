@@ -37,6 +37,9 @@ namespace UnityEngine
 		// The renderer (or null) whose per-renderer copy this is.
 		internal Renderer m_owner;
 
+		// For assets built from their saved form.
+		Material() { }
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
