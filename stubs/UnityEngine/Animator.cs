@@ -22,7 +22,7 @@ namespace UnityEngine
 	public class AnimationClip : Motion
 	{
 		// Seconds; the host sets it as the imported asset would have it.
-		public float length { get; set; } = 1f;
+		public float length { get; set; }
 	}
 
 	public class RuntimeAnimatorController : Object
