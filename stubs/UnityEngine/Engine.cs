@@ -750,7 +750,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsNotSerialized) return false;
+			if ((f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
