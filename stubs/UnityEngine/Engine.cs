@@ -750,7 +750,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			if ((f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
+			if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
