@@ -54,7 +54,7 @@ public class PlayerTool : PlayerWeapon {
 	/// </summary>
 	private float detectDistance{
 		get {
-			return (Player.ControlType == ControlType.FIRST_PERSON ? firstPersonDetectDistance : thirdPersonDetectDistance);
+			return (Player.ControlType == ControlType.FirstPerson ? firstPersonDetectDistance : thirdPersonDetectDistance);
 		}		
 	}
 
@@ -299,7 +299,7 @@ public class PlayerTool : PlayerWeapon {
 		{
 			int buildToID = BuildTreePanel.Me.selectedBuildID;
 			m_tempFragment.Rebuild(buildToID,percentage);
-			PlayerLevel.Me.AddProficiency(ProficiencyType.SCHEMATIC, proficiencyXPOnFragmentBuild);
+			PlayerLevel.Me.AddProficiency(ProficiencyType.TOOL, proficiencyXPOnFragmentBuild);
 			PlayerInventory.Me.ConsumeDurability();
 		}
 	}
@@ -318,7 +318,7 @@ public class PlayerTool : PlayerWeapon {
 			// Use
 			switch(Player.ControlType)
 			{
-				case ControlType.FIRST_PERSON:
+				case ControlType.FirstPerson:
 					positionOffset = useStartPosition;
 					rotationOffset = useStartRotation;
 
@@ -333,7 +333,7 @@ public class PlayerTool : PlayerWeapon {
 					// set above persist until then.
 					Invoke("UseToolComplete",useDuration);
 					break;
-				case ControlType.THIRD_PERSON:
+				case ControlType.ThirdPerson:
 					break;
 			}
 
@@ -353,7 +353,7 @@ public class PlayerTool : PlayerWeapon {
 				toolRotate[i].StartTimedRotate(300f, useDelay / 2f);
 			}
 
-			PlayerLevel.Me.AddProficiency(ProficiencyType.SCHEMATIC, proficiencyXPOnUse);
+			PlayerLevel.Me.AddProficiency(ProficiencyType.TOOL, proficiencyXPOnUse);
 			PlayerInventory.Me.ConsumeDurability();
 		}
 	}
@@ -378,7 +378,7 @@ public class PlayerTool : PlayerWeapon {
 
 			switch(Player.ControlType)
 			{
-				case ControlType.FIRST_PERSON:
+				case ControlType.FirstPerson:
 					positionOffset = useStartPosition;
 					rotationOffset = useStartRotation;
 
@@ -391,7 +391,7 @@ public class PlayerTool : PlayerWeapon {
 
 					Invoke("UseToolComplete",useDuration);
 					break;
-				case ControlType.THIRD_PERSON:
+				case ControlType.ThirdPerson:
 					break;
 			}	
 		}
@@ -406,7 +406,7 @@ public class PlayerTool : PlayerWeapon {
 		if (Physics.Raycast(ray, out hit, detectDistance, (int)interactMask) && hit.collider.gameObject.layer == LayerMask.NameToLayer("Ground"))
 		{
 			PlayerInventory.Me.AddInventory("Sand", useAmount, true);
-			PlayerLevel.Me.AddProficiency(ProficiencyType.SCHEMATIC, proficiencyXPOnUse);
+			PlayerLevel.Me.AddProficiency(ProficiencyType.TOOL, proficiencyXPOnUse);
 			PlayerInventory.Me.ConsumeDurability();
 			base.GetComponent<AudioSource>().PlayOneShot(useTool);
 		}

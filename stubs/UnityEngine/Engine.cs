@@ -25,7 +25,12 @@ namespace UnityEngine
 		internal static bool CreatingAssets;
 		internal static bool QuitRequested;
 		internal static readonly List<Action<float>> FixedStepHooks = new List<Action<float>>();
+		// Called once a frame after Update and the coroutines, before LateUpdate (the animation step).
+		internal static readonly List<Action> FrameHooks = new List<Action>();
 		internal static readonly List<Action> ResetHooks = new List<Action>();
+		// Called once at the start of each frame, after the scene loads and Starts and before
+		// the fixed steps (PUN's message pump).
+		internal static readonly List<Action> FrameStartHooks = new List<Action>();
 
 		// Time, read by UnityEngine.Time.
 		internal static float time, deltaTime, unscaledTime, unscaledDeltaTime, fixedTime, timeScale = 1f, fixedDeltaTime = 0.02f;
@@ -213,12 +218,14 @@ namespace UnityEngine
 			}
 			var b = c as Behaviour;
 			if (b != null && b.m_enabled && !b.m_live) Enable(b);
+			else if (b == null) c.OnEngineEnable();
 		}
 
 		static void Deactivate(Component c)
 		{
 			var b = c as Behaviour;
 			if (b != null && b.m_live) Disable(b);
+			else if (b == null) c.OnEngineDisable();
 			var mb = c as MonoBehaviour;
 			if (mb != null) StopCoroutines(mb, co => true);
 		}
@@ -228,6 +235,7 @@ namespace UnityEngine
 			b.m_live = true;
 			var mb = b as MonoBehaviour;
 			if (mb != null) CallMessage(mb, "OnEnable");
+			else b.OnEngineEnable();
 		}
 
 		internal static void Disable(Behaviour b)
@@ -235,6 +243,7 @@ namespace UnityEngine
 			b.m_live = false;
 			var mb = b as MonoBehaviour;
 			if (mb != null) CallMessage(mb, "OnDisable");
+			else b.OnEngineDisable();
 		}
 
 		// ---- messages ----
@@ -584,6 +593,7 @@ namespace UnityEngine
 
 			SceneData.ProcessLoads();
 			RunStarts();
+			foreach (Action hook in FrameStartHooks.ToArray()) hook();
 
 			while (timeScale > 0f && fixedTime + fixedDeltaTime <= time + 1E-05f)
 			{
@@ -605,6 +615,7 @@ namespace UnityEngine
 			ForEachLive("Update");
 			RunInvokes();
 			ResumeCoroutines(false, false);
+			foreach (Action hook in FrameHooks.ToArray()) hook();
 			ForEachLive("LateUpdate");
 			ResumeCoroutines(true, false);
 			ProcessDestroyQueue();
@@ -739,7 +750,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsNotSerialized) return false;
+			if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
