@@ -129,7 +129,6 @@ public class VehicleDamage : MonoBehaviour
 			if (changed)
 			{
 				mesh.vertices = vertices;
-				mesh.RecalculateNormals();
 				mesh.RecalculateBounds();
 			}
 		}
@@ -163,7 +162,6 @@ public class VehicleDamage : MonoBehaviour
 			}
 
 			mesh.vertices = vertices;
-			mesh.RecalculateNormals();
 			mesh.RecalculateBounds();
 		}
 	}
