@@ -175,7 +175,7 @@ public class TOD_WeatherManager : MonoBehaviour
 
 	/// <summary>
 	/// A ship coming down from space has entered the atmosphere: from here on the planet's weather
-	/// applies, starting with the current preset, which is announced.
+	/// applies, starting with the current preset, which is announced on a planet.
 	/// </summary>
 	public void EnterAtmosphere()
 	{
@@ -183,7 +183,10 @@ public class TOD_WeatherManager : MonoBehaviour
 		ScheduleNextWeather();
 		UpdateWeatherValues();
 
-		new MessageWeatherChange(m_currentWeather);
+		if (HasWeather())
+		{
+			new MessageWeatherChange(m_currentWeather);
+		}
 	}
 
 	/// <summary>
