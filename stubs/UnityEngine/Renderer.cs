@@ -96,6 +96,11 @@ namespace UnityEngine
 	{
 		public Bounds localBounds { get; set; } = new Bounds(Vector3.zero, Vector3.one);
 
+		// The bones that deform the mesh and the bone it is placed by; kept as set.
+		public Transform[] bones { get; set; } = new Transform[0];
+
+		public Transform rootBone { get; set; }
+
 		internal override Bounds LocalBounds { get { return localBounds; } }
 	}
 
