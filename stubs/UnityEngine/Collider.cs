@@ -293,8 +293,17 @@ namespace UnityEngine
 
 	public class MeshCollider : Collider
 	{
-		// Without a mesh the collider covers the unit box of its transform.
-		internal override Bounds WorldBounds() { return BoxBounds(transform, Vector3.zero, Vector3.one); }
+		Mesh m_sharedMesh;
+
+		public Mesh sharedMesh { get { return m_sharedMesh; } set { m_sharedMesh = value; } }
+
+		// The box of the mesh's bounds; without a mesh the unit box of its transform.
+		internal override Bounds WorldBounds()
+		{
+			if (m_sharedMesh == null) return BoxBounds(transform, Vector3.zero, Vector3.one);
+			Bounds local = m_sharedMesh.bounds;
+			return BoxBounds(transform, local.center, local.size);
+		}
 	}
 
 	public class TerrainCollider : Collider
