@@ -11,10 +11,8 @@ public class SplashScreenTests
 	[Fact]
 	public void LogosFadeInTurnWhileTheMenuLoadsThenTheMenuActivates()
 	{
-		StandIn.Reset();
-		Scenes.Register();
-		SceneManager.LoadScene(Scenes.First);
-		StandIn.Step(StandIn.FrameTime);
+		TestWorld.Reset();
+		TestWorld.Load(Scenes.First);
 		var splash = Object.FindObjectOfType<SplashScreen>();
 		Image first = splash.splashImageReverb, second = splash.splashImageSylaniaFire;
 
