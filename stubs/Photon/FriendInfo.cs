@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): FriendInfo, one entry of
+// Stand-in for the networking plugin (the PhotonNetwork API): FriendInfo, one entry of
 // PhotonNetwork.Friends (the answer to a friend lookup).
 public class FriendInfo
 {

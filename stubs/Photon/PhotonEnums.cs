@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): the enums PhotonTargets, PeerState,
+// Stand-in for the networking plugin (the PhotonNetwork API): the enums PhotonTargets, PeerState,
 // DisconnectCause and ServerConnection.
 
 // Who an RPC reaches. In this one-process stand-in the local client is the only one in the room.

@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): PhotonMessageInfo, who sent an RPC or a
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonMessageInfo, who sent an RPC or a
 // serialized update, when, and through which PhotonView. It is a class here: src compares it
 // with null (ChatManager.Chat).
 public class PhotonMessageInfo

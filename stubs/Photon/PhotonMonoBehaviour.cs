@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): Photon.MonoBehaviour, a MonoBehaviour that
+// Stand-in for the networking plugin (the PhotonNetwork API): Photon.MonoBehaviour, a MonoBehaviour that
 // gives the PhotonView on its own GameObject.
 namespace Photon
 {

@@ -1,8 +1,8 @@
-// Stand-in for Photon Unity Networking (classic API): PhotonNetwork, here one process with one
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonNetwork, here one process with one
 // local client and no network traffic. Connecting, the lobby, creating, joining and leaving rooms
 // succeed or fail locally; the rooms this process made are the room list; the local player is
-// the master client of its room. As in PUN, the callbacks (OnJoinedRoom...) reach every
-// MonoBehaviour that has them from PUN's own update: at the start of the next frame, never
+// the master client of its room. As in the real plugin, the callbacks (OnJoinedRoom...) reach every
+// MonoBehaviour that has them from the networking plugin's own update: at the start of the next frame, never
 // inside the call that caused them. Each frame in a room the views this client owns get
 // OnPhotonSerializeView with a writing stream.
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): PhotonPlayer, one client in a room. Only the
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonPlayer, one client in a room. Only the
 // local player exists in this one-process stand-in.
 public class PhotonPlayer
 {

@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): PhotonStream, the ordered values that
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonStream, the ordered values that
 // OnPhotonSerializeView writes (on the owner) or reads (on the other clients).
 using System.Collections.Generic;
 using UnityEngine;

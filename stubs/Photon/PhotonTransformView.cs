@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): PhotonTransformView, which keeps the
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonTransformView, which keeps the
 // movement values its owner sets for the other clients' interpolation; ForceNewLocation moves
 // the object to a new place at once.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): PhotonView, the network identity of a
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonView, the network identity of a
 // GameObject: its view id, its owner and the RPCs sent through it.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): the [PunRPC] attribute that marks the
+// Stand-in for the networking plugin (the PhotonNetwork API): the [PunRPC] attribute that marks the
 // methods PhotonView.RPC may call.
 using System;
 

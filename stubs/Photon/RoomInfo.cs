@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): RoomInfo (a room as the lobby lists it) and
+// Stand-in for the networking plugin (the PhotonNetwork API): RoomInfo (a room as the lobby lists it) and
 // Room (the room the client is in, with its players).
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for Photon Unity Networking (classic API): RoomOptions (the settings of a room to
+// Stand-in for the networking plugin (the PhotonNetwork API): RoomOptions (the settings of a room to
 // create) and TypedLobby (the lobby it is listed in).
 public class RoomOptions
 {

@@ -29,7 +29,7 @@ namespace UnityEngine
 		internal static readonly List<Action> FrameHooks = new List<Action>();
 		internal static readonly List<Action> ResetHooks = new List<Action>();
 		// Called once at the start of each frame, after the scene loads and Starts and before
-		// the fixed steps (PUN's message pump).
+		// the fixed steps (the networking plugin's message pump).
 		internal static readonly List<Action> FrameStartHooks = new List<Action>();
 
 		// Time, read by UnityEngine.Time.
@@ -309,7 +309,7 @@ namespace UnityEngine
 			return result;
 		}
 
-		// Sends a message to every live MonoBehaviour on active objects, as PUN's callbacks and
+		// Sends a message to every live MonoBehaviour on active objects, as the networking plugin's callbacks and
 		// OnApplicationQuit reach them.
 		internal static void SendToAll(string name, params object[] args)
 		{
