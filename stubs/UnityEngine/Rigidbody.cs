@@ -172,6 +172,7 @@ namespace UnityEngine
 		}
 
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
+		public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddRelativeForce(new Vector3(x, y, z), mode); }
 
 		// Torques are in world space; Acceleration and VelocityChange ignore the inertia.
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
