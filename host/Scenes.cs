@@ -12,7 +12,7 @@ public static class Scenes
 	public static void Register()
 	{
 		Add(First, BuildSplashScreen);
-		Add("MainMenu", BuildMainMenu);
+		Add("MainMenu", MainMenuScene.Build);
 	}
 
 	static void Add(string name, Action build)
@@ -31,10 +31,6 @@ public static class Scenes
 		var splash = root.AddComponent<SplashScreen>();
 		splash.splashImageReverb = Child<Image>(root, "LogoReverb");
 		splash.splashImageSylaniaFire = Child<Image>(root, "LogoSylaniaFire");
-	}
-
-	static void BuildMainMenu()
-	{
 	}
 
 	internal static T Child<T>(GameObject parent, string name) where T : Component
