@@ -13,6 +13,7 @@ public static class Scenes
 	{
 		Add(First, BuildSplashScreen);
 		Add("MainMenu", MainMenuScene.Build);
+		LevelScenes.Register(Add);
 	}
 
 	static void Add(string name, Action build)

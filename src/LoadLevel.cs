@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.VR;
@@ -40,13 +41,13 @@ public class LoadLevel : MonoBehaviour
         if (VRSettings.enabled)
             InputTracking.Recenter();
 
-        LoadNewLevel();
+        StartCoroutine(LoadNewLevel());
     }
 
 	/// <summary>
 	/// A destination set in the Inspector wins over the static LevelToLoad.
 	/// </summary>
-	public void LoadNewLevel ()
+	public IEnumerator LoadNewLevel ()
     {
         // Check for destination
         if (LevelDestination != string.Empty)
@@ -68,6 +69,8 @@ public class LoadLevel : MonoBehaviour
             // never turn true.
             if (async.progress >= 0.9f)
                 break;
+
+            yield return null;
         }
 
         // Allow scene to Activate on next update

@@ -929,6 +929,7 @@ public class MainMenu : MonoBehaviour
 	{
 		print(levelName);
 		
+		LoadLevel.LevelToLoad = levelName;
 		SceneManager.LoadScene("LoadingScreen_Game");
 	}
 

@@ -340,8 +340,10 @@ namespace UnityEngine
 			distance = 0f;
 			point = normal = Vector3.zero;
 			if (m_terrainData == null) return false;
+			// The box is widened by a centimetre so that a flat terrain (a box of no height) still
+			// leaves a stretch of ray to march across.
 			Bounds b = WorldBounds();
-			b.Expand(2f * radius);
+			b.Expand(2f * radius + 0.02f);
 			float enter, exit;
 			if (!ClipToBox(b, origin, direction, out enter, out exit)) return false;
 			exit = Mathf.Min(exit, maxDistance);

@@ -165,9 +165,43 @@ namespace UnityEngine
 			foreach (Rigidbody body in s_bodies.ToArray())
 			{
 				if (body.m_destroyed || body.m_gameObject == null || !body.m_gameObject.activeInHierarchy) continue;
+				Vector3 before = body.transform.position;
 				body.Simulate(dt);
+				RestOnStatic(body, body.transform.position.y - before.y);
 			}
 			UpdateContacts();
+		}
+
+		// The one collision response: a dynamic body that was on or above the top of a static
+		// collider (one with no rigidbody: the ground, a deck) and has sunk into it in this step is
+		// lifted back onto that top and stops falling, so that it rests there.
+		static void RestOnStatic(Rigidbody body, float drop)
+		{
+			if (body.isKinematic || drop >= 0f) return;
+			List<Collider> live = LiveColliders();
+			foreach (Collider own in live)
+			{
+				if (own.m_isTrigger || !ReferenceEquals(BodyOf(own), body)) continue;
+				Bounds b = own.WorldBounds();
+				float lift = 0f;
+				foreach (Collider ground in live)
+				{
+					if (ground.m_isTrigger || BodyOf(ground) != null || IsIgnored(own, ground)) continue;
+					Bounds g = ground.WorldBounds();
+					if (b.center.x < g.min.x || b.center.x > g.max.x || b.center.z < g.min.z || b.center.z > g.max.z) continue;
+					var terrain = ground as TerrainCollider;
+					if (terrain != null && terrain.terrainData == null) continue;
+					float top = terrain != null ? terrain.SurfaceHeight(b.center) : g.max.y;
+					if (b.min.y < top && b.min.y - drop >= top - 0.01f) lift = Mathf.Max(lift, top - b.min.y);
+				}
+				if (lift > 0f)
+				{
+					body.transform.position += Vector3.up * lift;
+					Vector3 v = body.velocity;
+					if (v.y < 0f) body.velocity = new Vector3(v.x, 0f, v.z);
+					return;
+				}
+			}
 		}
 
 		static void UpdateContacts()

@@ -1,0 +1,291 @@
+// The loading screen and the level scenes. Every level is built by one builder from its settings
+// (where it lies, what it is called, what the player stands on): the World with its spawn points
+// and the named parents that the game puts structures, utilities, furniture, vehicles, items,
+// droids, players and creatures under; God with the loading progress, the narrator, the
+// cinematic camera and the messenger; the sky and its sun. The player, with its HUD, comes from
+// the "Player" prefab in src/Resources when God spawns it.
+using System;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+public static class LevelScenes
+{
+	public const string LoadingScreen = "LoadingScreen_Game";
+
+	// What sets one level apart from another, as the level's World holds it.
+	sealed class Level
+	{
+		public string scene;
+		public LocationType locationType;
+		public string zone;
+		public string body;
+		public string orbit;
+	}
+
+	static readonly Level[] Levels =
+	{
+		Surface("Debug_PlanetSurface", "Obdenia", "Outer Rim"),
+		Surface("Proteus2", "Proteus 2", "Proteus System"),
+		Surface("WastelandTerrain", "Wasteland", "Outer Rim"),
+		Surface("Game", "Obdenia", "Outer Rim"),
+		new Level { scene = "Debug_LowOrbit_Obdenia", locationType = LocationType.LowOrbit, zone = "Low Orbit", body = "Obdenia", orbit = "Low Orbit" },
+		new Level { scene = "Debug_Space", locationType = LocationType.Space, zone = "Deep Space", body = "Deep Space", orbit = "Outer Rim" },
+	};
+
+	static Level Surface(string scene, string body, string orbit)
+	{
+		return new Level { scene = scene, locationType = LocationType.Planet, zone = "Crash Site", body = body, orbit = orbit };
+	}
+
+	// The ground: a flat terrain (or, off the planet, a deck) under the region grid of World
+	// (10 x 10 cells of 200 m from (-2500, 0, 2000)), with the spawn points in its middle.
+	static readonly Vector3 GroundCorner = new Vector3(-2700f, 0f, 1800f);
+	static readonly Vector3 GroundSize = new Vector3(2400f, 600f, 2400f);
+	static readonly Vector3 SpawnCentre = new Vector3(-1600f, 0f, 2900f);
+
+	public static int GroundLayer { get { return LayerMask.NameToLayer("Ground"); } }
+
+	public static void Register(Action<string, Action> add)
+	{
+		add(LoadingScreen, BuildLoadingScreen);
+		foreach (Level level in Levels)
+		{
+			Level settings = level;
+			add(level.scene, () => BuildLevel(settings));
+		}
+	}
+
+	// The loading screen: LoadLevel loads the level that LoadLevel.LevelToLoad names and moves the
+	// slider as the load advances.
+	static void BuildLoadingScreen()
+	{
+		GameObject root = Canvas("LoadingScreen");
+		var loader = root.AddComponent<LoadLevel>();
+		loader.LevelDestination = string.Empty;
+		loader.Slider_Loading = Child<Slider>(root, "Slider_Loading");
+		loader.Text_Debug = Child<Text>(root, "Text_Debug");
+		loader.FadeObj = Child<Image>(root, "Fade").gameObject;
+	}
+
+	static void BuildLevel(Level level)
+	{
+		BuildSky();
+		God god = BuildGod();
+		BuildWorld(level, god);
+	}
+
+	// ---- the world ----
+
+	static void BuildWorld(Level level, God god)
+	{
+		var root = new GameObject("World");
+		var world = root.AddComponent<World>();
+		world.locationType = level.locationType;
+		world.locationName = level.zone;
+		world.celestialBodyName = level.body;
+		world.celestialBodyOrbit = level.orbit;
+		world.loadLevelManager = god.loadLevelManager;
+		world.worldArtObjects = new GameObject[0];
+		world.lowOrbitArtObjects = new GameObject[0];
+		world.entranceTriggers = new Collider[0];
+		world.fadeObjects = new World.FadeObject[0];
+		world.ClearRegionObjects();
+
+		foreach (string parent in new[] { "Structures", "Utilities", "Furniture", "Pickups", "Vehicles", "Droids", "Players", "Creatures" })
+			Node(parent, root);
+		world.localSpaceSystem = Node("LocalSpaceSystem", root).transform;
+
+		GameObject design = Node("LevelDesign", root);
+		Node("NatureGroups", design);
+		BuildGround(level, world, design);
+		BuildZone(level, design);
+
+		GameObject spawns = Node("SpawnPoints", root);
+		world.quickPlayerSpawnPoint = Point("QuickSpawnPoint", spawns, SpawnCentre);
+		world.playerUNESpawnPoint = new[]
+		{
+			Point("UNE_1", spawns, SpawnCentre + new Vector3(40f, 0f, 0f)),
+			Point("UNE_2", spawns, SpawnCentre + new Vector3(40f, 0f, 20f)),
+			Point("UNE_3", spawns, SpawnCentre + new Vector3(40f, 0f, -20f)),
+		};
+		world.playerOutlanderSpawnPoint = new[]
+		{
+			Point("Outlander_1", spawns, SpawnCentre + new Vector3(-40f, 0f, 0f)),
+			Point("Outlander_2", spawns, SpawnCentre + new Vector3(-40f, 0f, 20f)),
+			Point("Outlander_3", spawns, SpawnCentre + new Vector3(-40f, 0f, -20f)),
+		};
+		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 0f, 60f));
+		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 0f, 80f));
+	}
+
+	static void BuildGround(Level level, World world, GameObject parent)
+	{
+		GameObject ground;
+		if (level.locationType == LocationType.Planet)
+		{
+			ground = Node("Terrain", parent);
+			var data = new TerrainData { heightmapResolution = 33, size = GroundSize };
+			ground.AddComponent<Terrain>().terrainData = data;
+			var collider = ground.AddComponent<TerrainCollider>();
+			collider.terrainData = data;
+			world.terrainColliders = new[] { collider };
+			ground.transform.position = GroundCorner;
+		}
+		else
+		{
+			ground = Node("Deck", parent);
+			var box = ground.AddComponent<BoxCollider>();
+			box.size = new Vector3(GroundSize.x, 1f, GroundSize.z);
+			ground.transform.position = GroundCorner + new Vector3(GroundSize.x / 2f, -0.5f, GroundSize.z / 2f);
+			world.terrainColliders = new TerrainCollider[0];
+		}
+		ground.layer = GroundLayer;
+	}
+
+	// The zone around the spawn points: entering it shows its name.
+	static void BuildZone(Level level, GameObject parent)
+	{
+		GameObject zone = Node("Zone_" + level.zone, parent);
+		zone.transform.position = SpawnCentre;
+		var box = zone.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(300f, 100f, 300f);
+		zone.AddComponent<DisplayZoneName>().name = level.zone;
+	}
+
+	// ---- God and what it drives ----
+
+	static God BuildGod()
+	{
+		var root = new GameObject("God");
+		var god = root.AddComponent<God>();
+		god.groundMask = 1 << GroundLayer;
+		god.loadLevelManager = BuildLoadLevelManager(root);
+		BuildNarator(root);
+		BuildCinemaController(root);
+		Node("Messenger", root).AddComponent<Messenger>();
+
+		var crashSite = Node("CrashSite", root).AddComponent<CrashSite>();
+		crashSite.GroundMask = 1 << GroundLayer;
+		crashSite.podDebris = new Transform[0];
+		crashSite.itemResources = new ItemPair[0];
+		return god;
+	}
+
+	static LoadLevelManager BuildLoadLevelManager(GameObject parent)
+	{
+		GameObject root = Canvas("LoadLevelManager", parent);
+		var manager = root.AddComponent<LoadLevelManager>();
+		manager.percentageOverall = Child<Text>(root, "PercentageOverall");
+		manager.percentageUniverse = Child<Text>(root, "PercentageUniverse");
+		manager.percentageMultiplayer = Child<Text>(root, "PercentageMultiplayer");
+		manager.percentagePlanet = Child<Text>(root, "PercentagePlanet");
+		manager.percentageStructures = Child<Text>(root, "PercentageStructures");
+		manager.percentageMachines = Child<Text>(root, "PercentageMachines");
+		manager.slider1 = Child<Image>(root, "Slider1");
+		manager.slider2 = Child<Image>(root, "Slider2");
+		manager.slider3 = Child<Image>(root, "Slider3");
+		manager.slider4 = Child<Image>(root, "Slider4");
+		manager.statusLarge = Child<Text>(root, "StatusLarge");
+		manager.statusSmall = Child<Text>(root, "StatusSmall");
+		root.SetActive(false);
+		return manager;
+	}
+
+	static void BuildNarator(GameObject parent)
+	{
+		GameObject root = Canvas("Narator", parent);
+		var narator = root.AddComponent<Narator>();
+		narator.guiCamera = Child<Camera>(root, "GUICamera");
+		narator.textAnnouncement = Child<Text>(root, "TextAnnouncement");
+		narator.image_BG = Child<Image>(root, "BG");
+		narator.RetryPanel = Node("RetryPanel", root);
+		GameObject info = Node("LocationInfoPanel", root);
+		narator.LocationInfoPanel = info;
+		narator.textZone = Child<Text>(info, "TextZone");
+		narator.textPlanet = Child<Text>(info, "TextPlanet");
+		narator.textDetail = Child<Text>(info, "TextDetail");
+		narator.textPlayerDay = Child<Text>(info, "TextPlayerDay");
+	}
+
+	static void BuildCinemaController(GameObject parent)
+	{
+		GameObject root = Node("CinemaController", parent);
+		var cinema = root.AddComponent<CinemaController>();
+		cinema.masterMixer = Resources.Load<AudioMixer>("Audio/Master");
+		cinema.mixerSnapShotCinematic = Resources.Load<AudioMixerSnapshot>("Audio/SnapshotCinematic");
+		cinema.mixerSnapShotDefault = Resources.Load<AudioMixerSnapshot>("Audio/SnapshotDefault");
+
+		GameObject rig = Node("CameraRig", root);
+		rig.AddComponent<Camera>();
+		cinema.cameraRig = rig;
+		cinema.listener = rig.AddComponent<AudioListener>();
+		cinema.WideScreen = rig.AddComponent<CameraFilterPack_TV_WideScreenHorizontal>();
+		cinema.spaceCamera = Child<Camera>(root, "SpaceCamera").gameObject;
+		cinema.spaceCamera.SetActive(false);
+
+		GameObject music = Node("Soundtracks", root);
+		cinema.soundtrackPlanet = new[] { Child<AudioSource>(music, "Planet") };
+		cinema.soundtrackSurface = new[] { Soundtrack(music, "Surface") };
+		cinema.soundtrackCave = Soundtrack(music, "Cave");
+		cinema.soundtrackCombat = Soundtrack(music, "Combat");
+		cinema.soundtrackSuspense = Soundtrack(music, "Suspense");
+		cinema.soundtrackSpace = Soundtrack(music, "Space");
+		cinema.soundtrackSuffering = Soundtrack(music, "Suffering");
+		cinema.soundtrackDeath = Soundtrack(music, "Death");
+		cinema.sunrise = Child<AudioSource>(music, "Sunrise");
+		cinema.sunset = Child<AudioSource>(music, "Sunset");
+		cinema.newDay = Child<AudioSource>(music, "NewDay");
+		cinema.death = Child<AudioSource>(music, "DeathSting");
+	}
+
+	static SoundtrackHelper Soundtrack(GameObject parent, string name)
+	{
+		GameObject go = Node(name, parent);
+		go.AddComponent<AudioSource>();
+		var helper = go.AddComponent<SoundtrackHelper>();
+		helper.soundtrack = new[] { Resources.Load<AudioClip>("Audio/Blank") };
+		return helper;
+	}
+
+	// The day cycle, the weather and the sun that the opening shot looks at.
+	static void BuildSky()
+	{
+		var sky = new GameObject("Sky");
+		sky.AddComponent<TOD_Sky>();
+		sky.AddComponent<TOD_Time>();
+		sky.AddComponent<TOD_WeatherManager>();
+		var sun = new GameObject("Sun");
+		sun.AddComponent<Light>();
+		sun.transform.position = new Vector3(0f, 5000f, 20000f);
+	}
+
+	// ---- small helpers ----
+
+	static GameObject Node(string name, GameObject parent)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		return Node(name, parent).AddComponent<T>();
+	}
+
+	static Transform Point(string name, GameObject parent, Vector3 position)
+	{
+		Transform point = Node(name, parent).transform;
+		point.position = position;
+		return point;
+	}
+
+	static GameObject Canvas(string name, GameObject parent = null)
+	{
+		GameObject go = Node(name, parent);
+		go.AddComponent<Canvas>();
+		return go;
+	}
+}
