@@ -172,12 +172,12 @@ namespace UnityEngine
 			UpdateContacts();
 		}
 
-		// The one collision response: a dynamic body that was on or above the top of a static
-		// collider (one with no rigidbody: the ground, a deck) and has sunk into it in this step is
-		// lifted back onto that top and stops falling, so that it rests there.
-		static void RestOnStatic(Rigidbody body, float drop)
+		// The one collision response: a dynamic body whose collider sinks into the top of a static
+		// collider (one with no rigidbody: the ground, a deck) while the collider's centre was above
+		// that top before the step is lifted back onto it and stops falling, so that it rests there.
+		static void RestOnStatic(Rigidbody body, float rise)
 		{
-			if (body.isKinematic || drop >= 0f) return;
+			if (body.isKinematic) return;
 			List<Collider> live = LiveColliders();
 			foreach (Collider own in live)
 			{
@@ -192,7 +192,7 @@ namespace UnityEngine
 					var terrain = ground as TerrainCollider;
 					if (terrain != null && terrain.terrainData == null) continue;
 					float top = terrain != null ? terrain.SurfaceHeight(b.center) : g.max.y;
-					if (b.min.y < top && b.min.y - drop >= top - 0.01f) lift = Mathf.Max(lift, top - b.min.y);
+					if (b.min.y < top && b.center.y - rise >= top) lift = Mathf.Max(lift, top - b.min.y);
 				}
 				if (lift > 0f)
 				{
