@@ -52,6 +52,13 @@ namespace UnityEngine
 
 		bool IsLiveCamera { get { return !m_destroyed && m_gameObject != null && !m_gameObject.m_isAsset && enabled && m_gameObject.activeInHierarchy; } }
 
+		// The enabled cameras on active objects.
+		internal static List<Camera> Live()
+		{
+			s_cameras.RemoveAll(c => c.m_destroyed);
+			return s_cameras.FindAll(c => c.IsLiveCamera);
+		}
+
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main
 		{
@@ -142,6 +149,29 @@ namespace UnityEngine
 
 		// Half the viewport's height at distance z from the camera.
 		float HalfHeight(float z) { return orthographic ? m_orthographicSize : z * Mathf.Tan(m_fieldOfView * 0.5f * Mathf.Deg2Rad); }
+
+		// Whether the box reaches into this camera's view: it is out when all eight corners lie beyond
+		// one of the six sides of the view (near and far clip planes, the viewport's four edges).
+		internal bool Sees(Bounds bounds)
+		{
+			Transform t = transform;
+			Quaternion inverse = Quaternion.Inverse(t.rotation);
+			Vector3 origin = t.position, min = bounds.min, max = bounds.max;
+			var outside = new int[6];
+			for (int i = 0; i < 8; i++)
+			{
+				var corner = new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z);
+				Vector3 p = inverse * (corner - origin);
+				float halfH = HalfHeight(p.z), halfW = halfH * aspect;
+				if (p.z < m_nearClipPlane) outside[0]++;
+				if (p.z > m_farClipPlane) outside[1]++;
+				if (p.x > halfW) outside[2]++;
+				if (p.x < -halfW) outside[3]++;
+				if (p.y > halfH) outside[4]++;
+				if (p.y < -halfH) outside[5]++;
+			}
+			return System.Array.IndexOf(outside, 8) < 0;
+		}
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{

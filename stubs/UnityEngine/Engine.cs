@@ -28,6 +28,8 @@ namespace UnityEngine
 		// Called once a frame after Update and the coroutines, before LateUpdate (the animation step).
 		internal static readonly List<Action> FrameHooks = new List<Action>();
 		internal static readonly List<Action> ResetHooks = new List<Action>();
+		// Called once a frame after LateUpdate, where Unity draws the frame (renderers' visibility).
+		internal static readonly List<Action> RenderHooks = new List<Action>();
 		// Called once at the start of each frame, after the scene loads and Starts and before
 		// the fixed steps (the networking plugin's message pump).
 		internal static readonly List<Action> FrameStartHooks = new List<Action>();
@@ -617,6 +619,7 @@ namespace UnityEngine
 			ResumeCoroutines(false, false);
 			foreach (Action hook in FrameHooks.ToArray()) hook();
 			ForEachLive("LateUpdate");
+			foreach (Action hook in RenderHooks.ToArray()) hook();
 			ResumeCoroutines(true, false);
 			ProcessDestroyQueue();
 		}

@@ -2,14 +2,34 @@
 // ParticleSystemRenderer, LineRenderer). Nothing is drawn. Materials are kept; the first read of
 // material/materials gives this renderer its own copies, as Unity does. bounds is the world box
 // around the renderer's local box (a SkinnedMeshRenderer's localBounds, a MeshRenderer's mesh, or
-// else the unit cube) placed by the transform.
+// else the unit cube) placed by the transform. As each frame is drawn, an enabled renderer on an
+// active object is visible while its bounds reach into the view of any live camera; when that
+// changes it sends OnBecameVisible or OnBecameInvisible to the scripts on its object (disabled
+// ones too).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
+		static readonly List<Renderer> s_renderers = new List<Renderer>();
+		// Whether scripts of a type have OnBecameVisible or OnBecameInvisible.
+		static readonly Dictionary<Type, bool> s_listens = new Dictionary<Type, bool>();
+
 		Material[] m_materials = new Material[0];
+		bool m_visible;
+
+		static Renderer()
+		{
+			Engine.ResetHooks.Add(() => s_renderers.Clear());
+			Engine.RenderHooks.Add(UpdateVisibility);
+		}
+
+		public Renderer()
+		{
+			s_renderers.Add(this);
+		}
 
 		public bool enabled { get; set; } = true;
 
@@ -60,6 +80,41 @@ namespace UnityEngine
 			copy.name = m.name + " (Instance)";
 			copy.m_owner = this;
 			return copy;
+		}
+
+		// Only the renderers of objects with a script that has either message are looked at.
+		static void UpdateVisibility()
+		{
+			s_renderers.RemoveAll(r => r.m_destroyed);
+			List<Camera> cameras = Camera.Live();
+			foreach (Renderer r in s_renderers.ToArray())
+			{
+				GameObject go = r.m_gameObject;
+				if (r.m_destroyed || go == null || go.m_isAsset || !Listens(go)) continue;
+				bool visible = false;
+				if (r.enabled && go.activeInHierarchy)
+				{
+					Bounds box = r.bounds;
+					visible = cameras.Exists(c => c.Sees(box));
+				}
+				if (visible == r.m_visible) continue;
+				r.m_visible = visible;
+				Engine.SendMessage(go, visible ? "OnBecameVisible" : "OnBecameInvisible", Engine.NoArgument, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		static bool Listens(GameObject go)
+		{
+			foreach (Component c in go.m_components)
+			{
+				if (!(c is MonoBehaviour)) continue;
+				Type type = c.GetType();
+				bool listens;
+				if (!s_listens.TryGetValue(type, out listens))
+					s_listens[type] = listens = Engine.FindMethod(type, "OnBecameVisible", 0) != null || Engine.FindMethod(type, "OnBecameInvisible", 0) != null;
+				if (listens) return true;
+			}
+			return false;
 		}
 
 		internal virtual Bounds LocalBounds
