@@ -2,12 +2,13 @@
 # Starts the stand-in for the game's web backend (stubs/WebService) in the background, runs the
 # program (host/) with the given arguments against it, and stops the backend after.
 # BACKEND_PORT picks the port (default 8099); BACKEND_LOG names a file for the backend's log of
-# requests (default: none).
+# requests (default: none); BACKEND_DATA names the folder with its news.txt and build.txt (default:
+# stubs/WebService/data).
 set -u
 cd "$(dirname "$0")"
 port="${BACKEND_PORT:-8099}"
 
-dotnet run --project stubs/WebService -- "$port" >"${BACKEND_LOG:-/dev/null}" 2>&1 &
+dotnet run --project stubs/WebService -- "$port" ${BACKEND_DATA:+"$BACKEND_DATA"} >"${BACKEND_LOG:-/dev/null}" 2>&1 &
 backend=$!
 trap 'kill "$backend" 2>/dev/null; wait "$backend" 2>/dev/null' EXIT
 

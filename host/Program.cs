@@ -1,12 +1,14 @@
 // The start: loads the splash scene as the game's player would, then runs frames at 60 per second
-// of game time while it reads the typed commands that stand in for the player's keyboard, mouse
-// and UI clicks, one a line, from standard input or from the file given with --script.
+// of game time, no faster than the wall clock (web requests take real time), while it reads the
+// typed commands that stand in for the player's keyboard, mouse and UI clicks, one a line, from
+// standard input or from the file given with --script.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -46,7 +48,7 @@ public static class Program
 		switch (words[0])
 		{
 			case "wait":
-				StandIn.Run(Number(words[1]));
+				Run(Number(words[1]));
 				break;
 			case "call":
 				Call(words[1], words.Count > 2 ? words[2] : null);
@@ -54,7 +56,7 @@ public static class Program
 				break;
 			case "press":
 				SetPressed(words[1], true);
-				StandIn.Run(words.Count > 2 ? Number(words[2]) : StandIn.FrameTime);
+				Run(words.Count > 2 ? Number(words[2]) : StandIn.FrameTime);
 				SetPressed(words[1], false);
 				StandIn.Step(StandIn.FrameTime);
 				break;
@@ -62,7 +64,7 @@ public static class Program
 				StandIn.SetAxis(words[1], Number(words[2]));
 				if (words.Count > 3)
 				{
-					StandIn.Run(Number(words[3]));
+					Run(Number(words[3]));
 					StandIn.SetAxis(words[1], 0f);
 				}
 				StandIn.Step(StandIn.FrameTime);
@@ -73,6 +75,19 @@ public static class Program
 			default:
 				Console.WriteLine("Unknown command: " + words[0]);
 				break;
+		}
+	}
+
+	// Frames at 60 per second of game time, each one waiting for the wall clock to reach it.
+	static void Run(float seconds)
+	{
+		int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / StandIn.FrameTime));
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 1; i <= frames && !StandIn.QuitRequested; i++)
+		{
+			StandIn.Step(StandIn.FrameTime);
+			int ahead = (int)(i * StandIn.FrameTime * 1000f - clock.ElapsedMilliseconds);
+			if (ahead > 0) Thread.Sleep(ahead);
 		}
 	}
 
@@ -88,14 +103,15 @@ public static class Program
 	}
 
 	// What a UI button's persistent listener does: calls the public method on the active object of
-	// that type.
+	// that type, else on an inactive one in the loaded scenes (a listener holds its target whether
+	// it is shown or not: a colour button opens the hidden swatch grid).
 	static void Call(string target, string argument)
 	{
 		int dot = target.LastIndexOf('.');
 		Type type = typeof(SplashScreen).Assembly.GetType(target.Substring(0, dot), true);
 		string methodName = target.Substring(dot + 1);
-		UnityEngine.Object receiver = UnityEngine.Object.FindObjectOfType(type);
-		if (receiver == null) throw new InvalidOperationException("no active " + type.Name);
+		UnityEngine.Object receiver = UnityEngine.Object.FindObjectOfType(type) ?? FindInactive(type);
+		if (receiver == null) throw new InvalidOperationException("no " + type.Name + " in the scene");
 		int count = argument == null ? 0 : 1;
 		MethodInfo method = Array.Find(type.GetMethods(BindingFlags.Instance | BindingFlags.Public), m => m.Name == methodName && m.GetParameters().Length == count);
 		if (method == null) throw new MissingMethodException(type.Name, methodName);
@@ -103,9 +119,27 @@ public static class Program
 		method.Invoke(receiver, values);
 	}
 
+	static UnityEngine.Object FindInactive(Type type)
+	{
+		for (int i = 0; i < SceneManager.sceneCount; i++)
+			foreach (GameObject root in SceneManager.GetSceneAt(i).GetRootGameObjects())
+			{
+				Component[] found = root.GetComponentsInChildren(type, true);
+				if (found.Length > 0) return found[0];
+			}
+		return null;
+	}
+
+	// An argument for an object parameter names the active GameObject (or its component of that type).
 	static object Convert(string text, Type type)
 	{
 		if (type == typeof(string)) return text;
+		if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+		{
+			GameObject go = GameObject.Find(text);
+			if (go == null) throw new InvalidOperationException("no active object " + text);
+			return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+		}
 		if (type.IsEnum) return Enum.Parse(type, text, true);
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}

@@ -24,6 +24,16 @@ public static class TestWorld
 		Scenes.Register();
 	}
 
+	// A restart of the program: the same as Reset, but the data folder (saves, PlayerPrefs) stays.
+	public static void Restart()
+	{
+		string data = DataPath;
+		Reset();
+		Directory.Delete(DataPath, true);
+		DataPath = data;
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+	}
+
 	// Loads a scene of the host's table as the program does, and runs its first frame.
 	public static void Load(string scene)
 	{
