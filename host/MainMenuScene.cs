@@ -129,7 +129,9 @@ public static class MainMenuScene
 		menu.MultiplayerSubMenu = Panel(menu.MainPanel, "MultiplayerSubMenu");
 	}
 
-	// The online screens: the server list, the private universes, their options and invites.
+	// The online screens that MainMenu switches: the server list, the private universes, their
+	// options and invites; blank panels so far, the place for their controllers (and for the colony
+	// defense lobby, MainMenu.colonyDefenseLobbyController).
 	static void BuildOnlinePanels(MainMenu menu, GameObject canvas)
 	{
 		menu.ExplorePanel = Panel(canvas, "ExplorePanel");

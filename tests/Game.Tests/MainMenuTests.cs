@@ -10,6 +10,7 @@ public class MainMenuTests
 
 	static void WithSignIn(string variable, string value, Action test)
 	{
+		string before = Environment.GetEnvironmentVariable(variable);
 		Environment.SetEnvironmentVariable(variable, value);
 		try
 		{
@@ -17,7 +18,7 @@ public class MainMenuTests
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable(variable, null);
+			Environment.SetEnvironmentVariable(variable, before);
 		}
 	}
 
