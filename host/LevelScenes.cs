@@ -73,6 +73,7 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+		BuildingScenery.Build();
 	}
 
 	// ---- the world ----
@@ -218,6 +219,7 @@ public static class LevelScenes
 		cinema.mixerSnapShotDefault = Resources.Load<AudioMixerSnapshot>("Audio/SnapshotDefault");
 
 		GameObject rig = Node("CameraRig", root);
+		rig.tag = "MainCamera";
 		rig.AddComponent<Camera>();
 		cinema.cameraRig = rig;
 		cinema.listener = rig.AddComponent<AudioListener>();
