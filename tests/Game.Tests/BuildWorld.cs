@@ -103,6 +103,20 @@ public static class BuildWorld
 		return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
 	}
 
+	// Chooses an option of an interactable's menu: its message goes to the target, as the
+	// interaction menu sends it.
+	public static void Choose(IInteractable target, string option)
+	{
+		MenuOption chosen = target.interactOptions.Single(o => o.menuName == option);
+		target.messageObject.SendMessage(chosen.msgName);
+		StandIn.Step(StandIn.FrameTime);
+	}
+
+	public static string[] Options(IInteractable target)
+	{
+		return target.interactOptions.Select(o => o.menuName).ToArray();
+	}
+
 	public static DamagePacket Hit(GameObject target, int damage, ulong avatarID, uint colonyID = 0)
 	{
 		return new DamagePacket(true, target, null, damage, target.transform.position, Vector3.up, Vector3.forward, avatarID, colonyID);

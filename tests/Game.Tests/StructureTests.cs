@@ -1,0 +1,175 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J31: structures take damage panel by panel and then at the frame, owners do not hurt their own,
+// repair, customisation, packing up the dome, making a structure public to the colony, and the
+// local save of each change.
+public class StructureTests
+{
+	static AvatarSettings ColonyMember()
+	{
+		var avatar = new AvatarSettings(1, "Ana");
+		avatar.colonyID = 7;
+		avatar.colonyName = "Seven Hills";
+		return avatar;
+	}
+
+	// A new habitat with its wall panels built, as the tool's rebuild builds them.
+	static StructureObject Habitat()
+	{
+		StructureObject habitat = BuildWorld.SpawnStructure("Habitat", BuildWorld.Ahead(0f, 30f));
+		foreach (StructureFragment panel in habitat.structureFragment) panel.Rebuild(0, 1f);
+		return habitat;
+	}
+
+	[Fact]
+	public void DamageBreaksThePanelsThenTheFrameAndTheHabitatFallsWithIt()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play(ColonyMember());
+		StructureObject habitat = Habitat();
+		StructureFragment panel = habitat.structureFragment[0];
+		StructureFrame frame = habitat.GetComponentInChildren<StructureFrame>();
+		Assert.True(habitat.pressurizedSegment.isPressurized);
+
+		Assert.False(panel.TakeDamage(BuildWorld.Hit(panel.gameObject, 4, 1)));
+		Assert.False(panel.TakeDamage(BuildWorld.Hit(panel.gameObject, 4, 2, 7)));
+		Assert.Equal(10, panel.hitPoints);
+
+		Assert.True(panel.TakeDamage(BuildWorld.Hit(panel.gameObject, 4, 2)));
+		Assert.Equal(6, panel.hitPoints);
+		Assert.Equal(0.8f, habitat.overallHealthPercentage, 3);
+		StandIn.Run(2.5f);
+		Assert.Contains(":6|10|:", BuildWorld.Saved("Structures"));
+
+		Assert.True(frame.TakeDamage(BuildWorld.Hit(frame.gameObject, 50, 2)));
+		Assert.Equal(100, habitat.frameHealth);
+
+		panel.TakeDamage(BuildWorld.Hit(panel.gameObject, 10, 2));
+		Assert.Equal(0, panel.hitPoints);
+		Assert.False(panel.renderer.enabled);
+		Assert.Equal(LayerMask.NameToLayer("NoCollisionTrigger"), panel.gameObject.layer);
+		Assert.False(habitat.pressurizedSegment.isPressurized);
+		StructureFragment other = habitat.structureFragment[1];
+		other.TakeDamage(BuildWorld.Hit(other.gameObject, 10, 2));
+		Assert.True(habitat.isMissingAllFragments);
+
+		Assert.False(frame.TakeDamage(BuildWorld.Hit(frame.gameObject, 50, 1)));
+		frame.TakeDamage(BuildWorld.Hit(frame.gameObject, 50, 2));
+		Assert.Equal(50, habitat.frameHealth);
+		frame.TakeDamage(BuildWorld.Hit(frame.gameObject, 60, 2));
+		StandIn.Step(StandIn.FrameTime);
+		Assert.True(habitat == null);
+		Assert.DoesNotContain("Habitat", BuildWorld.Saved("Structures"));
+	}
+
+	[Fact]
+	public void RepairRestoresAPanelAndTheFrameUpToTheirMaximum()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		StructureObject habitat = Habitat();
+		StructureFragment panel = habitat.structureFragment[0];
+		StructureFrame frame = habitat.GetComponentInChildren<StructureFrame>();
+		panel.TakeDamage(7);
+		Assert.True(panel.isDamaged);
+		Assert.Equal(habitat.GetFirstDamagedFragment(), panel);
+
+		Assert.Contains("Repair", BuildWorld.Options(panel));
+		panel.SendMessage("Repair", 5);
+		Assert.Equal(8, panel.hitPoints);
+		panel.SendMessage("Repair", 5);
+		panel.SendMessage("Repair", 5);
+		Assert.Equal(10, panel.hitPoints);
+		Assert.Null(habitat.GetFirstDamagedFragment());
+
+		foreach (StructureFragment f in habitat.structureFragment) f.TakeDamage(10);
+		habitat.TakeFrameDamage(30);
+		Assert.Contains("Repair Frame", BuildWorld.Options(frame));
+		frame.SendMessage("Repair", 20);
+		Assert.Equal(90, habitat.frameHealth);
+		frame.SendMessage("Repair", 20);
+		Assert.Equal(100, habitat.frameHealth);
+	}
+
+	[Fact]
+	public void CustomizingAPanelChangesItsColours()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		StructureFragment panel = Habitat().structureFragment[1];
+
+		BuildWorld.Choose(panel, "Customize");
+		Assert.True(PlayerGUI.Me.customizationMenu.activeSelf);
+		Assert.True(PlayerGUI.IsInMenu);
+		var swatches = PlayerGUI.Me.customizationMenu.GetComponentInChildren<UIColorSwatchGrid>(true);
+		StandIn.Step(StandIn.FrameTime);
+
+		swatches.Activate(PlayerGUI.Me.primarySwatchButton);
+		swatches.SetColor(3);
+		swatches.Activate(PlayerGUI.Me.detailSwatchButton);
+		swatches.SetColor(5);
+		Color primary = AvatarColors.GetPrimary(UserStats.Faction, 3);
+		Assert.Equal(3, panel.primaryColor);
+		Assert.Equal(5, panel.detailColor);
+		Assert.Equal(primary, panel.renderer.materials[0].GetColor("_Primary"));
+		Assert.Equal(AvatarColors.GetDetail(UserStats.Faction, 5), panel.renderer.materials[0].GetColor("_DetailColor"));
+		Assert.Equal(primary, PlayerGUI.Me.primarySwatchButton.GetComponent<UnityEngine.UI.Image>().color);
+
+		PlayerGUI.Me.ResumeGame();
+		Assert.False(PlayerGUI.Me.customizationMenu.activeSelf);
+	}
+
+	[Fact]
+	public void PackingUpTheDomeGivesBackItsKit()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		Vector3 at = BuildWorld.Ahead(0f, 20f);
+		StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", at);
+		StructureFragment membrane = dome.structureFragment[0];
+		Assert.Contains("Pack up", BuildWorld.Options(membrane));
+		Assert.DoesNotContain("Destroy", BuildWorld.Options(membrane));
+
+		BuildWorld.Choose(membrane, "Pack up");
+		Assert.Equal("Are you sure you want to destroy this Inflatable Dome?", PlayerGUI.Me.confirmBoxManager.textMessage.text);
+		PlayerGUI.Me.confirmBoxManager.OnSelectConfirm();
+		StandIn.Run(1f);
+
+		Assert.True(dome == null);
+		Assert.DoesNotContain("InflatableDome", BuildWorld.Saved("Structures"));
+		InventoryPickup kit = World.PickupParent.GetComponentsInChildren<InventoryPickup>().Single();
+		Assert.Equal("InflatableDomeKit", kit.info.type);
+		Assert.InRange(Vector3.Distance(kit.transform.position, at), 0f, 10f);
+		Assert.False(PlayerGUI.IsInMenu);
+	}
+
+	[Fact]
+	public void MakingTheDomePublicGivesItToTheColonyAndThatComesBackOnReload()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play(ColonyMember());
+		StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(0f, 20f));
+		StructureFragment membrane = dome.structureFragment[0];
+		Assert.Equal("Owned by Me", membrane.hudOwnerName);
+		membrane.TakeDamage(3);
+
+		BuildWorld.Choose(membrane, "Make Public to Colony");
+		PlayerGUI.Me.confirmBoxManager.OnSelectConfirm();
+		StandIn.Run(2.5f);
+		Assert.Equal("Owned by Seven Hills", membrane.hudOwnerName);
+		Assert.DoesNotContain("Make Public to Colony", BuildWorld.Options(membrane));
+		Assert.Contains(":7|:0|:0:0:0:1:7:Ana:", BuildWorld.Saved("Structures"));
+
+		Vector3 at = dome.transform.position;
+		TestWorld.Restart();
+		BuildWorld.Play(ColonyMember());
+		StructureObject again = World.StructureParent.GetComponentsInChildren<StructureObject>().Single();
+		Assert.Equal("InflatableDome", again.type);
+		Assert.Equal(at, again.transform.position);
+		Assert.Equal(7, again.structureFragment[0].hitPoints);
+		Assert.True(again.IsOwnedByColony(7));
+		Assert.Equal("Owned by Colony 7", again.structureFragment[0].hudOwnerName);
+	}
+}
