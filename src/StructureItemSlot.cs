@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class StructureItemSlot : Selectable, IDropHandler {
 	public StructureItem item{
 		get{
-			return transform.GetComponentInChildren<StructureItem>();
+			return transform.GetComponentInChildren<StructureItem>(true);
 		}
 		private set{
 			value.structureSlot = this;

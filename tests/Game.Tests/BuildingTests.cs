@@ -27,6 +27,7 @@ public class BuildingTests
 
 		var structures = BuildWorld.OpenBuildTab("StructuresTab");
 		Assert.Equal(new[] { "Inflatable Dome", "Habitat" }, Names(structures));
+		Assert.Equal("Owned Structures: 0 / 10\nPlanet Structures: 0 / 40", PlayerGUI.Me.structureDetailCount.text);
 		Assert.Equal(new[] { "Solar Panel" }, Names(BuildWorld.OpenBuildTab("UtilitiesTab")));
 		Assert.Equal(new[] { "Oxygenator" }, Names(BuildWorld.OpenBuildTab("FurnitureTab")));
 		Assert.False(PlayerGUI.Me.characterMenu.transform.Find("Structures").gameObject.activeSelf);
@@ -128,12 +129,21 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void WithoutTheMaterialsTheBuildIsRefusedAndNothingIsTaken()
+	public void WithoutRoomOrMaterialsTheBuildIsRefusedAndNothingIsTaken()
 	{
 		TestWorld.Reset();
 		BuildWorld.Play();
 		BuildWorld.Give("Iron", 3);
 		UIBuildHint habitat = BuildWorld.OpenBuildTab("StructuresTab")[1];
+
+		World.CurrentWorld.playerStructureMaxCount = 1;
+		StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(30f, 0f));
+		habitat.ActivateBuildObject();
+		Assert.Equal("You have already reached your Structure capacity on this planet", BuildWorld.Popups().Last());
+		Assert.Equal("Owned Structures: 1 / 1\nPlanet Structures: 1 / 40", PlayerGUI.Me.structureDetailCount.text);
+		World.CurrentWorld.playerStructureMaxCount = 10;
+		Object.Destroy(dome.gameObject);
+		StandIn.Step(StandIn.FrameTime);
 
 		habitat.ActivateBuildObject();
 		Assert.Contains("Not enough minerals", BuildWorld.Popups());
