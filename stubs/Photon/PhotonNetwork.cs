@@ -1,7 +1,8 @@
 // Stand-in for the networking plugin (the PhotonNetwork API): PhotonNetwork, here one process with one
 // local client and no network traffic. Connecting, the lobby, creating, joining and leaving rooms
-// succeed or fail locally; the rooms this process made are the room list; the local player is
-// the master client of its room. As in the real plugin, the callbacks (OnJoinedRoom...) reach every
+// succeed or fail locally; the rooms this process made (and those of the other players a test
+// brings in through PhotonStandIn) are the room list; the master client of a room is the player
+// longest in it. As in the real plugin, the callbacks (OnJoinedRoom...) reach every
 // MonoBehaviour that has them from the networking plugin's own update: at the start of the next frame, never
 // inside the call that caused them. Each frame in a room the views this client owns get
 // OnPhotonSerializeView with a writing stream.
@@ -31,6 +32,7 @@ public static class PhotonNetwork
 	static bool s_offline;
 	static Room s_room;
 	static PhotonPlayer s_player;
+	static int s_nextPlayerId;
 	static string s_gameVersion;
 	static bool s_autoJoinLobby;
 	static readonly List<Room> s_rooms = new List<Room>();
@@ -53,6 +55,7 @@ public static class PhotonNetwork
 		s_offline = false;
 		s_room = null;
 		s_player = new PhotonPlayer(true, LocalPlayerId, "");
+		s_nextPlayerId = LocalPlayerId + 1;
 		s_gameVersion = null;
 		s_autoJoinLobby = true;
 		s_rooms.Clear();
@@ -123,9 +126,14 @@ public static class PhotonNetwork
 		}
 	}
 
-	public static bool isMasterClient { get { return s_offline || s_room != null; } }
+	// The master client of a room is the player who has been in it longest.
+	public static bool isMasterClient { get { return s_offline || (s_room != null && s_room.m_players[0] == s_player); } }
 
-	internal static bool IsMasterClientId(int id) { return id == LocalPlayerId && isMasterClient; }
+	internal static bool IsMasterClientId(int id)
+	{
+		if (s_offline) return id == LocalPlayerId;
+		return s_room != null && s_room.m_players[0].ID == id;
+	}
 
 	public static PhotonPlayer player { get { return s_player; } }
 
@@ -512,20 +520,21 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
 	{
-		return NetworkInstantiate(prefabName, position, rotation, group, null, false);
+		return NetworkInstantiate(prefabName, position, rotation, group, null, false, s_player);
 	}
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
 	{
-		return NetworkInstantiate(prefabName, position, rotation, group, data, false);
+		return NetworkInstantiate(prefabName, position, rotation, group, data, false, s_player);
 	}
 
 	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
 	{
-		return NetworkInstantiate(prefabName, position, rotation, group, data, true);
+		return NetworkInstantiate(prefabName, position, rotation, group, data, true, s_player);
 	}
 
-	static GameObject NetworkInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, bool sceneObject)
+	// creator: the client that asked for the object (this one, or another player in the room).
+	static GameObject NetworkInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, bool sceneObject, PhotonPlayer creator)
 	{
 		string call = sceneObject ? "InstantiateSceneObject" : "Instantiate";
 		if (!connected || s_room == null)
@@ -533,7 +542,7 @@ public static class PhotonNetwork
 			Debug.LogError("Failed to " + call + " prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + connectionStateDetailed);
 			return null;
 		}
-		if (sceneObject && !isMasterClient)
+		if (sceneObject && !IsMasterClientId(creator.ID))
 		{
 			Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient in this room.");
 			return null;
@@ -550,7 +559,7 @@ public static class PhotonNetwork
 			Debug.LogError("Failed to " + call + " prefab: " + prefabName + ". It has no PhotonView component.");
 			return null;
 		}
-		int owner = sceneObject ? 0 : s_player.ID;
+		int owner = sceneObject ? 0 : creator.ID;
 		var ids = new List<int>();
 		foreach (PhotonView v in views)
 		{
@@ -587,7 +596,7 @@ public static class PhotonNetwork
 		}
 		foreach (PhotonView v in go.GetComponentsInChildren<PhotonView>(true)) RegisterView(v);
 		s_roomObjects.Add(go);
-		var info = new PhotonMessageInfo(s_player, Time.unscaledTime, go.GetComponent<PhotonView>());
+		var info = new PhotonMessageInfo(creator, Time.unscaledTime, go.GetComponent<PhotonView>());
 		Engine.SendMessage(go, "OnPhotonInstantiate", info, SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
@@ -670,7 +679,7 @@ public static class PhotonNetwork
 				reachesMe = false;
 				break;
 		}
-		if (reachesMe) ExecuteRpc(view, methodName, args ?? new object[0]);
+		if (reachesMe) ExecuteRpc(view, methodName, args ?? new object[0], s_player);
 	}
 
 	internal static void SendRpc(PhotonView view, string methodName, PhotonPlayer targetPlayer, object[] args)
@@ -681,13 +690,13 @@ public static class PhotonNetwork
 			Debug.LogError("RPC \"" + methodName + "\" was not sent: the target player is null.");
 			return;
 		}
-		if (targetPlayer.ID == s_player.ID) ExecuteRpc(view, methodName, args ?? new object[0]);
+		if (targetPlayer.ID == s_player.ID) ExecuteRpc(view, methodName, args ?? new object[0], s_player);
 	}
 
 	// Calls every [PunRPC] method of that name on the view's GameObject whose parameters take the
 	// arguments (with a trailing PhotonMessageInfo parameter given the sender); logs an error when
 	// none does.
-	static void ExecuteRpc(PhotonView view, string methodName, object[] args)
+	static void ExecuteRpc(PhotonView view, string methodName, object[] args, PhotonPlayer sender)
 	{
 		int named = 0, called = 0;
 		foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
@@ -697,7 +706,7 @@ public static class PhotonNetwork
 			{
 				if (m.Name != methodName) continue;
 				named++;
-				object[] callArgs = MatchArguments(m.GetParameters(), args, view);
+				object[] callArgs = MatchArguments(m.GetParameters(), args, view, sender);
 				if (callArgs == null) continue;
 				called++;
 				object result;
@@ -724,7 +733,7 @@ public static class PhotonNetwork
 			Debug.LogError("PhotonView with ID " + view.viewID + " has no method \"" + methodName + "\" that takes " + args.Length + " argument(s): " + argList);
 	}
 
-	static object[] MatchArguments(ParameterInfo[] ps, object[] args, PhotonView view)
+	static object[] MatchArguments(ParameterInfo[] ps, object[] args, PhotonView view, PhotonPlayer sender)
 	{
 		int count = args.Length;
 		bool withInfo = ps.Length == count + 1 && ps[count].ParameterType == typeof(PhotonMessageInfo);
@@ -746,7 +755,7 @@ public static class PhotonNetwork
 			}
 			callArgs[i] = a;
 		}
-		if (withInfo) callArgs[count] = new PhotonMessageInfo(s_player, Time.unscaledTime, view);
+		if (withInfo) callArgs[count] = new PhotonMessageInfo(sender, Time.unscaledTime, view);
 		return callArgs;
 	}
 
@@ -769,6 +778,99 @@ public static class PhotonNetwork
 		}
 		s_rpcMethods[type] = list;
 		return list;
+	}
+
+	// ---- the other clients (PhotonStandIn) ----
+
+	// Another client joins the named room, which it makes (with at most maxPlayers, 0: no limit)
+	// when no one has; this client hears of it in the room (OnPhotonPlayerConnected) or in the
+	// lobby (OnReceivedRoomListUpdate).
+	internal static PhotonPlayer RemoteJoin(string playerName, string roomName, int maxPlayers)
+	{
+		Room r = s_rooms.Find(x => x.name == roomName);
+		if (r == null)
+		{
+			r = new Room(roomName, new RoomOptions { maxPlayers = (byte)maxPlayers });
+			s_rooms.Add(r);
+		}
+		else if (r.IsFull || !r.open)
+		{
+			Debug.LogError("Player " + playerName + " could not join room " + roomName + ": it is " + (r.IsFull ? "full" : "closed") + ".");
+			return null;
+		}
+		var remote = new PhotonPlayer(false, s_nextPlayerId++, playerName);
+		r.m_players.Add(remote);
+		if (r == s_room) Engine.SendToAll("OnPhotonPlayerConnected", remote);
+		else if (s_state == PeerState.JoinedLobby) Engine.SendToAll("OnReceivedRoomListUpdate");
+		return remote;
+	}
+
+	// Another client leaves its room: the objects it made there go, and this client hears of it
+	// in the room (OnPhotonPlayerDisconnected, and OnMasterClientSwitched when it was the master)
+	// or in the lobby.
+	internal static void RemoteLeave(PhotonPlayer remote)
+	{
+		Room r = s_rooms.Find(x => x.m_players.Contains(remote));
+		if (remote == null || remote.isLocal || r == null) return;
+		bool wasMaster = r.m_players[0] == remote;
+		r.m_players.Remove(remote);
+		if (r != s_room)
+		{
+			if (s_state == PeerState.JoinedLobby) Engine.SendToAll("OnReceivedRoomListUpdate");
+			return;
+		}
+		foreach (GameObject go in s_roomObjects.ToArray())
+		{
+			PhotonView view = go == null ? null : go.GetComponent<PhotonView>();
+			if (view != null && view.ownerId == remote.ID)
+			{
+				s_roomObjects.Remove(go);
+				Object.Destroy(go);
+			}
+		}
+		Engine.SendToAll("OnPhotonPlayerDisconnected", remote);
+		if (wasMaster) Engine.SendToAll("OnMasterClientSwitched", r.m_players[0]);
+	}
+
+	// PhotonNetwork.Instantiate as another player in this client's room called it.
+	internal static GameObject RemoteInstantiate(PhotonPlayer remote, string prefabName, Vector3 position, Quaternion rotation)
+	{
+		if (s_room == null || !s_room.m_players.Contains(remote))
+		{
+			Debug.LogError("Player " + (remote == null ? "null" : remote.name) + " is not in this client's room.");
+			return null;
+		}
+		return NetworkInstantiate(prefabName, position, rotation, 0, null, false, remote);
+	}
+
+	// An RPC that another player in this client's room sent through this view.
+	internal static void RemoteRpc(PhotonPlayer remote, PhotonView view, string methodName, object[] args)
+	{
+		if (s_room == null || !s_room.m_players.Contains(remote))
+		{
+			Debug.LogError("RPC \"" + methodName + "\" not delivered: player " + (remote == null ? "null" : remote.name) + " is not in this client's room.");
+			return;
+		}
+		ExecuteRpc(view, methodName, args ?? new object[0], remote);
+	}
+
+	// The values that the owner of a view wrote in its OnPhotonSerializeView, read by this client's
+	// copy: each MonoBehaviour of the view's GameObject reads from the one stream in turn.
+	internal static void RemoteSerialize(PhotonView view, object[] values)
+	{
+		PhotonPlayer owner = view.isSceneView ? null : FindPlayer(view.ownerId);
+		if (view.isMine || owner == null)
+		{
+			Debug.LogError("View " + view.viewID + " is not owned by another player in this room; its state is not read.");
+			return;
+		}
+		var stream = new PhotonStream(false, values);
+		var info = new PhotonMessageInfo(owner, Time.unscaledTime, view);
+		foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
+		{
+			if (b == null || !b.m_awoken) continue;
+			Engine.CallMessage(b, "OnPhotonSerializeView", stream, info);
+		}
 	}
 
 	// ---- the pump ----

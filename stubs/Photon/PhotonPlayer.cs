@@ -1,5 +1,5 @@
-// Stand-in for the networking plugin (the PhotonNetwork API): PhotonPlayer, one client in a room. Only the
-// local player exists in this one-process stand-in.
+// Stand-in for the networking plugin (the PhotonNetwork API): PhotonPlayer, one client in a room: the
+// local player, or another client that a test brings in through PhotonStandIn.
 public class PhotonPlayer
 {
 	readonly int m_id;
