@@ -54,6 +54,7 @@ public static class LevelScenes
 			Level settings = level;
 			add(level.scene, () => BuildLevel(settings));
 		}
+		add("ColonyDefense", BuildColonyDefense);
 	}
 
 	// The loading screen: LoadLevel loads the level that LoadLevel.LevelToLoad names and moves the
@@ -73,6 +74,48 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+	}
+
+	// ---- colony defense ----
+
+	// The colony defense arena: a planet level whose spawn points are the six players' places
+	// (three a side), with a base beside each; the referee that runs the match (its view is the
+	// scene's, so the master client owns it); and the spectator camera on the cinematic rig that
+	// follows a dead player.
+	static void BuildColonyDefense()
+	{
+		BuildLevel(Surface("ColonyDefense", "Obdenia", "Outer Rim"));
+		var referee = new GameObject("ColonyDefenseReferee").AddComponent<ColonyDefenseReferee>();
+		referee.gameObject.AddComponent<PhotonView>();
+		referee.countDownSound = Resources.Load<AudioClip>("Audio/Blank");
+		referee.startSound = referee.countDownSound;
+		referee.timeOut = 30f;
+		World world = UnityEngine.Object.FindObjectOfType<World>();
+		GameObject bases = Node("Bases", null);
+		referee.uneStructures = Array.ConvertAll(world.playerUNESpawnPoint, p => Base("UNE_Base", bases, p.position));
+		referee.outlanderStructures = Array.ConvertAll(world.playerOutlanderSpawnPoint, p => Base("Outlander_Base", bases, p.position));
+
+		var spectator = UnityEngine.Object.FindObjectOfType<CinemaController>().gameObject.AddComponent<SpectatorCameraController>();
+		spectator.enabled = false;
+	}
+
+	// A base: a structure of frame only (what weapons hit), 10 m behind its spawn point.
+	static StructureObject Base(string name, GameObject parent, Vector3 spawn)
+	{
+		GameObject go = Node(name, parent);
+		go.transform.position = spawn + new Vector3(spawn.x < SpawnCentre.x ? -10f : 10f, 0f, 0f);
+		go.AddComponent<PhotonView>();
+		GameObject frame = Node("Frame", go);
+		frame.AddComponent<BoxCollider>().size = new Vector3(8f, 4f, 8f);
+		frame.AddComponent<StructureFrame>();
+		var structure = go.AddComponent<StructureObject>();
+		structure.type = "ColonyBase";
+		structure.faction = name.StartsWith("UNE") ? AvatarFaction.UNE : AvatarFaction.OUTLANDER;
+		structure.maxFrameHealth = structure.frameHealth = 1000;
+		structure.structureFragment = new StructureFragment[0];
+		structure.newStructureState = new StructureObject.FragmentState[0];
+		structure.structureDoor = new StructureDoor[0];
+		return structure;
 	}
 
 	// ---- the world ----

@@ -129,19 +129,154 @@ public static class MainMenuScene
 		menu.MultiplayerSubMenu = Panel(menu.MainPanel, "MultiplayerSubMenu");
 	}
 
-	// The online screens that MainMenu switches: the server list, the private universes, their
-	// options and invites; blank panels so far, the place for their controllers (and for the colony
-	// defense lobby, MainMenu.colonyDefenseLobbyController).
+	// The online screens that MainMenu switches: the server list of the online campaign
+	// (ServerManager, a NetworkRoomButton a server), the private universes (PrivateServerManager
+	// with its list, the universe options and the invite panel), and the colony defense lobby.
 	static void BuildOnlinePanels(MainMenu menu, GameObject canvas)
 	{
 		menu.ExplorePanel = Panel(canvas, "ExplorePanel");
 		menu.ExploreActiveButton = Button(menu.ExplorePanel, "ActiveButton").gameObject;
+		BuildServerList(menu.ExplorePanel);
+
 		menu.LocalUniversePanel = Panel(canvas, "LocalUniversePanel");
 		menu.LocalUniverseActiveButton = Button(menu.LocalUniversePanel, "ActiveButton").gameObject;
 		menu.PrivateUniverseOptionsPanel = Panel(canvas, "PrivateUniverseOptionsPanel");
 		menu.PrivateUniverseOptionsActiveButton = Button(menu.PrivateUniverseOptionsPanel, "ActiveButton").gameObject;
 		menu.InviteFriendsPanel = Panel(canvas, "InviteFriendsPanel");
 		menu.InviteFriendsActiveButton = Button(menu.InviteFriendsPanel, "ActiveButton").gameObject;
+		BuildPrivateUniverses(menu);
+
+		BuildColonyDefenseLobby(menu, canvas);
+
+		// The connection's state and the players online, in a corner of the screen.
+		Text state = Label(canvas, "NetworkState", "");
+		state.gameObject.AddComponent<DisplayNetworkState>().Text_Debug = state;
+		Label(canvas, "TotalPlayers", "").gameObject.AddComponent<DisplayTotalPlayers>();
+	}
+
+	// The servers of the online campaign: a row each (its room is "<roomName>_<sceneName>"), with
+	// the buttons to join the selected one and to mark it as a favourite.
+	static void BuildServerList(GameObject panel)
+	{
+		ServerManager servers = panel.AddComponent<ServerManager>();
+		servers.serverListContainer = Rect(panel, "Servers").gameObject;
+		ServerRow(servers.serverListContainer, "Server 1", "Server1", "Debug_PlanetSurface");
+		ServerRow(servers.serverListContainer, "Server 2", "Server2", "Debug_PlanetSurface");
+		ServerRow(servers.serverListContainer, "Server 3", "Server3", "Proteus2");
+		servers.Btn_Join = Button(panel, "Join");
+		servers.Text_Join = Label(servers.Btn_Join.gameObject, "Text", "Join");
+		servers.Btn_Favorite = Button(panel, "Favorite");
+		servers.Text_Favorite = Label(servers.Btn_Favorite.gameObject, "Text", "Favorite");
+	}
+
+	static void ServerRow(GameObject list, string displayName, string roomName, string sceneName)
+	{
+		Button row = Button(list, roomName);
+		NetworkRoomButton server = row.gameObject.AddComponent<NetworkRoomButton>();
+		server.displayName = displayName;
+		server.roomName = roomName;
+		server.sceneName = sceneName;
+		foreach (string text in new[] { "Text ServerName", "Text Build", "Text Players", "Text Ping" })
+			Label(row.gameObject, text, "");
+		Ui<Image>(row.gameObject, "Image Favorite");
+	}
+
+	// The private universes: the list (the player's own universe, then those the player is invited
+	// to) on the server screen, its options on the private universe options panel and the friends
+	// to invite on the invite panel. The rows come from Resources "MainMenu/PrivateServerButton" and
+	// "MainMenu/PlayerInviteButton".
+	static void BuildPrivateUniverses(MainMenu menu)
+	{
+		GameObject p = menu.LocalUniversePanel;
+		PrivateServerManager manager = p.AddComponent<PrivateServerManager>();
+		manager.databaseInterface = p.AddComponent<PrivateServerDatabaseInterface>();
+
+		GameObject list = manager.serverList = Rect(p, "ServerList").gameObject;
+		manager.serverLoader = Panel(list, "Loader");
+		manager.contentContainer = Rect(list, "Content");
+		manager.privateServerButtonPrefab = Resources.Load<PrivateServerButton>("MainMenu/PrivateServerButton");
+		manager.serverCursor = Rect(list, "Cursor").gameObject;
+		manager.buttonAction = Button(list, "Action");
+		manager.textActionButton = Label(manager.buttonAction.gameObject, "Text", "Customize");
+		manager.buttonJoin = Button(list, "Join");
+
+		GameObject options = menu.PrivateUniverseOptionsPanel;
+		manager.universeOptions = UniverseSettings(options);
+		manager.universeOptions.isLocal = false;
+		manager.deleteButton = Button(options, "Delete");
+		manager.inviteButton = Button(options, "Invite");
+		manager.updateButton = Button(options, "Update");
+		manager.updateButtonText = Label(manager.updateButton.gameObject, "Text", "Update");
+
+		GameObject invite = manager.inviteFriends = menu.InviteFriendsPanel;
+		manager.friendLoader = Panel(invite, "FriendLoader");
+		manager.friendContainer = Rect(invite, "Friends");
+		manager.inviteLoader = Panel(invite, "InviteLoader");
+		manager.inviteContainer = Rect(invite, "Invited");
+		manager.playerInviteButtonPrefab = Resources.Load<PlayerInviteButton>("MainMenu/PlayerInviteButton");
+		manager.playerCursor = Rect(invite, "Cursor").gameObject;
+		manager.invitePlayerButton = Button(invite, "InvitePlayer");
+		manager.uninvitePlayerButton = Button(invite, "UninvitePlayer");
+	}
+
+	// The colony defense lobby: the buttons and texts on the canvas, and the room in the set with a
+	// place for each of the six players (three a side) and where the camera goes for each side.
+	static void BuildColonyDefenseLobby(MainMenu menu, GameObject canvas)
+	{
+		GameObject ui = Panel(canvas, "ColonyDefenseLobby");
+		ui.AddComponent<PhotonView>();
+		ColonyDefenseLobbyController lobby = menu.colonyDefenseLobbyController = ui.AddComponent<ColonyDefenseLobbyController>();
+		lobby.camera = menu.MainCamera.transform;
+		lobby.panelRules = Panel(ui, "Rules");
+		lobby.buttonLeave = Button(ui, "Leave").gameObject;
+		lobby.buttonUNE = Button(ui, "UNE").transform;
+		lobby.buttonOutlanders = Button(ui, "Outlanders").transform;
+		lobby.cursor = Rect(ui, "Cursor");
+		lobby.buttonReadyText = Label(Button(ui, "Ready").gameObject, "Text", "Ready");
+
+		var room = new GameObject("ColonyDefenseLobbyRoom");
+		room.transform.position = new Vector3(200f, 0f, 0f);
+		room.SetActive(false);
+		lobby.lobbyContainer = room;
+		lobby.noTeamCameraTarget = Place(room, "NoTeamCameraTarget", new Vector3(0f, 2f, -10f));
+		lobby.teamUNECameraTarget = Place(room, "UNECameraTarget", new Vector3(-4f, 2f, -6f));
+		lobby.teamOutlandersCameraTarget = Place(room, "OutlandersCameraTarget", new Vector3(4f, 2f, -6f));
+		lobby.unallocatedPlayerMat = Resources.Load<Material>("Avatars/Materials/Scientist_Body_0");
+		lobby.player1UNE = LobbySeat(room, "UNE_1", -6f, AvatarFaction.UNE);
+		lobby.player2UNE = LobbySeat(room, "UNE_2", -4f, AvatarFaction.UNE);
+		lobby.player3UNE = LobbySeat(room, "UNE_3", -2f, AvatarFaction.UNE);
+		lobby.player1Outlanders = LobbySeat(room, "Outlanders_1", 2f, AvatarFaction.OUTLANDER);
+		lobby.player2Outlanders = LobbySeat(room, "Outlanders_2", 4f, AvatarFaction.OUTLANDER);
+		lobby.player3Outlanders = LobbySeat(room, "Outlanders_3", 6f, AvatarFaction.OUTLANDER);
+	}
+
+	// A seat: an avatar of its side (UNE marines, Outlander vassa) with its name plate and its
+	// highlight.
+	static AvatarViewer LobbySeat(GameObject room, string name, float x, AvatarFaction faction)
+	{
+		Transform seat = Place(room, name, new Vector3(x, 0f, 0f));
+		AvatarViewer viewer = seat.gameObject.AddComponent<AvatarViewer>();
+		seat.gameObject.AddComponent<HighlightingSystem.Highlighter>();
+		viewer.setCharacterModelOnStart = true;
+		viewer.avatarFaction = faction;
+		viewer.avatarClass = faction == AvatarFaction.UNE ? AvatarClass.MARINE : AvatarClass.Vassa;
+		viewer.animator = seat.gameObject.AddComponent<Animator>();
+		viewer.modelRoot = Place(seat.gameObject, "Model", Vector3.zero);
+		viewer.namePlateText = Label(seat.gameObject, "NamePlate", "");
+		PlayerMaterialManager.CharacterParts parts = viewer.characterParts;
+		parts.helmet = Part(viewer.modelRoot, "Helmet");
+		parts.body = Part(viewer.modelRoot, "Body");
+		parts.legs = Part(viewer.modelRoot, "Legs");
+		parts.backPack = Part(viewer.modelRoot, "BackPack");
+		parts.gloves = Part(viewer.modelRoot, "Gloves");
+		parts.shoulderPads = Part(viewer.modelRoot, "ShoulderPads");
+		parts.kneePads = Part(viewer.modelRoot, "KneePads");
+		parts.boots = Part(viewer.modelRoot, "Boots");
+		parts.jetPack = Part(viewer.modelRoot, "JetPack");
+		Material blank = Resources.Load<Material>("Avatars/Materials/Scientist_Body_0");
+		parts.helmetMat = parts.bodyMat = parts.legsMat = parts.backPackMat = parts.glovesMat = blank;
+		parts.shoulderPadsMat = parts.kneePadsMat = parts.bootsMat = parts.jetPackMat = blank;
+		return viewer;
 	}
 
 	static void BuildOptions(MainMenu menu, GameObject canvas, AudioMixer mixer, CameraFilterPack_FX_Glitch1 glitch)
@@ -284,8 +419,12 @@ public static class MainMenuScene
 	static void BuildUniverseOptions(MainMenu menu, GameObject canvas)
 	{
 		menu.UniverseOptionsPanel = Panel(canvas, "UniverseOptionsPanel");
-		GameObject p = menu.UniverseOptionsPanel;
-		menu.UniverseOptionsActiveButton = Button(p, "ActiveButton").gameObject;
+		menu.UniverseOptionsActiveButton = Button(menu.UniverseOptionsPanel, "ActiveButton").gameObject;
+		UniverseSettings(menu.UniverseOptionsPanel);
+	}
+
+	static UniverseOptionsManager UniverseSettings(GameObject p)
+	{
 		UniverseOptionsManager universe = p.AddComponent<UniverseOptionsManager>();
 		universe.inputFieldUniverseName = Ui<InputField>(p, "UniverseName");
 		universe.sliderAlienAmount = Slider(p, "AlienAmount", 3f);
@@ -306,6 +445,7 @@ public static class MainMenuScene
 		universe.textPlayerXPModifierDescription = Label(p, "PlayerXPModifierDescription", "");
 		universe.textPlayerProficiencyModifierDescription = Label(p, "PlayerProficiencyModifierDescription", "");
 		universe.textPlayerLevelPointsDescription = Label(p, "PlayerLevelPointsDescription", "");
+		return universe;
 	}
 
 	// The news: the ticker strips along the screen (the bottom one scrolls the titles) and the panel

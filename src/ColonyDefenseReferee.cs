@@ -339,9 +339,10 @@ public class ColonyDefenseReferee : MonoBehaviour
     {
         foreach (var uneStructure in uneStructures)
         {
-            // A destroyed Unity object compares equal to null, so a destroyed structure reads as
-            // null here.
-            if (uneStructure == null)
+            // A destroyed structure has no frame left; the base is a scene object, which the
+            // network destroy leaves in place, and even a destroyed one is not null until the
+            // frame ends, after StructureDestroyed has asked.
+            if (uneStructure == null || uneStructure.frameHealth <= 0)
             {
                 return true; //even if one team structure goes down, it is game over
             }
@@ -370,11 +371,11 @@ public class ColonyDefenseReferee : MonoBehaviour
 
         // Only bases of Outlanders still in the room count; slot order must match
         // outlanderStructures indices 0 to 2.
-        if (player1Exists && outlanderStructures[0] != null)
+        if (player1Exists && outlanderStructures[0] != null && outlanderStructures[0].frameHealth > 0)
             return false;
-        if (player2Exists && outlanderStructures[1] != null)
+        if (player2Exists && outlanderStructures[1] != null && outlanderStructures[1].frameHealth > 0)
             return false;
-        if (player3Exists && outlanderStructures[2] != null)
+        if (player3Exists && outlanderStructures[2] != null && outlanderStructures[2].frameHealth > 0)
             return false;
 
         return true;
