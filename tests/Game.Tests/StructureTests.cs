@@ -146,6 +146,28 @@ public class StructureTests
 	}
 
 	[Fact]
+	public void SteppingIntoTheDomeThroughItsDoorSavesWhereThePlayerIs()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(0f, 20f));
+		StructureDoor door = dome.structureDoor[0];
+
+		BuildWorld.Walk(dome.transform.position + new Vector3(4.2f, 0f, 0f));
+		Assert.Equal(1, door.state);
+		BuildWorld.Walk(dome.transform.position + new Vector3(2.6f, 0.2f, 0f));
+		Assert.Contains("Progress Saved.", BuildWorld.Popups());
+		string[] saved;
+		LocalSaveLoadUtility.LoadAllLocalPlayers(out saved);
+		Assert.Equal(0f, Vector3.Distance(Player.Transform.position, AvatarSettings.StringToAvatar(saved[0]).position), 1);
+
+		BuildWorld.Walk(dome.transform.position + new Vector3(0f, 0.2f, 0f));
+		Assert.Equal(0, door.state);
+		Assert.True(Player.IsInPressurizedStructure);
+		Assert.Equal(dome.gameObject, Player.Structure);
+	}
+
+	[Fact]
 	public void MakingTheDomePublicGivesItToTheColonyAndThatComesBackOnReload()
 	{
 		TestWorld.Reset();
