@@ -73,6 +73,7 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+		BuildSupplies(god);
 	}
 
 	// ---- the world ----
@@ -259,6 +260,109 @@ public static class LevelScenes
 		var sun = new GameObject("Sun");
 		sun.AddComponent<Light>();
 		sun.transform.position = new Vector3(0f, 5000f, 20000f);
+	}
+
+	// ---- items and resources ----
+
+	// Beside the crash site (80 m south of the spawn points): the effects manager (its colours
+	// mark the popups), the items the crash site scatters, a crafting table, a supply crate
+	// (an ObjectInventory), a water puddle and an oxygen geyser for the container tools, a gem and
+	// the mineral deposits of the nature group.
+	static readonly Vector3 SupplyCentre = SpawnCentre + new Vector3(0f, 0f, -80f);
+
+	static void BuildSupplies(God god)
+	{
+		BuildFXManager(god.gameObject);
+		god.GetComponentInChildren<CrashSite>().itemResources = new[] { new ItemPair("InflatableDomeKit", 1), new ItemPair("Apple", 2) };
+
+		GameObject world = GameObject.Find("World");
+		GameObject table = Solid("CraftingTable", world, SupplyCentre + new Vector3(10f, 0.5f, 0f), new Vector3(2f, 1f, 1f));
+		table.AddComponent<PhotonView>();
+		var crafting = table.AddComponent<CraftingTable>();
+		crafting.objectName = "Crafting Table";
+		crafting.capacity = 8;
+		crafting.craftOptions = new[]
+		{
+			Recipe("Shovel", 1, new PlayerCraft.CraftRecipe("Iron", 4, false)),
+			Recipe("GlassContainer", 1, new PlayerCraft.CraftRecipe("Sand", 5, false)),
+			Recipe("Apple", 2, new PlayerCraft.CraftRecipe("Water", 10, true)),
+		};
+
+		GameObject crate = Solid("SupplyCrate", world, SupplyCentre + new Vector3(-10f, 0.5f, 0f), Vector3.one);
+		crate.AddComponent<PhotonView>();
+		var inventory = crate.AddComponent<ObjectInventory>();
+		inventory.objectName = "Supply Crate";
+		inventory.capacity = 6;
+
+		Trigger("Puddle", world, SupplyCentre + new Vector3(20f, 0f, -10f), new Vector3(4f, 4f, 4f)).AddComponent<Puddle>().liquidType = "Water";
+		Trigger("Geyser", world, SupplyCentre + new Vector3(30f, 0f, -10f), new Vector3(4f, 6f, 4f)).AddComponent<Geyser>().gasType = "Oxygen";
+
+		GameObject gem = Node("Gem", world);
+		gem.transform.position = SupplyCentre + new Vector3(0f, 0.5f, -20f);
+		gem.AddComponent<SphereCollider>().isTrigger = true;
+		gem.AddComponent<GemPickUp>().SoundOnPickup = Resources.Load<AudioClip>("Audio/Blank");
+
+		GameObject group = Node("Minerals", world.transform.Find("LevelDesign/NatureGroups").gameObject);
+		group.AddComponent<PhotonView>();
+		group.AddComponent<NatureGroupManager>().type = "Minerals";
+		Deposit("IronDeposit", group, "Iron", SupplyCentre + new Vector3(-20f, 0f, -10f), 3);
+		Deposit("CopperDeposit", group, "Copper", SupplyCentre + new Vector3(-30f, 0f, -10f), 1);
+	}
+
+	static void BuildFXManager(GameObject parent)
+	{
+		GameObject root = Node("FXManager", parent);
+		root.AddComponent<PhotonView>();
+		var fx = root.AddComponent<FXManager>();
+		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
+		// The dirt takes its colour from the sky when it is shown; it starts hidden.
+		fx.dirt = Child<ParticleLighting>(root, "Dirt").GetComponent<ParticleSystem>();
+		fx.dirt.gameObject.SetActive(false);
+		Node("Sounds", root);
+		GameObject rockDestroy = Node("RockDestroy", root);
+		rockDestroy.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("Audio/Blank");
+		rockDestroy.SetActive(false);
+		fx.Sound_RockDestroy = rockDestroy.transform;
+	}
+
+	static PlayerCraft.CraftOption Recipe(string result, int amount, params PlayerCraft.CraftRecipe[] cost)
+	{
+		return new PlayerCraft.CraftOption { resultPacket = new ItemPacket(result, amount, 1f, string.Empty), craftRecipe = cost };
+	}
+
+	// A deposit of fragments stacked one on another, each a metre-high block.
+	static void Deposit(string name, GameObject group, string type, Vector3 position, int height)
+	{
+		GameObject root = Node(name, group);
+		root.transform.position = position;
+		var deposit = root.AddComponent<NatureObject>();
+		deposit.type = type;
+		deposit.displayNamePostfix = "Deposit";
+		deposit.natureFragment = new NatureFragment[height];
+		for (int i = 0; i < height; i++)
+		{
+			GameObject fragment = Solid("Fragment" + (i + 1), root, position + new Vector3(0f, 0.5f + i, 0f), Vector3.one);
+			deposit.natureFragment[i] = fragment.AddComponent<NatureFragment>();
+			deposit.natureFragment[i].type = type;
+		}
+	}
+
+	static GameObject Solid(string name, GameObject parent, Vector3 position, Vector3 size)
+	{
+		GameObject go = Node(name, parent);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>().size = size;
+		return go;
+	}
+
+	static GameObject Trigger(string name, GameObject parent, Vector3 position, Vector3 size)
+	{
+		GameObject go = Node(name, parent);
+		go.transform.position = position;
+		var box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = size;
+		return go;
 	}
 
 	// ---- small helpers ----

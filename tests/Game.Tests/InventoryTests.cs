@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static InventoryWorld;
+
+// J18: the player's backpack and equip slots in the level: stacks, splits, swaps, equipping,
+// weight and encumbrance, consumables, and the inventory saved with the avatar.
+public class InventoryTests
+{
+	[Fact]
+	public void ItemsStackToTheirLimitSpillIntoTheNextSlotAndAreRefusedWhenFull()
+	{
+		TestWorld.Reset();
+		string log = LevelWorld.Log(() =>
+		{
+			Play();
+			Assert.True(PlayerInventory.Me.AddInventory("Iron", 15));
+			Assert.True(PlayerInventory.Me.AddInventory("Iron", 10));
+			Assert.Equal("Iron 20, Iron 5", Show(Backpack));
+			Assert.Equal("Added +10 Iron to backpack", LastPopup());
+
+			for (int i = 0; i < 14; i++) PlayerInventory.Me.AddInventory("Shovel", 1);
+			// The last stack takes what fits; the rest is not placed.
+			Assert.True(PlayerInventory.Me.AddInventory("Iron", 20));
+			Assert.Equal("Added +15 Iron to backpack", LastPopup());
+			Assert.False(PlayerInventory.Me.AddInventory("Gold", 1));
+			Assert.Equal("No room for Gold", LastPopup());
+		});
+		Assert.Equal(40, PlayerInventory.Me.GetInventoryItemCount("Iron"));
+		Assert.Equal(0, PlayerInventory.Me.GetInventoryItemCount("Gold"));
+		Assert.StartsWith("Iron 20, Iron 20, Shovel 1,", Show(Backpack));
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void StacksSplitSwapMergeAndMoveBetweenBackpackAndEquipSlots()
+	{
+		TestWorld.Reset();
+		Play();
+		PlayerInventory.Me.AddInventory("Iron", 9);
+		PlayerInventory.Me.AddInventory("Shovel", 1);
+		PlayerInventory.Me.AddInventory("Apple", 2);
+
+		Item("Iron").SplitItem();
+		Assert.Equal("Iron 5, Shovel 1, Apple 2, Iron 4", Show(Backpack));
+		Drag(Backpack[1].item, Backpack[0]);
+		Assert.Equal("Shovel 1, Iron 5, Apple 2, Iron 4", Show(Backpack));
+		Drag(Backpack[3].item, Backpack[1]);
+		Assert.Equal("Shovel 1, Iron 9, Apple 2", Show(Backpack));
+
+		Item("Shovel").EquipItem();
+		Item("Iron").EquipItem();
+		Assert.Equal("Cannot equip this item", LastPopup());
+		Item("Apple").EquipItem();
+		Assert.Equal("Shovel 1, Apple 2", Show(Equip));
+		Assert.Equal("-, Iron 9", Show(Backpack));
+
+		Equip[0].item.BackpackItem();
+		Assert.Equal("Apple 2", Show(Equip.Skip(1).ToArray()));
+		Assert.Equal("Shovel 1, Iron 9", Show(Backpack));
+		// What the avatar's profile holds: equip slots from 100, then the backpack.
+		Assert.Equal("101|Apple|2|1|;0|Shovel|1|1|;1|Iron|9|1|;", UserStats.PlayerAvatar.profile.inventory);
+	}
+
+	static float Forward()
+	{
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(1f);
+		float forward = Player.Transform.GetComponent<Animator>().GetFloat("Forward");
+		StandIn.SetAxis("Move Vertical", 0f);
+		StandIn.Run(0.5f);
+		return forward;
+	}
+
+	[Fact]
+	public void TheWeightReadoutSumsTheItemsAndOverweightSlowsThenStopsThePlayer()
+	{
+		TestWorld.Reset();
+		Play();
+		GameObject frame = PlayerGUI.Me.toolModePanel.gameObject;
+		PlayerInventory.Me.AddInventory("Iron", 20);
+		Assert.Equal("20.00 / 25.00 kgs\n80.0% Weight Capacity", PlayerInventory.Me.backpackCurrentWeightText.text);
+		StandIn.Run(0.1f);
+		Assert.False(frame.activeSelf);
+
+		// 30 kg: encumbered.
+		PlayerInventory.Me.AddInventory("Lead", 4);
+		Assert.Equal("30.00 / 25.00 kgs\n120.0% Weight Capacity", PlayerInventory.Me.backpackCurrentWeightText.text);
+		StandIn.Run(0.1f);
+		Assert.True(frame.activeSelf);
+		Assert.Equal(PlayerGUI.Me.encumberedFrameColor, PlayerGUI.Me.toolModePanel.color);
+
+		// 52 kg: severely encumbered, half speed, the tool in hand is put away.
+		PlayerInventory.Me.AddInventory("Shovel", 1);
+		Item("Shovel").EquipItem();
+		Wield(1);
+		Assert.NotNull(PlayerWeaponController.Me.currentWeapon);
+		PlayerInventory.Me.AddInventory("Lead", 8);
+		Assert.Equal(0.5f, Forward(), 1);
+		Assert.Null(PlayerWeaponController.Me.currentWeapon);
+		Assert.Equal(PlayerGUI.Me.severelyEncumberedFrameColor, PlayerGUI.Me.toolModePanel.color);
+
+		// 64.5 kg: immobilised.
+		PlayerInventory.Me.AddInventory("Lead", 5);
+		Assert.True(PlayerInventory.Me.isImmobilized);
+		Assert.Equal(0f, Forward());
+		Assert.Equal(PlayerGUI.Me.immobilizedFrameColor, PlayerGUI.Me.toolModePanel.color);
+	}
+
+	static void FullVitals()
+	{
+		PlayerHealth.Me.hitPoints = PlayerHealth.Me.maxHitPoints;
+		PlayerHealth.Me.currentThirst = PlayerHealth.Me.maxThirst;
+		PlayerHealth.Me.currentHunger = PlayerHealth.Me.maxHunger;
+	}
+
+	[Fact]
+	public void ConsumingRestoresVitalsFromTheMenuOrTheHandOrSaysTheyAreStable()
+	{
+		TestWorld.Reset();
+		Play();
+		PlayerInventory.Me.AddInventory("Apple", 3);
+		FullVitals();
+		Item("Apple").PrimaryUse();
+		Assert.Equal("Your vitals are already stable", LastPopup());
+		Assert.Equal(3, Item("Apple").count);
+
+		// Hurt and thirsty: the apple gives what is missing, up to its bonus.
+		PlayerHealth.Me.hitPoints -= 1;
+		PlayerHealth.Me.currentThirst -= 10f;
+		Item("Apple").PrimaryUse();
+		Assert.Equal("+1 health, +2 thirst", LastPopup());
+		Assert.Equal(2, Item("Apple").count);
+		Assert.Equal(PlayerHealth.Me.maxHitPoints, PlayerHealth.Me.hitPoints);
+
+		// Equipped and eaten with Fire.
+		Item("Apple").EquipItem();
+		Wield(1);
+		FullVitals();
+		PlayerHealth.Me.currentHunger -= 20f;
+		Hold("Fire", 0.1f);
+		Assert.Equal("+5 nutrition", LastPopup());
+		Assert.Equal("Apple 1", Show(Equip));
+	}
+
+	[Fact]
+	public void TheInventorySavedWithTheAvatarComesBackInTheSameSlots()
+	{
+		TestWorld.Reset();
+		Play();
+		PlayerInventory.Me.AddInventory("Iron", 12);
+		PlayerInventory.Me.AddInventory("Shovel", 1);
+		PlayerInventory.Me.AddInventory("Apple", 2);
+		Item("Shovel").EquipItem();
+		OpenMenu(PlayerGUI.Me.CharacterMenu);
+		CloseMenu();
+		string backpack = Show(Backpack), equip = Show(Equip);
+		Assert.Equal("Iron 12, -, Apple 2", backpack);
+
+		// A later session: the saved avatar comes back where it stood, not at the crash site.
+		TestWorld.Restart();
+		string[] saved;
+		LocalSaveLoadUtility.LoadAllLocalPlayers(out saved);
+		AvatarSettings avatar = AvatarSettings.StringToAvatar(saved[0]);
+		avatar.SetLastPlayedLocation(LevelWorld.Universe + "_Proteus2", new Vector3(-1590f, 0f, 2910f), Quaternion.identity, true);
+		Play(avatar);
+		Assert.False(God.Me.enterAtCrashSite);
+		Assert.Equal(backpack, Show(Backpack));
+		Assert.Equal(equip, Show(Equip));
+		Assert.Equal(1f, Item("Shovel").durability);
+	}
+}
