@@ -82,7 +82,9 @@ public class ContainerTests
 		TestWorld.Reset();
 		Play();
 		ObjectInventory crate = Crate();
-		// Another player's client opening the crate tells its owner (this client) that it is busy.
+		// Another player opening the crate tells its owner (this client) so. A local game's room is
+		// offline, with no one else in it: the message is delivered as it comes from a client of an
+		// online room.
 		crate.SendBusy(true);
 		crate.OpenInventory();
 		StandIn.Run(1f);

@@ -54,10 +54,12 @@ public class InventoryTests
 		Assert.Equal("Cannot equip this item", LastPopup());
 		Item("Apple").EquipItem();
 		Assert.Equal("Shovel 1, Apple 2", Show(Equip));
+		Assert.Equal("Shovel 1, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
 		Assert.Equal("-, Iron 9", Show(Backpack));
 
 		Equip[0].item.BackpackItem();
-		Assert.Equal("Apple 2", Show(Equip.Skip(1).ToArray()));
+		Assert.Equal("-, Apple 2", Show(Equip));
+		Assert.Equal("-, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
 		Assert.Equal("Shovel 1, Iron 9", Show(Backpack));
 		// What the avatar's profile holds: equip slots from 100, then the backpack.
 		Assert.Equal("101|Apple|2|1|;0|Shovel|1|1|;1|Iron|9|1|;", UserStats.PlayerAvatar.profile.inventory);
@@ -153,8 +155,10 @@ public class InventoryTests
 		PlayerInventory.Me.AddInventory("Shovel", 1);
 		PlayerInventory.Me.AddInventory("Apple", 2);
 		Item("Shovel").EquipItem();
-		OpenMenu(PlayerGUI.Me.CharacterMenu);
-		CloseMenu();
+		// The Menu button opens the character menu; closing it saves the avatar.
+		OpenMenu(() => Hold("Menu", 0.1f));
+		Hold("Menu", 0.1f);
+		Assert.False(PlayerGUI.Me.characterMenu.activeSelf);
 		string backpack = Show(Backpack), equip = Show(Equip);
 		Assert.Equal("Iron 12, -, Apple 2", backpack);
 
