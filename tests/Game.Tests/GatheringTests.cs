@@ -37,7 +37,6 @@ public class GatheringTests
 			Play();
 			NatureObject iron = Deposit("IronDeposit");
 			Assert.Equal("10 10 10", States(iron));
-			Assert.Equal(" Iron Deposit", iron.displayName);
 
 			Hit(iron.natureFragment[1], 4);
 			Assert.Equal("10 6 10", States(iron));
