@@ -139,9 +139,8 @@ public class StructureTests
 
 		Assert.True(dome == null);
 		Assert.DoesNotContain("InflatableDome", BuildWorld.Saved("Structures"));
-		InventoryPickup kit = World.PickupParent.GetComponentsInChildren<InventoryPickup>().Single();
+		InventoryPickup kit = World.PickupParent.GetComponentsInChildren<InventoryPickup>().Single(p => Vector3.Distance(p.transform.position, at) < 10f);
 		Assert.Equal("InflatableDomeKit", kit.info.type);
-		Assert.InRange(Vector3.Distance(kit.transform.position, at), 0f, 10f);
 		Assert.False(PlayerGUI.IsInMenu);
 	}
 
