@@ -64,32 +64,41 @@ public class StructureTests
 		Assert.DoesNotContain("Habitat", BuildWorld.Saved("Structures"));
 	}
 
+	// What the held "Repair" option does each frame while it is held.
+	static void HoldRepair(IInteractable target, float seconds)
+	{
+		for (float t = 0f; t < seconds; t += StandIn.FrameTime)
+		{
+			target.messageObject.SendMessage("RequestRepair");
+			StandIn.Step(StandIn.FrameTime);
+		}
+	}
+
 	[Fact]
-	public void RepairRestoresAPanelAndTheFrameUpToTheirMaximum()
+	public void HoldingRepairWithTheRepairToolRestoresAPanelAndTheFrameUpToTheirMaximum()
 	{
 		TestWorld.Reset();
 		BuildWorld.Play();
+		PlayerInventory.Me.AddInventory("RepairTool", 1);
+		InventoryWorld.Item("RepairTool").EquipItem();
+		InventoryWorld.Wield(1);
 		StructureObject habitat = Habitat();
 		StructureFragment panel = habitat.structureFragment[0];
 		StructureFrame frame = habitat.GetComponentInChildren<StructureFrame>();
 		panel.TakeDamage(7);
-		Assert.True(panel.isDamaged);
-		Assert.Equal(habitat.GetFirstDamagedFragment(), panel);
+		Assert.Equal(panel, habitat.GetFirstDamagedFragment());
 
 		Assert.Contains("Repair", BuildWorld.Options(panel));
-		panel.SendMessage("Repair", 5);
-		Assert.Equal(8, panel.hitPoints);
-		panel.SendMessage("Repair", 5);
-		panel.SendMessage("Repair", 5);
+		HoldRepair(panel, 0.5f);
 		Assert.Equal(10, panel.hitPoints);
 		Assert.Null(habitat.GetFirstDamagedFragment());
 
 		foreach (StructureFragment f in habitat.structureFragment) f.TakeDamage(10);
 		habitat.TakeFrameDamage(30);
 		Assert.Contains("Repair Frame", BuildWorld.Options(frame));
-		frame.SendMessage("Repair", 20);
-		Assert.Equal(90, habitat.frameHealth);
-		frame.SendMessage("Repair", 20);
+		HoldRepair(frame, 1.5f);
+		Assert.InRange(habitat.frameHealth, 80, 90);
+		HoldRepair(frame, 3f);
 		Assert.Equal(100, habitat.frameHealth);
 	}
 
