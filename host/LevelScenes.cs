@@ -44,6 +44,10 @@ public static class LevelScenes
 	static readonly Vector3 GroundSize = new Vector3(2400f, 600f, 2400f);
 	static readonly Vector3 SpawnCentre = new Vector3(-1600f, 0f, 2900f);
 
+	// The planet seen from deep space lies ahead of the deck.
+	public static readonly Vector3 PlanetOffset = new Vector3(0f, 0f, 20000f);
+	const float PlanetDiameter = 4000f;
+
 	public static int GroundLayer { get { return LayerMask.NameToLayer("Ground"); } }
 
 	public static void Register(Action<string, Action> add)
@@ -70,6 +74,13 @@ public static class LevelScenes
 
 	static void BuildLevel(Level level)
 	{
+		// A level loaded on top of a running one (a scene transition) adds its World only: God,
+		// the narrator and the sky are the running game's.
+		if (World.CurrentWorld != null)
+		{
+			BuildWorld(level, God.Me);
+			return;
+		}
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
@@ -82,7 +93,7 @@ public static class LevelScenes
 		var root = new GameObject("World");
 		var world = root.AddComponent<World>();
 		world.locationType = level.locationType;
-		world.locationName = level.zone;
+		world.locationName = level.scene;
 		world.celestialBodyName = level.body;
 		world.celestialBodyOrbit = level.orbit;
 		world.loadLevelManager = god.loadLevelManager;
@@ -100,6 +111,8 @@ public static class LevelScenes
 		Node("NatureGroups", design);
 		BuildGround(level, world, design);
 		BuildZone(level, design);
+		BuildScenery(world, design);
+		BuildTransitions(level, world, design);
 
 		GameObject spawns = Node("SpawnPoints", root);
 		world.quickPlayerSpawnPoint = Point("QuickSpawnPoint", spawns, SpawnCentre);
@@ -152,6 +165,56 @@ public static class LevelScenes
 		box.isTrigger = true;
 		box.size = new Vector3(300f, 100f, 300f);
 		zone.AddComponent<DisplayZoneName>().name = level.zone;
+	}
+
+	// One outcrop at each point of the region grid; the World shows only those around the player.
+	static void BuildScenery(World world, GameObject parent)
+	{
+		GameObject scenery = Node("Scenery", parent);
+		for (int x = 0; x < world.gridNum; x++)
+		{
+			for (int z = 0; z < world.gridNum; z++)
+			{
+				Transform outcrop = Point("Outcrop_" + x + "_" + z, scenery, world.start + new Vector3(x * world.size, 0f, z * world.size));
+				outcrop.gameObject.AddComponent<RegionObject>().addDynamically = true;
+			}
+		}
+	}
+
+	// The ways out of a level. On a planet, the sky above the ground up to the atmosphere's
+	// height: leaving it through the top takes the player to low orbit. In deep space, the planet
+	// (scaled by the player's distance) with its atmosphere: entering it loads low orbit.
+	static void BuildTransitions(Level level, World world, GameObject parent)
+	{
+		Vector3 centre = GroundCorner + new Vector3(GroundSize.x / 2f, 0f, GroundSize.z / 2f);
+		if (level.locationType == LocationType.Planet)
+		{
+			GameObject sky = Node("ToLowOrbit", parent);
+			float height = world.atmosphereHeight;
+			sky.transform.position = centre + Vector3.up * height;
+			var box = sky.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.center = new Vector3(0f, -(height + 100f) / 2f, 0f);
+			box.size = new Vector3(GroundSize.x, height + 100f, GroundSize.z);
+			sky.AddComponent<LevelManagerTrigger>().eTriggerType = LevelManagerTrigger.ETriggerType.TOLOWORBIT;
+		}
+		else if (level.locationType == LocationType.Space)
+		{
+			GameObject planet = Node("Obdenia", parent);
+			planet.transform.position = centre + PlanetOffset;
+			planet.transform.localScale = Vector3.one * PlanetDiameter;
+			var size = planet.AddComponent<PlanetSize>();
+			size.SizeNear = 1f;
+			size.SizeFar = 0.25f;
+
+			GameObject atmosphere = Node("Atmosphere", planet);
+			var sphere = atmosphere.AddComponent<SphereCollider>();
+			sphere.isTrigger = true;
+			sphere.radius = 0.6f;
+			var trigger = atmosphere.AddComponent<PlanetTrigger>();
+			trigger.levelToDynamicallyLoad = "Debug_LowOrbit_Obdenia";
+			trigger.trigger = sphere;
+		}
 	}
 
 	// ---- God and what it drives ----
