@@ -190,11 +190,13 @@ public static class LevelScenes
 		if (level.locationType == LocationType.Planet)
 		{
 			GameObject sky = Node("ToLowOrbit", parent);
+			// The trigger's point, which "upwards" is taken from, is near the top: leaving by the
+			// sides below it leads nowhere.
 			float height = world.atmosphereHeight;
-			sky.transform.position = centre + Vector3.up * height;
+			sky.transform.position = centre + Vector3.up * (height - 100f);
 			var box = sky.AddComponent<BoxCollider>();
 			box.isTrigger = true;
-			box.center = new Vector3(0f, -(height + 100f) / 2f, 0f);
+			box.center = new Vector3(0f, (100f - height) / 2f, 0f);
 			box.size = new Vector3(GroundSize.x, height + 100f, GroundSize.z);
 			sky.AddComponent<LevelManagerTrigger>().eTriggerType = LevelManagerTrigger.ETriggerType.TOLOWORBIT;
 		}

@@ -1323,6 +1323,7 @@ public class God : MonoBehaviour
         Player.Vehicle.parent = null;
 
         World.UnloadPreviousLevel();
+        CompleteTransition();
     }
 
     public void CompleteTransition()

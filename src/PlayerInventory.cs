@@ -267,6 +267,8 @@ public class PlayerInventory : MonoBehaviour {
 		if (GetComponentInParent<PhotonView>().isMine) {
 			Me = this;
             BuildTreePanel.Me = buildTreePanel;
+            m_backpackSlots = backpack.GetComponentsInChildren<InventoryItemSlot>(true);
+            m_quickSelectSlots = quickSelect.GetComponentsInChildren<InventoryItemSlot>(true);
         }
 		else {
 			enabled = false;
@@ -471,8 +473,6 @@ public class PlayerInventory : MonoBehaviour {
 	}
 	
 	void InitializeInventory() {
-        m_backpackSlots = backpack.GetComponentsInChildren<InventoryItemSlot>(true);
-        m_quickSelectSlots = quickSelect.GetComponentsInChildren<InventoryItemSlot>(true);
         if (God.Me.enterAtCrashSite) {
             for (int i=0; i < m_backpackSlots.Length; i++) {
                 m_backpackSlots[i].id = i;

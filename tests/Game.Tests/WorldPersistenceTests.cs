@@ -112,10 +112,10 @@ public class WorldPersistenceTests
 			log = LevelWorld.Log(() =>
 			{
 				EnterDome(home);
+				Assert.True(PersistenceWorld.SawPopup("Saving Player Location...", 1f));
 				Assert.False(PersistenceWorld.SawPopup("Progress Saved.", 3f));
 			});
 		}
-		Assert.Contains("Saving Player Location...", PersistenceWorld.Popups());
 		Assert.Contains("Saving Avatar Location - ", log);
 		Assert.Contains("There was an error: ", log);
 	}
