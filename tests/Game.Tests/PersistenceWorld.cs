@@ -67,6 +67,9 @@ public static class PersistenceWorld
 		MenuWorld.Until(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenu.Me != null, "the main menu");
 	}
 
+	// Where BuildAround drops its item, from the point it builds around.
+	public static readonly Vector3 DropPoint = new Vector3(4f, 1f, 8f);
+
 	// One of each thing a world keeps, built, parked or dropped around the point, as the build
 	// menu, a vehicle bay and the inventory do it through God.
 	public static void BuildAround(Vector3 at)
@@ -75,10 +78,11 @@ public static class PersistenceWorld
 		God.Me.SpawnNewPersistantUtilityObject("Beacon", at + new Vector3(8f, 0f, 0f), Quaternion.Euler(0f, 45f, 0f), 1f);
 		God.Me.SpawnNewPersistantFurnitureObject("Oxygenator", at + new Vector3(-8f, 0f, 0f), Quaternion.identity, 1f);
 		God.Me.SpawnNewVehicleSceneObject("Rover", at + new Vector3(0f, 0f, -12f), Quaternion.Euler(0f, 90f, 0f));
-		God.Me.SpawnNewItem("Iron", at + new Vector3(4f, 1f, 8f), Quaternion.identity, 5);
+		God.Me.SpawnNewItem("InflatableDomeKit", at + DropPoint, Quaternion.identity, 1);
 	}
 
-	// What the world holds under its parents: "Parent/type (x, z) yaw", the item with its count.
+	// What the world holds under its parents that it keeps: "Parent/type (x, z) yaw"; items, which
+	// roll away where they are thrown, by type and count only.
 	public static List<string> WorldObjects()
 	{
 		var found = new List<string>();
@@ -86,9 +90,15 @@ public static class PersistenceWorld
 		foreach (var b in World.UtilityParent.GetComponentsInChildren<StructureObject>().Where(s => s.isUtilityObject)) found.Add(Describe("Utilities", b.type, b.transform));
 		foreach (var b in World.FurnitureParent.GetComponentsInChildren<Furniture>()) found.Add(Describe("Furniture", b.type, b.transform));
 		foreach (var v in World.VehicleParent.GetComponentsInChildren<DatabaseVehicle>()) found.Add(Describe("Vehicles", v.type, v.transform));
-		foreach (var p in World.PickupParent.GetComponentsInChildren<InventoryPickup>()) found.Add(Describe("Pickups", p.info.type + " x" + p.info.amount, p.transform));
+		foreach (var p in Pickups()) found.Add("Pickups/" + p.info.type + " x" + p.info.amount);
 		found.Sort(StringComparer.Ordinal);
 		return found;
+	}
+
+	// The items lying in the world that are kept.
+	public static List<InventoryPickup> Pickups()
+	{
+		return World.PickupParent.GetComponentsInChildren<InventoryPickup>().Where(p => p.info.persistant).ToList();
 	}
 
 	static string Describe(string parent, string type, Transform t)

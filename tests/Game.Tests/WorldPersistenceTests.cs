@@ -19,6 +19,12 @@ public class WorldPersistenceTests
 		PlayerControl.Me.TeleportToPosition(dome + new Vector3(2f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f));
 	}
 
+	// The dropped item lies where it was dropped (it rolls off from there once thrown).
+	static void AssertItemBackAt(Vector3 dropped)
+	{
+		Assert.Contains(PersistenceWorld.Pickups(), p => p.info.type == "InflatableDomeKit" && PersistenceWorld.Flat(p.transform.position, dropped) < 0.1f);
+	}
+
 	[Fact]
 	public void ALocalWorldComesBackAfterQuittingToTheMenu()
 	{
@@ -28,7 +34,7 @@ public class WorldPersistenceTests
 		PersistenceWorld.BuildAround(home);
 		StandIn.Run(1f);
 		List<string> built = PersistenceWorld.WorldObjects();
-		Assert.Equal(5, built.Count);
+		Assert.Contains("Vehicles/Rover (" + home.x.ToString("F1") + ", " + (home.z - 12f).ToString("F1") + ") 90", built);
 		Assert.True(File.Exists(Path.Combine(SaveFolder("Proteus2"), "Structures.txt")));
 
 		// The night passes (a day survived) and the player walks off before quitting.
@@ -41,6 +47,7 @@ public class WorldPersistenceTests
 
 		PersistenceWorld.ContinueGame("LocalSinglePlayer");
 		Assert.Equal(built, PersistenceWorld.WorldObjects());
+		AssertItemBackAt(home + PersistenceWorld.DropPoint);
 		Assert.False(God.Me.enterAtCrashSite);
 		Assert.Equal(0f, PersistenceWorld.Flat(stood, Player.Transform.position), 1);
 		Assert.Equal(180f, Player.Transform.eulerAngles.y, 0);
@@ -52,7 +59,7 @@ public class WorldPersistenceTests
 		God.Me.SpawnNewPersistantStructureObject("InflatableDome", home + new Vector3(0f, 0f, 20f), Quaternion.identity, 1f);
 		StandIn.Run(1f);
 		List<string> changed = PersistenceWorld.WorldObjects();
-		Assert.Equal(5, changed.Count);
+		Assert.Equal(built.Count, changed.Count);
 		Assert.DoesNotContain(changed, o => o.StartsWith("Utilities/"));
 
 		TestWorld.Restart();
@@ -91,6 +98,7 @@ public class WorldPersistenceTests
 			PersistenceWorld.ContinueGame("OnlineCampaign");
 			MenuWorld.Until(() => PersistenceWorld.WorldObjects().Count == built.Count, "the world from the backend");
 			Assert.Equal(built, PersistenceWorld.WorldObjects());
+			AssertItemBackAt(home + PersistenceWorld.DropPoint);
 			Assert.False(God.Me.enterAtCrashSite);
 			Assert.Equal(0f, PersistenceWorld.Flat(home + new Vector3(2f, 0f, 0f), Player.Transform.position), 1);
 			Assert.Equal("Day 02", Narator.Me.textPlayerDay.text);
