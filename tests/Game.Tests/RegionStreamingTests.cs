@@ -37,7 +37,7 @@ public class RegionStreamingTests
 		MoveTo(-2480f, 2010f);
 		Assert.Equal(new[] { "0_0", "0_1", "1_0", "1_1" }, ActiveCells());
 
-		// Beyond the last column the nearest cells are the edge's; height does not count.
+		// Beyond the last column and row the nearest cell is the far corner.
 		MoveTo(-400f, 3810f);
 		Assert.Equal(new[] { "8_8", "8_9", "9_8", "9_9" }, ActiveCells());
 		Assert.Equal(99, World.CurrentWorld.currentActiveRegion);
