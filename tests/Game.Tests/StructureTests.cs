@@ -202,4 +202,36 @@ public class StructureTests
 		Assert.True(again.IsOwnedByColony(7));
 		Assert.Equal("Owned by Colony 7", again.structureFragment[0].hudOwnerName);
 	}
+
+	[Fact]
+	public void OnlineTheBackendKeepsEachChangeAndGivesItBackOnReturn()
+	{
+		MenuWorld.Reset();
+		using (var server = new MenuWorld.Server("0.976"))
+		{
+			PersistenceWorld.StartNewGame(MenuWorld.Load(), "OnlineCampaign");
+			string records = "GetStructureObjects.php?location=" + LevelWorld.Universe + "_Proteus2";
+			StructureObject habitat = Habitat();
+			StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(-30f, 30f));
+			MenuWorld.Until(() => habitat.ID != 0 && dome.ID != 0, "the records");
+			MenuWorld.Until(() => server.Get(records).Contains(":10|10|:"), "the built panels");
+
+			StructureFragment panel = habitat.structureFragment[0];
+			panel.TakeDamage(BuildWorld.Hit(panel.gameObject, 4, 2));
+			StandIn.Run(2.5f);
+			MenuWorld.Until(() => server.Get(records).Contains(":6|10|:"), "the panel's damage");
+
+			BuildWorld.Choose(dome.structureFragment[0], "Pack up");
+			PlayerGUI.Me.confirmBoxManager.OnSelectConfirm();
+			MenuWorld.Until(() => !server.Get(records).Contains("InflatableDome"), "the dome's removal");
+
+			PersistenceWorld.QuitToMainMenu();
+			PersistenceWorld.ContinueGame("OnlineCampaign");
+			MenuWorld.Until(() => World.StructureParent.GetComponentInChildren<StructureObject>() != null, "the structures");
+			StructureObject again = World.StructureParent.GetComponentsInChildren<StructureObject>().Single();
+			Assert.Equal("Habitat", again.type);
+			Assert.Equal(6, again.structureFragment[0].hitPoints);
+			Assert.True(again.pressurizedSegment.isPressurized);
+		}
+	}
 }
