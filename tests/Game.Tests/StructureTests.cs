@@ -103,6 +103,37 @@ public class StructureTests
 	}
 
 	[Fact]
+	public void TheRepairToolShowsAMissingPanelsBuildTreeAndRebuildsItForItsCost()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		BuildWorld.Give("Iron", 3);
+		PlayerInventory.Me.AddInventory("RepairTool", 1);
+		InventoryWorld.Item("RepairTool").EquipItem();
+		InventoryWorld.Wield(1);
+		StructureObject habitat = BuildWorld.SpawnStructure("Habitat", BuildWorld.Ahead(0f, 6.8f));
+		StructureFragment panel = habitat.structureFragment[1];
+		StandIn.Run(0.5f);
+
+		Assert.True(BuildTreePanel.Me.isShowing);
+		BuildTreeManager tree = BuildTreePanel.Me.buildTrees[0];
+		Assert.Equal("Wall Panel", tree.buildObjectName.text);
+		Assert.Equal("Iron", tree.items[0].textName.text);
+		Assert.Equal("3/2", tree.items[0].textAmount.text);
+		Assert.True(MissionSystem.Me.missions.Single(m => m.key == "InspectHabitatFragment").completed);
+
+		BuildWorld.Press("Fire");
+		Assert.True(MiniGameController.IsActive);
+		Assert.Equal("Build Wall Panel", MiniGameController.Me.textTitle.text);
+		Assert.Equal(1, BuildWorld.Count("Iron"));
+		BuildWorld.PlayMiniGame(0.3f);
+		Assert.Equal(10, panel.hitPoints);
+		Assert.True(panel.renderer.enabled);
+		Assert.False(habitat.pressurizedSegment.isPressurized);
+		Assert.False(BuildTreePanel.Me.isShowing);
+	}
+
+	[Fact]
 	public void CustomizingAPanelChangesItsColours()
 	{
 		TestWorld.Reset();
@@ -211,9 +242,11 @@ public class StructureTests
 		{
 			PersistenceWorld.StartNewGame(MenuWorld.Load(), "OnlineCampaign");
 			string records = "GetStructureObjects.php?location=" + LevelWorld.Universe + "_Proteus2";
-			StructureObject habitat = Habitat();
+			StructureObject habitat = BuildWorld.SpawnStructure("Habitat", BuildWorld.Ahead(0f, 30f));
 			StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(-30f, 30f));
 			MenuWorld.Until(() => habitat.ID != 0 && dome.ID != 0, "the records");
+			Assert.Contains(":0|0|:", server.Get(records));
+			foreach (StructureFragment built in habitat.structureFragment) built.Rebuild(0, 1f);
 			MenuWorld.Until(() => server.Get(records).Contains(":10|10|:"), "the built panels");
 
 			StructureFragment panel = habitat.structureFragment[0];
