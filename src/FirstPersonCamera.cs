@@ -202,6 +202,10 @@ public class FirstPersonCamera : MonoBehaviour
 		m_Yaw = Mathf.Repeat(m_Yaw + mouseInput.x, 360f);
 		// Positive look input tilts the view up, which is a negative rotation about X.
 		m_Pitch = Mathf.Clamp(m_Pitch + mouseInput.y, rotationPitchLimit.x, rotationPitchLimit.y);
+
+		// On foot on the ground the body faces where the view looks, so moving forward follows it.
+		if (Player.VehicleState == VehicleState.ON_FOOT && Player.LocationType == LocationType.Planet)
+			Player.Transform.rotation = Quaternion.Euler(0f, m_Yaw, 0f);
 	}
 
 	// physics increments happen only in FixedUpdate()
