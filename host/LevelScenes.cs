@@ -73,6 +73,7 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+		BuildEffects(god.gameObject);
 	}
 
 	// ---- the world ----
@@ -218,6 +219,7 @@ public static class LevelScenes
 		cinema.mixerSnapShotDefault = Resources.Load<AudioMixerSnapshot>("Audio/SnapshotDefault");
 
 		GameObject rig = Node("CameraRig", root);
+		rig.tag = "MainCamera";
 		rig.AddComponent<Camera>();
 		cinema.cameraRig = rig;
 		cinema.listener = rig.AddComponent<AudioListener>();
@@ -247,6 +249,20 @@ public static class LevelScenes
 		var helper = go.AddComponent<SoundtrackHelper>();
 		helper.soundtrack = new[] { Resources.Load<AudioClip>("Audio/Blank") };
 		return helper;
+	}
+
+	// The effects manager: the colours of valid and invalid messages and highlights, and the
+	// particles of hits.
+	static void BuildEffects(GameObject parent)
+	{
+		GameObject root = Node("FXManager", parent);
+		root.AddComponent<PhotonView>();
+		Node("Sounds", root);
+		var dirt = Child<ParticleSystem>(root, "Dirt");
+		dirt.gameObject.AddComponent<ParticleLighting>();
+		var fx = root.AddComponent<FXManager>();
+		fx.dirt = dirt;
+		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
 	}
 
 	// The day cycle, the weather and the sun that the opening shot looks at.

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 // Helpers for the jobs of the spawned player: a local game launched from the menu's hand-over and
 // run until the player stands in the level, and a pressurised dome to stand in.
@@ -47,5 +49,43 @@ public static class PlayerWorld
 			pressureRelatedTriggers = new Collider[0],
 		};
 		return dome;
+	}
+
+	// The popup messages on the player's HUD now, oldest first.
+	public static string[] Popups()
+	{
+		return PlayerGUI.Me.popupContainer.GetComponentsInChildren<PopupMessage>().Select(p => p.text.text).ToArray();
+	}
+
+	// The texts of the vital warnings that show on the HUD.
+	public static string[] VitalWarnings()
+	{
+		return PlayerGUI.Me.vitalWarnings.Where(w => w.textComponent.gameObject.activeSelf).Select(w => w.textComponent.text).ToArray();
+	}
+
+	// A station beside the player that fills oxygen and thirst, then needs a minute before it
+	// works again; its panel shows what it gives and when it is ready.
+	public static PlayerReplenishTrigger Station()
+	{
+		var go = new GameObject("ReplenishStation");
+		go.transform.position = Player.Transform.position + Player.Transform.forward;
+		var station = go.AddComponent<PlayerReplenishTrigger>();
+		var panel = new GameObject("Panel");
+		panel.transform.SetParent(go.transform, false);
+		panel.SetActive(false);
+		station.worldSpaceUI = panel;
+		station.textDetails = new GameObject("Details").AddComponent<Text>();
+		station.textStatus = new GameObject("Status").AddComponent<Text>();
+		station.textDetails.transform.SetParent(panel.transform, false);
+		station.textStatus.transform.SetParent(panel.transform, false);
+		station.replenishFreshOxygen = true;
+		station.fillFreshOxygenCompletely = true;
+		station.freshOxygenReplenishAmount = 99;
+		station.replenishThirst = true;
+		station.thirstReplenishAmount = 20;
+		station.delayOnTrigger = true;
+		station.delayBeforeReactivation = 60;
+		station.enabled = false;
+		return station;
 	}
 }
