@@ -126,6 +126,7 @@ public static class LevelScenes
 		if (level.locationType == LocationType.Planet)
 		{
 			ground = Node("Terrain", parent);
+			ground.tag = "Terrain";
 			var data = new TerrainData { heightmapResolution = 33, size = GroundSize };
 			ground.AddComponent<Terrain>().terrainData = data;
 			var collider = ground.AddComponent<TerrainCollider>();
@@ -251,8 +252,8 @@ public static class LevelScenes
 		return helper;
 	}
 
-	// The effects manager: the colours of valid and invalid messages and highlights, and the
-	// particles of hits.
+	// The effects manager: the colours of valid and invalid messages and highlights, the
+	// particles of hits and the footprints left on the terrain.
 	static void BuildEffects(GameObject parent)
 	{
 		GameObject root = Node("FXManager", parent);
@@ -263,6 +264,8 @@ public static class LevelScenes
 		var fx = root.AddComponent<FXManager>();
 		fx.dirt = dirt;
 		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
+		fx.Footstep = new[] { Resources.Load<GameObject>("FX/Footprint").transform };
+		Node("FootSteps", root);
 	}
 
 	// The day cycle, the weather and the sun that the opening shot looks at.

@@ -57,6 +57,12 @@ public static class PlayerWorld
 		return PlayerGUI.Me.popupContainer.GetComponentsInChildren<PopupMessage>().Select(p => p.text.text).ToArray();
 	}
 
+	// The second lines of the popup messages now (a centre message's detail).
+	public static string[] PopupDetails()
+	{
+		return PlayerGUI.Me.popupContainer.GetComponentsInChildren<PopupMessage>().Select(p => p.textDetail.text).ToArray();
+	}
+
 	// The texts of the vital warnings that show on the HUD.
 	public static string[] VitalWarnings()
 	{

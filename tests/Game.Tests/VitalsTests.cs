@@ -113,8 +113,9 @@ public class VitalsTests
 		Assert.Same(PlayerControl.Me.GetComponent<PlayerRagdoll>(), Health.interactableComponent);
 
 		// The body falls to the ground; the retry panel comes up.
-		Assert.True(LevelWorld.RunUntil(() => Narator.Me.RetryPanel.activeSelf, 15f));
+		StandIn.Run(2f);
 		Assert.InRange(PlayerControl.Me.ragdollRoot.position.y, 0f, 0.5f);
+		Assert.True(LevelWorld.RunUntil(() => Narator.Me.RetryPanel.activeSelf, 15f));
 	}
 
 	[Fact]
