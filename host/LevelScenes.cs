@@ -74,6 +74,7 @@ public static class LevelScenes
 		God god = BuildGod();
 		BuildWorld(level, god);
 		BuildEffects(god.gameObject);
+		BuildChat(god.gameObject);
 	}
 
 	// ---- the world ----
@@ -266,6 +267,16 @@ public static class LevelScenes
 		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
 		fx.Footstep = new[] { Resources.Load<GameObject>("FX/Footprint").transform };
 		Node("FootSteps", root);
+	}
+
+	// The room's chat, which every player's chat panel sends through, and the event system that
+	// holds the UI selection (the chat field while typing).
+	static void BuildChat(GameObject parent)
+	{
+		GameObject chat = Node("ChatManager", parent);
+		chat.AddComponent<PhotonView>();
+		chat.AddComponent<ChatManager>();
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 	}
 
 	// The day cycle, the weather and the sun that the opening shot looks at.
