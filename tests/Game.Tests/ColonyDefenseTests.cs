@@ -45,10 +45,10 @@ public class ColonyDefenseTests
 	}
 
 	// What the Player's owner writes each frame: its avatar, lights and hover effects; its health;
-	// its weapon.
+	// its weapon; its corpse (raided, when it died) and the corpse's inventory (busy, contents).
 	static void SendState(GameObject player, AvatarSettings avatar, int hitPoints)
 	{
-		PhotonStandIn.Serialize(player.GetComponent<PhotonView>(), avatar.GetSerializedString(), false, false, false, false, false, false, Vector3.zero, 0f, hitPoints, 1f, string.Empty);
+		PhotonStandIn.Serialize(player.GetComponent<PhotonView>(), avatar.GetSerializedString(), false, false, false, false, false, false, Vector3.zero, 0f, hitPoints, 1f, string.Empty, false, 0f, false, string.Empty);
 	}
 
 	// The narrator's announcements and the centre messages, each time they change, while the
