@@ -21,6 +21,25 @@ public static class PlayerWorld
 		StandIn.Run(3f);
 	}
 
+	// An online campaign game as the menu starts one (the backend must be up): the signed-in user
+	// makes a new avatar, joins the first server of the list and the player spawns in its level.
+	public static void SpawnOnline(string avatarName = "Ana")
+	{
+		MainMenu menu = MenuWorld.Load();
+		StandIn.Run(0.1f);
+		menu.BringInGameMode("OnlineCampaign");
+		MenuWorld.Until(() => menu.CustomizePlayerPanel.activeSelf, "avatar creation");
+		MenuWorld.CreateAvatar(avatarName);
+		MenuWorld.Until(() => menu.ExplorePanel.activeSelf, "the server list");
+		StandIn.Step(StandIn.FrameTime);
+		ServerManager servers = menu.ExplorePanel.GetComponent<ServerManager>();
+		servers.serverListContainer.GetComponentsInChildren<NetworkRoomButton>().Single(r => r.roomName == "Server1").SelectRoom();
+		menu.JoinServer();
+		if (!LevelWorld.RunUntil(() => Player.Transform != null, 30f))
+			throw new InvalidOperationException("the player did not spawn");
+		StandIn.Run(3f);
+	}
+
 	// The distance walked over the ground.
 	public static float Flat(Vector3 a, Vector3 b)
 	{
