@@ -104,18 +104,34 @@ public class VitalsTests
 		Assert.False(Player.IsDead);
 
 		StandIn.Run(2f);
+		Assert.True(PlayerInventory.Me.AddInventory("Apple", 2));
 		Assert.True(body.TakeDamage(Hit(1)));
 		Assert.True(Player.IsDead);
 		Assert.False(body.TakeDamage(Hit(1)));
 		Assert.False(PlayerControl.Me.enabled);
 		Assert.False(PlayerControl.Me.ragdollRoot.isKinematic);
-		Assert.Equal("Dead Astronaut", PlayerControl.Me.objectInventory.objectName);
+		// The corpse holds what the player carried, to be raided.
+		ObjectInventory corpse = PlayerControl.Me.objectInventory;
+		Assert.Equal("Dead Astronaut", corpse.objectName);
+		Assert.Contains("Apple", corpse.GetInventory());
+		Assert.Equal(string.Empty, UserStats.PlayerAvatar.profile.inventory);
 		Assert.Same(PlayerControl.Me.GetComponent<PlayerRagdoll>(), Health.interactableComponent);
+		Assert.Equal("Raid Dead Astronaut", Health.interactableComponent.interactOptions[0].menuName);
 
 		// The body falls to the ground; the retry panel comes up.
 		StandIn.Run(2f);
 		Assert.InRange(PlayerControl.Me.ragdollRoot.position.y, 0f, 0.5f);
 		Assert.True(LevelWorld.RunUntil(() => Narator.Me.RetryPanel.activeSelf, 15f));
+
+		// Retry: a new body, whole, where the avatar last stood safely; the corpse stays.
+		GameObject corpseBody = PlayerControl.Me.gameObject;
+		Narator.Me.RespawnPlayer();
+		Assert.False(Narator.Me.RetryPanel.activeSelf);
+		Assert.True(LevelWorld.RunUntil(() => Player.GameObject != corpseBody && Player.GameObject != null, 5f));
+		StandIn.Run(1f);
+		Assert.False(Player.IsDead);
+		Assert.Equal(5, PlayerHealth.Me.hitPoints);
+		Assert.True(corpseBody != null);
 	}
 
 	[Fact]
