@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// J17: the spawned player walks, sprints and jumps from the input actions, seen through the first
-// or the third person camera.
+// J17: the spawned player walks, sprints, crouches, jumps and fires its jetpack from the input
+// actions, seen through the first or the third person camera.
 public class PlayerMovementTests
 {
 	static Vector3 Position { get { return Player.Transform.position; } }
@@ -40,6 +40,27 @@ public class PlayerMovementTests
 		Assert.InRange(PlayerWorld.Flat(stopped, Position), 0f, 0.05f);
 		Assert.True(Player.IsGrounded);
 		Assert.Equal(0f, Position.y, 2);
+
+		// Crouched, the body is lower and walks slower; Crouch again stands up.
+		Press("Crouch");
+		CapsuleCollider body = Player.Transform.GetComponent<CapsuleCollider>();
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(1f);
+		Assert.Equal(1.17f, body.height, 2);
+		Vector3 crouching = Position;
+		StandIn.Run(1f);
+		Assert.InRange(PlayerWorld.Flat(crouching, Position), 0.6f, 1.1f);
+		Press("Crouch");
+		StandIn.Run(0.5f);
+		Assert.Equal(1.8f, body.height, 2);
+	}
+
+	static void Press(string action)
+	{
+		StandIn.SetButton(action, true);
+		StandIn.Step(StandIn.FrameTime);
+		StandIn.SetButton(action, false);
+		StandIn.Step(StandIn.FrameTime);
 	}
 
 	[Fact]
@@ -67,6 +88,30 @@ public class PlayerMovementTests
 		StandIn.Run(0.1f);
 		StandIn.SetButton("Jump", false);
 		Assert.False(Player.IsGrounded);
+	}
+
+	[Fact]
+	public void HoldingJumpFiresTheJetpackForAWhile()
+	{
+		TestWorld.Reset();
+		PlayerWorld.Spawn();
+		ParticleSystem glow = Player.Transform.Find("IK/RightFootGlow").GetComponent<ParticleSystem>();
+		float highest = 0f;
+		bool glowed = false;
+		StandIn.SetButton("Jump", true);
+		LevelWorld.RunUntil(() =>
+		{
+			highest = Mathf.Max(highest, Position.y);
+			glowed |= glow.isPlaying;
+			return false;
+		}, 2.5f);
+		Assert.True(glowed);
+		Assert.InRange(highest, 6f, 20f);
+
+		// The thrust lasts its time; then the player comes down.
+		Assert.True(LevelWorld.RunUntil(() => Player.IsGrounded, 3f));
+		StandIn.SetButton("Jump", false);
+		Assert.False(glow.isPlaying);
 	}
 
 	[Fact]
@@ -124,10 +169,7 @@ public class PlayerMovementTests
 	{
 		TestWorld.Reset();
 		PlayerWorld.Spawn();
-		StandIn.SetButton("Camera", true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetButton("Camera", false);
-		StandIn.Step(StandIn.FrameTime);
+		Press("Camera");
 		Assert.Equal(ControlType.FirstPerson, Player.ControlType);
 		Assert.Equal(0, PlayerPrefs.GetInt("Preference:ControlType", 1));
 		StandIn.SetButton("Camera", true);
