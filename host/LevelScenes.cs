@@ -100,6 +100,7 @@ public static class LevelScenes
 		Node("NatureGroups", design);
 		BuildGround(level, world, design);
 		BuildZone(level, design);
+		if (level.locationType == LocationType.Planet) LevelCreatures.Build(design, world.terrainColliders[0]);
 
 		GameObject spawns = Node("SpawnPoints", root);
 		world.quickPlayerSpawnPoint = Point("QuickSpawnPoint", spawns, SpawnCentre);

@@ -356,9 +356,10 @@ public class LandCreatureMovementController : AIMovementBase
 
         m_rigidbody.velocity = v;
 
-        // The damper is 1 on flat ground and falls to 0 between slopeStartAngle and slopeEndAngle.
-        // forwardMlp eases toward it, and GetMoveDirection uses it to slow Directional movement.
-        float slopeDamper = onGround ? GetSlopeDamper(-deltaPosition / Time.deltaTime, normal) : 1.0f;
+        // The damper is 1 on flat ground and at rest, and falls to 0 between slopeStartAngle and
+        // slopeEndAngle. forwardMlp eases toward it, and GetMoveDirection uses it to slow
+        // Directional movement.
+        float slopeDamper = onGround && deltaPosition != Vector3.zero ? GetSlopeDamper(-deltaPosition / Time.deltaTime, normal) : 1.0f;
         forwardMlp = Mathf.Lerp(forwardMlp, slopeDamper, Time.deltaTime * 5.0f);
 
     }

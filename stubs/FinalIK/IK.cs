@@ -1,6 +1,6 @@
-// Stand-in for the IK plugin (RootMotion.FinalIK): IK, the base of the IK components, and the three
-// that src uses (full body biped, aim, look at). Each holds its solver and updates it after
-// animation.
+// Stand-in for the IK plugin (RootMotion.FinalIK): IK, the base of the IK components, the three
+// that src uses (full body biped, aim, look at) and the leg chain a creature's procedural leg
+// carries. Each holds its solver and updates it after animation.
 using UnityEngine;
 
 namespace RootMotion.FinalIK
@@ -19,6 +19,15 @@ namespace RootMotion.FinalIK
 	{
 		public BipedReferences references = new BipedReferences();
 		public IKSolverFullBodyBiped solver = new IKSolverFullBodyBiped();
+
+		public override IKSolver GetIKSolver() { return solver; }
+	}
+
+	// The IK on a creature's procedural leg: the chain of bones from hip to foot, aimed at the
+	// leg's step target.
+	public class CCDIK : IK
+	{
+		public IKSolverCCD solver = new IKSolverCCD();
 
 		public override IKSolver GetIKSolver() { return solver; }
 	}

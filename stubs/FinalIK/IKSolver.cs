@@ -1,6 +1,6 @@
-// Stand-in for the IK plugin (RootMotion.FinalIK): IKSolver and the solvers src uses. They hold
-// their targets and weights; solving moves no bone, and Update calls OnPostUpdate as a solved frame
-// does.
+// Stand-in for the IK plugin (RootMotion.FinalIK): IKSolver and the solvers src uses (and the chain
+// solver of a creature's leg). They hold their targets and weights; solving moves no bone, and
+// Update calls OnPostUpdate as a solved frame does.
 using UnityEngine;
 
 namespace RootMotion.FinalIK
@@ -43,6 +43,12 @@ namespace RootMotion.FinalIK
 		public IKSolver.Point[] bones = new IKSolver.Point[0];
 
 		public override IKSolver.Point[] GetPoints() { return bones; }
+	}
+
+	// Cyclic coordinate descent over a chain of bones, as a creature's procedural leg uses.
+	[System.Serializable]
+	public class IKSolverCCD : IKSolverHeuristic
+	{
 	}
 
 	[System.Serializable]

@@ -237,7 +237,11 @@ namespace UnityEngine
 			foreach (var pair in s_contacts)
 			{
 				Contact now;
-				if (!current.TryGetValue(pair.Key, out now) || now.trigger != pair.Value.trigger) exits.Add(pair.Value);
+				if (current.TryGetValue(pair.Key, out now) && now.trigger == pair.Value.trigger) continue;
+				// A trigger contact whose collider was disabled, deactivated or destroyed ends
+				// without an exit message, as in Unity.
+				if (pair.Value.trigger && (!IsLive(pair.Value.a) || !IsLive(pair.Value.b))) continue;
+				exits.Add(pair.Value);
 			}
 			foreach (var pair in current)
 			{

@@ -138,8 +138,17 @@ namespace UnityEngine
 			if (angle < 1E-06f) return to * newMag;
 			float step = Mathf.Min(angle, maxRadiansDelta);
 			Vector3 axis = Cross(from, to);
-			if (axis.sqrMagnitude < 1E-12f) axis = Cross(from, Mathf.Abs(from.y) < 0.9f ? up : right);
+			if (axis.sqrMagnitude < 1E-12f) axis = OppositeAxis(from);
 			return Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis.normalized) * from * newMag;
+		}
+
+		// The axis to turn a direction about towards its opposite: the one at right angles to it
+		// nearest the world's up, so that a level direction turns through level headings; for an
+		// upright direction, right.
+		static Vector3 OppositeAxis(Vector3 from)
+		{
+			Vector3 side = Cross(from, up);
+			return side.sqrMagnitude < 1E-12f ? right : Cross(side, from);
 		}
 
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
@@ -153,7 +162,7 @@ namespace UnityEngine
 			float mag = Mathf.LerpUnclamped(magA, magB, t);
 			if (angle < 1E-06f) return LerpUnclamped(from, to, t).normalized * mag;
 			Vector3 axis = Cross(from, to);
-			if (axis.sqrMagnitude < 1E-12f) axis = Cross(from, Mathf.Abs(from.y) < 0.9f ? up : right);
+			if (axis.sqrMagnitude < 1E-12f) axis = OppositeAxis(from);
 			return Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis.normalized) * from * mag;
 		}
 

@@ -1,0 +1,65 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J35: shots at a creature's segments go through its RPC to the segment and the creature's
+// health; a leg drops at 0 and two lost legs kill it; a kill gives XP and leaves a corpse to raid
+// that sinks and is removed; the universe's alien settings scale health and bite.
+public class CreatureCombatTests
+{
+	[Fact]
+	public void ShotLegsDropAtZeroAndTheSecondLostLegKills()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		LandCreatureBrain crab = CreatureWorld.Spawn(Player.Transform.position + new Vector3(0f, 0f, 40f), null);
+		var health = crab.GetComponent<CreatureHealth>();
+		AttackableSegment frontLeft = CreatureWorld.Segment(crab, "Leg_FL");
+		AttackableSegment frontRight = CreatureWorld.Segment(crab, "Leg_FR");
+		CreatureSegment leg = health.segments[frontLeft.segmentID];
+		Assert.Equal(LandCreatureBrain.EBehaviourState.IDLE, crab.eBehaviourState);
+		Assert.Equal("Crab", frontLeft.hudName);
+		Assert.Equal("Level 01", frontLeft.hudSubtitle);
+
+		Assert.True(CreatureWorld.Shoot(frontLeft, 10));
+		Assert.Equal(15, leg.m_currentHealth);
+		Assert.Equal(190f / 200f, frontLeft.hudHealthAmount, 3);
+		// The shot turns it on the shooter.
+		Assert.Equal(LandCreatureBrain.EBehaviourState.ENGAGE, crab.eBehaviourState);
+		Assert.Same(Player.GameObject, crab.prey);
+
+		CreatureWorld.Shoot(frontLeft, 20);
+		Assert.Equal(0, leg.m_currentHealth);
+		Assert.False(frontLeft.isActive);
+		Assert.False(leg.leg.isActive);
+		Assert.False(health.isDead);
+
+		CreatureWorld.Shoot(CreatureWorld.Segment(crab, "Leg_BR"), 25);
+		Assert.True(health.isDead);
+		Assert.Equal("Dead Crab", crab.GetComponent<CreatureRagdoll>().hudName);
+		Assert.False(crab.enabled);
+		// The dead body's parts take no more shots.
+		Assert.True(frontRight == null);
+	}
+
+	[Fact]
+	public void TheUniverseAlienSettingsScaleHealthAndBite()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		Vector3 at = Player.Transform.position + new Vector3(0f, 0f, 40f);
+		CreatureHealth normal = CreatureWorld.Spawn(at, null, 2).GetComponent<CreatureHealth>();
+		UniverseOptionsManager.AlienHealth = 4;
+		UniverseOptionsManager.AlienAttack = 0;
+		CreatureHealth strong = CreatureWorld.Spawn(at + new Vector3(20f, 0f, 0f), null, 2).GetComponent<CreatureHealth>();
+
+		// An alpha (level 2) has twice the health and bite of a level 1 crab.
+		Assert.Equal("Alpha Crab", CreatureWorld.Segment(normal, "Body").hudName);
+		Assert.Equal(200, normal.segments[0].maxHealth);
+		Assert.Equal(2, normal.brain.attackDamage);
+		Assert.Equal(Mathf.RoundToInt(200 * UniverseOptionsManager.AlienHealthMultiplier), strong.segments[0].maxHealth);
+		Assert.Equal(Mathf.RoundToInt(2 * UniverseOptionsManager.AlienAttackMultiplier), strong.brain.attackDamage);
+		Assert.True(strong.segments[0].maxHealth > 200);
+		Assert.True(strong.brain.attackDamage < 2);
+	}
+}

@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J36: the spawner's night hunters, a creature zone's crab and its respawn, a trap's crabs and
+// its wait.
+public class CreatureSpawnTests
+{
+	// Runs the clock through the hours from the given one, two seconds each, and gives the crabs
+	// that appeared with the player's distance when each came up.
+	static Dictionary<LandCreatureBrain, float> RunHours(int from, int count)
+	{
+		var found = new Dictionary<LandCreatureBrain, float>();
+		for (int hour = from; hour < from + count; hour++)
+		{
+			TOD_Sky.Instance.Cycle.Hour = (hour + 23.99f) % 24f;
+			for (float t = 0f; t < 2f; t += StandIn.FrameTime)
+			{
+				StandIn.Step(StandIn.FrameTime);
+				foreach (LandCreatureBrain crab in CreatureWorld.Creatures())
+					if (!found.ContainsKey(crab)) found[crab] = CreatureWorld.Flat(crab.transform.position, Player.Transform.position);
+			}
+		}
+		return found;
+	}
+
+	[Fact]
+	public void TheNightHoursSendCrabsHuntingThePlayerFrom200To400MetresAway()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		Assert.Empty(RunHours(12, 6));
+
+		Dictionary<LandCreatureBrain, float> hunters = RunHours(24, 8);
+		Assert.NotEmpty(hunters);
+		foreach (var hunter in hunters)
+		{
+			Assert.InRange(hunter.Value, 200f, 400f);
+			Assert.Same(Player.GameObject, hunter.Key.prey);
+			Assert.Equal(LandCreatureBrain.EBehaviourState.HUNT, hunter.Key.eBehaviourState);
+		}
+	}
+
+	[Fact]
+	public void AUniverseWithFewAliensSendsNoNightHunters()
+	{
+		TestWorld.Reset();
+		UniverseOptionsManager.AlienAmount = 1;
+		CreatureWorld.Launch();
+		Assert.Empty(RunHours(24, 8));
+	}
+
+	[Fact]
+	public void ATrapRaisesTwoCrabsAtItsSpawnPointsAndRestsTwoMinutes()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		CreatureTrap trap = Object.FindObjectsOfType<CreatureTrap>().First(t => t.name == "Trap");
+		Vector3[] points = trap.GetComponentsInChildren<HelperSphere>().Select(p => p.transform.position).ToArray();
+		CreatureWorld.Teleport(trap.transform.position + new Vector3(0f, 0f, -3f));
+
+		List<LandCreatureBrain> crabs = CreatureWorld.Creatures();
+		Assert.Equal(2, crabs.Count);
+		foreach (LandCreatureBrain crab in crabs)
+		{
+			Assert.Contains(points, p => CreatureWorld.Flat(p, crab.transform.position) < 1f);
+			Assert.Same(Player.GameObject, crab.prey);
+		}
+		foreach (LandCreatureBrain crab in crabs) Object.Destroy(crab.gameObject);
+
+		CreatureWorld.Teleport(trap.transform.position + new Vector3(0f, 0f, -30f));
+		CreatureWorld.Teleport(trap.transform.position);
+		Assert.Empty(CreatureWorld.Creatures());
+
+		StandIn.Run(120f);
+		CreatureWorld.Teleport(trap.transform.position + new Vector3(0f, 0f, -30f));
+		CreatureWorld.Teleport(trap.transform.position);
+		Assert.Equal(2, CreatureWorld.Creatures().Count);
+	}
+
+	[Fact]
+	public void TrapsNeedAUniverseWithManyAliens()
+	{
+		TestWorld.Reset();
+		UniverseOptionsManager.AlienAmount = 2;
+		CreatureWorld.Launch();
+		CreatureTrap trap = Object.FindObjectsOfType<CreatureTrap>().First(t => t.name == "Trap");
+		CreatureWorld.Teleport(trap.transform.position);
+		StandIn.Run(2f);
+		Assert.Empty(CreatureWorld.Creatures());
+	}
+}
