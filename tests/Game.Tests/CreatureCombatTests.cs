@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // J35: shots at a creature's segments go through its RPC to the segment and the creature's
@@ -40,6 +41,50 @@ public class CreatureCombatTests
 		Assert.False(crab.enabled);
 		// The dead body's parts take no more shots.
 		Assert.True(frontRight == null);
+	}
+
+	[Fact]
+	public void AKillGivesXPAndLeavesACorpseToRaidThatSinksAway()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		uint xp = UserStats.PlayerAvatar.profile.xp;
+		LandCreatureBrain crab = CreatureWorld.Spawn(Player.Transform.position + new Vector3(0f, 0f, 40f), null);
+		var corpse = crab.GetComponent<CreatureRagdoll>();
+
+		CreatureWorld.Shoot(CreatureWorld.Segment(crab, "Body"), 100);
+		Assert.True(crab.GetComponent<CreatureHealth>().isDead);
+		Assert.Equal("+1 XP", PlayerXP.Me.GetComponent<Text>().text);
+		Assert.Equal(xp + 1, UserStats.PlayerAvatar.profile.xp);
+
+		MenuOption raid = Assert.Single(corpse.interactableComponent.interactOptions);
+		Assert.Equal("Raid Dead Creature", raid.menuName);
+		corpse.messageObject.SendMessage(raid.msgName);
+		StandIn.Step(StandIn.FrameTime);
+		Assert.True(PlayerInventory.Me.GetInventoryItemCount("Gold") > 0);
+		Assert.False(corpse.hudIsValid);
+
+		float y = crab.transform.position.y;
+		StandIn.Run(16f);
+		Assert.True(crab.transform.position.y < y - 1f);
+		Assert.True(LevelWorld.RunUntil(() => crab == null, 16f));
+	}
+
+	[Fact]
+	public void AnUnraidedCorpseSinksAfterItsLifetime()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		LandCreatureBrain crab = CreatureWorld.Spawn(Player.Transform.position + new Vector3(0f, 0f, 40f), null);
+		var corpse = crab.GetComponent<CreatureRagdoll>();
+		CreatureWorld.Shoot(CreatureWorld.Segment(crab, "Body"), 100);
+		StandIn.Run(5f);
+		float y = crab.transform.position.y;
+
+		StandIn.Run(corpse.properties.ragdollLifetimeInSeconds);
+		Assert.False(corpse.hudIsValid);
+		Assert.True(crab.transform.position.y < y - 1f);
+		Assert.True(LevelWorld.RunUntil(() => crab == null, 16f));
 	}
 
 	[Fact]

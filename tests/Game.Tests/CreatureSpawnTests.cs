@@ -52,6 +52,32 @@ public class CreatureSpawnTests
 	}
 
 	[Fact]
+	public void AZoneSpawnsItsCrabNearbyAndAnotherOneToTwoMinutesAfterTheKill()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		var zone = Object.FindObjectOfType<CreatureZone>();
+		Assert.Empty(CreatureWorld.Creatures());
+
+		CreatureWorld.Teleport(zone.transform.position + new Vector3(0f, 0f, -50f));
+		LandCreatureBrain first = Assert.Single(CreatureWorld.Creatures());
+		Assert.Same(first, zone.liveCreature);
+		Assert.InRange(CreatureWorld.Flat(first.transform.position, zone.transform.position), 0f, zone.zoneRadius);
+
+		CreatureWorld.Shoot(CreatureWorld.Segment(first, "Body"), 100);
+		float killed = Time.time;
+		Assert.False(LevelWorld.RunUntil(() => CreatureWorld.Creatures().Count > 0, 59f));
+		Assert.True(LevelWorld.RunUntil(() => CreatureWorld.Creatures().Count > 0, 62f));
+		Assert.InRange(Time.time - killed, 60f, 121f);
+		Assert.Same(CreatureWorld.Creatures()[0], zone.liveCreature);
+
+		// Once no player is near, the zone takes its crab away.
+		CreatureWorld.Teleport(Player.Transform.position + new Vector3(0f, 0f, -300f));
+		Assert.True(LevelWorld.RunUntil(() => zone.liveCreature == null, 5f));
+		Assert.Empty(CreatureWorld.Creatures());
+	}
+
+	[Fact]
 	public void ATrapRaisesTwoCrabsAtItsSpawnPointsAndRestsTwoMinutes()
 	{
 		TestWorld.Reset();
