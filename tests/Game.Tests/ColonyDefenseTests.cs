@@ -45,7 +45,7 @@ public class ColonyDefenseTests
 	}
 
 	// What the Player's owner writes each frame: its avatar, lights and hover effects; its health;
-	// its weapon; its corpse (raided, when it died) and the corpse's inventory (busy, contents).
+	// its weapon; its corpse (not raided, since 0) and the corpse's inventory (not busy, empty).
 	static void SendState(GameObject player, AvatarSettings avatar, int hitPoints)
 	{
 		PhotonStandIn.Serialize(player.GetComponent<PhotonView>(), avatar.GetSerializedString(), false, false, false, false, false, false, Vector3.zero, 0f, hitPoints, 1f, string.Empty, false, 0f, false, string.Empty);

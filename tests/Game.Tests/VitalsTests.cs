@@ -120,7 +120,7 @@ public class VitalsTests
 
 		// The body falls to the ground; the retry panel comes up.
 		StandIn.Run(2f);
-		Assert.InRange(PlayerControl.Me.ragdollRoot.position.y, 0f, 0.5f);
+		Assert.Equal(0f, PlayerControl.Me.ragdollRoot.GetComponent<Collider>().bounds.min.y, 1);
 		Assert.True(LevelWorld.RunUntil(() => Narator.Me.RetryPanel.activeSelf, 15f));
 
 		// Retry: a new body, whole, where the avatar last stood safely; the corpse stays.
