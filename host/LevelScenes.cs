@@ -73,6 +73,7 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+		BuildEffects();
 	}
 
 	// ---- the world ----
@@ -218,6 +219,7 @@ public static class LevelScenes
 		cinema.mixerSnapShotDefault = Resources.Load<AudioMixerSnapshot>("Audio/SnapshotDefault");
 
 		GameObject rig = Node("CameraRig", root);
+		rig.tag = "MainCamera";
 		rig.AddComponent<Camera>();
 		cinema.cameraRig = rig;
 		cinema.listener = rig.AddComponent<AudioListener>();
@@ -259,6 +261,41 @@ public static class LevelScenes
 		var sun = new GameObject("Sun");
 		sun.AddComponent<Light>();
 		sun.transform.position = new Vector3(0f, 5000f, 20000f);
+	}
+
+	// ---- hit effects ----
+
+	// FXManager: the shared particle systems that hits move and emit, the hit sounds, bullet marks
+	// and footprints, and the parents that keep them.
+	static void BuildEffects()
+	{
+		var root = new GameObject("FXManager");
+		root.AddComponent<PhotonView>();
+		var fx = root.AddComponent<FXManager>();
+		foreach (string parent in new[] { "Sounds", "PockMarks", "FootSteps" })
+			Node(parent, root);
+
+		fx.dirt = Child<ParticleSystem>(root, "Dirt");
+		fx.dirt.gameObject.AddComponent<ParticleLighting>();
+		fx.spark = Child<ParticleSystem>(root, "Spark");
+		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
+		fx.bloodCreature = Child<ParticleSystem>(root, "BloodCreature");
+		fx.bloodHuman = Child<ParticleSystem>(root, "BloodHuman");
+		fx.bloodBig = Child<ParticleSystem>(root, "BloodBig");
+		fx.spit = Child<ParticleSystem>(root, "Spit");
+		fx.dirtCrab = Child<ParticleSystem>(root, "DirtCrab");
+		fx.CreatureBloodPrefab = new[] { Resources.Load<Transform>("FX/CreatureBlood") };
+		fx.PockMark = new[] { Resources.Load<Transform>("FX/PockMark") };
+		fx.Footstep = new[] { Resources.Load<Transform>("FX/Footstep") };
+
+		fx.Sound_DirtHit = Resources.Load<Transform>("FX/Sounds/DirtHit");
+		fx.Sound_RockHit = Resources.Load<Transform>("FX/Sounds/RockHit");
+		fx.Sound_BloodHit = Resources.Load<Transform>("FX/Sounds/BloodHit");
+		fx.Sound_BloodHitBig = fx.Sound_BloodHit;
+		fx.Sound_Spit = fx.Sound_BloodHit;
+		fx.Sound_MetalHitMelee = Resources.Load<Transform>("FX/Sounds/MetalHit");
+		fx.Sound_StoneHitMelee = Resources.Load<Transform>("FX/Sounds/StoneHit");
+		fx.Sound_RockDestroy = fx.Sound_StoneHitMelee;
 	}
 
 	// ---- small helpers ----

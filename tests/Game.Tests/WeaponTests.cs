@@ -1,0 +1,236 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J22: weapons and combat with the spawned player: guns, their ammunition and charge, the
+// reticle, melee swings, hit effects, damage numbers and proficiency.
+public class WeaponTests
+{
+	// Equip slot 1 a rifle with a full magazine, 2 a charge pistol, 3 a chisel; two magazines in
+	// the backpack.
+	const string Loadout = "100|AssaultRifle|30|1|RifleMagazine;101|Pistol|0|1|;102|Chisel|1|1|;0|RifleMagazine|2|1|;";
+
+	// A droid of another avatar, hovering this far ahead of the player, looked at.
+	static DroidHealth DroidAhead(float distance, ulong owner = 2)
+	{
+		God.Me.InstantiateDroid("RepairDroid", CombatWorld.Ahead(distance), Quaternion.identity, owner, 0, "Vega", AvatarFaction.OUTLANDER);
+		DroidHealth droid = Object.FindObjectsOfType<DroidHealth>().Last(d => d.avatarID == owner);
+		StandIn.Run(0.5f);
+		CombatWorld.AimAt(droid.GetComponent<Collider>());
+		return droid;
+	}
+
+	static string[] DamageNumbers()
+	{
+		return Object.FindObjectsOfType<DamageUI>().Select(d => d.textDamage.text).ToArray();
+	}
+
+	static float ReticleSize()
+	{
+		return PlayerGUI.Redicle.mainImage.GetComponent<RectTransform>().sizeDelta.x;
+	}
+
+	[Fact]
+	public void TheRifleSpendsARoundAndItsShotDamagesWhatItHits()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			var rifle = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
+			Assert.True(PlayerWeaponController.Me.isRifle);
+			Assert.Equal("30", rifle.textAmmoRounds.text);
+			Assert.Equal("02", rifle.textAmmoClips.text);
+			Assert.True(PlayerGUI.Redicle.gameObject.activeSelf);
+
+			DroidHealth droid = DroidAhead(12f);
+			float settled = ReticleSize();
+			CombatWorld.Press("Fire");
+			float bloomed = ReticleSize();
+			StandIn.Run(0.2f);
+
+			// One round spent, the droid lost the magazine's damage, the number shows where it
+			// was hit, and the hit was worth heavy weapons proficiency.
+			Assert.Equal("29", rifle.textAmmoRounds.text);
+			Assert.Equal(40, droid.currentHealth);
+			Assert.Equal(new[] { "10" }, DamageNumbers());
+			Assert.Equal(5f, UserStats.PlayerAvatar.profile.heavyWeaponsXP);
+
+			// The reticle spread with the shot and settles again.
+			Assert.True(bloomed > settled);
+			StandIn.Run(1f);
+			Assert.Equal(settled, ReticleSize(), 3);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void AnEmptyClipReloadsFromTheBackpackUntilTheMagazinesRunOut()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch("100|AssaultRifle|1|1|RifleMagazine;0|RifleMagazine|1|1|;");
+		log += LevelWorld.Log(() =>
+		{
+			var rifle = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
+			DroidHealth droid = DroidAhead(12f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal("00", rifle.textAmmoRounds.text);
+			Assert.Equal(40, droid.currentHealth);
+
+			// Firing on an empty clip clicks and loads the backpack's last magazine; the reload
+			// takes its time before the next shot.
+			CombatWorld.Press("Fire");
+			Assert.Equal("30", rifle.textAmmoRounds.text);
+			Assert.Equal("00", rifle.textAmmoClips.text);
+			Assert.Equal(0, PlayerInventory.Me.GetInventoryItemCount("RifleMagazine"));
+			Assert.True(rifle.reloadActive);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal("30", rifle.textAmmoRounds.text);
+			StandIn.Run(1f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal("29", rifle.textAmmoRounds.text);
+			Assert.Equal(30, droid.currentHealth);
+
+			// With no magazine left, reloading says so and keeps the clip.
+			CombatWorld.Press("Reload");
+			Assert.Equal("29", rifle.textAmmoRounds.text);
+			Assert.Contains("Out of Ammo", PopupTexts());
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void TheChargePistolFiresAtFullChargeAndRechargesOverTime()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			var pistol = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha2);
+			Assert.True(PlayerWeaponController.Me.isPistol);
+			Assert.Equal("Charge\nReady", pistol.textCurrentCharge.text);
+			DroidHealth droid = DroidAhead(12f);
+
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.2f);
+			Assert.Equal(45, droid.currentHealth);
+			Assert.Equal(5f, UserStats.PlayerAvatar.profile.lightWeaponsXP);
+
+			// Drained, it only clicks until the charge is back two seconds after the shot.
+			StandIn.Run(0.3f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.2f);
+			Assert.Equal(45, droid.currentHealth);
+			Assert.InRange(int.Parse(pistol.textCurrentCharge.text.TrimEnd('%')), 30, 45);
+			StandIn.Run(1.5f);
+			Assert.Equal("Charge\nReady", pistol.textCurrentCharge.text);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.2f);
+			Assert.Equal(40, droid.currentHealth);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void AMeleeSwingDamagesWhatTakesItAndWearsTheTool()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			CombatWorld.Wield(KeyCode.Alpha3);
+			Assert.True(PlayerWeaponController.Me.isMelee);
+			InventoryItem chisel = PlayerInventory.Me.GetEquippedItem();
+
+			// The player's own droid refuses the blow: no damage, no wear, no proficiency.
+			DroidHealth own = DroidAhead(1.8f, UserStats.AvatarID);
+			CombatWorld.Press("Fire");
+			StandIn.Run(1f);
+			Assert.Equal(50, own.currentHealth);
+			Assert.Equal(1f, chisel.durability);
+			Object.Destroy(own.gameObject);
+
+			DroidHealth droid = DroidAhead(1.8f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal(46, droid.currentHealth);
+			Assert.Equal(new[] { "4" }, DamageNumbers());
+			Assert.Equal(0.95f, chisel.durability, 3);
+			Assert.Equal(10f, UserStats.PlayerAvatar.profile.meleeXP);
+
+			// A second swing within the swing time does nothing; after it, it lands again.
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal(46, droid.currentHealth);
+			StandIn.Run(0.5f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal(42, droid.currentHealth);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	// The hit sounds FXManager has playing.
+	static Transform[] HitSounds()
+	{
+		Transform sounds = FXManager.Me.transform.Find("Sounds");
+		return Enumerable.Range(0, sounds.childCount).Select(i => sounds.GetChild(i)).ToArray();
+	}
+
+	[Fact]
+	public void HitsRaiseTheEffectsOfTheSurfaceTheyStrike()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			CombatWorld.Wield(KeyCode.Alpha1);
+			var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+			wall.size = new Vector3(3f, 3f, 0.5f);
+			wall.transform.position = CombatWorld.Ahead(10f);
+			Vector3 aim = CombatWorld.AimAt(wall);
+			FXManager fx = FXManager.Me;
+
+			string Hit(string surface, float wait)
+			{
+				wall.tag = surface;
+				int dirt = fx.dirt.particleCount, sparks = fx.spark.particleCount, blood = fx.bloodHuman.particleCount;
+				Transform[] sounds = HitSounds();
+				CombatWorld.Press("Fire");
+				StandIn.Run(0.2f);
+				string effect = HitSounds().Except(sounds).Select(t => t.name.Replace("(Clone)", "")).SingleOrDefault() ?? "none";
+				if (fx.dirt.particleCount > dirt) effect += "+dirt";
+				if (fx.spark.particleCount > sparks) effect += "+sparks";
+				if (fx.bloodHuman.particleCount > blood) effect += "+blood";
+				StandIn.Run(wait);
+				return effect;
+			}
+
+			// Shots: dirt sprays dirt, metal and stone throw sparks with the rock sound, a person
+			// bleeds, and other surfaces show nothing.
+			Assert.Equal("DirtHit+dirt", Hit("Dirt", 0f));
+			Assert.Equal(aim.z, fx.dirt.transform.position.z, 1);
+			Assert.Equal("RockHit+sparks", Hit("Metal", 0f));
+			Assert.Equal("RockHit+sparks", Hit("Stone", 0f));
+			Assert.Equal("BloodHit+blood", Hit("Player", 0f));
+			Assert.Equal("none", Hit("Untagged", 0f));
+
+			// Blows: metal and stone ring with their own sounds.
+			CombatWorld.Wield(KeyCode.Alpha3);
+			wall.transform.position = CombatWorld.Ahead(1.6f);
+			CombatWorld.AimAt(wall);
+			Assert.Equal("MetalHit+sparks", Hit("Metal", 1f));
+			Assert.Equal("StoneHit+sparks", Hit("Stone", 1f));
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	static string[] PopupTexts()
+	{
+		return Object.FindObjectsOfType<PopupMessage>().Select(p => p.text.text).ToArray();
+	}
+}
