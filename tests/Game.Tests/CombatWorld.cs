@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // Helpers for the weapon and HUD jobs: a returning avatar with its saved inventory in the level,
-// presses that last one frame, and looking at a point on the ground.
+// presses that last one frame, and aiming the view at a collider.
 public static class CombatWorld
 {
 	public const string Scene = "Debug_PlanetSurface";
