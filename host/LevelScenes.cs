@@ -7,6 +7,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class LevelScenes
@@ -74,6 +75,7 @@ public static class LevelScenes
 		God god = BuildGod();
 		BuildWorld(level, god);
 		BuildEffects();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
 	}
 
 	// ---- the world ----
