@@ -7,7 +7,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class LevelScenes
@@ -75,8 +74,7 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
-		BuildEffects();
-		new GameObject("EventSystem").AddComponent<EventSystem>();
+		BuildEffects(god.gameObject);
 	}
 
 	// ---- colony defense ----
@@ -308,22 +306,25 @@ public static class LevelScenes
 		sun.transform.position = new Vector3(0f, 5000f, 20000f);
 	}
 
-	// ---- hit effects ----
+	// ---- effects ----
 
-	// FXManager: the shared particle systems that hits move and emit, the hit sounds, bullet marks
-	// and footprints, and the parents that keep them.
-	static void BuildEffects()
+	// The effects manager: the colours of valid and invalid messages and highlights, the
+	// particles and sounds of hits, the bullet marks and the footprints left on the terrain.
+	static void BuildEffects(GameObject parent)
 	{
-		var root = new GameObject("FXManager");
+		GameObject root = Node("FXManager", parent);
 		root.AddComponent<PhotonView>();
+		Node("Sounds", root);
+		var dirt = Child<ParticleSystem>(root, "Dirt");
+		dirt.gameObject.AddComponent<ParticleLighting>();
 		var fx = root.AddComponent<FXManager>();
-		foreach (string parent in new[] { "Sounds", "PockMarks", "FootSteps" })
-			Node(parent, root);
-
-		fx.dirt = Child<ParticleSystem>(root, "Dirt");
-		fx.dirt.gameObject.AddComponent<ParticleLighting>();
-		fx.spark = Child<ParticleSystem>(root, "Spark");
+		fx.dirt = dirt;
 		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
+		fx.Footstep = new[] { Resources.Load<GameObject>("FX/Footprint").transform };
+		Node("FootSteps", root);
+
+		Node("PockMarks", root);
+		fx.spark = Child<ParticleSystem>(root, "Spark");
 		fx.bloodCreature = Child<ParticleSystem>(root, "BloodCreature");
 		fx.bloodHuman = Child<ParticleSystem>(root, "BloodHuman");
 		fx.bloodBig = Child<ParticleSystem>(root, "BloodBig");
@@ -331,8 +332,6 @@ public static class LevelScenes
 		fx.dirtCrab = Child<ParticleSystem>(root, "DirtCrab");
 		fx.CreatureBloodPrefab = new[] { Resources.Load<Transform>("FX/CreatureBlood") };
 		fx.PockMark = new[] { Resources.Load<Transform>("FX/PockMark") };
-		fx.Footstep = new[] { Resources.Load<Transform>("FX/Footstep") };
-
 		fx.Sound_DirtHit = Resources.Load<Transform>("FX/Sounds/DirtHit");
 		fx.Sound_RockHit = Resources.Load<Transform>("FX/Sounds/RockHit");
 		fx.Sound_BloodHit = Resources.Load<Transform>("FX/Sounds/BloodHit");

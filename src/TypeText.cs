@@ -29,13 +29,18 @@ public class TypeText : MonoBehaviour
     public void StartType(string textToType, float duration, float newSpeed = 0.07f)
     {
         textObject.text = "_";
+        // A new message replaces the one still typing or fading, and shows at full alpha again.
+        textObject.CrossFadeAlpha(1.0f, 0.0f, true);
         // Activate before starting the coroutine, because coroutines cannot start on an inactive
         // object.
         gameObject.SetActive(true);
         speed = newSpeed;
         this.duration = duration;
         if (gameObject.activeSelf)
+        {
+            StopCoroutine("Type");
             StartCoroutine("Type", textToType);
+        }
     }
 
     public IEnumerator Type(string textToType)

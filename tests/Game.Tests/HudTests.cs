@@ -248,4 +248,35 @@ public class HudTests
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	[Fact]
+	public void TheStatusLineTypesTheSuitDiagnosticsAfterSpawning()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			// Each message is typed a letter at a time; the second replaces the first while that
+			// one is still showing, and is itself typed out in full and seen.
+			Text status = PlayerGUI.Me.statusMessage;
+			var seen = new System.Collections.Generic.List<string>();
+			Assert.True(LevelWorld.RunUntil(() =>
+			{
+				if (status.gameObject.activeInHierarchy && (seen.Count == 0 || seen[seen.Count - 1] != status.text)) seen.Add(status.text);
+				return status.text == "Diagnostics Complete";
+			}, 15f));
+			Assert.Contains("Perf", seen);
+			Assert.Contains("Performing System Diagnostics", seen);
+			Assert.Contains("Diag", seen);
+			Assert.Equal(1f, status.canvasRenderer.GetAlpha());
+			StandIn.Run(2f);
+			Assert.Equal("Diagnostics Complete", status.text);
+			Assert.True(status.gameObject.activeInHierarchy);
+
+			// It stays for its time, fades and goes.
+			StandIn.Run(5f);
+			Assert.False(status.gameObject.activeSelf);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
 }
