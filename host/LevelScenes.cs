@@ -5,6 +5,7 @@
 // cinematic camera and the messenger; the sky and its sun. The player, with its HUD, comes from
 // the "Player" prefab in src/Resources when God spawns it.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -75,6 +76,7 @@ public static class LevelScenes
 		God god = BuildGod();
 		BuildWorld(level, god);
 		BuildSupplies(god);
+		BuildArmory(god);
 	}
 
 	// ---- colony defense ----
@@ -392,6 +394,14 @@ public static class LevelScenes
 		fx.Sound_Spit = fx.Sound_BloodHit;
 		fx.Sound_MetalHitMelee = Resources.Load<Transform>("FX/Sounds/MetalHit");
 		fx.Sound_StoneHitMelee = Resources.Load<Transform>("FX/Sounds/StoneHit");
+	}
+
+	// Among what the crash site scatters on first play: a chisel and a charge pistol, weapons that
+	// need no ammunition.
+	static void BuildArmory(God god)
+	{
+		CrashSite crashSite = god.GetComponentInChildren<CrashSite>();
+		crashSite.itemResources = crashSite.itemResources.Concat(new[] { new ItemPair("Chisel", 1), new ItemPair("Pistol", 1) }).ToArray();
 	}
 
 	static PlayerCraft.CraftOption Recipe(string result, int amount, params PlayerCraft.CraftRecipe[] cost)

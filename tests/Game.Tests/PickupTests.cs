@@ -106,7 +106,7 @@ public class PickupTests
 		Play();
 		StandIn.Run(5f);
 		List<InventoryPickup> items = World.PickupParent.GetComponentsInChildren<InventoryPickup>().ToList();
-		Assert.Equal(new[] { "Apple", "Apple", "InflatableDomeKit" }, items.Select(p => p.info.type).OrderBy(t => t));
+		Assert.Equal(new[] { "Apple", "Apple", "Chisel", "InflatableDomeKit", "Pistol" }, items.Select(p => p.info.type).OrderBy(t => t));
 		Transform[] markers = World.CurrentWorld.playerUNESpawnPoint.Concat(World.CurrentWorld.playerOutlanderSpawnPoint).ToArray();
 		foreach (InventoryPickup item in items)
 		{

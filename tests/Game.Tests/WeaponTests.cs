@@ -32,16 +32,21 @@ public class WeaponTests
 	}
 
 	[Fact]
-	public void TheRifleSpendsARoundAndItsShotDamagesWhatItHits()
+	public void ANewAvatarPicksUpThePistolAtTheCrashSiteAndItsShotDamagesWhatItHits()
 	{
 		TestWorld.Reset();
-		string log = CombatWorld.Launch(Loadout);
-		log += LevelWorld.Log(() =>
+		string log = LevelWorld.Log(() =>
 		{
-			var rifle = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
-			Assert.True(PlayerWeaponController.Me.isRifle);
-			Assert.Equal("30", rifle.textAmmoRounds.text);
-			Assert.Equal("02", rifle.textAmmoClips.text);
+			LevelWorld.LaunchLocal(new AvatarSettings(1, "Rook"));
+			Assert.True(LevelWorld.RunUntil(() => Player.Transform != null, 30f));
+			StandIn.Run(5f);
+
+			// The pistol the crash site scattered goes to the backpack, then to equip slot 1, and
+			// from there into the hand.
+			Object.FindObjectsOfType<InventoryPickup>().Single(p => p.info.type == "Pistol").PickUp();
+			PlayerInventory.Me.backpack.GetComponentsInChildren<InventoryItem>().Single(i => i.info.type == "Pistol").EquipItem();
+			var pistol = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
+			Assert.True(PlayerWeaponController.Me.isPistol);
 			Assert.True(PlayerGUI.Redicle.gameObject.activeSelf);
 
 			DroidHealth droid = DroidAhead(12f);
@@ -50,34 +55,40 @@ public class WeaponTests
 			float bloomed = ReticleSize();
 			StandIn.Run(0.2f);
 
-			// One round spent, the droid lost the magazine's damage, the number shows where it
-			// was hit, and the hit was worth heavy weapons proficiency.
-			Assert.Equal("29", rifle.textAmmoRounds.text);
-			Assert.Equal(40, droid.currentHealth);
-			Assert.Equal(new[] { "10" }, DamageNumbers());
-			Assert.Equal(5f, UserStats.PlayerAvatar.profile.heavyWeaponsXP);
+			// The droid lost the shot's damage, the number shows where it was hit, and the hit
+			// was worth light weapons proficiency.
+			Assert.Equal(45, droid.currentHealth);
+			Assert.Equal(new[] { "5" }, DamageNumbers());
+			Assert.Equal(5f, UserStats.PlayerAvatar.profile.lightWeaponsXP);
 
-			// The reticle spread with the shot and settles again.
+			// The reticle spread with the shot and settles again; the number fades away.
 			Assert.True(bloomed > settled);
-			StandIn.Run(1f);
+			StandIn.Run(2f);
 			Assert.Equal(settled, ReticleSize(), 3);
+			Assert.Empty(DamageNumbers());
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
 
 	[Fact]
-	public void AnEmptyClipReloadsFromTheBackpackUntilTheMagazinesRunOut()
+	public void TheRifleSpendsARoundAShotAndReloadsFromTheBackpackUntilTheMagazinesRunOut()
 	{
 		TestWorld.Reset();
-		string log = CombatWorld.Launch("100|AssaultRifle|1|1|RifleMagazine;0|RifleMagazine|1|1|;");
+		string log = CombatWorld.Launch("100|AssaultRifle|2|1|RifleMagazine;0|RifleMagazine|1|1|;");
 		log += LevelWorld.Log(() =>
 		{
 			var rifle = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
+			Assert.True(PlayerWeaponController.Me.isRifle);
+			Assert.Equal("02", rifle.textAmmoRounds.text);
+			Assert.Equal("01", rifle.textAmmoClips.text);
 			DroidHealth droid = DroidAhead(12f);
 			CombatWorld.Press("Fire");
 			StandIn.Run(0.3f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
 			Assert.Equal("00", rifle.textAmmoRounds.text);
-			Assert.Equal(40, droid.currentHealth);
+			Assert.Equal(30, droid.currentHealth);
+			Assert.Equal(10f, UserStats.PlayerAvatar.profile.heavyWeaponsXP);
 
 			// Firing on an empty clip clicks and loads the backpack's last magazine; the reload
 			// takes its time before the next shot.
@@ -93,7 +104,7 @@ public class WeaponTests
 			CombatWorld.Press("Fire");
 			StandIn.Run(0.3f);
 			Assert.Equal("29", rifle.textAmmoRounds.text);
-			Assert.Equal(30, droid.currentHealth);
+			Assert.Equal(20, droid.currentHealth);
 
 			// With no magazine left, reloading says so and keeps the clip.
 			CombatWorld.Press("Reload");
@@ -118,7 +129,6 @@ public class WeaponTests
 			CombatWorld.Press("Fire");
 			StandIn.Run(0.2f);
 			Assert.Equal(45, droid.currentHealth);
-			Assert.Equal(5f, UserStats.PlayerAvatar.profile.lightWeaponsXP);
 
 			// Drained, it only clicks until the charge is back two seconds after the shot.
 			StandIn.Run(0.3f);
