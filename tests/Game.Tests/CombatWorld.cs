@@ -1,8 +1,11 @@
 using System;
+using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 // Helpers for the weapon and HUD jobs: a returning avatar with its saved inventory in the level,
-// presses that last one frame, and aiming the view at a collider.
+// presses that last one frame, aiming the view at a collider, a droid to look at or shoot, and the
+// popups shown.
 public static class CombatWorld
 {
 	public const string Scene = "Debug_PlanetSurface";
@@ -10,10 +13,10 @@ public static class CombatWorld
 
 	// A local avatar (as the menu makes one) that last stood at Spawn carrying these items
 	// ("slot|type|amount|durability|storage;" as the inventory saves them: 100 and up are the
-	// equip slots, 0 and up the backpack), and the view it plays in.
-	public static string Launch(string inventory, bool firstPerson = true)
+	// equip slots, 0 and up the backpack), playing in first person.
+	public static string Launch(string inventory)
 	{
-		PlayerPrefs.SetInt("Preference:ControlType", firstPerson ? 0 : 1);
+		PlayerPrefs.SetInt("Preference:ControlType", 0);
 		var avatar = new AvatarSettings(1, "Rook");
 		avatar.SetLastPlayedLocation(LevelWorld.Universe + "_" + Scene, Spawn, Quaternion.identity, true);
 		avatar.profile.inventory = inventory;
@@ -70,5 +73,19 @@ public static class CombatWorld
 		StandIn.SetAxis("Mouse Look Vertical", 0f);
 		StandIn.Run(0.2f);
 		return hit.point;
+	}
+
+	// A droid of that avatar hovering this far ahead of the player.
+	public static DroidHealth DroidAhead(float distance, ulong owner = 2, string ownerName = "Vega")
+	{
+		God.Me.InstantiateDroid("RepairDroid", Ahead(distance), Quaternion.identity, owner, 0, ownerName, AvatarFaction.OUTLANDER);
+		DroidHealth droid = Object.FindObjectsOfType<DroidHealth>().Last(d => d.avatarID == owner);
+		StandIn.Run(0.5f);
+		return droid;
+	}
+
+	public static string[] Popups()
+	{
+		return Object.FindObjectsOfType<PopupMessage>().Select(p => p.text.text).ToArray();
 	}
 }

@@ -11,14 +11,6 @@ public class HudTests
 {
 	const string Loadout = "100|AssaultRifle|30|1|RifleMagazine;0|RifleMagazine|2|1|;";
 
-	static DroidHealth DroidAhead(float distance, ulong owner, string ownerName)
-	{
-		God.Me.InstantiateDroid("RepairDroid", CombatWorld.Ahead(distance), Quaternion.identity, owner, 0, ownerName, AvatarFaction.OUTLANDER);
-		DroidHealth droid = Object.FindObjectsOfType<DroidHealth>().Last(d => d.avatarID == owner);
-		StandIn.Run(0.5f);
-		return droid;
-	}
-
 	static string[] Shown(PlayerTargetHUDDisplay display)
 	{
 		return display.options.Where(o => o.container.gameObject.activeInHierarchy).Select(o => o.name.text).ToArray();
@@ -37,7 +29,7 @@ public class HudTests
 			// Another avatar's droid: its name, distance, owner and health, and no commands; shot,
 			// its health bar drops.
 			CombatWorld.Wield(KeyCode.Alpha1);
-			DroidHealth stranger = DroidAhead(10f, 2, "Vega");
+			DroidHealth stranger = CombatWorld.DroidAhead(10f);
 			CombatWorld.AimAt(stranger.GetComponent<Collider>());
 			StandIn.Run(0.5f);
 			Assert.True(display.hudContainer.activeSelf);
@@ -53,7 +45,7 @@ public class HudTests
 
 			// The player's own droid offers its commands; E picks the second, which the droid
 			// receives.
-			RepairDroidController own = DroidAhead(3f, UserStats.AvatarID, "Rook").GetComponent<RepairDroidController>();
+			RepairDroidController own = CombatWorld.DroidAhead(3f, UserStats.AvatarID, "Rook").GetComponent<RepairDroidController>();
 			CombatWorld.AimAt(own.GetComponent<Collider>());
 			StandIn.Run(0.6f);
 			Assert.Equal("Owned by Me", display.ownerName.text);
@@ -62,7 +54,7 @@ public class HudTests
 			Assert.Equal(RepairDroidController.EBehaviourState.IDLE, own.eBehaviourState);
 			CombatWorld.Press(KeyCode.E);
 			Assert.Equal(RepairDroidController.EBehaviourState.FOLLOW_PLAYER, own.eBehaviourState);
-			Assert.Contains("Droid Received Command Follow", Object.FindObjectsOfType<PopupMessage>().Select(p => p.text.text));
+			Assert.Contains("Droid Received Command Follow", CombatWorld.Popups());
 
 			// Looking up at the sky lets the display fade away and gives the controls back.
 			StandIn.SetAxis("Mouse Look Vertical", 1f);
@@ -187,7 +179,7 @@ public class HudTests
 			// With nothing else to point at, cycling says how to get more.
 			gui.CycleCompassTarget();
 			Assert.Equal("Spawn Position 30 m 180", Compass());
-			Assert.Contains("Build Beacons to add more interest points", Object.FindObjectsOfType<PopupMessage>().Select(p => p.text.text));
+			Assert.Contains("Build Beacons to add more interest points", CombatWorld.Popups());
 
 			// An owned beacon 40 m to the right, then the place of the last death, then back.
 			var beacon = new GameObject("Beacon").AddComponent<StructureObject>();

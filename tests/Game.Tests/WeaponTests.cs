@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // J22: weapons and combat with the spawned player: guns, their ammunition and charge, the
@@ -11,12 +10,10 @@ public class WeaponTests
 	// the backpack.
 	const string Loadout = "100|AssaultRifle|30|1|RifleMagazine;101|Pistol|0|1|;102|Chisel|1|1|;0|RifleMagazine|2|1|;";
 
-	// A droid of another avatar, hovering this far ahead of the player, looked at.
+	// A droid of another avatar (or of the player), hovering this far ahead, looked at.
 	static DroidHealth DroidAhead(float distance, ulong owner = 2)
 	{
-		God.Me.InstantiateDroid("RepairDroid", CombatWorld.Ahead(distance), Quaternion.identity, owner, 0, "Vega", AvatarFaction.OUTLANDER);
-		DroidHealth droid = Object.FindObjectsOfType<DroidHealth>().Last(d => d.avatarID == owner);
-		StandIn.Run(0.5f);
+		DroidHealth droid = CombatWorld.DroidAhead(distance, owner);
 		CombatWorld.AimAt(droid.GetComponent<Collider>());
 		return droid;
 	}
@@ -109,7 +106,7 @@ public class WeaponTests
 			// With no magazine left, reloading says so and keeps the clip.
 			CombatWorld.Press("Reload");
 			Assert.Equal("29", rifle.textAmmoRounds.text);
-			Assert.Contains("Out of Ammo", PopupTexts());
+			Assert.Contains("Out of Ammo", CombatWorld.Popups());
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
@@ -237,10 +234,5 @@ public class WeaponTests
 			Assert.Equal("StoneHit+sparks", Hit("Stone", 1f));
 		});
 		Assert.DoesNotContain("Exception", log);
-	}
-
-	static string[] PopupTexts()
-	{
-		return Object.FindObjectsOfType<PopupMessage>().Select(p => p.text.text).ToArray();
 	}
 }
