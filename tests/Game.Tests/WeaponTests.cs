@@ -29,7 +29,7 @@ public class WeaponTests
 	}
 
 	[Fact]
-	public void ANewAvatarPicksUpThePistolAtTheCrashSiteAndItsShotDamagesWhatItHits()
+	public void ANewAvatarPicksUpThePistolAtTheCrashSiteAndItsShotWoundsACreature()
 	{
 		TestWorld.Reset();
 		string log = LevelWorld.Log(() =>
@@ -46,15 +46,20 @@ public class WeaponTests
 			Assert.True(PlayerWeaponController.Me.isPistol);
 			Assert.True(PlayerGUI.Redicle.gameObject.activeSelf);
 
-			DroidHealth droid = DroidAhead(12f);
+			// A crab risen 12 m ahead, its body in the sights.
+			LandCreatureBrain crab = SpawnEvent.Me.SpawnCreature(EnemyType.CRAB, CombatWorld.Ahead(12f) - Player.Camera.transform.localPosition, null, 1);
+			LevelWorld.RunUntil(() => crab.eBehaviourState != LandCreatureBrain.EBehaviourState.SPAWN_UNDERGROUND, 5f);
+			CreatureHealth health = crab.GetComponent<CreatureHealth>();
+			AttackableSegment body = crab.GetComponentsInChildren<AttackableSegment>().Single(b => b.name == "Body");
+			CombatWorld.AimAt(body.GetComponent<Collider>());
 			float settled = ReticleSize();
 			CombatWorld.Press("Fire");
 			float bloomed = ReticleSize();
 			StandIn.Run(0.2f);
 
-			// The droid lost the shot's damage, the number shows where it was hit, and the hit
-			// was worth light weapons proficiency.
-			Assert.Equal(45, droid.currentHealth);
+			// The body lost the shot's damage, the number shows where it was hit, and the hit was
+			// worth light weapons proficiency.
+			Assert.Equal(new[] { 95, 25, 25, 25, 25 }, health.segments.Select(x => x.m_currentHealth));
 			Assert.Equal(new[] { "5" }, DamageNumbers());
 			Assert.Equal(5f, UserStats.PlayerAvatar.profile.lightWeaponsXP);
 
