@@ -5,6 +5,7 @@
 // cinematic camera and the messenger; the sky and its sun. The player, with its HUD, comes from
 // the "Player" prefab in src/Resources when God spawns it.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -87,6 +88,7 @@ public static class LevelScenes
 		BuildWorld(level, god);
 		BuildSupplies(god);
 		BuildChat(god.gameObject);
+		BuildArmory(god);
 	}
 
 	// ---- colony defense ----
@@ -437,16 +439,47 @@ public static class LevelScenes
 		root.AddComponent<PhotonView>();
 		var fx = root.AddComponent<FXManager>();
 		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
-		// The dirt takes its colour from the sky when it is shown; it starts hidden.
+		// The dirt takes its colour from the sky and the view of the main camera.
 		fx.dirt = Child<ParticleLighting>(root, "Dirt").GetComponent<ParticleSystem>();
-		fx.dirt.gameObject.SetActive(false);
 		Node("Sounds", root);
 		GameObject rockDestroy = Node("RockDestroy", root);
 		rockDestroy.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("Audio/Blank");
 		rockDestroy.SetActive(false);
 		fx.Sound_RockDestroy = rockDestroy.transform;
-		fx.Footstep = new[] { Resources.Load<GameObject>("FX/Footprint").transform };
+		BuildHitEffects(fx);
+	}
+
+	// What hits show by the surface they strike: sparks, blood, spit and dirt thrown by crabs, the
+	// hit sounds, bullet marks and the footprints left on the terrain.
+	static void BuildHitEffects(FXManager fx)
+	{
+		GameObject root = fx.gameObject;
+		Node("PockMarks", root);
 		Node("FootSteps", root);
+		fx.spark = Child<ParticleSystem>(root, "Spark");
+		fx.bloodCreature = Child<ParticleSystem>(root, "BloodCreature");
+		fx.bloodHuman = Child<ParticleSystem>(root, "BloodHuman");
+		fx.bloodBig = Child<ParticleSystem>(root, "BloodBig");
+		fx.spit = Child<ParticleSystem>(root, "Spit");
+		fx.dirtCrab = Child<ParticleSystem>(root, "DirtCrab");
+		fx.CreatureBloodPrefab = new[] { Resources.Load<Transform>("FX/CreatureBlood") };
+		fx.PockMark = new[] { Resources.Load<Transform>("FX/PockMark") };
+		fx.Footstep = new[] { Resources.Load<Transform>("FX/Footprint") };
+		fx.Sound_DirtHit = Resources.Load<Transform>("FX/Sounds/DirtHit");
+		fx.Sound_RockHit = Resources.Load<Transform>("FX/Sounds/RockHit");
+		fx.Sound_BloodHit = Resources.Load<Transform>("FX/Sounds/BloodHit");
+		fx.Sound_BloodHitBig = fx.Sound_BloodHit;
+		fx.Sound_Spit = fx.Sound_BloodHit;
+		fx.Sound_MetalHitMelee = Resources.Load<Transform>("FX/Sounds/MetalHit");
+		fx.Sound_StoneHitMelee = Resources.Load<Transform>("FX/Sounds/StoneHit");
+	}
+
+	// Among what the crash site scatters on first play: a chisel and a charge pistol, weapons that
+	// need no ammunition.
+	static void BuildArmory(God god)
+	{
+		CrashSite crashSite = god.GetComponentInChildren<CrashSite>();
+		crashSite.itemResources = crashSite.itemResources.Concat(new[] { new ItemPair("Chisel", 1), new ItemPair("Pistol", 1) }).ToArray();
 	}
 
 	static PlayerCraft.CraftOption Recipe(string result, int amount, params PlayerCraft.CraftRecipe[] cost)
