@@ -74,6 +74,7 @@ public static class LevelScenes
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+		BuildWorldAround(level);
 	}
 
 	// ---- colony defense ----
@@ -302,6 +303,138 @@ public static class LevelScenes
 		var sun = new GameObject("Sun");
 		sun.AddComponent<Light>();
 		sun.transform.position = new Vector3(0f, 5000f, 20000f);
+	}
+
+	// ---- the world around: terrain, hazards, station, sky effects, debug tools ----
+
+	// What lies around the player beyond the ground and the spawn points: on a planet, a terrain
+	// that craters, the hazard manager with its meteors and a worm's ground; in space, the station
+	// with its hazards; everywhere, the sky's reflection blend and the debug overlay and keys.
+	static void BuildWorldAround(Level level)
+	{
+		if (level.locationType == LocationType.Planet)
+		{
+			BuildDeformableTerrain();
+			BuildPlanetHazards();
+		}
+		else if (level.locationType == LocationType.Space)
+		{
+			BuildSpaceStation();
+		}
+		BuildSkyReflection();
+		BuildDebugTools();
+	}
+
+	// The ground craters where it is hit: a finer height map (about 0.2 samples a metre) whose
+	// surface lies halfway up the terrain's height, so that it can be lowered, and a damage texture
+	// (layer 1 of 2) to paint.
+	static void BuildDeformableTerrain()
+	{
+		Terrain terrain = UnityEngine.Object.FindObjectOfType<World>().transform.Find("LevelDesign/Terrain").GetComponent<Terrain>();
+		TerrainData data = terrain.terrainData;
+		data.heightmapResolution = 513;
+		var heights = new float[513, 513];
+		for (int y = 0; y < 513; y++)
+			for (int x = 0; x < 513; x++)
+				heights[y, x] = 0.5f;
+		data.SetHeights(0, 0, heights);
+		terrain.transform.position -= Vector3.up * data.size.y * 0.5f;
+		data.alphamapResolution = 256;
+		var ground = new float[256, 256, 2];
+		for (int y = 0; y < 256; y++)
+			for (int x = 0; x < 256; x++)
+				ground[y, x, 0] = 1f;
+		data.SetAlphamaps(0, 0, ground);
+		terrain.gameObject.tag = "Terrain";
+		terrain.gameObject.AddComponent<TerrainDeformer>();
+	}
+
+	// Meteor showers aimed near a player now and then, the worm that the hazard manager's own
+	// event raises, and a stretch of ground 300 m east of the spawn points where a worm breaks
+	// out under whoever walks onto it.
+	static void BuildPlanetHazards()
+	{
+		var root = new GameObject("PlanetHazards");
+		var hazards = root.AddComponent<PlanetHazardManager>();
+		hazards.Meteor = Resources.Load<Transform>("Hazards/Meteor");
+		hazards.burstExplosion = Resources.Load<Transform>("Hazards/WormBurst");
+		hazards.earthquakeMagnitude = new Vector2(0.5f, 1f);
+		hazards.earthquakeDuration = 6f;
+		GameObject worm = Node("GiantWorm", root);
+		worm.AddComponent<Animation>();
+		worm.SetActive(false);
+		hazards.GiantWorm = worm;
+		if (UnityEngine.Object.FindObjectOfType<SpawnEvent>() == null)
+			root.AddComponent<SpawnEvent>();
+
+		GameObject ground = Node("WormGround", root);
+		ground.transform.position = SpawnCentre + new Vector3(300f, 0f, 0f);
+		var area = ground.AddComponent<BoxCollider>();
+		area.isTrigger = true;
+		area.size = new Vector3(100f, 40f, 100f);
+		ground.AddComponent<PhotonView>();
+		var summon = ground.AddComponent<SummonWorm>();
+		summon.audioSource = ground.AddComponent<AudioSource>();
+		summon.audioSource.clip = Resources.Load<AudioClip>("Audio/Blank");
+		summon.giantWormPrefab = Resources.Load<GiantWorm>("Hazards/GiantWorm");
+		summon.burstExplosion = hazards.burstExplosion;
+		summon.earthquakeMagnitude = hazards.earthquakeMagnitude;
+		summon.earthquakeDuration = hazards.earthquakeDuration;
+	}
+
+	// The station 200 m ahead of the spawn points, built from the module prefabs at the start,
+	// and the hazard (system failures or a meteor shower) that strikes it after a while.
+	static void BuildSpaceStation()
+	{
+		var root = new GameObject("SpaceStation");
+		var station = root.AddComponent<ConstructSpaceStation>();
+		station.parentContainer = Node("Modules", root).transform;
+		station.startPosition = SpawnCentre + new Vector3(0f, 50f, 200f);
+		station.cockpitModule = Module("Cockpit");
+		station.engineModule = Module("Engine");
+		station.branchEndModules = new[] { Module("DockingPort"), Module("SolarArray") };
+		station.centrifugePipelineModules = new[] { Module("Centrifuge") };
+		station.pipelineModules = new[]
+		{
+			new ConstructSpaceStation.DynamicModule { prefab = Module("Corridor"), maxOccurance = 40 },
+			new ConstructSpaceStation.DynamicModule { prefab = Module("Laboratory"), maxOccurance = 4 },
+			new ConstructSpaceStation.DynamicModule { prefab = Module("Storage"), maxOccurance = 4 },
+		};
+		station.pivotModules = new[]
+		{
+			new ConstructSpaceStation.DynamicModule { prefab = Module("Junction2"), maxOccurance = 2 },
+			new ConstructSpaceStation.DynamicModule { prefab = Module("Junction3"), maxOccurance = 1 },
+			new ConstructSpaceStation.DynamicModule { prefab = Module("Junction4"), maxOccurance = 1 },
+		};
+
+		var hazards = root.AddComponent<SpaceStationHazards>();
+		hazards.hazardOptions = new[]
+		{
+			new SpaceStationHazards.HazardOption { chance = 0.5f, HazardSystemPrefab = Resources.Load<GameObject>("SpaceStation/SystemFailures") },
+			new SpaceStationHazards.HazardOption { chance = 0.5f, HazardSystemPrefab = Resources.Load<GameObject>("SpaceStation/MeteorShower") },
+		};
+	}
+
+	static SpaceStationModule Module(string name)
+	{
+		return Resources.Load<SpaceStationModule>("SpaceStation/" + name);
+	}
+
+	// The reflection probe whose cubemap blends day into night with the hour.
+	static void BuildSkyReflection()
+	{
+		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sky/ReflectionProbe")).name = "ReflectionProbe";
+	}
+
+	// The debug overlay (hidden until F12: a canvas with its own camera and the frame rate) and
+	// the screenshot key.
+	static void BuildDebugTools()
+	{
+		GameObject root = Canvas("DebugUI");
+		var debug = root.AddComponent<DebugUIManager>();
+		debug.m_debugCamera = Child<Camera>(root, "DebugCamera");
+		root.AddComponent<FrameRate>().Display = Child<Text>(root, "FrameRate");
+		root.AddComponent<CaptureScreenShot>();
 	}
 
 	// ---- small helpers ----

@@ -164,6 +164,9 @@ public class PlayerMovement : MonoBehaviour {
         animator.SetLayerWeight(1, 0);
         animator.SetLayerWeight(2, 0);
         animator.SetLayerWeight(3, 0);
+
+        if (Messenger.use != null)
+            Messenger.use.Listen("gameplay", this);
 	}
 
     private void _CameraBombShake(MessageCameraBombShake msg) {

@@ -7,21 +7,18 @@ namespace Utilities
 	public static class Helpers
 	{
 		/// <summary>
-		/// Fisher-Yates shuffle in place; the ref only makes the in-place change explicit. A new
-		/// System.Random per call seeds from the clock, so calls made close together can give the
-		/// same order.
+		/// Fisher-Yates shuffle in place; the ref only makes the in-place change explicit. It draws
+		/// from UnityEngine.Random, so the same seed gives the same order.
 		/// </summary>
 		public static void Shuffle<T>(ref List<T> TList)
 		{
-			System.Random random = new System.Random();
-			
 			int n = TList.Count;
 			while (n > 1)
 			{
 				n--;
-				// Next(n + 1) picks from 0..n inclusive, so an element may stay where it is; this
-				// keeps every order equally likely.
-				int k = random.Next(n + 1);
+				// Range(0, n + 1) picks from 0..n inclusive, so an element may stay where it is;
+				// this keeps every order equally likely.
+				int k = UnityEngine.Random.Range(0, n + 1);
 				T value = TList[k];
 				TList[k] = TList[n];
 				TList[n] = value;
@@ -30,13 +27,11 @@ namespace Utilities
 		
 		public static void Shuffle<T>(ref T [] TArray)
 		{
-			System.Random random = new System.Random();
-			
 			int n = TArray.Length;
 			while (n > 1)
 			{
 				n--;
-				int k = random.Next(n + 1);
+				int k = UnityEngine.Random.Range(0, n + 1);
 				T value = TArray[k];
 				TArray[k] = TArray[n];
 				TArray[n] = value;

@@ -45,8 +45,9 @@ namespace UnityEngine
 
 		public static void Quit() { Engine.Quit(); }
 
-		// The file name is relative to the working directory, as in Unity's player.
+		// A relative file name is taken from the game's folder, the data path (where a player
+		// build keeps its files).
 		public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 0); }
-		public static void CaptureScreenshot(string filename, int superSize) { BlankPng.Write(filename, 1, 1, new Color32(0, 0, 0, 255)); }
+		public static void CaptureScreenshot(string filename, int superSize) { BlankPng.Write(Path.Combine(persistentDataPath, filename), 1, 1, new Color32(0, 0, 0, 255)); }
 	}
 }
