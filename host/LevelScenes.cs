@@ -322,6 +322,7 @@ public static class LevelScenes
 			BuildSpaceStation();
 		}
 		BuildSkyReflection();
+		BuildMusic();
 		BuildDebugTools();
 	}
 
@@ -365,7 +366,11 @@ public static class LevelScenes
 		worm.SetActive(false);
 		hazards.GiantWorm = worm;
 		if (UnityEngine.Object.FindObjectOfType<SpawnEvent>() == null)
-			root.AddComponent<SpawnEvent>();
+		{
+			var spawner = root.AddComponent<SpawnEvent>();
+			spawner.enemyPrefab = new Transform[0];
+			spawner.nightCreatures = new CreatureDesign[0];
+		}
 
 		GameObject ground = Node("WormGround", root);
 		ground.transform.position = SpawnCentre + new Vector3(300f, 0f, 0f);
@@ -424,6 +429,24 @@ public static class LevelScenes
 	static void BuildSkyReflection()
 	{
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Sky/ReflectionProbe")).name = "ReflectionProbe";
+	}
+
+	// The music the cinema controller plays: a surface track for each kind of weather (the
+	// weather's index picks it), the other tracks, and the stings of sunrise, sunset, a new day
+	// and death.
+	static void BuildMusic()
+	{
+		CinemaController cinema = UnityEngine.Object.FindObjectOfType<CinemaController>();
+		var music = new[] { Resources.Load<AudioClip>("Audio/Music") };
+		GameObject tracks = cinema.soundtrackSurface[0].transform.parent.gameObject;
+		var surface = new SoundtrackHelper[UnityEngine.Object.FindObjectOfType<TOD_WeatherManager>().weathers.Length];
+		surface[0] = cinema.soundtrackSurface[0];
+		for (int i = 1; i < surface.Length; i++) surface[i] = Soundtrack(tracks, "Surface" + i);
+		cinema.soundtrackSurface = surface;
+		foreach (SoundtrackHelper track in tracks.GetComponentsInChildren<SoundtrackHelper>()) track.soundtrack = music;
+		AudioClip sting = Resources.Load<AudioClip>("Audio/Sting");
+		foreach (AudioSource source in new[] { cinema.sunrise, cinema.sunset, cinema.newDay, cinema.death, cinema.soundtrackPlanet[0] })
+			source.clip = sting;
 	}
 
 	// The debug overlay (hidden until F12: a canvas with its own camera and the frame rate) and
