@@ -1,0 +1,85 @@
+using UnityEngine;
+using UnityStandardAssets.CinematicEffects;
+using Xunit;
+
+// J48: the player's camera effects in the level: the in-game graphics options switch ambient
+// occlusion, the dirty lens, depth of field and anti-aliasing on the cameras (tried, cancelled,
+// saved); low oxygen and entering the atmosphere set the vignette and the blur.
+public class CameraEffectsTests
+{
+	static bool[] Effects(Camera camera)
+	{
+		GameObject go = camera.gameObject;
+		return new[] { go.GetComponent<SESSAO>().enabled, go.GetComponent<SENaturalBloomAndDirtyLens>().enabled, go.GetComponent<DepthOfField>().enabled, go.GetComponent<FXAA>().enabled };
+	}
+
+	[Fact]
+	public void TheGraphicsOptionsSwitchTheCameraEffects()
+	{
+		TestWorld.Reset();
+		string log = AroundWorld.Launch();
+		Camera first = FirstPersonCamera.Me.mainCamera;
+		// The defaults, saved on the first run: all but depth of field.
+		Assert.Equal(new[] { true, true, false, true }, Effects(first));
+
+		PlayerGUI.Me.BringInOptionsMenu();
+		OptionsMenu options = PlayerGUI.Me.optionsMenu;
+		options.SetAmbientOcclusion(false);
+		options.SetDirtyLense(false);
+		options.SetDOF(true);
+		options.SetAntiAliasing(false);
+		options.TestOptions();
+		Assert.Equal(new[] { false, false, true, false }, Effects(first));
+		PlayerGUI.Me.DismissOptionsMenu(true);
+		Assert.Equal(new[] { true, true, false, true }, Effects(first));
+
+		PlayerGUI.Me.BringInOptionsMenu();
+
+		options.SetAmbientOcclusion(false);
+		options.SetDOF(true);
+		options.SaveOptions();
+		PlayerGUI.Me.DismissOptionsMenu(false);
+		Assert.Equal(new[] { false, true, true, true }, Effects(first));
+		Assert.Equal(0, PlayerPrefs.GetInt("AO"));
+		Assert.Equal(1, PlayerPrefs.GetInt("DOF"));
+
+		// The third-person camera, switched to, shows the saved settings too.
+		AroundWorld.Press("Camera");
+		Assert.Equal(new[] { false, true, true, true }, Effects(ThirdPersonCamera.Me.mainCamera));
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
+	public void LowOxygenAndEnteringTheAtmosphereSetTheVignetteAndTheBlur()
+	{
+		TestWorld.Reset();
+		AroundWorld.Launch();
+		CameraCompositor compositor = CameraCompositor.Me;
+		var vignette = compositor.cameraFX_Vignette;
+		StandIn.Run(3f);
+		Assert.False(vignette.enabled);
+		Assert.False(compositor.cameraFX_BlurFocus.enabled);
+
+		// Oxygen running low darkens and blurs the edges of the view.
+		PlayerHealth.Me.currentOxygen = 20f;
+		StandIn.Run(3f);
+		Assert.True(vignette.enabled);
+		Assert.Equal(0.15f, vignette.intensity, 2);
+		Assert.Equal(0.3f, vignette.blur, 2);
+		PlayerHealth.Me.currentOxygen = 99f;
+		StandIn.Run(5f);
+		Assert.False(vignette.enabled);
+
+		// A ship coming down through the atmosphere: the focus blur grows and the vignette takes
+		// the camera's atmosphere-entry values; back on the ground the blur goes.
+		Player.LocationType = LocationType.PlanetEscape;
+		StandIn.Run(3f);
+		Assert.True(compositor.cameraFX_BlurFocus.enabled);
+		Assert.Equal(1f, compositor.cameraFX_BlurFocus.ChangeSize, 2);
+		Assert.Equal(0.3f, vignette.intensity, 2);
+		Assert.Equal(0.6f, vignette.blur, 2);
+		Player.LocationType = LocationType.Planet;
+		StandIn.Run(3f);
+		Assert.False(compositor.cameraFX_BlurFocus.enabled);
+	}
+}
