@@ -44,6 +44,10 @@ public static class LevelScenes
 	static readonly Vector3 GroundSize = new Vector3(2400f, 600f, 2400f);
 	static readonly Vector3 SpawnCentre = new Vector3(-1600f, 0f, 2900f);
 
+	// The planet seen from deep space lies ahead of the deck.
+	public static readonly Vector3 PlanetOffset = new Vector3(0f, 0f, 20000f);
+	const float PlanetDiameter = 4000f;
+
 	public static int GroundLayer { get { return LayerMask.NameToLayer("Ground"); } }
 
 	public static void Register(Action<string, Action> add)
@@ -71,9 +75,17 @@ public static class LevelScenes
 
 	static void BuildLevel(Level level)
 	{
+		// A level loaded on top of a running one (a scene transition) adds its World only: God,
+		// the narrator and the sky are the running game's.
+		if (World.CurrentWorld != null)
+		{
+			BuildWorld(level, God.Me);
+			return;
+		}
 		BuildSky();
 		God god = BuildGod();
 		BuildWorld(level, god);
+		BuildSupplies(god);
 		BuildWorldAround(level);
 	}
 
@@ -126,7 +138,7 @@ public static class LevelScenes
 		var root = new GameObject("World");
 		var world = root.AddComponent<World>();
 		world.locationType = level.locationType;
-		world.locationName = level.zone;
+		world.locationName = level.scene;
 		world.celestialBodyName = level.body;
 		world.celestialBodyOrbit = level.orbit;
 		world.loadLevelManager = god.loadLevelManager;
@@ -144,6 +156,9 @@ public static class LevelScenes
 		Node("NatureGroups", design);
 		BuildGround(level, world, design);
 		BuildZone(level, design);
+		BuildScenery(world, design);
+		BuildTransitions(level, world, design);
+		if (level.locationType == LocationType.Planet) LevelCreatures.Build(design, world.terrainColliders[0]);
 
 		GameObject spawns = Node("SpawnPoints", root);
 		world.quickPlayerSpawnPoint = Point("QuickSpawnPoint", spawns, SpawnCentre);
@@ -196,6 +211,58 @@ public static class LevelScenes
 		box.isTrigger = true;
 		box.size = new Vector3(300f, 100f, 300f);
 		zone.AddComponent<DisplayZoneName>().name = level.zone;
+	}
+
+	// One outcrop at each point of the region grid; the World shows only those around the player.
+	static void BuildScenery(World world, GameObject parent)
+	{
+		GameObject scenery = Node("Scenery", parent);
+		for (int x = 0; x < world.gridNum; x++)
+		{
+			for (int z = 0; z < world.gridNum; z++)
+			{
+				Transform outcrop = Point("Outcrop_" + x + "_" + z, scenery, world.start + new Vector3(x * world.size, 0f, z * world.size));
+				outcrop.gameObject.AddComponent<RegionObject>().addDynamically = true;
+			}
+		}
+	}
+
+	// The ways out of a level. On a planet, the sky above the ground up to the atmosphere's
+	// height: leaving it through the top takes the player to low orbit. In deep space, the planet
+	// (scaled by the player's distance) with its atmosphere: entering it loads low orbit.
+	static void BuildTransitions(Level level, World world, GameObject parent)
+	{
+		Vector3 centre = GroundCorner + new Vector3(GroundSize.x / 2f, 0f, GroundSize.z / 2f);
+		if (level.locationType == LocationType.Planet)
+		{
+			GameObject sky = Node("ToLowOrbit", parent);
+			// The trigger's point, which "upwards" is taken from, is near the top: leaving by the
+			// sides below it leads nowhere.
+			float height = world.atmosphereHeight;
+			sky.transform.position = centre + Vector3.up * (height - 100f);
+			var box = sky.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.center = new Vector3(0f, (100f - height) / 2f, 0f);
+			box.size = new Vector3(GroundSize.x, height + 100f, GroundSize.z);
+			sky.AddComponent<LevelManagerTrigger>().eTriggerType = LevelManagerTrigger.ETriggerType.TOLOWORBIT;
+		}
+		else if (level.locationType == LocationType.Space)
+		{
+			GameObject planet = Node("Obdenia", parent);
+			planet.transform.position = centre + PlanetOffset;
+			planet.transform.localScale = Vector3.one * PlanetDiameter;
+			var size = planet.AddComponent<PlanetSize>();
+			size.SizeNear = 1f;
+			size.SizeFar = 0.25f;
+
+			GameObject atmosphere = Node("Atmosphere", planet);
+			var sphere = atmosphere.AddComponent<SphereCollider>();
+			sphere.isTrigger = true;
+			sphere.radius = 0.6f;
+			var trigger = atmosphere.AddComponent<PlanetTrigger>();
+			trigger.levelToDynamicallyLoad = "Debug_LowOrbit_Obdenia";
+			trigger.trigger = sphere;
+		}
 	}
 
 	// ---- God and what it drives ----
@@ -351,7 +418,7 @@ public static class LevelScenes
 	}
 
 	// Meteor showers aimed near a player now and then, the worm that the hazard manager's own
-	// event raises, and a stretch of ground 300 m east of the spawn points where a worm breaks
+	// event raises, and a stretch of ground 300 m west of the spawn points where a worm breaks
 	// out under whoever walks onto it.
 	static void BuildPlanetHazards()
 	{
@@ -365,15 +432,9 @@ public static class LevelScenes
 		worm.AddComponent<Animation>();
 		worm.SetActive(false);
 		hazards.GiantWorm = worm;
-		if (UnityEngine.Object.FindObjectOfType<SpawnEvent>() == null)
-		{
-			var spawner = root.AddComponent<SpawnEvent>();
-			spawner.enemyPrefab = new Transform[0];
-			spawner.nightCreatures = new CreatureDesign[0];
-		}
 
 		GameObject ground = Node("WormGround", root);
-		ground.transform.position = SpawnCentre + new Vector3(300f, 0f, 0f);
+		ground.transform.position = SpawnCentre + new Vector3(-300f, 0f, 0f);
 		var area = ground.AddComponent<BoxCollider>();
 		area.isTrigger = true;
 		area.size = new Vector3(100f, 40f, 100f);
@@ -458,6 +519,109 @@ public static class LevelScenes
 		debug.m_debugCamera = Child<Camera>(root, "DebugCamera");
 		root.AddComponent<FrameRate>().Display = Child<Text>(root, "FrameRate");
 		root.AddComponent<CaptureScreenShot>();
+	}
+
+	// ---- items and resources ----
+
+	// Beside the crash site (80 m south of the spawn points): the effects manager (its colours
+	// mark the popups), the items the crash site scatters, a crafting table, a supply crate
+	// (an ObjectInventory), a water puddle and an oxygen geyser for the container tools, a gem and
+	// the mineral deposits of the nature group.
+	static readonly Vector3 SupplyCentre = SpawnCentre + new Vector3(0f, 0f, -80f);
+
+	static void BuildSupplies(God god)
+	{
+		BuildFXManager(god.gameObject);
+		god.GetComponentInChildren<CrashSite>().itemResources = new[] { new ItemPair("InflatableDomeKit", 1), new ItemPair("Apple", 2) };
+
+		GameObject world = GameObject.Find("World");
+		GameObject table = Solid("CraftingTable", world, SupplyCentre + new Vector3(10f, 0.5f, 0f), new Vector3(2f, 1f, 1f));
+		table.AddComponent<PhotonView>();
+		var crafting = table.AddComponent<CraftingTable>();
+		crafting.objectName = "Crafting Table";
+		crafting.capacity = 8;
+		crafting.craftOptions = new[]
+		{
+			Recipe("Shovel", 1, new PlayerCraft.CraftRecipe("Iron", 4, false)),
+			Recipe("GlassContainer", 1, new PlayerCraft.CraftRecipe("Sand", 5, false)),
+			Recipe("Apple", 2, new PlayerCraft.CraftRecipe("Water", 10, true)),
+		};
+
+		GameObject crate = Solid("SupplyCrate", world, SupplyCentre + new Vector3(-10f, 0.5f, 0f), Vector3.one);
+		crate.AddComponent<PhotonView>();
+		var inventory = crate.AddComponent<ObjectInventory>();
+		inventory.objectName = "Supply Crate";
+		inventory.capacity = 6;
+
+		Trigger("Puddle", world, SupplyCentre + new Vector3(20f, 0f, -10f), new Vector3(4f, 4f, 4f)).AddComponent<Puddle>().liquidType = "Water";
+		Trigger("Geyser", world, SupplyCentre + new Vector3(30f, 0f, -10f), new Vector3(4f, 6f, 4f)).AddComponent<Geyser>().gasType = "Oxygen";
+
+		GameObject gem = Node("Gem", world);
+		gem.transform.position = SupplyCentre + new Vector3(0f, 0.5f, -20f);
+		gem.AddComponent<SphereCollider>().isTrigger = true;
+		gem.AddComponent<GemPickUp>().SoundOnPickup = Resources.Load<AudioClip>("Audio/Blank");
+
+		GameObject group = Node("Minerals", world.transform.Find("LevelDesign/NatureGroups").gameObject);
+		group.AddComponent<PhotonView>();
+		group.AddComponent<NatureGroupManager>().type = "Minerals";
+		Deposit("IronDeposit", group, "Iron", SupplyCentre + new Vector3(-20f, 0f, -10f), 3);
+		Deposit("CopperDeposit", group, "Copper", SupplyCentre + new Vector3(-30f, 0f, -10f), 1);
+	}
+
+	static void BuildFXManager(GameObject parent)
+	{
+		GameObject root = Node("FXManager", parent);
+		root.AddComponent<PhotonView>();
+		var fx = root.AddComponent<FXManager>();
+		fx.pebbles = Child<ParticleSystem>(root, "Pebbles");
+		// The dirt takes its colour from the sky when it is shown; it starts hidden.
+		fx.dirt = Child<ParticleLighting>(root, "Dirt").GetComponent<ParticleSystem>();
+		fx.dirt.gameObject.SetActive(false);
+		Node("Sounds", root);
+		GameObject rockDestroy = Node("RockDestroy", root);
+		rockDestroy.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("Audio/Blank");
+		rockDestroy.SetActive(false);
+		fx.Sound_RockDestroy = rockDestroy.transform;
+	}
+
+	static PlayerCraft.CraftOption Recipe(string result, int amount, params PlayerCraft.CraftRecipe[] cost)
+	{
+		return new PlayerCraft.CraftOption { resultPacket = new ItemPacket(result, amount, 1f, string.Empty), craftRecipe = cost };
+	}
+
+	// A deposit of fragments stacked one on another, each a metre-high block.
+	static void Deposit(string name, GameObject group, string type, Vector3 position, int height)
+	{
+		GameObject root = Node(name, group);
+		root.transform.position = position;
+		var deposit = root.AddComponent<NatureObject>();
+		deposit.type = type;
+		deposit.displayNamePostfix = "Deposit";
+		deposit.natureFragment = new NatureFragment[height];
+		for (int i = 0; i < height; i++)
+		{
+			GameObject fragment = Solid("Fragment" + (i + 1), root, position + new Vector3(0f, 0.5f + i, 0f), Vector3.one);
+			deposit.natureFragment[i] = fragment.AddComponent<NatureFragment>();
+			deposit.natureFragment[i].type = type;
+		}
+	}
+
+	static GameObject Solid(string name, GameObject parent, Vector3 position, Vector3 size)
+	{
+		GameObject go = Node(name, parent);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>().size = size;
+		return go;
+	}
+
+	static GameObject Trigger(string name, GameObject parent, Vector3 position, Vector3 size)
+	{
+		GameObject go = Node(name, parent);
+		go.transform.position = position;
+		var box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = size;
+		return go;
 	}
 
 	// ---- small helpers ----

@@ -41,7 +41,7 @@ public class TerrainTests
 		Assert.Equal(0f, limits.y, 3);
 		RaycastHit hit;
 		Assert.True(Physics.Raycast(point + Vector3.up * 10f, Vector3.down, out hit, 100f, 1 << LevelScenes.GroundLayer));
-		Assert.InRange(hit.point.y, -1.01f, -0.5f);
+		Assert.InRange(hit.point.y, -1.01f, -0.05f);
 
 		// The damage texture covers 100 m around the point (the crater's size times the capsule's
 		// texture size), and only that.

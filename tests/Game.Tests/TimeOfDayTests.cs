@@ -76,10 +76,10 @@ public class TimeOfDayTests
 		Assert.False(Playing(cinema.soundtrackCombat));
 		Assert.True(Playing(cinema.soundtrackSurface[2]));
 
-		// Death (as the dying player's control starts it): the sting and the death music, the
-		// surface music gone, the cinematic camera on.
-		cinema.StartDeathSequences();
+		// Death: the sting and the death music, the surface music gone, the cinematic camera on.
+		PlayerHealth.Me.TakeDamage(100000);
 		StandIn.Run(1f);
+		Assert.True(Player.IsDead);
 		Assert.True(cinema.death.isPlaying);
 		Assert.True(Playing(cinema.soundtrackDeath));
 		Assert.False(Playing(cinema.soundtrackSurface[2]));
