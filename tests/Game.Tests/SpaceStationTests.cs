@@ -154,4 +154,23 @@ public class SpaceStationTests
 		Assert.Null(Object.FindObjectOfType<SystemFailuresManager>());
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	[Fact]
+	public void AMeteorShowerAimedAtTheStationBurnsAndBreaksTheModulesItHits()
+	{
+		Launch(5);
+		Object.Destroy(Object.FindObjectOfType<SpaceStationHazards>());
+		int before = Modules().Count;
+		Object.Instantiate(Resources.Load<GameObject>("SpaceStation/MeteorShower"));
+		List<Meteorite> meteorites = AroundWorld.Collect<Meteorite>(2f);
+		List<FXHelper> fires = AroundWorld.Collect<FXHelper>(6f);
+
+		// Four meteorites every 0.15 s for a second, flying in parallel at the station's middle;
+		// a module takes three hits (burning after the second) and blows up.
+		Assert.InRange(meteorites.Count, 24, 32);
+		Assert.True(Modules().Count < before);
+		Assert.NotEmpty(fires);
+		Assert.All(meteorites, m => Assert.True(m == null));
+		Assert.Null(Object.FindObjectOfType<MeteorShower>());
+	}
 }
