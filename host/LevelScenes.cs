@@ -86,6 +86,7 @@ public static class LevelScenes
 		God god = BuildGod();
 		BuildWorld(level, god);
 		BuildSupplies(god);
+		BuildChat(god.gameObject);
 		BuildWorldAround(level);
 	}
 
@@ -184,6 +185,7 @@ public static class LevelScenes
 		if (level.locationType == LocationType.Planet)
 		{
 			ground = Node("Terrain", parent);
+			ground.tag = "Terrain";
 			var data = new TerrainData { heightmapResolution = 33, size = GroundSize };
 			ground.AddComponent<Terrain>().terrainData = data;
 			var collider = ground.AddComponent<TerrainCollider>();
@@ -329,6 +331,7 @@ public static class LevelScenes
 		cinema.mixerSnapShotDefault = Resources.Load<AudioMixerSnapshot>("Audio/SnapshotDefault");
 
 		GameObject rig = Node("CameraRig", root);
+		rig.tag = "MainCamera";
 		rig.AddComponent<Camera>();
 		cinema.cameraRig = rig;
 		cinema.listener = rig.AddComponent<AudioListener>();
@@ -358,6 +361,16 @@ public static class LevelScenes
 		var helper = go.AddComponent<SoundtrackHelper>();
 		helper.soundtrack = new[] { Resources.Load<AudioClip>("Audio/Blank") };
 		return helper;
+	}
+
+	// The room's chat, which every player's chat panel sends through, and the event system that
+	// holds the UI selection (the chat field while typing).
+	static void BuildChat(GameObject parent)
+	{
+		GameObject chat = Node("ChatManager", parent);
+		chat.AddComponent<PhotonView>();
+		chat.AddComponent<ChatManager>();
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 	}
 
 	// The day cycle, the weather and the sun that the opening shot looks at.
@@ -413,7 +426,6 @@ public static class LevelScenes
 			for (int x = 0; x < 256; x++)
 				ground[y, x, 0] = 1f;
 		data.SetAlphamaps(0, 0, ground);
-		terrain.gameObject.tag = "Terrain";
 		terrain.gameObject.AddComponent<TerrainDeformer>();
 	}
 
@@ -448,14 +460,15 @@ public static class LevelScenes
 		summon.earthquakeDuration = hazards.earthquakeDuration;
 	}
 
-	// The station 200 m ahead of the spawn points, built from the module prefabs at the start,
-	// and the hazard (system failures or a meteor shower) that strikes it after a while.
+	// The station 250 m above and 200 m ahead of the spawn points (clear of the deck whichever way
+	// meteors come from), built from the module prefabs at the start, and the hazard (system
+	// failures or a meteor shower) that strikes it after a while.
 	static void BuildSpaceStation()
 	{
 		var root = new GameObject("SpaceStation");
 		var station = root.AddComponent<ConstructSpaceStation>();
 		station.parentContainer = Node("Modules", root).transform;
-		station.startPosition = SpawnCentre + new Vector3(0f, 50f, 200f);
+		station.startPosition = SpawnCentre + new Vector3(0f, 250f, 200f);
 		station.cockpitModule = Module("Cockpit");
 		station.engineModule = Module("Engine");
 		station.branchEndModules = new[] { Module("DockingPort"), Module("SolarArray") };
@@ -582,6 +595,8 @@ public static class LevelScenes
 		rockDestroy.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("Audio/Blank");
 		rockDestroy.SetActive(false);
 		fx.Sound_RockDestroy = rockDestroy.transform;
+		fx.Footstep = new[] { Resources.Load<GameObject>("FX/Footprint").transform };
+		Node("FootSteps", root);
 	}
 
 	static PlayerCraft.CraftOption Recipe(string result, int amount, params PlayerCraft.CraftRecipe[] cost)

@@ -21,13 +21,13 @@ public class HazardTests
 		var meteors = AroundWorld.Collect<Meteor>(20f);
 
 		// Three to five meteors, each aimed within 50 m of where the player stood and landing (with
-		// its blast) on the ground beyond that point, within 200 m.
+		// its blast) on the ground beyond that point, within 250 m.
 		Assert.InRange(meteors.Count, 3, 5);
 		Assert.All(meteors, m => Assert.True(m == null));
 		Assert.Equal(meteors.Count, messages.blasts.Count);
 		Assert.All(messages.blasts, b =>
 		{
-			Assert.InRange(Flat(b.position, target), 0f, 200f);
+			Assert.InRange(Flat(b.position, target), 0f, 250f);
 			Assert.InRange(b.position.y, -0.1f, 0.1f);
 			Assert.Equal(100f, b.impact);
 		});

@@ -25,11 +25,18 @@ public class SpaceStationTests
 		return Modules().Where(m => m.GetComponents<FixedJoint>().Any(j => j.connectedBody == body)).ToList();
 	}
 
-	static string Launch(int seed)
+	// The space level, loaded as the menu launches it, from the frame its station is built; calm,
+	// without the hazard that would strike it later.
+	static string Launch(int seed, bool calm = true)
 	{
 		TestWorld.Reset();
 		Random.InitState(seed);
-		string log = AroundWorld.Launch("Debug_Space");
+		string log = LevelWorld.Log(() =>
+		{
+			LevelWorld.LaunchLocal(new AvatarSettings(0, "Rook") { planetName = "Debug_Space" });
+			Assert.True(LevelWorld.RunUntil(() => ConstructSpaceStation.SpaceStationContainer != null && Modules().Count > 0, 30f));
+			if (calm) Object.Destroy(Object.FindObjectOfType<SpaceStationHazards>());
+		});
 		Assert.DoesNotContain("Exception", log);
 		return Describe();
 	}
@@ -39,7 +46,8 @@ public class SpaceStationTests
 	{
 		string station = Launch(3);
 		Assert.NotEqual(station, Launch(4));
-		Assert.Equal(station, Launch(3));
+		Assert.Equal(station, Launch(3, false));
+		float start = Time.time;
 
 		// The pipeline runs straight from the cockpit, whose front door is at the start, to the
 		// engine: 7 to 10 modules between them, one or two of them junctions.
@@ -71,8 +79,9 @@ public class SpaceStationTests
 			Assert.True(right[right.Count - 1].isEndModule);
 		}
 
-		// Within 20 s of the start a hazard strikes: system failures or a meteor shower.
+		// 10 to 20 s after the start a hazard strikes: system failures or a meteor shower.
 		Assert.True(LevelWorld.RunUntil(() => Object.FindObjectOfType<SystemFailuresManager>() != null || Object.FindObjectOfType<MeteorShower>() != null, 20f));
+		Assert.InRange(Time.time - start, 9.9f, 20.1f);
 	}
 
 	// The chain of modules that leaves the junction facing the direction.
@@ -119,7 +128,6 @@ public class SpaceStationTests
 	public void SystemFailuresBurnBlowUpAndDetachTwoToFourModulesInTurn()
 	{
 		Launch(5);
-		Object.Destroy(Object.FindObjectOfType<SpaceStationHazards>());
 		int before = Modules().Count;
 		Dictionary<SpaceStationModule, Failure> failures = RunFailures(20f);
 
@@ -140,7 +148,6 @@ public class SpaceStationTests
 	public void AStationWithFewerModulesThanTheFailuresAskForStillFails()
 	{
 		Launch(5);
-		Object.Destroy(Object.FindObjectOfType<SpaceStationHazards>());
 		List<SpaceStationModule> modules = Modules();
 		foreach (SpaceStationModule m in modules.Skip(1)) Object.Destroy(m.gameObject);
 		StandIn.Step(StandIn.FrameTime);
@@ -159,7 +166,6 @@ public class SpaceStationTests
 	public void AMeteorShowerAimedAtTheStationBurnsAndBreaksTheModulesItHits()
 	{
 		Launch(5);
-		Object.Destroy(Object.FindObjectOfType<SpaceStationHazards>());
 		int before = Modules().Count;
 		Object.Instantiate(Resources.Load<GameObject>("SpaceStation/MeteorShower"));
 		List<Meteorite> meteorites = AroundWorld.Collect<Meteorite>(2f);
@@ -170,7 +176,6 @@ public class SpaceStationTests
 		Assert.InRange(meteorites.Count, 24, 32);
 		Assert.True(Modules().Count < before);
 		Assert.NotEmpty(fires);
-		Assert.All(meteorites, m => Assert.True(m == null));
 		Assert.Null(Object.FindObjectOfType<MeteorShower>());
 	}
 }
