@@ -172,6 +172,7 @@ public class StructureTests
 		Assert.Contains("Pack up", BuildWorld.Options(membrane));
 		Assert.DoesNotContain("Destroy", BuildWorld.Options(membrane));
 
+		var before = World.PickupParent.GetComponentsInChildren<InventoryPickup>().ToList();
 		BuildWorld.Choose(membrane, "Pack up");
 		Assert.Equal("Are you sure you want to destroy this Inflatable Dome?", PlayerGUI.Me.confirmBoxManager.textMessage.text);
 		PlayerGUI.Me.confirmBoxManager.OnSelectConfirm();
@@ -179,8 +180,9 @@ public class StructureTests
 
 		Assert.True(dome == null);
 		Assert.DoesNotContain("InflatableDome", BuildWorld.Saved("Structures"));
-		InventoryPickup kit = World.PickupParent.GetComponentsInChildren<InventoryPickup>().Single(p => Vector3.Distance(p.transform.position, at) < 10f);
+		InventoryPickup kit = World.PickupParent.GetComponentsInChildren<InventoryPickup>().Except(before).Single();
 		Assert.Equal("InflatableDomeKit", kit.info.type);
+		Assert.InRange(Vector3.Distance(kit.transform.position, at), 0f, 10f);
 		Assert.False(PlayerGUI.IsInMenu);
 	}
 
