@@ -62,14 +62,15 @@ public class RegionStreamingTests
 			server.Dispose();
 			server = new MenuWorld.Server("0.980");
 			Time.fixedDeltaTime = 0.1f;
+			// Five minutes outside wear the vitals down; the player is patched up meanwhile.
 			log = LevelWorld.Log(() =>
 			{
-				while (Time.time < started + 280f) StandIn.Step(0.1f);
+				while (Time.time < started + 280f) { PlayerHealth.Me.hitPoints = PlayerHealth.Me.maxHitPoints; StandIn.Step(0.1f); }
 			});
 			Assert.DoesNotContain("Returned", log);
 			Assert.False(warning.gameObject.activeSelf);
 
-			MenuWorld.Until(() => World.IsPlayingOldBuild, "the next check");
+			MenuWorld.Until(() => { PlayerHealth.Me.hitPoints = PlayerHealth.Me.maxHitPoints; return World.IsPlayingOldBuild; }, "the next check");
 			Assert.InRange(Time.time, started + 280f, started + 300.5f);
 			StandIn.Step(StandIn.FrameTime);
 			Assert.True(warning.gameObject.activeSelf);
