@@ -86,12 +86,11 @@ namespace UnityEngine
 			return vector;
 		}
 
+		// As the engine version that src targets computes it: from the normalized vectors, so a
+		// zero vector (normalized to zero) is 90 degrees from any other.
 		public static float Angle(Vector3 from, Vector3 to)
 		{
-			float denominator = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-			if (denominator < 1E-15f) return 0f;
-			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-			return Mathf.Acos(dot) * Mathf.Rad2Deg;
+			return Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
 		}
 
 		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)

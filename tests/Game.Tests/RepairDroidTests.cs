@@ -1,0 +1,117 @@
+using UnityEngine;
+using Xunit;
+using static MachineWorld;
+
+// J39: the repair droid that comes with the player, commanded from its menu.
+public class RepairDroidTests
+{
+	[Fact]
+	public void FollowBringsTheDroidToThePlayerAndStayHoldsIt()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		Assert.True(Flat(droid.transform.position, Player.Transform.position) > 20f);
+
+		Command(droid, "CommandFollow");
+		Assert.Contains("Repair Droid Received Command Follow", Popups());
+		StandIn.Run(20f);
+		Assert.InRange(Flat(droid.transform.position, Player.Transform.position), 2f, 6f);
+
+		// After a teleport away it catches up again.
+		MovePlayer(Player.Transform.position + new Vector3(30f, 0f, 0f), 0f);
+		StandIn.Run(20f);
+		Assert.InRange(Flat(droid.transform.position, Player.Transform.position), 2f, 6f);
+
+		// Told to stay, it keeps to where it was while the player goes.
+		Command(droid, "CommandStay");
+		Assert.Contains("Repair Droid Received Command Stay", Popups());
+		Vector3 stay = droid.transform.position;
+		MovePlayer(Player.Transform.position + new Vector3(0f, 0f, 60f), 0f);
+		StandIn.Run(10f);
+		Assert.True(Flat(droid.transform.position, Player.Transform.position) > 35f);
+		Assert.InRange(Flat(droid.transform.position, stay), 0f, 25f);
+	}
+
+	[Fact]
+	public void FlankingKeepsTheDroidAheadAndToTheSideUntilTheDroidButtonCallsItBack()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		MovePlayer(Player.Transform.position, 90f);
+
+		Command(droid, "CommandFlankLeft");
+		Assert.Contains("Repair Droid Received Command Flank Left", Popups());
+		Assert.Same(droid, RepairDroidController.LeftFlankingDroid);
+		StandIn.Run(20f);
+		Vector3 left = Player.Transform.position + Player.Transform.forward * 7f - Player.Transform.right * 4f;
+		Assert.InRange(Flat(droid.transform.position, left), 0f, 3f);
+		// While it flanks it takes no other order.
+		Assert.False(droid.canReceiveCommands);
+
+		StandIn.SetButton("Droid", true);
+		StandIn.Step(StandIn.FrameTime);
+		StandIn.SetButton("Droid", false);
+		Assert.Null(RepairDroidController.LeftFlankingDroid);
+		Assert.Equal(RepairDroidController.EBehaviourState.FOLLOW_PLAYER, droid.eBehaviourState);
+
+		Command(droid, "CommandFlankRight");
+		StandIn.Run(20f);
+		Vector3 right = Player.Transform.position + Player.Transform.forward * 7f + Player.Transform.right * 4f;
+		Assert.InRange(Flat(droid.transform.position, right), 0f, 3f);
+	}
+
+	[Fact]
+	public void PatrolAndRepairMendsADamagedPanelInTheTargetArea()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		Vector3 player = Player.Transform.position;
+		StructureFragment panel = Structure("Shelter", player + new Vector3(0f, 0f, 12f), 4);
+		StructureFragment far = Structure("Outpost", player + new Vector3(0f, 0f, 80f), 3);
+
+		Command(droid, "CommandWaitForRepairTarget");
+		Assert.Contains("Repair Droid Received Command Wait For Repair Target", Popups());
+		Assert.Equal(InputState.InDroidControl, Player.InputState);
+
+		// Activate sends the droid to the target marker (at the player's feet when the view meets
+		// no ground) with the marker's radius.
+		StandIn.SetButton("Activate", true);
+		StandIn.Step(StandIn.FrameTime);
+		StandIn.SetButton("Activate", false);
+		Assert.Contains("Repair Droid Received Command Repair In Zone", Popups());
+		Assert.Equal(InputState.InPlayerControl, Player.InputState);
+
+		Assert.True(LevelWorld.RunUntil(() => panel.hasFullHealth, 60f));
+		Assert.Equal(10, panel.hitPoints);
+		Assert.Equal(3, far.hitPoints);
+		Assert.True(LevelWorld.RunUntil(() => droid.eBehaviourState == RepairDroidController.EBehaviourState.PATROL_AREA, 10f));
+	}
+
+	[Fact]
+	public void DamageFromOthersWearsTheDroidDownUntilItDiesWithItsEffect()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		DroidHealth health = droid.health;
+		Assert.Equal(1f, health.hudHealthAmount);
+		Assert.Equal("Owned by Me", health.hudOwnerName);
+
+		Assert.False(health.TakeDamage(Hit(droid, 10, AvatarID)));
+		Assert.True(health.TakeDamage(Hit(droid, 15, 7)));
+		Assert.Equal(0.7f, health.hudHealthAmount, 3);
+
+		Vector3 position = droid.transform.position;
+		Assert.True(health.TakeDamage(Hit(droid, 40, 7)));
+		StandIn.Step(StandIn.FrameTime);
+		Assert.True(droid == null);
+		Assert.Empty(World.DroidParent.GetComponentsInChildren<RepairDroidController>());
+		GameObject effect = GameObject.Find("DroidDeathFX(Clone)");
+		Assert.NotNull(effect);
+		Assert.Equal(0f, Vector3.Distance(effect.transform.position, position), 2);
+	}
+
+	static DamagePacket Hit(RepairDroidController droid, int damage, ulong avatar)
+	{
+		return new DamagePacket(true, droid.gameObject, null, damage, droid.transform.position, Vector3.up, Vector3.forward, avatar, 0);
+	}
+}
