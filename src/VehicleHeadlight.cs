@@ -20,6 +20,7 @@ public class VehicleHeadlight : MonoBehaviour
 
     public void EnterVehicle()
     {
+        headlightsOn = Player.FlashLightState;
         for (int i = 0; i < light.Length; i++)
         {
             light[i].enabled = Player.FlashLightState;

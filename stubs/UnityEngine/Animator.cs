@@ -3,6 +3,7 @@
 // motion (velocity and deltaPosition are zero, deltaRotation identity); parameters keep the
 // values set on them, Play records each layer's current state, and a state's normalizedTime
 // advances with the animator's time (speed times the update mode's clock), one unit a second.
+// A controller's states are entered by their parameter and fire their clips' events.
 // While the animator has a controller, the scripts beside it get OnAnimatorMove each update.
 using System.Collections.Generic;
 
@@ -25,8 +26,29 @@ namespace UnityEngine
 		public float length { get; set; }
 	}
 
+	// The controller asset. Its states (written in the asset's JSON) are what the stand-in knows of
+	// the state machine: a state is entered when its int (or bool, as 0/1) parameter holds its
+	// value, and its clip's events call their function on the animator's scripts when the state's
+	// time passes theirs.
 	public class RuntimeAnimatorController : Object
 	{
+		public AnimatorControllerState[] states = new AnimatorControllerState[0];
+	}
+
+	[System.Serializable]
+	public class AnimatorControllerState
+	{
+		public string name;
+		public string parameter;
+		public int value;
+		public AnimationEvent[] events = new AnimationEvent[0];
+	}
+
+	[System.Serializable]
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
 	}
 
 	public struct AnimatorStateInfo
@@ -187,10 +209,34 @@ namespace UnityEngine
 		{
 			foreach (LayerState s in m_layers.Values) s.time += dt;
 			if (runtimeAnimatorController == null) return;
+			RunStates(dt);
 			foreach (Component c in m_gameObject.m_components.ToArray())
 			{
 				var mb = c as MonoBehaviour;
 				if (mb != null && mb.m_live && mb.m_started && !mb.m_destroyed) Engine.CallMessage(mb, "OnAnimatorMove");
+			}
+		}
+
+		// The base layer enters the first state whose condition holds, then fires the events that
+		// the state's time has just passed.
+		void RunStates(float dt)
+		{
+			LayerState layer = Layer(0);
+			foreach (AnimatorControllerState state in runtimeAnimatorController.states)
+			{
+				int current = m_ints.ContainsKey(state.parameter) ? GetInteger(state.parameter) : (GetBool(state.parameter) ? 1 : 0);
+				if (current != state.value) continue;
+				if (layer.name != state.name) Play(state.name, 0, 0f);
+				foreach (AnimationEvent e in state.events)
+				{
+					if (e.time > layer.time - dt && e.time <= layer.time)
+						foreach (Component c in m_gameObject.m_components.ToArray())
+						{
+							var mb = c as MonoBehaviour;
+							if (mb != null && mb.m_live && !mb.m_destroyed) Engine.CallMessage(mb, e.functionName);
+						}
+				}
+				return;
 			}
 		}
 	}
