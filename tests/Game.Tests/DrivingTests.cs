@@ -70,6 +70,76 @@ public class DrivingTests
 		Assert.True(Flat(parked, start) > 20f);
 	}
 
+	[Fact]
+	public void TheRoverDrivesAndSteersOnItsWheelsAndIsFlippedBackUpright()
+	{
+		EnterLevel();
+		VehicleManager rover = Spawn("Rover");
+		StandIn.Run(1f);
+		rover.SendMessage("BoardVehicle");
+		Assert.Equal(VehicleState.Driving, Player.VehicleState);
+
+		Vector3 start = rover.transform.position;
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(3f);
+		Assert.True(Speed(rover) > 20f);
+		Assert.True(Vector3.Dot(rover.transform.position - start, rover.transform.forward) > 10f);
+		float heading = rover.transform.eulerAngles.y;
+		StandIn.SetAxis("Move Horizontal", 1f);
+		StandIn.Run(1f);
+		StandIn.SetAxis("Move Horizontal", 0f);
+		Assert.InRange(Mathf.DeltaAngle(heading, rover.transform.eulerAngles.y), 15f, 180f);
+		// Back on the axis brakes it, then backs it up.
+		var wheels = rover.GetComponent<EVP.VehicleController>();
+		float forward = wheels.speed;
+		StandIn.SetAxis("Move Vertical", -1f);
+		StandIn.Run(1f);
+		Assert.InRange(wheels.speed, 0.1f, forward - 5f);
+		StandIn.Run(5f);
+		Assert.True(wheels.speed < -1f);
+		StandIn.SetAxis("Move Vertical", 0f);
+		Press("Activate");
+		Assert.Equal(VehicleState.ON_FOOT, Player.VehicleState);
+
+		// Rolled over, it offers to be flipped, and flipping sets it upright a little higher.
+		rover.transform.rotation = Quaternion.Euler(0f, 30f, 180f);
+		Vector3 rolled = rover.transform.position;
+		Assert.Contains(rover.interactOptions, o => o.menuName == "Flip" && o.msgName == "FlipVehicle");
+		rover.SendMessage("FlipVehicle");
+		Assert.False(rover.isUpsideDown);
+		Assert.Equal(1f, Vector3.Dot(rover.transform.up, Vector3.up), 3);
+		Assert.Equal(2f, rover.transform.position.y - rolled.y, 2);
+		Assert.DoesNotContain(rover.interactOptions, o => o.msgName == "FlipVehicle");
+	}
+
+	[Fact]
+	public void TheMechWalksOnItsLegs()
+	{
+		EnterLevel();
+		VehicleManager mech = Spawn("Mech");
+		StandIn.Run(1f);
+		mech.SendMessage("BoardVehicle");
+		Assert.Equal(VehicleState.WalkerFrame, Player.VehicleState);
+		Assert.True(mech.GetComponent<MechController>().enabled);
+
+		ProceduralLegManager[] legs = mech.GetComponent<MechController>().legs;
+		Vector3[] feet = legs.Select(l => l.position).ToArray();
+		Vector3 start = mech.transform.position;
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(6f);
+		StandIn.SetAxis("Move Vertical", 0f);
+		float walked = Vector3.Dot(mech.transform.position - start, mech.transform.forward);
+		Assert.True(walked > 3f, "walked " + walked);
+		Assert.Equal(0f, mech.transform.position.y, 1);
+		// Every foot has stepped forward, onto the ground.
+		for (int i = 0; i < legs.Length; i++)
+		{
+			Assert.True(Vector3.Dot(legs[i].position - feet[i], mech.transform.forward) > 1f);
+			Assert.InRange(legs[i].position.y, 0f, 0.5f);
+		}
+		Assert.InRange(Vector3.Distance(Player.Transform.position, mech.vehicleSeating.pilot.seatTarget.position), 0f, 0.5f);
+	}
+
 	static VehicleManager Spawn(string type)
 	{
 		Vector3 at = Player.Transform.position + Player.Transform.forward * 10f;
