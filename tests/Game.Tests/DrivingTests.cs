@@ -139,25 +139,4 @@ public class DrivingTests
 		}
 		Assert.InRange(Vector3.Distance(Player.Transform.position, mech.vehicleSeating.pilot.seatTarget.position), 0f, 0.5f);
 	}
-
-	static VehicleManager Spawn(string type)
-	{
-		Vector3 at = Player.Transform.position + Player.Transform.forward * 10f;
-		God.Me.SpawnNewVehicleSceneObject(type, at, Player.Transform.rotation);
-		StandIn.Step(StandIn.FrameTime);
-		return World.VehicleParent.GetComponentsInChildren<VehicleManager>().Single(v => v.GetComponent<DatabaseVehicle>().type == type);
-	}
-
-	static float Speed(VehicleManager vehicle)
-	{
-		return float.Parse(vehicle.vehicleGUI.textSpeed.text);
-	}
-
-	static void Press(string button)
-	{
-		StandIn.SetButton(button, true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetButton(button, false);
-		StandIn.Step(StandIn.FrameTime);
-	}
 }

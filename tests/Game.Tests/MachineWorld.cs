@@ -51,8 +51,32 @@ public static class MachineWorld
 		StandIn.Step(StandIn.FrameTime);
 	}
 
-	// A structure of the avatar's with one panel (on the Structure layer) at the given health.
-	public static StructureFragment Structure(string name, Vector3 position, int hitPoints, bool utility = false)
+	// A vehicle made as the laboratory makes one, 10 m ahead of the player.
+	public static VehicleManager Spawn(string type)
+	{
+		Vector3 at = Player.Transform.position + Player.Transform.forward * 10f;
+		God.Me.SpawnNewVehicleSceneObject(type, at, Player.Transform.rotation);
+		StandIn.Step(StandIn.FrameTime);
+		return World.VehicleParent.GetComponentsInChildren<VehicleManager>().Single(v => v.GetComponent<DatabaseVehicle>().type == type);
+	}
+
+	// The speed that the cockpit shows.
+	public static float Speed(VehicleManager vehicle)
+	{
+		return float.Parse(vehicle.vehicleGUI.textSpeed.text);
+	}
+
+	public static void Press(string button)
+	{
+		StandIn.SetButton(button, true);
+		StandIn.Step(StandIn.FrameTime);
+		StandIn.SetButton(button, false);
+		StandIn.Step(StandIn.FrameTime);
+	}
+
+	// A structure with one panel (on the Structure layer) of the given size and health, facing
+	// -z, owned by the given avatar (the player's by default).
+	public static StructureFragment Structure(string name, Vector3 position, int hitPoints, ulong owner = AvatarID, float width = 3f, float height = 3f)
 	{
 		var root = new GameObject(name);
 		root.transform.position = position;
@@ -60,23 +84,23 @@ public static class MachineWorld
 		GameObject panelObject = new GameObject("Panel");
 		panelObject.layer = LayerMask.NameToLayer("Structure");
 		panelObject.transform.SetParent(root.transform, false);
-		panelObject.transform.localPosition = new Vector3(0f, 1.5f, 0f);
-		panelObject.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 0.3f);
+		panelObject.transform.localPosition = new Vector3(0f, height / 2f, 0f);
+		panelObject.AddComponent<BoxCollider>().size = new Vector3(width, height, 0.3f);
 		var panel = panelObject.AddComponent<StructureFragment>();
 		panel.fragmentVariations = new StructureFragment.FragmentVariation[0];
-		panel.maxHitPoints = 10;
+		panel.maxHitPoints = Mathf.Max(10, hitPoints);
 		panel.hitPoints = hitPoints;
-		panel.seekTargetPosition = new Vector3(0f, -1.5f, -3f);
+		panel.seekTargetPosition = new Vector3(0f, -height / 2f, -3f);
 		panel.targetPositions = new[] { new Vector3(-1f, 0f, -1f), new Vector3(1f, 0f, -1f) };
 		panel.targetForwardDirection = Vector3.back;
 
 		var structure = root.AddComponent<StructureObject>();
 		structure.type = name;
-		structure.isUtilityObject = utility;
+		structure.dontSaveToDatabase = true;
 		structure.structureFragment = new[] { panel };
 		structure.structureDoor = new StructureDoor[0];
 		structure.pressurizedSegment = new StructureObject.PressurizedSegment();
-		structure.InitializeBuildable(false, 0, AvatarID, 0, "Rook", AvatarFaction.UNE, string.Empty);
+		structure.InitializeBuildable(false, 0, owner, 0, owner == AvatarID ? "Rook" : "Vesper", AvatarFaction.UNE, string.Empty);
 		return panel;
 	}
 }
