@@ -1,0 +1,83 @@
+using System.Linq;
+using UnityEngine.UI;
+using UnityEngine;
+using Xunit;
+using static MachineWorld;
+
+// J42: the spaceship's flight from hover to orbit and back, and the escape pod's fall.
+public class SpaceshipTests
+{
+	[Fact]
+	public void TheSpaceshipHoversCruisesLeavesForLowOrbitAndReenters()
+	{
+		EnterLevel();
+		VehicleManager ship = Spawn("SpaceShip");
+		StandIn.Run(1f);
+		ship.SendMessage("BoardVehicle");
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+		var input = ship.GetComponent<VehicleInput>();
+		var body = ship.GetComponent<Rigidbody>();
+		GameObject gear = ship.GetComponent<SpaceshipControl>().vehicleLandingGear.gameObject;
+		Text extra = ship.vehicleGUI.textExtra;
+		Assert.Equal(0f, input.Throttle);
+		Assert.True(gear.activeSelf);
+
+		// Fire steps the throttle up, Zoom down, ten a second.
+		StandIn.SetButton("Fire", true);
+		StandIn.Run(1f);
+		Assert.Equal(10f, input.Throttle, 0);
+		StandIn.SetButton("Fire", false);
+		StandIn.SetButton("Zoom", true);
+		StandIn.Run(0.5f);
+		StandIn.SetButton("Zoom", false);
+		Assert.Equal(5f, input.Throttle, 0);
+		Assert.Equal(0.05f, ship.vehicleGUI.sliderThrottle.value, 2);
+
+		// At a third of the throttle it hovers on its stabilizers, gear down.
+		StandIn.SetButton("Fire", true);
+		StandIn.Run(2.5f);
+		StandIn.SetButton("Fire", false);
+		StandIn.Run(1f);
+		Assert.InRange(ship.transform.position.y, 1f, 8f);
+		Assert.True(gear.activeSelf);
+		Assert.True(body.useGravity);
+		Assert.True(ship.vehicleGUI.sliderHover.value > 0.5f);
+
+		// Full throttle turns the engines back to cruise: gear up, and on it goes.
+		StandIn.SetButton("Fire", true);
+		StandIn.Run(8f);
+		StandIn.SetButton("Fire", false);
+		Assert.Equal(100f, input.Throttle);
+		Assert.False(gear.activeSelf);
+		Assert.False(body.useGravity);
+		Assert.True(Speed(ship) > 60f);
+		Press("Activate");
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+
+		// Nose up, it offers to leave the planet; Jump climbs to low orbit.
+		StandIn.SetAxis("Move Vertical", -1f);
+		Assert.True(LevelWorld.RunUntil(() => extra.text == "Press [space] to Exit Planet", 20f));
+		StandIn.SetButton("Jump", true);
+		StandIn.Step(StandIn.FrameTime);
+		Assert.Equal(LocationType.SpaceEscape, Player.LocationType);
+		Assert.True(LevelWorld.RunUntil(() => Player.LocationType == LocationType.LowOrbit, 60f));
+		StandIn.SetButton("Jump", false);
+		Assert.True(ship.transform.position.y > 2500f);
+		Assert.False(Terrain.activeTerrain.drawHeightmap);
+
+		// Nose down, it offers to enter; Jump drops it through the fire of re-entry to the planet.
+		StandIn.SetAxis("Move Vertical", 1f);
+		Assert.True(LevelWorld.RunUntil(() => extra.text == "Press [space] to Enter Planet", 30f));
+		StandIn.SetButton("Jump", true);
+		StandIn.Step(StandIn.FrameTime);
+		StandIn.SetButton("Jump", false);
+		StandIn.SetAxis("Move Vertical", 0f);
+		Assert.Equal(LocationType.PlanetEscape, Player.LocationType);
+		ParticleSystem fire = ship.GetComponent<SpaceshipControl>().ReEntryFire;
+		Assert.True(fire.isPlaying);
+		Assert.True(LevelWorld.RunUntil(() => Player.LocationType == LocationType.Planet, 60f));
+		Assert.InRange(ship.transform.position.y, 1900f, 2000f);
+		Assert.False(fire.isPlaying);
+		Assert.True(Terrain.activeTerrain.drawHeightmap);
+	}
+}
