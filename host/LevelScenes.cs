@@ -131,6 +131,7 @@ public static class LevelScenes
 			collider.terrainData = data;
 			world.terrainColliders = new[] { collider };
 			ground.transform.position = GroundCorner;
+			MakeDeformable(ground, data);
 		}
 		else
 		{
@@ -141,6 +142,24 @@ public static class LevelScenes
 			world.terrainColliders = new TerrainCollider[0];
 		}
 		ground.layer = GroundLayer;
+	}
+
+	// A planet's ground can be cratered (the escape pod's landing): it is tagged as terrain, carries
+	// the deformer, and has a finer height map whose surface, at the same height as before, lies
+	// DeformableDepth above the terrain's base so that it can be lowered.
+	const float DeformableDepth = 75f;
+
+	static void MakeDeformable(GameObject ground, TerrainData data)
+	{
+		ground.tag = "Terrain";
+		data.heightmapResolution = 257;
+		var heights = new float[data.heightmapHeight, data.heightmapWidth];
+		for (int y = 0; y < data.heightmapHeight; y++)
+			for (int x = 0; x < data.heightmapWidth; x++)
+				heights[y, x] = DeformableDepth / data.size.y;
+		data.SetHeights(0, 0, heights);
+		ground.transform.position += Vector3.down * DeformableDepth;
+		ground.AddComponent<TerrainDeformer>();
 	}
 
 	// The zone around the spawn points: entering it shows its name.

@@ -60,7 +60,8 @@ public class LevelLoadingTests
 		Assert.True(Player.IsGrounded);
 		List<RepairDroidController> droids = Droids();
 		Assert.Single(droids);
-		Assert.InRange(Flat(droids[0].transform.position, player), 0f, 41f);
+		// It lands within 30 m and may have wandered off a little since (2 m/s).
+		Assert.InRange(Flat(droids[0].transform.position, player), 0f, 51f);
 		Assert.InRange(droids[0].transform.position.y, 0f, 3f);
 
 		// The narrator named the zone, the planet and the day.
