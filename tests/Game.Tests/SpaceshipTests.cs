@@ -80,4 +80,38 @@ public class SpaceshipTests
 		Assert.False(fire.isPlaying);
 		Assert.True(Terrain.activeTerrain.drawHeightmap);
 	}
+
+	[Fact]
+	public void TheEscapePodDivesNoseFirstCratersTheGroundAndTheCrashSiteLoads()
+	{
+		EnterLevel();
+		World world = World.CurrentWorld;
+		TerrainDeformer ground = TerrainDeformer.Me;
+		Vector3 target = Player.Transform.position + new Vector3(0f, 0f, 40f);
+		Assert.Equal(0f, ground.GetMinMaxHeights(target, 30f).x, 3);
+
+		// Launched 200 m up, its nose (the up axis) pointing down at the ground ahead, its front
+		// (forward) looking out a little below the horizon.
+		Quaternion rotation = Quaternion.Euler(175f, 0f, 0f);
+		God.Me.SpawnNewVehicleSceneObject("EscapePod", target - (rotation * Vector3.up) * 200f, rotation);
+		StandIn.Step(StandIn.FrameTime);
+		VehicleManager pod = World.VehicleParent.GetComponentsInChildren<VehicleManager>().Single();
+		pod.SendMessage("BoardVehicle");
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+
+		Vector3 start = pod.transform.position;
+		StandIn.Run(0.5f);
+		Vector3 flown = pod.transform.position - start;
+		Assert.Equal(1f, Vector3.Dot(flown.normalized, pod.transform.up), 3);
+		Assert.Equal(50f, flown.magnitude, 0);
+
+		// Where it strikes, the ground is lowered; the screen fades and the crash site loads.
+		Assert.True(LevelWorld.RunUntil(() => ground.GetMinMaxHeights(target, 30f).x < -0.5f, 3f));
+		Assert.True(PlayerGUI.Me.fadePanel.gameObject.activeSelf);
+		Assert.True(LevelWorld.RunUntil(() => World.CurrentWorld != world && Player.Transform != null, 30f));
+		Assert.Equal("Proteus2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(VehicleState.ON_FOOT, Player.VehicleState);
+		Assert.True(God.Me.enterAtCrashSite);
+		Assert.Contains(World.CurrentWorld.playerUNESpawnPoint, p => Flat(p.position, Player.Transform.position) <= 10.01f);
+	}
 }
