@@ -12,8 +12,8 @@ public class VehicleDamageTests
 		EnterLevel();
 		VehicleManager rover = Spawn("Rover");
 		Vector3 ahead = rover.transform.forward;
-		Structure("WallA", rover.transform.position + ahead * 150f, 10, 7, 20f, 6f).transform.parent.rotation = rover.transform.rotation;
-		Structure("WallB", rover.transform.position + ahead * 300f, 10, 7, 20f, 6f).transform.parent.rotation = rover.transform.rotation;
+		Rock(rover.transform.position + ahead * 150f, ahead);
+		Rock(rover.transform.position + ahead * 300f, ahead);
 		StandIn.Run(1f);
 		rover.SendMessage("BoardVehicle");
 		VehicleSystem motor = rover.GetComponent<SyncVehicle>().systems.OfType<VehicleMotor>().Single();
@@ -36,13 +36,28 @@ public class VehicleDamageTests
 		Assert.Equal(0f, motor.systemCondition.hitPoints);
 		Assert.Equal(SystemState.Disabled, motor.systemCondition.state);
 
-		// Each use of the repair tool on the part gives back its repair rate, up to its maximum.
+		// Out again with the repair tool in hand, holding the part's Repair option gives back its
+		// repair rate at each full charge of the tool, up to its maximum.
+		Press("Activate");
 		GameObject hull = rover.GetComponent<VehicleCollision>().colliders[0].gameObject;
-		Assert.Contains(hull.GetComponent<VehicleCollisionObject>().interactOptions, o => o.menuName == "Repair" && o.isHoldOption);
-		hull.SendMessage("Repair", 1);
+		MenuOption repair = hull.GetComponent<VehicleCollisionObject>().interactOptions.Single(o => o.menuName == "Repair");
+		Assert.True(repair.isHoldOption);
+		PlayerInventory.Me.AddInventory("RepairTool", 1);
+		InventoryWorld.Item("RepairTool").EquipItem();
+		InventoryWorld.Wield(1);
+		Assert.True(PlayerWeaponController.Me.isInToolMode);
+		Assert.True(LevelWorld.RunUntil(() =>
+		{
+			hull.SendMessage(repair.msgName);
+			return motor.systemCondition.hitPoints > 0f;
+		}, 3f));
 		Assert.Equal(20f, motor.systemCondition.hitPoints);
 		Assert.Equal(SystemState.Enabled, motor.systemCondition.state);
-		for (int i = 0; i < 5; i++) hull.SendMessage("Repair", 1);
+		LevelWorld.RunUntil(() =>
+		{
+			hull.SendMessage(repair.msgName);
+			return false;
+		}, 8f);
 		Assert.Equal(100f, motor.systemCondition.hitPoints);
 	}
 
@@ -118,5 +133,14 @@ public class VehicleDamageTests
 		StructureFragment wall = Structure("Bunker", new Vector3(at.x, 0f, at.z), 100, 7, 60f, 40f);
 		if (Mathf.Abs(way.x) > Mathf.Abs(way.z)) wall.transform.parent.rotation = Quaternion.Euler(0f, 90f, 0f);
 		return wall;
+	}
+
+	// A boulder across the way.
+	static void Rock(Vector3 position, Vector3 facing)
+	{
+		var rock = new GameObject("Boulder");
+		rock.transform.position = position + Vector3.up * 2f;
+		rock.transform.rotation = Quaternion.LookRotation(facing);
+		rock.AddComponent<BoxCollider>().size = new Vector3(20f, 4f, 4f);
 	}
 }
