@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static MachineWorld;
@@ -85,6 +86,48 @@ public class RepairDroidTests
 		Assert.Equal(10, panel.hitPoints);
 		Assert.Equal(3, far.hitPoints);
 		Assert.True(LevelWorld.RunUntil(() => droid.eBehaviourState == RepairDroidController.EBehaviourState.PATROL_AREA, 10f));
+	}
+
+	[Fact]
+	public void PatrolAndMineTakesUpToTwelveFromADepositToTheNearestDepository()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		NatureObject deposit = GameObject.Find("IronDeposit").GetComponent<NatureObject>();
+		Vector3 near = deposit.transform.position + new Vector3(6f, 0f, 6f);
+		ObjectInventory depository = Depository(near + new Vector3(10f, 0f, 0f));
+		Depository(near + new Vector3(200f, 0f, 0f));
+		MovePlayer(near, 0f);
+		droid.transform.position = near + new Vector3(3f, 2f, 0f);
+
+		Command(droid, "CommandWaitForMineTarget");
+		Assert.Contains("Repair Droid Received Command Wait For Mine Target", Popups());
+		Press("Activate");
+		Assert.Contains("Repair Droid Received Command Mine In Zone", Popups());
+		Assert.True(LevelWorld.RunUntil(() => Popups().Any(p => p.StartsWith("Droid: Dropped off")), 60f));
+
+		// It came back once it held twelve or the deposit was spent, and its load went into the
+		// nearer depository.
+		int carried = depository.items.Where(i => i.type == "Iron").Sum(i => i.amount);
+		Assert.True(carried >= 12 || deposit.GetFirstLivingFragment() == null);
+		Assert.Contains("Droid: Dropped off " + carried + " Iron at Depository", Popups());
+		Assert.Contains(deposit.natureFragment, f => f.hasNoHealth);
+	}
+
+	[Fact]
+	public void WithoutADepositoryOfItsOwnerTheMinerSaysSoAndStops()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		NatureObject deposit = GameObject.Find("IronDeposit").GetComponent<NatureObject>();
+		Vector3 near = deposit.transform.position + new Vector3(6f, 0f, 6f);
+		MovePlayer(near, 0f);
+		droid.transform.position = near + new Vector3(3f, 2f, 0f);
+
+		Command(droid, "CommandWaitForMineTarget");
+		Press("Activate");
+		Assert.True(LevelWorld.RunUntil(() => Popups().Contains("Droid: Cannot find Depository for drop-off"), 60f));
+		Assert.Equal(RepairDroidController.EBehaviourState.IDLE, droid.eBehaviourState);
 	}
 
 	[Fact]
