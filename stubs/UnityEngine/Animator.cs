@@ -1,11 +1,15 @@
 // Stand-in for the Unity engine: Animator, AnimatorStateInfo, AnimatorUpdateMode,
-// RuntimeAnimatorController, Motion and AnimationClip. No pose is computed and there is no root
-// motion (velocity and deltaPosition are zero, deltaRotation identity); parameters keep the
+// RuntimeAnimatorController, Motion and AnimationClip. No pose is computed; parameters keep the
 // values set on them, Play records each layer's current state, and a state's normalizedTime
 // advances with the animator's time (speed times the update mode's clock), one unit a second.
-// A controller's states are entered by their parameter and fire their clips' events.
 // While the animator has a controller, the scripts beside it get OnAnimatorMove each update.
+// With an AnimatorController asset (AnimatorController.cs) the base layer starts in its default
+// state, takes the controller's transitions as their conditions hold, counts normalizedTime in
+// its states' lengths, and gives the root motion of its current state for the update
+// (deltaPosition, deltaRotation, velocity), and fires the events of its states' clips as their
+// times pass; otherwise there is no root motion.
 using System.Collections.Generic;
+using UnityEditor.Animations;
 
 namespace UnityEngine
 {
@@ -26,29 +30,8 @@ namespace UnityEngine
 		public float length { get; set; }
 	}
 
-	// The controller asset. Its states (written in the asset's JSON) are what the stand-in knows of
-	// the state machine: a state is entered when its int (or bool, as 0/1) parameter holds its
-	// value, and its clip's events call their function on the animator's scripts when the state's
-	// time passes theirs.
 	public class RuntimeAnimatorController : Object
 	{
-		public AnimatorControllerState[] states = new AnimatorControllerState[0];
-	}
-
-	[System.Serializable]
-	public class AnimatorControllerState
-	{
-		public string name;
-		public string parameter;
-		public int value;
-		public AnimationEvent[] events = new AnimationEvent[0];
-	}
-
-	[System.Serializable]
-	public class AnimationEvent
-	{
-		public float time;
-		public string functionName;
 	}
 
 	public struct AnimatorStateInfo
@@ -107,9 +90,15 @@ namespace UnityEngine
 		public AnimatorUpdateMode updateMode { get; set; }
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-		public Vector3 velocity { get { return Vector3.zero; } }
-		public Vector3 deltaPosition { get { return Vector3.zero; } }
-		public Quaternion deltaRotation { get { return Quaternion.identity; } }
+		Vector3 m_deltaPosition;
+		Quaternion m_deltaRotation = Quaternion.identity;
+		Vector3 m_velocity;
+
+		public Vector3 velocity { get { return m_velocity; } }
+		public Vector3 deltaPosition { get { return m_deltaPosition; } }
+		public Quaternion deltaRotation { get { return m_deltaRotation; } }
+
+		AnimatorController Controller { get { return runtimeAnimatorController as AnimatorController; } }
 
 		public void SetFloat(string name, float value)
 		{
@@ -167,6 +156,7 @@ namespace UnityEngine
 			if (layer < 0) layer = 0;
 			LayerState s;
 			if (!m_layers.TryGetValue(layer, out s)) m_layers[layer] = s = new LayerState();
+			if (layer == 0 && s.name == "" && Controller != null) s.name = Controller.DefaultState;
 			return s;
 		}
 
@@ -207,37 +197,87 @@ namespace UnityEngine
 
 		void Advance(float dt)
 		{
-			foreach (LayerState s in m_layers.Values) s.time += dt;
+			AnimatorController controller = Controller;
+			LayerState layer0 = Layer(0);
+			float before = layer0.time;
+			foreach (LayerState s in m_layers.Values)
+			{
+				AnimatorState data = s == layer0 && controller != null ? controller.State(s.name) : null;
+				s.time += data != null && data.length > 0f ? dt / data.length : dt;
+			}
 			if (runtimeAnimatorController == null) return;
-			RunStates(dt);
+			if (controller != null) FireEvents(controller.State(layer0.name), before, layer0.time);
+			if (controller != null) Transit(controller, layer0);
+			RootMotion(controller != null ? controller.State(layer0.name) : null, dt);
 			foreach (Component c in m_gameObject.m_components.ToArray())
 			{
 				var mb = c as MonoBehaviour;
 				if (mb != null && mb.m_live && mb.m_started && !mb.m_destroyed) Engine.CallMessage(mb, "OnAnimatorMove");
 			}
 		}
-
-		// The base layer enters the first state whose condition holds, then fires the events that
-		// the state's time has just passed.
-		void RunStates(float dt)
+		// The events of the state's clip whose time the state has just passed call their function
+		// on the scripts beside the animator.
+		void FireEvents(AnimatorState state, float before, float after)
 		{
-			LayerState layer = Layer(0);
-			foreach (AnimatorControllerState state in runtimeAnimatorController.states)
+			if (state == null) return;
+			foreach (AnimationEvent e in state.events)
 			{
-				int current = m_ints.ContainsKey(state.parameter) ? GetInteger(state.parameter) : (GetBool(state.parameter) ? 1 : 0);
-				if (current != state.value) continue;
-				if (layer.name != state.name) Play(state.name, 0, 0f);
-				foreach (AnimationEvent e in state.events)
+				float at = state.length > 0f ? e.time / state.length : e.time;
+				if (at <= before || at > after) continue;
+				foreach (Component c in m_gameObject.m_components.ToArray())
 				{
-					if (e.time > layer.time - dt && e.time <= layer.time)
-						foreach (Component c in m_gameObject.m_components.ToArray())
-						{
-							var mb = c as MonoBehaviour;
-							if (mb != null && mb.m_live && !mb.m_destroyed) Engine.CallMessage(mb, e.functionName);
-						}
+					var mb = c as MonoBehaviour;
+					if (mb != null && mb.m_live && !mb.m_destroyed) Engine.CallMessage(mb, e.functionName);
 				}
+			}
+		}
+
+		void Transit(AnimatorController controller, LayerState layer)
+		{
+			foreach (AnimatorStateTransition t in controller.transitions)
+			{
+				if (t.from == "" ? layer.name == t.to : layer.name != t.from) continue;
+				if (t.exitTime > 0f && layer.time < t.exitTime) continue;
+				bool holds = true;
+				foreach (AnimatorCondition c in t.conditions) holds &= Holds(c);
+				if (!holds) continue;
+				layer.name = t.to;
+				layer.time = 0f;
 				return;
 			}
+		}
+
+		bool Holds(AnimatorCondition c)
+		{
+			float value = m_floats.ContainsKey(c.parameter) ? GetFloat(c.parameter) : GetInteger(c.parameter);
+			switch (c.mode)
+			{
+				case AnimatorConditionMode.If: return GetBool(c.parameter);
+				case AnimatorConditionMode.IfNot: return !GetBool(c.parameter);
+				case AnimatorConditionMode.Greater: return value > c.threshold;
+				case AnimatorConditionMode.Less: return value < c.threshold;
+				case AnimatorConditionMode.Equals: return value == c.threshold;
+				case AnimatorConditionMode.NotEqual: return value != c.threshold;
+			}
+			return false;
+		}
+
+		// The motion of the state over dt seconds of its playing, in the animator's own frame.
+		void RootMotion(AnimatorState state, float dt)
+		{
+			if (state == null)
+			{
+				m_deltaPosition = m_velocity = Vector3.zero;
+				m_deltaRotation = Quaternion.identity;
+				return;
+			}
+			float forward = string.IsNullOrEmpty(state.forwardParameter) ? 0f : AnimatorController.ForwardSpeed(state, GetFloat(state.forwardParameter));
+			float side = string.IsNullOrEmpty(state.strafeParameter) ? 0f : GetFloat(state.strafeParameter) * state.strafeSpeed;
+			float turn = string.IsNullOrEmpty(state.turnParameter) ? 0f : GetFloat(state.turnParameter) * state.turnSpeed;
+			float clock = speed != 0f ? dt / speed : 0f;
+			m_deltaPosition = transform.rotation * new Vector3(side, 0f, forward) * dt;
+			m_deltaRotation = Quaternion.Euler(0f, turn * dt, 0f);
+			m_velocity = clock > 0f ? m_deltaPosition / clock : Vector3.zero;
 		}
 	}
 }
