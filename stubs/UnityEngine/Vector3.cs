@@ -86,11 +86,12 @@ namespace UnityEngine
 			return vector;
 		}
 
-		// As the engine version that src targets computes it: from the normalized vectors, so a
-		// zero vector (normalized to zero) is 90 degrees from any other.
 		public static float Angle(Vector3 from, Vector3 to)
 		{
-			return Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
+			float denominator = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+			if (denominator < 1E-15f) return 0f;
+			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
+			return Mathf.Acos(dot) * Mathf.Rad2Deg;
 		}
 
 		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
@@ -137,8 +138,17 @@ namespace UnityEngine
 			if (angle < 1E-06f) return to * newMag;
 			float step = Mathf.Min(angle, maxRadiansDelta);
 			Vector3 axis = Cross(from, to);
-			if (axis.sqrMagnitude < 1E-12f) axis = Cross(from, Mathf.Abs(from.y) < 0.9f ? up : right);
+			if (axis.sqrMagnitude < 1E-12f) axis = OppositeAxis(from);
 			return Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis.normalized) * from * newMag;
+		}
+
+		// The axis to turn a direction about towards its opposite: the one at right angles to it
+		// nearest the world's up, so that a level direction turns through level headings; for an
+		// upright direction, right.
+		static Vector3 OppositeAxis(Vector3 from)
+		{
+			Vector3 side = Cross(from, up);
+			return side.sqrMagnitude < 1E-12f ? right : Cross(side, from);
 		}
 
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
@@ -152,7 +162,7 @@ namespace UnityEngine
 			float mag = Mathf.LerpUnclamped(magA, magB, t);
 			if (angle < 1E-06f) return LerpUnclamped(from, to, t).normalized * mag;
 			Vector3 axis = Cross(from, to);
-			if (axis.sqrMagnitude < 1E-12f) axis = Cross(from, Mathf.Abs(from.y) < 0.9f ? up : right);
+			if (axis.sqrMagnitude < 1E-12f) axis = OppositeAxis(from);
 			return Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis.normalized) * from * mag;
 		}
 

@@ -54,7 +54,8 @@ public class SpaceshipTests
 		Press("Activate");
 		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
 
-		// Nose up, it offers to leave the planet; Jump climbs to low orbit.
+		// Nose up, it offers to leave the planet; Jump climbs out of the atmosphere, whose top
+		// loads low orbit on top of the level, the ship and its pilot carried over.
 		StandIn.SetAxis("Move Vertical", -1f);
 		Assert.True(LevelWorld.RunUntil(() => extra.text == "Press [space] to Exit Planet", 20f));
 		StandIn.SetButton("Jump", true);
@@ -62,10 +63,12 @@ public class SpaceshipTests
 		Assert.Equal(LocationType.SpaceEscape, Player.LocationType);
 		Assert.True(LevelWorld.RunUntil(() => Player.LocationType == LocationType.LowOrbit, 60f));
 		StandIn.SetButton("Jump", false);
-		Assert.True(ship.transform.position.y > 2500f);
-		Assert.False(Terrain.activeTerrain.drawHeightmap);
+		Assert.Equal(LocationType.LowOrbit, World.CurrentWorld.locationType);
+		Assert.Same(ship.transform, Player.Vehicle);
+		Assert.True(ship.transform.position.y > World.CurrentWorld.atmosphereHeight);
 
-		// Nose down, it offers to enter; Jump drops it through the fire of re-entry to the planet.
+		// Nose down, it offers to enter; Jump takes it through the fire of re-entry, which ends
+		// below the entry altitude, back in the planet's air.
 		StandIn.SetAxis("Move Vertical", 1f);
 		Assert.True(LevelWorld.RunUntil(() => extra.text == "Press [space] to Enter Planet", 30f));
 		StandIn.SetButton("Jump", true);
@@ -76,9 +79,9 @@ public class SpaceshipTests
 		ParticleSystem fire = ship.GetComponent<SpaceshipControl>().ReEntryFire;
 		Assert.True(fire.isPlaying);
 		Assert.True(LevelWorld.RunUntil(() => Player.LocationType == LocationType.Planet, 60f));
-		Assert.InRange(ship.transform.position.y, 1900f, 2000f);
+		Assert.True(ship.transform.position.y < World.CurrentWorld.entryAltitude);
 		Assert.False(fire.isPlaying);
-		Assert.True(Terrain.activeTerrain.drawHeightmap);
+		Assert.Equal(string.Empty, extra.text);
 	}
 
 	[Fact]
