@@ -199,7 +199,17 @@ public class FirstPersonCamera : MonoBehaviour
 			return;
 
 		Vector2 mouseInput = PlayerInput.Me.GetMouseLook();
-		m_Yaw = Mathf.Repeat(m_Yaw + mouseInput.x, 360f);
+		if (Player.VehicleState == VehicleState.ON_FOOT && Player.LocationType == LocationType.Planet)
+		{
+			// On foot on the ground the look turns the body and the view takes the body's heading,
+			// so moving forward follows the view and a body turned by other means turns the view.
+			Player.Transform.Rotate(0f, mouseInput.x, 0f);
+			m_Yaw = Player.Transform.eulerAngles.y;
+		}
+		else
+		{
+			m_Yaw = Mathf.Repeat(m_Yaw + mouseInput.x, 360f);
+		}
 		// Positive look input tilts the view up, which is a negative rotation about X.
 		m_Pitch = Mathf.Clamp(m_Pitch + mouseInput.y, rotationPitchLimit.x, rotationPitchLimit.y);
 	}

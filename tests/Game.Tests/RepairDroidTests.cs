@@ -11,10 +11,10 @@ public class RepairDroidTests
 	{
 		EnterLevel();
 		RepairDroidController droid = Droid();
-		Assert.True(Flat(droid.transform.position, Player.Transform.position) > 20f);
+		MovePlayer(droid.transform.position + new Vector3(40f, 0f, 0f), 0f);
 
 		Command(droid, "CommandFollow");
-		Assert.Contains("Repair Droid Received Command Follow", Popups());
+		Assert.Contains("Droid Received Command Follow", Popups());
 		StandIn.Run(20f);
 		Assert.InRange(Flat(droid.transform.position, Player.Transform.position), 2f, 6f);
 
@@ -25,7 +25,7 @@ public class RepairDroidTests
 
 		// Told to stay, it keeps to where it was while the player goes.
 		Command(droid, "CommandStay");
-		Assert.Contains("Repair Droid Received Command Stay", Popups());
+		Assert.Contains("Droid Received Command Stay", Popups());
 		Vector3 stay = droid.transform.position;
 		MovePlayer(Player.Transform.position + new Vector3(0f, 0f, 60f), 0f);
 		StandIn.Run(10f);
@@ -41,7 +41,7 @@ public class RepairDroidTests
 		MovePlayer(Player.Transform.position, 90f);
 
 		Command(droid, "CommandFlankLeft");
-		Assert.Contains("Repair Droid Received Command Flank Left", Popups());
+		Assert.Contains("Droid Received Command Flank Left", Popups());
 		Assert.Same(droid, RepairDroidController.LeftFlankingDroid);
 		StandIn.Run(20f);
 		Vector3 left = Player.Transform.position + Player.Transform.forward * 7f - Player.Transform.right * 4f;
@@ -66,12 +66,15 @@ public class RepairDroidTests
 	{
 		EnterLevel();
 		RepairDroidController droid = Droid();
+		// Damaged panels behind the player (the droid stops to look back at a player who looks
+		// at it): one near, one far.
 		Vector3 player = Player.Transform.position;
-		StructureFragment panel = Structure("Shelter", player + new Vector3(0f, 0f, 12f), 4);
-		StructureFragment far = Structure("Outpost", player + new Vector3(0f, 0f, 80f), 3);
+		Vector3 back = -Player.Transform.forward;
+		StructureFragment panel = Structure("Shelter", player + back * 12f, 4);
+		StructureFragment far = Structure("Outpost", player + back * 80f, 3);
 
 		Command(droid, "CommandWaitForRepairTarget");
-		Assert.Contains("Repair Droid Received Command Wait For Repair Target", Popups());
+		Assert.Contains("Droid Received Command Wait For Repair Target", Popups());
 		Assert.Equal(InputState.InDroidControl, Player.InputState);
 
 		// Activate sends the droid to the target marker (at the player's feet when the view meets
@@ -79,7 +82,7 @@ public class RepairDroidTests
 		StandIn.SetButton("Activate", true);
 		StandIn.Step(StandIn.FrameTime);
 		StandIn.SetButton("Activate", false);
-		Assert.Contains("Repair Droid Received Command Repair In Zone", Popups());
+		Assert.Contains("Droid Received Command Repair In Zone", Popups());
 		Assert.Equal(InputState.InPlayerControl, Player.InputState);
 
 		Assert.True(LevelWorld.RunUntil(() => panel.hasFullHealth, 60f));
@@ -101,9 +104,9 @@ public class RepairDroidTests
 		droid.transform.position = near + new Vector3(3f, 2f, 0f);
 
 		Command(droid, "CommandWaitForMineTarget");
-		Assert.Contains("Repair Droid Received Command Wait For Mine Target", Popups());
+		Assert.Contains("Droid Received Command Wait For Mine Target", Popups());
 		Press("Activate");
-		Assert.Contains("Repair Droid Received Command Mine In Zone", Popups());
+		Assert.Contains("Droid Received Command Mine In Zone", Popups());
 		Assert.True(LevelWorld.RunUntil(() => Popups().Any(p => p.StartsWith("Droid: Dropped off")), 60f));
 
 		// It came back once it held twelve or the deposit was spent, and its load went into the
