@@ -6,7 +6,8 @@
 // With an AnimatorController asset (AnimatorController.cs) the base layer starts in its default
 // state, takes the controller's transitions as their conditions hold, counts normalizedTime in
 // its states' lengths, and gives the root motion of its current state for the update
-// (deltaPosition, deltaRotation, velocity); otherwise there is no root motion.
+// (deltaPosition, deltaRotation, velocity), and fires the events of its states' clips as their
+// times pass; otherwise there is no root motion.
 using System.Collections.Generic;
 using UnityEditor.Animations;
 
@@ -198,12 +199,14 @@ namespace UnityEngine
 		{
 			AnimatorController controller = Controller;
 			LayerState layer0 = Layer(0);
+			float before = layer0.time;
 			foreach (LayerState s in m_layers.Values)
 			{
 				AnimatorState data = s == layer0 && controller != null ? controller.State(s.name) : null;
 				s.time += data != null && data.length > 0f ? dt / data.length : dt;
 			}
 			if (runtimeAnimatorController == null) return;
+			if (controller != null) FireEvents(controller.State(layer0.name), before, layer0.time);
 			if (controller != null) Transit(controller, layer0);
 			RootMotion(controller != null ? controller.State(layer0.name) : null, dt);
 			foreach (Component c in m_gameObject.m_components.ToArray())
@@ -212,6 +215,23 @@ namespace UnityEngine
 				if (mb != null && mb.m_live && mb.m_started && !mb.m_destroyed) Engine.CallMessage(mb, "OnAnimatorMove");
 			}
 		}
+		// The events of the state's clip whose time the state has just passed call their function
+		// on the scripts beside the animator.
+		void FireEvents(AnimatorState state, float before, float after)
+		{
+			if (state == null) return;
+			foreach (AnimationEvent e in state.events)
+			{
+				float at = state.length > 0f ? e.time / state.length : e.time;
+				if (at <= before || at > after) continue;
+				foreach (Component c in m_gameObject.m_components.ToArray())
+				{
+					var mb = c as MonoBehaviour;
+					if (mb != null && mb.m_live && !mb.m_destroyed) Engine.CallMessage(mb, e.functionName);
+				}
+			}
+		}
+
 		void Transit(AnimatorController controller, LayerState layer)
 		{
 			foreach (AnimatorStateTransition t in controller.transitions)

@@ -5,7 +5,7 @@
 // A state's root motion follows the parameters its blend tree is driven by: forward speed
 // (metres a second) by a forward parameter through points of (parameter value, speed) with
 // straight lines between them, as a 1D blend tree of clips does; sideways speed and turn rate
-// (degrees a second) in proportion to their parameters.
+// (degrees a second) in proportion to their parameters. A state's events are its clip's.
 using System;
 
 namespace UnityEditor.Animations
@@ -39,6 +39,7 @@ namespace UnityEditor.Animations
 		public float strafeSpeed;
 		public string turnParameter;
 		public float turnSpeed;
+		public UnityEngine.AnimationEvent[] events = new UnityEngine.AnimationEvent[0];
 	}
 
 	// From a state (an empty "from" is any state but the destination) to another, once the
