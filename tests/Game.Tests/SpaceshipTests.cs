@@ -1,0 +1,120 @@
+using System.Linq;
+using UnityEngine.UI;
+using UnityEngine;
+using Xunit;
+using static MachineWorld;
+
+// J42: the spaceship's flight from hover to orbit and back, and the escape pod's fall.
+public class SpaceshipTests
+{
+	[Fact]
+	public void TheSpaceshipHoversCruisesLeavesForLowOrbitAndReenters()
+	{
+		EnterLevel();
+		VehicleManager ship = Spawn("SpaceShip");
+		StandIn.Run(1f);
+		ship.SendMessage("BoardVehicle");
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+		var input = ship.GetComponent<VehicleInput>();
+		var body = ship.GetComponent<Rigidbody>();
+		GameObject gear = ship.GetComponent<SpaceshipControl>().vehicleLandingGear.gameObject;
+		Text extra = ship.vehicleGUI.textExtra;
+		Assert.Equal(0f, input.Throttle);
+		Assert.True(gear.activeSelf);
+
+		// Fire steps the throttle up, Zoom down, ten a second.
+		StandIn.SetButton("Fire", true);
+		StandIn.Run(1f);
+		Assert.Equal(10f, input.Throttle, 0);
+		StandIn.SetButton("Fire", false);
+		StandIn.SetButton("Zoom", true);
+		StandIn.Run(0.5f);
+		StandIn.SetButton("Zoom", false);
+		Assert.Equal(5f, input.Throttle, 0);
+		Assert.Equal(0.05f, ship.vehicleGUI.sliderThrottle.value, 2);
+
+		// At a third of the throttle it hovers on its stabilizers, gear down.
+		StandIn.SetButton("Fire", true);
+		StandIn.Run(2.5f);
+		StandIn.SetButton("Fire", false);
+		StandIn.Run(1f);
+		Assert.InRange(ship.transform.position.y, 1f, 8f);
+		Assert.True(gear.activeSelf);
+		Assert.True(body.useGravity);
+		Assert.True(ship.vehicleGUI.sliderHover.value > 0.5f);
+
+		// Full throttle turns the engines back to cruise: gear up, and on it goes.
+		StandIn.SetButton("Fire", true);
+		StandIn.Run(8f);
+		StandIn.SetButton("Fire", false);
+		Assert.Equal(100f, input.Throttle);
+		Assert.False(gear.activeSelf);
+		Assert.False(body.useGravity);
+		Assert.True(Speed(ship) > 60f);
+		Press("Activate");
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+
+		// Nose up, it offers to leave the planet; Jump climbs out of the atmosphere, whose top
+		// loads low orbit on top of the level, the ship and its pilot carried over.
+		StandIn.SetAxis("Move Vertical", -1f);
+		Assert.True(LevelWorld.RunUntil(() => extra.text == "Press [space] to Exit Planet", 20f));
+		StandIn.SetButton("Jump", true);
+		StandIn.Step(StandIn.FrameTime);
+		Assert.Equal(LocationType.SpaceEscape, Player.LocationType);
+		Assert.True(LevelWorld.RunUntil(() => Player.LocationType == LocationType.LowOrbit, 60f));
+		StandIn.SetButton("Jump", false);
+		Assert.Equal(LocationType.LowOrbit, World.CurrentWorld.locationType);
+		Assert.Same(ship.transform, Player.Vehicle);
+		Assert.True(ship.transform.position.y > World.CurrentWorld.atmosphereHeight);
+
+		// Nose down, it offers to enter; Jump takes it through the fire of re-entry, which ends
+		// below the entry altitude, back in the planet's air.
+		StandIn.SetAxis("Move Vertical", 1f);
+		Assert.True(LevelWorld.RunUntil(() => extra.text == "Press [space] to Enter Planet", 30f));
+		StandIn.SetButton("Jump", true);
+		StandIn.Step(StandIn.FrameTime);
+		StandIn.SetButton("Jump", false);
+		StandIn.SetAxis("Move Vertical", 0f);
+		Assert.Equal(LocationType.PlanetEscape, Player.LocationType);
+		ParticleSystem fire = ship.GetComponent<SpaceshipControl>().ReEntryFire;
+		Assert.True(fire.isPlaying);
+		Assert.True(LevelWorld.RunUntil(() => Player.LocationType == LocationType.Planet, 60f));
+		Assert.True(ship.transform.position.y < World.CurrentWorld.entryAltitude);
+		Assert.False(fire.isPlaying);
+		Assert.Equal(string.Empty, extra.text);
+	}
+
+	[Fact]
+	public void TheEscapePodDivesNoseFirstCratersTheGroundAndTheCrashSiteLoads()
+	{
+		EnterLevel();
+		World world = World.CurrentWorld;
+		TerrainDeformer ground = TerrainDeformer.Me;
+		Vector3 target = Player.Transform.position + new Vector3(0f, 0f, 40f);
+		Assert.Equal(0f, ground.GetMinMaxHeights(target, 30f).x, 3);
+
+		// Launched 200 m up, its nose (the up axis) pointing down at the ground ahead, its front
+		// (forward) looking out a little below the horizon.
+		Quaternion rotation = Quaternion.Euler(175f, 0f, 0f);
+		God.Me.SpawnNewVehicleSceneObject("EscapePod", target - (rotation * Vector3.up) * 200f, rotation);
+		StandIn.Step(StandIn.FrameTime);
+		VehicleManager pod = World.VehicleParent.GetComponentsInChildren<VehicleManager>().Single();
+		pod.SendMessage("BoardVehicle");
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+
+		Vector3 start = pod.transform.position;
+		StandIn.Run(0.5f);
+		Vector3 flown = pod.transform.position - start;
+		Assert.Equal(1f, Vector3.Dot(flown.normalized, pod.transform.up), 3);
+		Assert.Equal(50f, flown.magnitude, 0);
+
+		// Where it strikes, the ground is lowered; the screen fades and the crash site loads.
+		Assert.True(LevelWorld.RunUntil(() => ground.GetMinMaxHeights(target, 30f).x < -0.5f, 3f));
+		Assert.True(PlayerGUI.Me.fadePanel.gameObject.activeSelf);
+		Assert.True(LevelWorld.RunUntil(() => World.CurrentWorld != world && Player.Transform != null, 30f));
+		Assert.Equal("Proteus2", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(VehicleState.ON_FOOT, Player.VehicleState);
+		Assert.True(God.Me.enterAtCrashSite);
+		Assert.Contains(World.CurrentWorld.playerUNESpawnPoint, p => Flat(p.position, Player.Transform.position) <= 10.01f);
+	}
+}
