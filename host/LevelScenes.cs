@@ -398,6 +398,7 @@ public static class LevelScenes
 		{
 			BuildDeformableTerrain();
 			BuildPlanetHazards();
+			BuildRocket();
 		}
 		else if (level.locationType == LocationType.Space)
 		{
@@ -406,6 +407,19 @@ public static class LevelScenes
 		BuildSkyReflection();
 		BuildMusic();
 		BuildDebugTools();
+	}
+
+	// A rocket standing on its pad 150 m east of the spawn points, nose up: the L key lights its
+	// exhaust and lamp and it lifts off.
+	static void BuildRocket()
+	{
+		GameObject rocket = Node("Rocket", GameObject.Find("World"));
+		rocket.transform.position = SpawnCentre + new Vector3(150f, 0f, 0f);
+		rocket.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
+		rocket.AddComponent<Rigidbody>().mass = 20f;
+		var controller = rocket.AddComponent<RocketController>();
+		controller.exhaustParticle = new[] { Child<ParticleSystem>(rocket, "Exhaust") };
+		controller.light = new[] { Child<Light>(rocket, "Lamp") };
 	}
 
 	// The ground craters where it is hit: a finer height map (about 0.2 samples a metre) whose

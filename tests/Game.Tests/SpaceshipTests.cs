@@ -117,4 +117,22 @@ public class SpaceshipTests
 		Assert.True(God.Me.enterAtCrashSite);
 		Assert.Contains(World.CurrentWorld.playerUNESpawnPoint, p => Flat(p.position, Player.Transform.position) <= 10.01f);
 	}
+
+	[Fact]
+	public void TheRocketRestsOnItsPadUntilLitThenLiftsOff()
+	{
+		EnterLevel();
+		RocketController rocket = Object.FindObjectOfType<RocketController>();
+		Vector3 pad = rocket.transform.position;
+		StandIn.Run(1f);
+		Assert.Equal(pad, rocket.transform.position);
+		Assert.False(rocket.light[0].enabled);
+
+		AroundWorld.Press(KeyCode.L);
+		Assert.True(rocket.isIgnited);
+		Assert.True(rocket.light[0].enabled);
+		Assert.True(rocket.exhaustParticle[0].isPlaying);
+		StandIn.Run(3f);
+		Assert.InRange(rocket.transform.position.y - pad.y, 50f, 150f);
+	}
 }
