@@ -407,6 +407,30 @@ public static class LevelScenes
 		BuildSkyReflection();
 		BuildMusic();
 		BuildDebugTools();
+		BuildSkyFlareAndBackdrop();
+	}
+
+	// The sun's flare, kept 1 km from the player on the line to the sun; the ambient sound that
+	// fades in two seconds after the level starts; and the quad before the cinematic camera's far
+	// plane that shows what the cinematic space camera renders.
+	static void BuildSkyFlareAndBackdrop()
+	{
+		GameObject sky = GameObject.Find("Sky");
+		var flare = Node("SunFlare", sky).AddComponent<StarFlare>();
+		flare.star = GameObject.Find("Sun").transform;
+		flare.flareDistance = 1000f;
+
+		var ambience = Child<AudioSource>(sky, "Ambience");
+		ambience.clip = Resources.Load<AudioClip>("Audio/Blank");
+		ambience.loop = true;
+		ambience.gameObject.AddComponent<Audio_FadeIn>();
+
+		CinemaController cinema = UnityEngine.Object.FindObjectOfType<CinemaController>();
+		GameObject backdrop = Node("SpaceBackdrop", cinema.gameObject);
+		backdrop.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+		var copy = backdrop.AddComponent<CopyToScreenRT>();
+		copy.mainCam = cinema.cameraRig.GetComponent<Camera>();
+		copy.sourceCamera = cinema.spaceCamera.GetComponent<Camera>();
 	}
 
 	// A rocket standing on its pad 150 m east of the spawn points, nose up: the L key lights its

@@ -82,4 +82,24 @@ public class CameraEffectsTests
 		StandIn.Run(3f);
 		Assert.False(compositor.cameraFX_BlurFocus.enabled);
 	}
+
+	[Fact]
+	public void TheCamerasRenderDepthTheProbeRefreshesAndTheCinematicBackdropFillsTheView()
+	{
+		TestWorld.Reset();
+		string log = AroundWorld.Launch() + LevelWorld.Log(() => AroundWorld.Press("Camera"));
+		Assert.Equal(DepthTextureMode.Depth, FirstPersonCamera.Me.mainCamera.depthTextureMode);
+		Assert.Equal(DepthTextureMode.Depth, ThirdPersonCamera.Me.mainCamera.depthTextureMode);
+		Assert.Equal(3000f, Object.FindObjectOfType<ReflectionProbe>().blendDistance);
+
+		// The cinematic space camera draws into the backdrop, 900 m before the rig's camera and as
+		// wide and high as its view there.
+		CinemaController cinema = CinemaController.Me;
+		Camera rig = cinema.cameraRig.GetComponent<Camera>();
+		Transform backdrop = cinema.transform.Find("SpaceBackdrop");
+		Assert.Same(backdrop.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"), cinema.spaceCamera.GetComponent<Camera>().targetTexture);
+		Assert.True(Vector3.Distance(rig.transform.position + rig.transform.forward * 900f, backdrop.position) < 0.1f);
+		Assert.Equal(2f * Mathf.Tan(30f * Mathf.Deg2Rad) * 900f, backdrop.localScale.y, 1);
+		Assert.DoesNotContain("Exception", log);
+	}
 }

@@ -114,4 +114,21 @@ public class TimeOfDayTests
 		StandIn.Run(2f);
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 	}
+
+	[Fact]
+	public void TheAmbienceFadesInAndTheSunsFlareStaysBetweenThePlayerAndTheSun()
+	{
+		TestWorld.Reset();
+		AroundWorld.Launch();
+		StandIn.Run(2f);
+		AudioSource ambience = GameObject.Find("Sky/Ambience").GetComponent<AudioSource>();
+		Assert.True(ambience.isPlaying);
+		Assert.Equal(0.5f, ambience.volume, 2);
+
+		Player.Transform.position += new Vector3(300f, 0f, 0f);
+		StandIn.Step(StandIn.FrameTime);
+		Vector3 toSun = GameObject.Find("Sun").transform.position - Player.Transform.position;
+		Vector3 flare = GameObject.Find("Sky/SunFlare").transform.position;
+		Assert.True(Vector3.Distance(Player.Transform.position + toSun.normalized * 1000f, flare) < 0.1f);
+	}
 }
