@@ -200,4 +200,30 @@ public class PlayerMovementTests
 		StandIn.Run(0.5f);
 		Assert.Equal(ControlType.ThirdPerson, Player.ControlType);
 	}
+
+	[Fact]
+	public void InFirstPersonTheHelmetSwaysWithTheWalkAndABodyThatHitsThePlayerIsPushedOff()
+	{
+		TestWorld.Reset();
+		PlayerPrefs.SetInt("Preference:ControlType", 0);
+		PlayerWorld.Spawn();
+		Transform helmet = PlayerGUI.Me.firstPersonHelmet.transform;
+		Assert.True(helmet.gameObject.activeInHierarchy);
+
+		// Walking forward shifts the helmet interior forward; stopping brings it back.
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(1f);
+		Assert.InRange(helmet.localPosition.z, 0.03f, 0.05f);
+		StandIn.SetAxis("Move Vertical", 0f);
+		StandIn.Run(2f);
+		Assert.InRange(helmet.localPosition.z, 0f, 0.005f);
+
+		// A crate that falls against the player's side is shoved away from it.
+		var crate = new GameObject("Crate");
+		crate.AddComponent<BoxCollider>();
+		crate.AddComponent<Rigidbody>();
+		crate.transform.position = Position + new Vector3(0.8f, 1.5f, 0f);
+		StandIn.Run(1f);
+		Assert.True(crate.transform.position.x - Position.x > 1.5f);
+	}
 }
