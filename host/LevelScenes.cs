@@ -161,7 +161,6 @@ public static class LevelScenes
 		BuildZone(level, design);
 		BuildScenery(world, design);
 		BuildTransitions(level, world, design);
-		BuildWastelandPass(level, design);
 		if (level.locationType == LocationType.Planet) LevelCreatures.Build(design, world.terrainColliders[0]);
 
 		GameObject spawns = Node("SpawnPoints", root);
@@ -268,15 +267,6 @@ public static class LevelScenes
 			trigger.levelToDynamicallyLoad = "Debug_LowOrbit_Obdenia";
 			trigger.trigger = sphere;
 		}
-	}
-
-	// On Obdenia's surface, a pass 400 m south-west of the spawn points leads to the wasteland:
-	// whatever enters it loads the "WastelandTerrain" level.
-	static void BuildWastelandPass(Level level, GameObject parent)
-	{
-		if (level.scene != "Debug_PlanetSurface" && level.scene != "Game") return;
-		GameObject pass = Trigger("WastelandPass", parent, SpawnCentre + new Vector3(-400f, 20f, -400f), new Vector3(60f, 40f, 60f));
-		pass.AddComponent<LevelLoadController>();
 	}
 
 	// ---- God and what it drives ----

@@ -80,11 +80,6 @@ public class MultiplayerController : MonoBehaviour {
                     RoomOptions options2 = new RoomOptions();
                     PhotonNetwork.JoinOrCreateRoom("localRoom", options2, TypedLobby.Default);
                     break;
-                // Already in a room (a level loaded from inside another): the level begins as
-                // the join's callback begins it.
-                case PeerState.Joined:
-                    Me.OnJoinedRoom();
-                    break;
                 default:
                     UnityEngine.Debug.LogError("Could not initialize first room: " + PhotonNetwork.connectionStateDetailed);
                     break;

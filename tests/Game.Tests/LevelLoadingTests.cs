@@ -97,31 +97,4 @@ public class LevelLoadingTests
 		Assert.Equal("Day 05", Narator.Me.textPlayerDay.text);
 		Assert.DoesNotContain("Exception:", log);
 	}
-
-	// A pass on Obdenia's surface leads to the wasteland; the level loaded from inside the
-	// room begins as a first level does, with the player in it.
-	[Fact]
-	public void WalkingIntoThePassToTheWastelandLoadsTheWastelandWithThePlayerInIt()
-	{
-		TestWorld.Reset();
-		string log = LevelWorld.Log(() =>
-		{
-			PlayerWorld.Spawn();
-			Transform pass = World.CurrentWorld.transform.Find("LevelDesign/WastelandPass");
-			PlayerControl.Me.TeleportToPosition(pass.position + new Vector3(0f, -20f, -40f), Quaternion.identity);
-			StandIn.Run(1f);
-			Assert.Equal("Debug_PlanetSurface", SceneManager.GetActiveScene().name);
-			StandIn.SetAxis("Move Vertical", 1f);
-			Assert.True(LevelWorld.RunUntil(() => SceneManager.GetActiveScene().name == "WastelandTerrain", 10f));
-			StandIn.SetAxis("Move Vertical", 0f);
-			Assert.True(LevelWorld.RunUntil(() => Player.Transform != null, 30f));
-			StandIn.Run(5f);
-		});
-
-		Assert.Equal("Wasteland", Narator.Me.textPlanet.text);
-		Assert.False(God.Me.loadLevelManager.isActive);
-		Assert.True(Player.IsGrounded);
-		Assert.DoesNotContain("Exception:", log);
-		Assert.DoesNotContain("Error:", log);
-	}
 }
