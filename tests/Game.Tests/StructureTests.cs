@@ -162,6 +162,20 @@ public class StructureTests
 	}
 
 	[Fact]
+	public void ANewHabitatShowsItsNameAndDescriptionAndItsRampReachesTheGround()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		Transform habitat = Habitat().transform;
+		StandIn.Step(StandIn.FrameTime);
+
+		Assert.Equal("Habitat", habitat.Find("InfoCanvas/Name").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("A frame that takes wall panels, with an airlock and room for furniture.", habitat.Find("InfoCanvas/Description").GetComponent<UnityEngine.UI.Text>().text);
+		Transform ramp = habitat.Find("Ramp");
+		Assert.True(Physics.Raycast(ramp.position, ramp.forward, 5f, 256));
+	}
+
+	[Fact]
 	public void PackingUpTheDomeGivesBackItsKit()
 	{
 		TestWorld.Reset();
