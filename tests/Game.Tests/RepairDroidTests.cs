@@ -160,4 +160,22 @@ public class RepairDroidTests
 	{
 		return new DamagePacket(true, droid.gameObject, null, damage, droid.transform.position, Vector3.up, Vector3.forward, avatar, 0);
 	}
+
+	[Fact]
+	public void TwoDroidsFollowingThePlayerKeepApart()
+	{
+		EnterLevel();
+		RepairDroidController first = Droid();
+		God.Me.SpawnNewDroidSceneObject("RepairDroid", first.transform.position + new Vector3(0f, 0f, 1f), Quaternion.identity);
+		StandIn.Step(StandIn.FrameTime);
+		RepairDroidController second = World.DroidParent.GetComponentsInChildren<RepairDroidController>().Single(d => d != first);
+		MovePlayer(first.transform.position + new Vector3(40f, 0f, 0f), 0f);
+
+		Command(first, "CommandFollow");
+		Command(second, "CommandFollow");
+		StandIn.Run(20f);
+		Assert.InRange(Flat(first.transform.position, Player.Transform.position), 2f, 8f);
+		Assert.InRange(Flat(second.transform.position, Player.Transform.position), 2f, 8f);
+		Assert.True(Flat(first.transform.position, second.transform.position) > 2f);
+	}
 }
