@@ -399,6 +399,7 @@ public static class LevelScenes
 			BuildDeformableTerrain();
 			BuildPlanetHazards();
 			BuildRocket();
+			BuildSharpRocks();
 		}
 		else if (level.locationType == LocationType.Space)
 		{
@@ -420,6 +421,14 @@ public static class LevelScenes
 		var controller = rocket.AddComponent<RocketController>();
 		controller.exhaustParticle = new[] { Child<ParticleSystem>(rocket, "Exhaust") };
 		controller.light = new[] { Child<Light>(rocket, "Lamp") };
+	}
+
+	// Sharp rocks 50 m west and 50 m north of the spawn points: walking into them tears the suit.
+	static void BuildSharpRocks()
+	{
+		GameObject rocks = Solid("SharpRocks", GameObject.Find("World"), SpawnCentre + new Vector3(-50f, 1f, 50f), new Vector3(4f, 2f, 4f));
+		rocks.tag = "Stone";
+		rocks.AddComponent<SharpObject>();
 	}
 
 	// The ground craters where it is hit: a finer height map (about 0.2 samples a metre) whose

@@ -107,4 +107,24 @@ public class CreatureCombatTests
 		Assert.True(strong.segments[0].maxHealth > 200);
 		Assert.True(strong.brain.attackDamage < 2);
 	}
+
+	[Fact]
+	public void ACrabsFeetFollowItsLegsAndSoundOnTheGroundUntilItDies()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		string log = LevelWorld.Log(() =>
+		{
+			LandCreatureBrain crab = SpawnEvent.Me.SpawnCreature(EnemyType.CRAB, Player.Transform.position + new Vector3(0f, 0f, 40f), null, 1);
+			AudioSource[] feet = crab.transform.Find("Feet").GetComponentsInChildren<AudioSource>();
+			Assert.True(LevelWorld.RunUntil(() => feet.Any(f => f.isPlaying), 5f));
+			StandIn.Run(1f);
+			Assert.True(Vector3.Distance(crab.transform.Find("Leg_BR/Foot").position, feet[3].transform.position) < 1f);
+
+			CreatureWorld.Shoot(CreatureWorld.Segment(crab, "Body"), 100);
+			StandIn.Run(1f);
+			Assert.True(crab.transform.Find("Feet") == null);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
 }

@@ -240,4 +240,24 @@ public class WeaponTests
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	[Fact]
+	public void WalkingIntoTheSharpRocksCracksTheVisor()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch("");
+		log += LevelWorld.Log(() =>
+		{
+			Vector3 rocks = GameObject.Find("SharpRocks").transform.position;
+			CreatureWorld.Teleport(new Vector3(rocks.x, 0f, rocks.z - 5f));
+			Assert.False(PlayerHealth.Me.brokenGlass.enabled);
+			StandIn.SetAxis("Move Vertical", 1f);
+			StandIn.Run(3f);
+			StandIn.SetAxis("Move Vertical", 0f);
+			Assert.Equal(0.8f, PlayerHealth.Me.suitIntegrity, 3);
+			Assert.True(PlayerHealth.Me.brokenGlass.enabled);
+			Assert.Equal(128f, PlayerHealth.Me.brokenGlass.Broken_Small);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
 }
