@@ -262,7 +262,10 @@ public class StructureTests
 			StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(-30f, 30f));
 			MenuWorld.Until(() => habitat.ID != 0 && dome.ID != 0, "the records");
 			Assert.Contains(":0|0|:", server.Get(records));
-			foreach (StructureFragment built in habitat.structureFragment) built.Rebuild(0, 1f);
+			// One panel after the other, as a player builds them: each save lands before the next.
+			habitat.structureFragment[0].Rebuild(0, 1f);
+			MenuWorld.Until(() => server.Get(records).Contains(":10|0|:"), "the first panel");
+			habitat.structureFragment[1].Rebuild(0, 1f);
 			MenuWorld.Until(() => server.Get(records).Contains(":10|10|:"), "the built panels");
 
 			StructureFragment panel = habitat.structureFragment[0];
