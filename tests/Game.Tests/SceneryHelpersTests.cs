@@ -167,4 +167,34 @@ public class SceneryHelpersTests
 		StandIn.Run(0.1f);
 		Assert.True(Quaternion.Angle(before, spinner.transform.rotation) < 3f);
 	}
+
+	// In the level: a crab's legs step only while a camera sees them, the flyer's tail swings as
+	// it flies, and the player's footprints clear from the ground after half a minute.
+	[Fact]
+	public void CrabLegsRestOutOfViewTailsSwayAndFootprintsClear()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		StandIn.SetAxis("Move Vertical", 1f);
+		Transform prints = FXManager.Me.transform.Find("FootSteps");
+		Assert.True(LevelWorld.RunUntil(() => prints.childCount > 0, 5f));
+		StandIn.SetAxis("Move Vertical", 0f);
+		Transform footprint = prints.GetChild(0);
+
+		// The player turned about to face a crab that rises behind, then turned back.
+		PlayerControl.Me.TeleportToPosition(Player.Transform.position, Quaternion.LookRotation(Vector3.back));
+		LandCreatureBrain crab = CreatureWorld.Spawn(Player.Transform.position + Vector3.back * 15f, Player.GameObject);
+		var leg = crab.GetComponentInChildren<ProceduralLegManager>();
+		CreatureWorld.Teleport(Player.Transform.position);
+		Assert.False(leg.enabled);
+		PlayerControl.Me.TeleportToPosition(Player.Transform.position, Quaternion.LookRotation(Vector3.back));
+		StandIn.Run(0.5f);
+		Assert.True(leg.enabled);
+
+		Transform tail = Object.FindObjectOfType<FlyingCreatureController>().transform.Find("Tail");
+		Assert.True(LevelWorld.RunUntil(() => Quaternion.Angle(tail.localRotation, Quaternion.identity) > 1f, 20f));
+		Assert.True(footprint != null);
+		StandIn.Run(30f);
+		Assert.True(footprint == null);
+	}
 }
