@@ -89,6 +89,7 @@ public static class LevelScenes
 		BuildSupplies(god);
 		BuildChat(god.gameObject);
 		BuildArmory(god);
+		BuildContainerNames();
 		BuildWorldAround(level);
 	}
 
@@ -644,6 +645,20 @@ public static class LevelScenes
 	{
 		CrashSite crashSite = god.GetComponentInChildren<CrashSite>();
 		crashSite.itemResources = crashSite.itemResources.Concat(new[] { new ItemPair("Chisel", 1), new ItemPair("Pistol", 1) }).ToArray();
+	}
+
+	// The supply crate and the crafting table name themselves in the target display when looked
+	// at, and offer to open them from there.
+	static void BuildContainerNames()
+	{
+		Transform world = GameObject.Find("World").transform;
+		foreach (string name in new[] { "SupplyCrate", "CraftingTable" })
+		{
+			GameObject container = world.Find(name).gameObject;
+			var hud = container.AddComponent<IHudableObject>();
+			hud.displayName = container.GetComponent<InventoryNetworkManager>().objectName;
+			hud.interactGameObject = container;
+		}
 	}
 
 	static PlayerCraft.CraftOption Recipe(string result, int amount, params PlayerCraft.CraftRecipe[] cost)

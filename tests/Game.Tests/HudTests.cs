@@ -271,4 +271,41 @@ public class HudTests
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	[Fact]
+	public void TheCrateLookedAtOffersToOpenItAndTheRadarAndNameCardFollowThePlayer()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			// The fade panel covers the screen; the radar's labels give the player's latitude and longitude and those of its edges.
+			Collider crate = GameObject.Find("World/SupplyCrate").GetComponent<Collider>();
+			Player.Transform.position = crate.transform.position - new Vector3(0f, 0.5f, 4f);
+			StandIn.Run(0.5f);
+			Transform radar = PlayerGUI.Me.transform.Find("Upper/Radar");
+			Assert.Equal(new[] { "35.2°", "36.2°", "34.2°", "-20.1°", "-19.1°", "-21.1°" }, radar.GetComponentsInChildren<Text>().Select(t => t.text));
+			Assert.Equal(new Vector2(Screen.width, Screen.height), PlayerGUI.Me.fadePanel.GetComponent<RectTransform>().sizeDelta);
+
+			// Looking at the supply crate names it and offers to open it; F opens it.
+			PlayerTargetHUDDisplay display = PlayerTargetHUDDisplay.Me;
+			CombatWorld.AimAt(crate);
+			StandIn.Run(0.6f);
+			Assert.Equal("Supply Crate", display.textName.text);
+			Assert.Equal("[F] Open Supply Crate", PlayerGUI.Me.actionMessage.text);
+			CombatWorld.Press(KeyCode.F);
+			Assert.True(LevelWorld.RunUntil(() => PlayerGUI.Me.characterMenu.activeSelf, 3f));
+			Assert.Equal("Supply Crate", ExternalInventoryManager.Me.objectName.text);
+
+			// The player's name card over its head is hidden from its own eyes and shows its name from
+			// behind.
+			Transform card = Player.Transform.Find("HUDCard");
+			Assert.False(card.Find("Panel").gameObject.activeSelf);
+			Player.Camera.transform.position = card.position - Player.Transform.forward * 5f;
+			Player.Camera.transform.rotation = Player.Transform.rotation;
+			StandIn.Step(StandIn.FrameTime);
+			Assert.Equal("Rook", card.GetComponentInChildren<Text>().text);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
 }
