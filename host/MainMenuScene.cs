@@ -81,19 +81,7 @@ public static class MainMenuScene
 		avatar.gameObject.AddComponent<CharacterRotate>();
 		viewer.animator = avatar.gameObject.AddComponent<Animator>();
 		viewer.modelRoot = Place(avatar.gameObject, "Model", Vector3.zero);
-		Material blank = Resources.Load<Material>("Avatars/Materials/Scientist_Body_0");
-		PlayerMaterialManager.CharacterParts parts = viewer.characterParts;
-		parts.helmet = Part(viewer.modelRoot, "Helmet");
-		parts.body = Part(viewer.modelRoot, "Body");
-		parts.legs = Part(viewer.modelRoot, "Legs");
-		parts.backPack = Part(viewer.modelRoot, "BackPack");
-		parts.gloves = Part(viewer.modelRoot, "Gloves");
-		parts.shoulderPads = Part(viewer.modelRoot, "ShoulderPads");
-		parts.kneePads = Part(viewer.modelRoot, "KneePads");
-		parts.boots = Part(viewer.modelRoot, "Boots");
-		parts.jetPack = Part(viewer.modelRoot, "JetPack");
-		parts.helmetMat = parts.bodyMat = parts.legsMat = parts.backPackMat = parts.glovesMat = blank;
-		parts.shoulderPadsMat = parts.kneePadsMat = parts.bootsMat = parts.jetPackMat = blank;
+		DressModel(viewer);
 		return viewer;
 	}
 
@@ -263,6 +251,13 @@ public static class MainMenuScene
 		viewer.animator = seat.gameObject.AddComponent<Animator>();
 		viewer.modelRoot = Place(seat.gameObject, "Model", Vector3.zero);
 		viewer.namePlateText = Label(seat.gameObject, "NamePlate", "");
+		DressModel(viewer);
+		return viewer;
+	}
+
+	// The viewer's model parts under its model root, each with the blank body material.
+	static void DressModel(AvatarViewer viewer)
+	{
 		PlayerMaterialManager.CharacterParts parts = viewer.characterParts;
 		parts.helmet = Part(viewer.modelRoot, "Helmet");
 		parts.body = Part(viewer.modelRoot, "Body");
@@ -276,7 +271,6 @@ public static class MainMenuScene
 		Material blank = Resources.Load<Material>("Avatars/Materials/Scientist_Body_0");
 		parts.helmetMat = parts.bodyMat = parts.legsMat = parts.backPackMat = parts.glovesMat = blank;
 		parts.shoulderPadsMat = parts.kneePadsMat = parts.bootsMat = parts.jetPackMat = blank;
-		return viewer;
 	}
 
 	static void BuildOptions(MainMenu menu, GameObject canvas, AudioMixer mixer, CameraFilterPack_FX_Glitch1 glitch)

@@ -39,10 +39,7 @@ public static class BuildWorld
 	// A press of a button for one frame.
 	public static void Press(string button)
 	{
-		StandIn.SetButton(button, true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetButton(button, false);
-		StandIn.Step(StandIn.FrameTime);
+		AroundWorld.Press(button);
 	}
 
 	// The build mini-game: hold Activate for the given time, then wait for the result.

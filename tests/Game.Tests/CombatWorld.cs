@@ -30,18 +30,12 @@ public static class CombatWorld
 
 	public static void Press(KeyCode key)
 	{
-		StandIn.SetKey(key, true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetKey(key, false);
-		StandIn.Step(StandIn.FrameTime);
+		AroundWorld.Press(key);
 	}
 
 	public static void Press(string action)
 	{
-		StandIn.SetButton(action, true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetButton(action, false);
-		StandIn.Step(StandIn.FrameTime);
+		AroundWorld.Press(action);
 	}
 
 	// Takes the equip slot's weapon in hand and waits until it is at the ready.

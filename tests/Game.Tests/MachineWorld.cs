@@ -68,10 +68,7 @@ public static class MachineWorld
 
 	public static void Press(string button)
 	{
-		StandIn.SetButton(button, true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetButton(button, false);
-		StandIn.Step(StandIn.FrameTime);
+		AroundWorld.Press(button);
 	}
 
 	// A structure with one panel (on the Structure layer) of the given size and health, facing

@@ -57,10 +57,7 @@ public class PlayerMovementTests
 
 	static void Press(string action)
 	{
-		StandIn.SetButton(action, true);
-		StandIn.Step(StandIn.FrameTime);
-		StandIn.SetButton(action, false);
-		StandIn.Step(StandIn.FrameTime);
+		AroundWorld.Press(action);
 	}
 
 	[Fact]
