@@ -227,7 +227,7 @@ namespace UnityEngine
 				foreach (Component c in m_gameObject.m_components.ToArray())
 				{
 					var mb = c as MonoBehaviour;
-					if (mb != null && mb.m_live && !mb.m_destroyed) Engine.CallMessage(mb, e.functionName);
+					if (mb != null && mb.m_live && !mb.m_destroyed) Engine.CallMessage(mb, e.functionName, e.stringParameter);
 				}
 			}
 		}

@@ -186,6 +186,29 @@ public class WeaponTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	[Fact]
+	public void InThirdPersonTheSwingsClipOpensItsHitWindowAndTheChiselBreaksRock()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			CombatWorld.Press("Camera");
+			CombatWorld.Wield(KeyCode.Alpha3);
+			Assert.Equal(ControlType.ThirdPerson, Player.ControlType);
+
+			// Before an iron deposit, a swing's clip opens the hit window as the blow lands.
+			NatureFragment rock = GameObject.Find("IronDeposit").GetComponent<NatureObject>().natureFragment[0];
+			CreatureWorld.Teleport(rock.transform.position + new Vector3(0f, -0.5f, -2f));
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.2f);
+			Assert.Equal(10, rock.hitPoints);
+			StandIn.Run(0.8f);
+			Assert.Equal(6, rock.hitPoints);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	// The hit sounds FXManager has playing.
 	static Transform[] HitSounds()
 	{
