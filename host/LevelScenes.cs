@@ -615,6 +615,7 @@ public static class LevelScenes
 		var inventory = crate.AddComponent<ObjectInventory>();
 		inventory.objectName = "Supply Crate";
 		inventory.capacity = 6;
+		inventory.SetInventory("0|Barrel|0|1|;1|AssaultRifle|0|1|;2|RifleMagazine|3|1|;");
 
 		Trigger("Puddle", world, SupplyCentre + new Vector3(20f, 0f, -10f), new Vector3(4f, 4f, 4f)).AddComponent<Puddle>().liquidType = "Water";
 		Trigger("Geyser", world, SupplyCentre + new Vector3(30f, 0f, -10f), new Vector3(4f, 6f, 4f)).AddComponent<Geyser>().gasType = "Oxygen";
