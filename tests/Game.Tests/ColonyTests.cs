@@ -120,9 +120,8 @@ public class ColonyTests
 		Assert.Equal("Colony 1", header.textColony.text);
 
 		// The save that follows the player's moves keeps it.
-		StandIn.SetButton("Sprint", true);
 		StandIn.SetAxis("Move Vertical", 1f);
-		StandIn.Run(25f);
+		StandIn.Run(65f);
 		string[] saved;
 		LocalSaveLoadUtility.LoadAllLocalPlayers(out saved);
 		AvatarSettings reloaded = AvatarSettings.StringToAvatar(saved[0]);

@@ -8,11 +8,6 @@ using static InventoryWorld;
 // player has it open.
 public class ContainerTests
 {
-	static ObjectInventory Crate()
-	{
-		return Object.FindObjectsOfType<ObjectInventory>().Single(c => c.objectName == "Supply Crate");
-	}
-
 	static InventoryItemSlot[] Shown { get { return Slots(ExternalInventoryManager.Me.slotContainer); } }
 
 	[Fact]

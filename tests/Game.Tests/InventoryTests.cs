@@ -51,16 +51,16 @@ public class InventoryTests
 		Item("Iron").EquipItem();
 		Assert.Equal("Cannot equip this item", LastPopup());
 		Item("Apple").EquipItem();
-		Assert.Equal("Shovel 1, Apple 2", Show(Equip));
-		Assert.Equal("Shovel 1, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
+		Assert.Equal("Repair Tool 1, Map 1, Shovel 1, Apple 2", Show(Equip));
+		Assert.Equal("Repair Tool 1, Map 1, Shovel 1, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
 		Assert.Equal("-, Iron 9", Show(Backpack));
 
-		Equip[0].item.BackpackItem();
-		Assert.Equal("-, Apple 2", Show(Equip));
-		Assert.Equal("-, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
+		Equip[2].item.BackpackItem();
+		Assert.Equal("Repair Tool 1, Map 1, -, Apple 2", Show(Equip));
+		Assert.Equal("Repair Tool 1, Map 1, -, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
 		Assert.Equal("Shovel 1, Iron 9", Show(Backpack));
 		// What the avatar's profile holds: equip slots from 100, then the backpack.
-		Assert.Equal("101|Apple|2|1|;0|Shovel|1|1|;1|Iron|9|1|;", UserStats.PlayerAvatar.profile.inventory);
+		Assert.Equal("100|RepairTool|1|1|;101|Map|1|1|;103|Apple|2|1|;0|Shovel|1|1|;1|Iron|9|1|;", UserStats.PlayerAvatar.profile.inventory);
 	}
 
 	static float Forward()
@@ -80,28 +80,28 @@ public class InventoryTests
 		Play();
 		GameObject frame = PlayerGUI.Me.toolModePanel.gameObject;
 		PlayerInventory.Me.AddInventory("Iron", 20);
-		Assert.Equal("20.00 / 25.00 kgs\n80.0% Weight Capacity", PlayerInventory.Me.backpackCurrentWeightText.text);
+		Assert.Equal("21.10 / 25.00 kgs\n84.4% Weight Capacity", PlayerInventory.Me.backpackCurrentWeightText.text);
 		StandIn.Run(0.1f);
 		Assert.False(frame.activeSelf);
 
-		// 30 kg: encumbered.
+		// 31.1 kg: encumbered.
 		PlayerInventory.Me.AddInventory("Lead", 4);
-		Assert.Equal("30.00 / 25.00 kgs\n120.0% Weight Capacity", PlayerInventory.Me.backpackCurrentWeightText.text);
+		Assert.Equal("31.10 / 25.00 kgs\n124.4% Weight Capacity", PlayerInventory.Me.backpackCurrentWeightText.text);
 		StandIn.Run(0.1f);
 		Assert.True(frame.activeSelf);
 		Assert.Equal(PlayerGUI.Me.encumberedFrameColor, PlayerGUI.Me.toolModePanel.color);
 
-		// 52 kg: severely encumbered, half speed, the tool in hand is put away.
+		// 53.1 kg: severely encumbered, half speed, the tool in hand is put away.
 		PlayerInventory.Me.AddInventory("Shovel", 1);
 		Item("Shovel").EquipItem();
-		Wield(1);
+		Wield(3);
 		Assert.NotNull(PlayerWeaponController.Me.currentWeapon);
 		PlayerInventory.Me.AddInventory("Lead", 8);
 		Assert.Equal(0.5f, Forward(), 1);
 		Assert.Null(PlayerWeaponController.Me.currentWeapon);
 		Assert.Equal(PlayerGUI.Me.severelyEncumberedFrameColor, PlayerGUI.Me.toolModePanel.color);
 
-		// 64.5 kg: immobilised.
+		// 65.6 kg: immobilised.
 		PlayerInventory.Me.AddInventory("Lead", 5);
 		Assert.True(PlayerInventory.Me.isImmobilized);
 		Assert.Equal(0f, Forward());
@@ -136,12 +136,12 @@ public class InventoryTests
 
 		// Equipped and eaten with Fire.
 		Item("Apple").EquipItem();
-		Wield(1);
+		Wield(3);
 		FullVitals();
 		PlayerHealth.Me.currentHunger -= 20f;
 		Hold("Fire", 0.1f);
 		Assert.Equal("+5 nutrition", LastPopup());
-		Assert.Equal("Apple 1", Show(Equip));
+		Assert.Equal("Repair Tool 1, Map 1, Apple 1", Show(Equip));
 	}
 
 	[Fact]

@@ -48,6 +48,19 @@ public static class InventoryWorld
 		return Backpack.Concat(Equip).Select(s => s.item).First(i => i != null && i.info.type == type);
 	}
 
+	public static ObjectInventory Crate()
+	{
+		return Object.FindObjectsOfType<ObjectInventory>().Single(c => c.objectName == "Supply Crate");
+	}
+
+	// Opens the supply crate beside the crash site, takes all it holds into the backpack, closes it.
+	public static void TakeAllFromCrate()
+	{
+		OpenMenu(Crate().OpenInventory);
+		ExternalInventoryManager.Me.TakeAll();
+		CloseMenu();
+	}
+
 	// A drag with the left button from the item's slot onto another slot.
 	public static void Drag(InventoryItem item, InventoryItemSlot onto)
 	{

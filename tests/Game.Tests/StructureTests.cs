@@ -79,8 +79,7 @@ public class StructureTests
 	{
 		TestWorld.Reset();
 		BuildWorld.Play();
-		PlayerInventory.Me.AddInventory("RepairTool", 1);
-		InventoryWorld.Item("RepairTool").EquipItem();
+		// The repair tool that a new avatar carries in equip slot 1.
 		InventoryWorld.Wield(1);
 		StructureObject habitat = Habitat();
 		StructureFragment panel = habitat.structureFragment[0];
@@ -108,8 +107,6 @@ public class StructureTests
 		TestWorld.Reset();
 		BuildWorld.Play();
 		BuildWorld.Give("Iron", 3);
-		PlayerInventory.Me.AddInventory("RepairTool", 1);
-		InventoryWorld.Item("RepairTool").EquipItem();
 		InventoryWorld.Wield(1);
 		StructureObject habitat = BuildWorld.SpawnStructure("Habitat", BuildWorld.Ahead(0f, 6.8f));
 		StructureFragment panel = habitat.structureFragment[1];

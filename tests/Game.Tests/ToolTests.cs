@@ -24,7 +24,7 @@ public class ToolTests
 			Play();
 			PlayerInventory.Me.AddInventory("Shovel", 1);
 			Item("Shovel").EquipItem();
-			Wield(1);
+			Wield(3);
 			Assert.Equal(PlayerTool.Type.SHOVEL, Tool.type);
 
 			// Looking ahead there is no ground within reach.
@@ -48,10 +48,10 @@ public class ToolTests
 		TestWorld.Reset();
 		Play();
 		PlayerInventory.Me.AddInventory("GlassContainer", 0);
-		PlayerInventory.Me.AddInventory("Barrel", 0);
+		TakeAllFromCrate();
 		Item("GlassContainer").EquipItem();
 		Item("Barrel").EquipItem();
-		Wield(1);
+		Wield(3);
 		Assert.True(Tool.storageHudContainer.activeSelf);
 		Assert.False(Tool.textStorageDetected.gameObject.activeSelf);
 		Hold("Fire", 0.5f);
@@ -85,8 +85,8 @@ public class ToolTests
 		Assert.Equal("Glass Container", glass.nameText.text);
 		Assert.Equal(0, glass.info.amount);
 
-		// The barrel takes gas at the geyser, and no liquid at the puddle.
-		Wield(2);
+		// The barrel (from the supply crate) takes gas at the geyser, and no liquid at the puddle.
+		Wield(4);
 		Assert.Equal(PlayerTool.Type.BARREL, Tool.type);
 		MoveTo(Spot("Puddle"));
 		Hold("Fire", 0.5f);
@@ -104,9 +104,8 @@ public class ToolTests
 	{
 		TestWorld.Reset();
 		Play();
-		PlayerInventory.Me.AddInventory("Map", 1);
-		Item("Map").EquipItem();
-		Wield(1);
+		// A new avatar carries the map in equip slot 2.
+		Wield(2);
 		Assert.Equal("Spawn Position <color=white>[LMB]</color>", PlayerGUI.Me.targetName.text);
 		Hold("Fire", 0.1f);
 		Assert.Equal("Build Beacons to add more interest points", LastPopup());

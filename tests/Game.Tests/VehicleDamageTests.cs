@@ -42,8 +42,6 @@ public class VehicleDamageTests
 		GameObject hull = rover.GetComponent<VehicleCollision>().colliders[0].gameObject;
 		MenuOption repair = hull.GetComponent<VehicleCollisionObject>().interactOptions.Single(o => o.menuName == "Repair");
 		Assert.True(repair.isHoldOption);
-		PlayerInventory.Me.AddInventory("RepairTool", 1);
-		InventoryWorld.Item("RepairTool").EquipItem();
 		InventoryWorld.Wield(1);
 		Assert.True(PlayerWeaponController.Me.isInToolMode);
 		Assert.True(LevelWorld.RunUntil(() =>

@@ -50,6 +50,21 @@ public class VitalsTests
 	}
 
 	[Fact]
+	public void SprintingDrainsStaminaUntilThePlayerCannotRunAndRestRefillsIt()
+	{
+		TestWorld.Reset();
+		PlayerWorld.Spawn();
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.SetButton("Sprint", true);
+		Assert.True(LevelWorld.RunUntil(() => Health.staminaSlider.value == 0f, 15f));
+		Assert.False(PlayerControl.Me.IsSprinting());
+
+		StandIn.SetButton("Sprint", false);
+		StandIn.SetAxis("Move Vertical", 0f);
+		Assert.True(LevelWorld.RunUntil(() => Health.staminaSlider.value == 1f, 25f));
+	}
+
+	[Fact]
 	public void AReplenishStationRefillsThenWaitsOutItsCooldown()
 	{
 		TestWorld.Reset();

@@ -38,11 +38,11 @@ public class WeaponTests
 			Assert.True(LevelWorld.RunUntil(() => Player.Transform != null, 30f));
 			StandIn.Run(5f);
 
-			// The pistol the crash site scattered goes to the backpack, then to equip slot 1, and
-			// from there into the hand.
+			// The pistol the crash site scattered goes to the backpack, then to equip slot 3 (after
+			// the repair tool and the map), and from there into the hand.
 			Object.FindObjectsOfType<InventoryPickup>().Single(p => p.info.type == "Pistol").PickUp();
 			PlayerInventory.Me.backpack.GetComponentsInChildren<InventoryItem>().Single(i => i.info.type == "Pistol").EquipItem();
-			var pistol = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
+			var pistol = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha3);
 			Assert.True(PlayerWeaponController.Me.isPistol);
 			Assert.True(PlayerGUI.Redicle.gameObject.activeSelf);
 
@@ -73,31 +73,26 @@ public class WeaponTests
 	}
 
 	[Fact]
-	public void TheRifleSpendsARoundAShotAndReloadsFromTheBackpackUntilTheMagazinesRunOut()
+	public void TheRifleFromTheSupplyCrateSpendsARoundAShotAndReloadsUntilTheMagazinesRunOut()
 	{
 		TestWorld.Reset();
-		string log = CombatWorld.Launch("100|AssaultRifle|2|1|RifleMagazine;0|RifleMagazine|1|1|;");
+		string log = CombatWorld.Launch("");
 		log += LevelWorld.Log(() =>
 		{
-			var rifle = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha1);
+			// The crate holds an empty rifle and three magazines; the rifle goes to equip slot 3.
+			InventoryWorld.TakeAllFromCrate();
+			InventoryWorld.Item("AssaultRifle").EquipItem();
+			var rifle = (PlayerGun)CombatWorld.Wield(KeyCode.Alpha3);
 			Assert.True(PlayerWeaponController.Me.isRifle);
-			Assert.Equal("02", rifle.textAmmoRounds.text);
-			Assert.Equal("01", rifle.textAmmoClips.text);
-			DroidHealth droid = DroidAhead(12f);
-			CombatWorld.Press("Fire");
-			StandIn.Run(0.3f);
-			CombatWorld.Press("Fire");
-			StandIn.Run(0.3f);
 			Assert.Equal("00", rifle.textAmmoRounds.text);
-			Assert.Equal(30, droid.currentHealth);
-			Assert.Equal(10f, UserStats.PlayerAvatar.profile.heavyWeaponsXP);
+			Assert.Equal("03", rifle.textAmmoClips.text);
+			DroidHealth droid = DroidAhead(12f);
 
-			// Firing on an empty clip clicks and loads the backpack's last magazine; the reload
+			// Firing on an empty clip clicks and loads a magazine from the backpack; the reload
 			// takes its time before the next shot.
 			CombatWorld.Press("Fire");
 			Assert.Equal("30", rifle.textAmmoRounds.text);
-			Assert.Equal("00", rifle.textAmmoClips.text);
-			Assert.Equal(0, PlayerInventory.Me.GetInventoryItemCount("RifleMagazine"));
+			Assert.Equal("02", rifle.textAmmoClips.text);
 			Assert.True(rifle.reloadActive);
 			CombatWorld.Press("Fire");
 			StandIn.Run(0.3f);
@@ -106,9 +101,19 @@ public class WeaponTests
 			CombatWorld.Press("Fire");
 			StandIn.Run(0.3f);
 			Assert.Equal("29", rifle.textAmmoRounds.text);
-			Assert.Equal(20, droid.currentHealth);
+			Assert.Equal(40, droid.currentHealth);
+			Assert.Equal(5f, UserStats.PlayerAvatar.profile.heavyWeaponsXP);
 
-			// With no magazine left, reloading says so and keeps the clip.
+			// Reloading takes a full magazine while one is left; with none left it says so and
+			// keeps the clip.
+			CombatWorld.Press("Reload");
+			Assert.Equal("30", rifle.textAmmoRounds.text);
+			Assert.Equal("01", rifle.textAmmoClips.text);
+			StandIn.Run(1.5f);
+			CombatWorld.Press("Reload");
+			StandIn.Run(1.5f);
+			Assert.Equal(0, PlayerInventory.Me.GetInventoryItemCount("RifleMagazine"));
+			CombatWorld.Press("Fire");
 			CombatWorld.Press("Reload");
 			Assert.Equal("29", rifle.textAmmoRounds.text);
 			Assert.Contains("Out of Ammo", CombatWorld.Popups());
