@@ -27,9 +27,16 @@ public static class Player
 	public static int PhotonOwnerId { get; private set; }
 
 	/// <summary>
-	/// The camera that is currently drawing the player's view, set by the camera that activates.
+	/// The camera that is currently drawing the player's view, set by the camera that activates;
+	/// once that camera is gone with a removed body, the main camera (the death shot's) draws it.
 	/// </summary>
-	public static Camera Camera { get; set; }
+	public static Camera Camera
+	{
+		get { return m_camera != null ? m_camera : Camera.main; }
+		set { m_camera = value; }
+	}
+
+	static Camera m_camera;
 
 	public static ControlType ControlType { get; set; }
 

@@ -135,6 +135,21 @@ public class VitalsTests
 	}
 
 	[Fact]
+	public void ADeathInFirstPersonWithNothingToLootLogsNoErrorOnceTheBodyIsRemoved()
+	{
+		TestWorld.Reset();
+		CombatWorld.Launch(string.Empty);
+		GameObject body = Player.GameObject;
+		string log = LevelWorld.Log(() =>
+		{
+			Health.KillPlayer();
+			StandIn.Run(60f);
+		});
+		Assert.True(body == null);
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
 	public void HungerAndThirstFallAndABreachedSuitTakesTheWeathersTemperatureAndPressure()
 	{
 		TestWorld.Reset();
