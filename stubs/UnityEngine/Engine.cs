@@ -415,6 +415,9 @@ namespace UnityEngine
 
 		static void Advance(Coroutine co)
 		{
+			// A wait yielded in this call (a nested routine, a WWW, a custom yield instruction) that
+			// ends at once still resumes its caller no sooner than the next frame, as in Unity.
+			bool nestedNow = false;
 			while (!co.m_done)
 			{
 				if (co.m_owner.m_destroyed || !co.m_owner.m_gameObject.activeInHierarchy) { co.m_done = true; break; }
@@ -434,6 +437,7 @@ namespace UnityEngine
 				{
 					co.m_stack.Pop();
 					if (co.m_stack.Count == 0) co.m_done = true;
+					else if (nestedNow) { co.m_wait = null; co.m_yieldFrame = frameCount; return; }
 					continue;
 				}
 				object y = top.Current;
@@ -441,6 +445,7 @@ namespace UnityEngine
 				if (nested != null)
 				{
 					co.m_stack.Push(nested);
+					nestedNow = true;
 					continue;
 				}
 				co.m_wait = y;
