@@ -1,5 +1,6 @@
 // Stand-in for the sign-in service's API: SteamFriends, the signed-in user's persona name (from
-// STEAM_USER_NAME), the friends a test added through SteamStandIn, and avatar requests.
+// STEAM_USER_NAME), the friends (from STEAM_FRIENDS, or added by a test through SteamStandIn), and
+// avatar requests.
 namespace Steamworks
 {
 	public static class SteamFriends

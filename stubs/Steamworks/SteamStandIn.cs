@@ -1,6 +1,7 @@
 // The sign-in service stand-in's own state and API, for tests: the signed-in user (from the
-// environment variables STEAM_USER_ID and STEAM_USER_NAME), the friends a test adds, the avatar
-// images (blank, 184 x 184) and the callbacks waiting to be delivered. StandIn.Reset clears it.
+// environment variables STEAM_USER_ID and STEAM_USER_NAME), the friends (from STEAM_FRIENDS and
+// those a test adds), the avatar images (blank, 184 x 184) and the callbacks waiting to be
+// delivered. StandIn.Reset clears it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,7 +21,7 @@ namespace Steamworks
 			public ulong id;
 		}
 
-		internal static readonly List<Friend> Friends = new List<Friend>();
+		static readonly List<Friend> s_added = new List<Friend>();
 		// Avatar image handles by account id; a handle is loaded once its callback has been delivered.
 		static readonly Dictionary<ulong, int> s_avatarHandles = new Dictionary<ulong, int>();
 		static readonly HashSet<int> s_loadedImages = new HashSet<int>();
@@ -35,12 +36,30 @@ namespace Steamworks
 		// Adds an immediate friend of the signed-in user.
 		public static void AddFriend(string name, ulong id)
 		{
-			Friends.Add(new Friend { name = name, id = id });
+			s_added.Add(new Friend { name = name, id = id });
+		}
+
+		// The signed-in user's immediate friends: those of STEAM_FRIENDS ("id:name,id:name"; an entry
+		// without a readable id is skipped), then those a test added.
+		internal static List<Friend> Friends
+		{
+			get
+			{
+				var friends = new List<Friend>();
+				foreach (string entry in (Environment.GetEnvironmentVariable("STEAM_FRIENDS") ?? "").Split(','))
+				{
+					int colon = entry.IndexOf(':');
+					ulong id;
+					if (colon > 0 && ulong.TryParse(entry.Substring(0, colon).Trim(), out id)) friends.Add(new Friend { name = entry.Substring(colon + 1).Trim(), id = id });
+				}
+				friends.AddRange(s_added);
+				return friends;
+			}
 		}
 
 		static void Clear()
 		{
-			Friends.Clear();
+			s_added.Clear();
 			s_avatarHandles.Clear();
 			s_loadedImages.Clear();
 			s_pending.Clear();

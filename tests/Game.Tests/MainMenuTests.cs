@@ -8,7 +8,7 @@ public class MainMenuTests
 {
 	const string OldBuildWarning = "New build available on Steam.\nUpdate to version 0.980 to continue playing online.";
 
-	static void WithSignIn(string variable, string value, Action test)
+	internal static void WithSignIn(string variable, string value, Action test)
 	{
 		string before = Environment.GetEnvironmentVariable(variable);
 		Environment.SetEnvironmentVariable(variable, value);

@@ -122,6 +122,56 @@ public class PrivateUniverseTests
 	}
 
 	[Fact]
+	public void TheInvitePanelListsTheFriendsOfTheSetting()
+	{
+		MainMenuTests.WithSignIn("STEAM_FRIENDS", Kim + ":Kim", () =>
+		{
+			MenuWorld.Reset();
+			using (new MenuWorld.Server("0.976"))
+			{
+				PrivateServerManager manager = Open(MenuWorld.Load());
+				manager.ActivateUniverseOptionsPanel();
+				manager.universeOptions.SetUniverseName("Eden");
+				manager.OnActivateUpdateButton();
+				WaitForInvites(manager);
+				Assert.Equal(new[] { "Kim" }, Names(manager.friendContainer));
+			}
+		});
+	}
+
+	[Fact]
+	public void UninvitingOnePlayerKeepsTheOtherInvited()
+	{
+		MenuWorld.Reset();
+		SteamStandIn.AddFriend("Kim", Kim);
+		SteamStandIn.AddFriend("Lee", Kim + 1);
+		using (new MenuWorld.Server("0.976"))
+		{
+			MainMenu menu = MenuWorld.Load();
+			PrivateServerManager manager = Open(menu);
+			manager.ActivateUniverseOptionsPanel();
+			manager.universeOptions.SetUniverseName("Eden");
+			manager.OnActivateUpdateButton();
+			WaitForInvites(manager);
+			for (int invited = 1; invited <= 2; invited++)
+			{
+				manager.friendContainer.GetComponentInChildren<PlayerInviteButton>().OnSelectPlayer();
+				manager.OnInvitePlayer();
+				MenuWorld.Until(() => Names(manager.inviteContainer).Length == invited, "the invite");
+				WaitForInvites(manager);
+			}
+
+			manager.inviteContainer.GetComponentsInChildren<PlayerInviteButton>().Single(b => b.textUsername.text == "Kim").OnSelectPlayer();
+			manager.OnUninvitePlayer();
+			Confirm(menu);
+			MenuWorld.Until(() => !manager.friendLoader.activeSelf, "the uninvite");
+			StandIn.Step(StandIn.FrameTime);
+			Assert.Equal(new[] { "Lee" }, Names(manager.inviteContainer));
+			Assert.Equal(new[] { "Kim" }, Names(manager.friendContainer));
+		}
+	}
+
+	[Fact]
 	public void InvitedUniversesFollowTheOwnAndATakenNameIsRefused()
 	{
 		MenuWorld.Reset();
