@@ -19,13 +19,11 @@ public static class PhotonNetwork
 	const int LocalPlayerId = 1;
 
 	// Photon's error codes, passed to the failure callbacks as { code, message }.
-	const short GameIdAlreadyExists = 32766;
 	const short GameFull = 32765;
 	const short GameClosed = 32764;
-	const short NoRandomMatchFound = 32760;
 	const short GameDoesNotExist = 32758;
 
-	enum RoomRequest { Create, Join, JoinOrCreate, JoinRandom }
+	enum RoomRequest { Join, JoinOrCreate }
 
 	// The online connection state; offline mode keeps it as it was and derives its own.
 	static PeerState s_state;
@@ -290,14 +288,12 @@ public static class PhotonNetwork
 
 	// ---- rooms ----
 
-	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return RequestRoom(RoomRequest.Create, roomName, roomOptions); }
 	public static bool JoinRoom(string roomName) { return RequestRoom(RoomRequest.Join, roomName, null); }
 	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return RequestRoom(RoomRequest.JoinOrCreate, roomName, roomOptions); }
-	public static bool JoinRandomRoom() { return RequestRoom(RoomRequest.JoinRandom, null, null); }
 
 	static bool RequestRoom(RoomRequest request, string roomName, RoomOptions options)
 	{
-		if ((request == RoomRequest.Join || request == RoomRequest.JoinOrCreate) && string.IsNullOrEmpty(roomName))
+		if (string.IsNullOrEmpty(roomName))
 		{
 			Debug.LogError(request + "Room failed. A roomname is required.");
 			return false;
@@ -309,7 +305,7 @@ public static class PhotonNetwork
 				Debug.LogError(request + "Room failed. The client is in room '" + s_room.name + "' already.");
 				return false;
 			}
-			EnterRoom(new Room(string.IsNullOrEmpty(roomName) ? "offline room" : roomName, options));
+			EnterRoom(new Room(roomName, options));
 			Enqueue(() =>
 			{
 				Engine.SendToAll("OnCreatedRoom");
@@ -332,37 +328,11 @@ public static class PhotonNetwork
 	static void AnswerRoomRequest(RoomRequest request, string roomName, RoomOptions options, PeerState before)
 	{
 		if (s_state != PeerState.Joining) return;
-		Room found = null;
-		if (request == RoomRequest.JoinRandom)
+		Room found = s_rooms.Find(r => r.name == roomName);
+		if (request == RoomRequest.Join && found == null)
 		{
-			foreach (Room r in s_rooms)
-				if (r.open && r.visible && !r.IsFull) { found = r; break; }
-			if (found == null)
-			{
-				Fail(before, "OnPhotonRandomJoinFailed", NoRandomMatchFound, "No match found");
-				return;
-			}
-		}
-		else if (roomName != null)
-		{
-			found = s_rooms.Find(r => r.name == roomName);
-		}
-		switch (request)
-		{
-			case RoomRequest.Create:
-				if (found != null)
-				{
-					Fail(before, "OnPhotonCreateRoomFailed", GameIdAlreadyExists, "A game with the specified id already exist.");
-					return;
-				}
-				break;
-			case RoomRequest.Join:
-				if (found == null)
-				{
-					Fail(before, "OnPhotonJoinRoomFailed", GameDoesNotExist, "Game does not exist");
-					return;
-				}
-				break;
+			Fail(before, "OnPhotonJoinRoomFailed", GameDoesNotExist, "Game does not exist");
+			return;
 		}
 		if (found != null && !found.open)
 		{
@@ -377,7 +347,7 @@ public static class PhotonNetwork
 		bool created = found == null;
 		if (created)
 		{
-			found = new Room(string.IsNullOrEmpty(roomName) ? System.Guid.NewGuid().ToString() : roomName, options);
+			found = new Room(roomName, options);
 			s_rooms.Add(found);
 		}
 		EnterRoom(found);
@@ -520,21 +490,21 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
 	{
-		return NetworkInstantiate(prefabName, position, rotation, group, null, false, s_player);
+		return NetworkInstantiate(prefabName, position, rotation, group, false, s_player);
 	}
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
 	{
-		return NetworkInstantiate(prefabName, position, rotation, group, data, false, s_player);
+		return NetworkInstantiate(prefabName, position, rotation, group, false, s_player);
 	}
 
 	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
 	{
-		return NetworkInstantiate(prefabName, position, rotation, group, data, true, s_player);
+		return NetworkInstantiate(prefabName, position, rotation, group, true, s_player);
 	}
 
 	// creator: the client that asked for the object (this one, or another player in the room).
-	static GameObject NetworkInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, bool sceneObject, PhotonPlayer creator)
+	static GameObject NetworkInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, bool sceneObject, PhotonPlayer creator)
 	{
 		string call = sceneObject ? "InstantiateSceneObject" : "Instantiate";
 		if (!connected || s_room == null)
@@ -568,7 +538,7 @@ public static class PhotonNetwork
 			ids.Add(id);
 		}
 
-		// The ids, owner and data go on the prefab's views for the copy, so that the copy's Awake
+		// The ids and owner go on the prefab's views for the copy, so that the copy's Awake
 		// sees them, and come off again after.
 		for (int i = 0; i < views.Length; i++)
 		{
@@ -576,7 +546,6 @@ public static class PhotonNetwork
 			views[i].ownerId = owner;
 			views[i].group = group;
 			views[i].m_instantiationId = ids[0];
-			views[i].m_instantiationData = data;
 		}
 		GameObject go;
 		try
@@ -591,7 +560,6 @@ public static class PhotonNetwork
 				v.ownerId = 0;
 				v.group = 0;
 				v.m_instantiationId = 0;
-				v.m_instantiationData = null;
 			}
 		}
 		foreach (PhotonView v in go.GetComponentsInChildren<PhotonView>(true)) RegisterView(v);
@@ -840,7 +808,7 @@ public static class PhotonNetwork
 			Debug.LogError("Player " + (remote == null ? "null" : remote.name) + " is not in this client's room.");
 			return null;
 		}
-		return NetworkInstantiate(prefabName, position, rotation, 0, null, false, remote);
+		return NetworkInstantiate(prefabName, position, rotation, 0, false, remote);
 	}
 
 	// An RPC that another player in this client's room sent through this view.

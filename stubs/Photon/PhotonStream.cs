@@ -16,7 +16,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get { return m_write; } }
-	public bool isReading { get { return !m_write; } }
 	public int Count { get { return m_data.Count; } }
 
 	public void SendNext(object obj)

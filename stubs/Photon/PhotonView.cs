@@ -10,7 +10,6 @@ public class PhotonView : Photon.MonoBehaviour
 	public int group;
 	// The first view id of the PhotonNetwork.Instantiate call that made this object; 0 otherwise.
 	internal int m_instantiationId;
-	internal object[] m_instantiationData;
 
 	public int viewID
 	{
@@ -31,7 +30,6 @@ public class PhotonView : Photon.MonoBehaviour
 	public bool isSceneView { get { return viewID / PhotonNetwork.MaxViewIds == 0; } }
 	public bool isMine { get { return PhotonNetwork.IsMine(this); } }
 	public PhotonPlayer owner { get { return PhotonNetwork.FindPlayer(ownerId); } }
-	public object[] instantiationData { get { return m_instantiationData; } set { m_instantiationData = value; } }
 
 	public static PhotonView Find(int viewID) { return PhotonNetwork.FindView(viewID); }
 

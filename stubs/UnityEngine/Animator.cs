@@ -71,7 +71,6 @@ namespace UnityEngine
 		readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();
 		readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
 		readonly Dictionary<int, LayerState> m_layers = new Dictionary<int, LayerState>();
-		readonly Dictionary<int, float> m_layerWeights = new Dictionary<int, float>();
 
 		static Animator()
 		{
@@ -137,19 +136,7 @@ namespace UnityEngine
 			return m_bools.TryGetValue(name, out b) && b;
 		}
 
-		// A trigger stays set until a transition uses it; there is no state machine here to use it.
-		public void SetTrigger(string name) { m_bools[name] = true; }
-		public void ResetTrigger(string name) { m_bools[name] = false; }
-
-		public void SetLayerWeight(int layerIndex, float weight) { m_layerWeights[layerIndex] = weight; }
-
-		// The base layer always counts fully; other layers start at zero.
-		public float GetLayerWeight(int layerIndex)
-		{
-			float w;
-			if (m_layerWeights.TryGetValue(layerIndex, out w)) return w;
-			return layerIndex == 0 ? 1f : 0f;
-		}
+		public void SetLayerWeight(int layerIndex, float weight) { }
 
 		LayerState Layer(int layer)
 		{

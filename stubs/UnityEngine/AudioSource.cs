@@ -20,7 +20,7 @@ namespace UnityEngine
 		float m_volume = 1f;
 		float m_spatialBlend;
 		bool m_playing, m_paused;
-		float m_startTime, m_pausedAt, m_oneShotsEnd;
+		float m_startTime, m_oneShotsEnd;
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
@@ -87,15 +87,6 @@ namespace UnityEngine
 		{
 			if (!isPlaying || m_paused) return;
 			m_paused = true;
-			m_pausedAt = Now;
-		}
-
-		// Resumes a paused clip where it was.
-		public void UnPause()
-		{
-			if (!m_paused) return;
-			m_paused = false;
-			m_startTime += Now - m_pausedAt;
 		}
 
 		internal override void OnEngineEnable()

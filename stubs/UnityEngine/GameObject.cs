@@ -244,23 +244,6 @@ namespace UnityEngine
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.LiveGameObjects())
-				if (go.m_tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (GameObject go in Engine.LiveGameObjects())
-				if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
-		}
 	}
 
 	public enum SendMessageOptions

@@ -36,34 +36,6 @@ namespace UnityEngine
 		GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-		public GradientColorKey[] colorKeys
-		{
-			get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-			set
-			{
-				var copy = value == null ? new GradientColorKey[0] : (GradientColorKey[])value.Clone();
-				Array.Sort(copy, (a, b) => a.time.CompareTo(b.time));
-				m_ColorKeys = copy;
-			}
-		}
-
-		public GradientAlphaKey[] alphaKeys
-		{
-			get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-			set
-			{
-				var copy = value == null ? new GradientAlphaKey[0] : (GradientAlphaKey[])value.Clone();
-				Array.Sort(copy, (a, b) => a.time.CompareTo(b.time));
-				m_AlphaKeys = copy;
-			}
-		}
-
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-		{
-			this.colorKeys = colorKeys;
-			this.alphaKeys = alphaKeys;
-		}
-
 		public Color Evaluate(float time)
 		{
 			Color rgb = Color.white;

@@ -58,8 +58,6 @@ namespace UnityEngine
 	public sealed class Input
 	{
 		public static Vector3 mousePosition { get { return StandInInput.MousePosition; } }
-		public static bool anyKey { get { foreach (var c in StandInInput.Controls.Values) if (c.held) return true; return false; } }
-		public static bool anyKeyDown { get { foreach (var c in StandInInput.Controls.Values) if (c.downFrame == Engine.frameCount) return true; return false; } }
 
 		public static bool GetKey(KeyCode key) { return StandInInput.Held(StandInInput.Key(key)); }
 		public static bool GetKeyDown(KeyCode key) { return StandInInput.Down(StandInInput.Key(key)); }

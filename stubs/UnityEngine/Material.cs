@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Material and Shader. Nothing is drawn; a material keeps the
-// shader, properties and keywords that are set on it and gives them back.
+// shader and properties that are set on it and gives them back.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,7 +32,6 @@ namespace UnityEngine
 		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
-		readonly HashSet<string> m_keywords = new HashSet<string>();
 
 		// The renderer (or null) whose per-renderer copy this is.
 		internal Renderer m_owner;
@@ -53,7 +52,6 @@ namespace UnityEngine
 			foreach (var p in source.m_floats) m_floats[p.Key] = p.Value;
 			foreach (var p in source.m_textures) m_textures[p.Key] = p.Value;
 			foreach (var p in source.m_offsets) m_offsets[p.Key] = p.Value;
-			m_keywords.UnionWith(source.m_keywords);
 		}
 
 		public Shader shader { get; set; }
@@ -112,8 +110,7 @@ namespace UnityEngine
 			return m_offsets.TryGetValue(name, out v) ? v : Vector2.zero;
 		}
 
-		public void EnableKeyword(string keyword) { m_keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { m_keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return m_keywords.Contains(keyword); }
+		public void EnableKeyword(string keyword) { }
+		public void DisableKeyword(string keyword) { }
 	}
 }

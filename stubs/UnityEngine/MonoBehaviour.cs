@@ -8,8 +8,6 @@ namespace UnityEngine
 	{
 		internal bool m_started;
 
-		public bool useGUILayout { get; set; }
-
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }

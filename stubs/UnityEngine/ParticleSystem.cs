@@ -33,7 +33,6 @@ namespace UnityEngine
 		public float duration { get; set; } = 5f;
 		public float startLifetime { get; set; } = 5f;
 		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;

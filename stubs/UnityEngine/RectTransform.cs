@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 offsetMin { get; set; }
-		public Vector2 offsetMax { get; set; }
 
 		public Vector3 anchoredPosition3D
 		{

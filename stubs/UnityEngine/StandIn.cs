@@ -31,7 +31,6 @@ namespace UnityEngine
 
 		public static void SetKey(KeyCode key, bool down) { StandInInput.Set(StandInInput.Key(key), down); }
 		public static void SetMouseButton(int button, bool down) { StandInInput.Set(StandInInput.Mouse(button), down); }
-		public static void SetMousePosition(Vector3 position) { StandInInput.MousePosition = position; }
 
 		// A named button: an Input button or a Rewired action.
 		public static void SetButton(string name, bool down) { StandInInput.Set(name, down); }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Texture, Texture2D, RenderTexture, Cubemap and their formats.
-// Nothing is drawn: a Texture2D keeps its pixels in a Color array (bottom row first, as Unity),
-// a RenderTexture keeps its size and settings.
+// Nothing is drawn: a Texture2D keeps its size and format, a RenderTexture its size and settings.
 using System;
 
 namespace UnityEngine
@@ -9,9 +8,7 @@ namespace UnityEngine
 	{
 		Alpha8 = 1,
 		RGB24 = 3,
-		RGBA32 = 4,
-		ARGB32 = 5,
-		BGRA32 = 14
+		RGBA32 = 4
 	}
 
 	public enum RenderTextureFormat
@@ -45,10 +42,9 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		static Texture2D s_black, s_white;
+		static Texture2D s_black;
 
 		TextureFormat m_format;
-		Color[] m_pixels;
 
 		// For assets built from their saved form.
 		Texture2D() { m_format = TextureFormat.RGBA32; }
@@ -60,89 +56,25 @@ namespace UnityEngine
 			m_Width = width;
 			m_Height = height;
 			m_format = format;
-			m_pixels = new Color[Math.Max(0, width * height)];
 		}
 
-		// The pixels, bottom row first; sized to the texture when it was built from its saved form.
-		Color[] Pixels
-		{
-			get
-			{
-				int count = Math.Max(0, m_Width * m_Height);
-				if (m_pixels == null || m_pixels.Length != count) m_pixels = new Color[count];
-				return m_pixels;
-			}
-		}
+		// A 4x4 texture, made once.
+		public static Texture2D blackTexture { get { return s_black ?? (s_black = new Texture2D(4, 4) { name = "UnityBlack" }); } }
 
-		public TextureFormat format { get { return m_format; } }
-
-		// A 4x4 texture of black or of white pixels, made once.
-		public static Texture2D blackTexture { get { return s_black ?? (s_black = Filled("UnityBlack", new Color(0f, 0f, 0f, 0f))); } }
-		public static Texture2D whiteTexture { get { return s_white ?? (s_white = Filled("UnityWhite", Color.white)); } }
-
-		static Texture2D Filled(string name, Color color)
-		{
-			var t = new Texture2D(4, 4);
-			t.name = name;
-			Color[] pixels = t.Pixels;
-			for (int i = 0; i < pixels.Length; i++) pixels[i] = color;
-			return t;
-		}
-
-		// Coordinates wrap around, as with the default repeat wrap mode.
-		int Index(int x, int y)
-		{
-			x = ((x % m_Width) + m_Width) % m_Width;
-			y = ((y % m_Height) + m_Height) % m_Height;
-			return y * m_Width + x;
-		}
-
-		public Color GetPixel(int x, int y) { return Pixels[Index(x, y)]; }
-		public void SetPixel(int x, int y, Color color) { Pixels[Index(x, y)] = color; }
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-
-		public void SetPixels(Color[] colors)
-		{
-			Color[] pixels = Pixels;
-			if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-			Array.Copy(colors, pixels, pixels.Length);
-		}
-
-		// Fills the pixels from bytes laid out in the texture's format, bottom row first.
+		// Checks that the bytes fill the texture in its format; nothing reads pixels back, so none are kept.
 		public void LoadRawTextureData(byte[] data)
 		{
-			Color[] pixels = Pixels;
-			int size;
-			switch (m_format)
-			{
-				case TextureFormat.Alpha8: size = 1; break;
-				case TextureFormat.RGB24: size = 3; break;
-				default: size = 4; break;
-			}
-			if (data == null || data.Length < pixels.Length * size)
+			int size = m_format == TextureFormat.Alpha8 ? 1 : m_format == TextureFormat.RGB24 ? 3 : 4;
+			if (data == null || data.Length < Math.Max(0, m_Width * m_Height) * size)
 				throw new Exception("LoadRawTextureData: not enough data provided (will result in overread).");
-			for (int i = 0; i < pixels.Length; i++)
-			{
-				int o = i * size;
-				switch (m_format)
-				{
-					case TextureFormat.Alpha8: pixels[i] = new Color32(255, 255, 255, data[o]); break;
-					case TextureFormat.RGB24: pixels[i] = new Color32(data[o], data[o + 1], data[o + 2], 255); break;
-					case TextureFormat.ARGB32: pixels[i] = new Color32(data[o + 1], data[o + 2], data[o + 3], data[o]); break;
-					case TextureFormat.BGRA32: pixels[i] = new Color32(data[o + 2], data[o + 1], data[o], data[o + 3]); break;
-					default: pixels[i] = new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]); break;
-				}
-			}
 		}
 
-		// Uploads to the graphics card in Unity; the pixels here are already where they are read.
+		// Uploads to the graphics card in Unity; nothing is drawn here.
 		public void Apply() { }
 	}
 
 	public class RenderTexture : Texture
 	{
-		bool m_created;
-
 		// For assets built from their saved form.
 		RenderTexture() { }
 
@@ -173,14 +105,7 @@ namespace UnityEngine
 		public bool isCubemap { get; set; }
 		public bool useMipMap { get; set; }
 
-		public bool Create()
-		{
-			m_created = m_Width > 0 && m_Height > 0;
-			return m_created;
-		}
-
-		public void Release() { m_created = false; }
-		public bool IsCreated() { return m_created; }
+		public bool Create() { return m_Width > 0 && m_Height > 0; }
 	}
 
 	public sealed class Cubemap : Texture

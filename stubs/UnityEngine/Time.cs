@@ -8,7 +8,6 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float unscaledTime { get { return Engine.unscaledTime; } }
 		public static float unscaledDeltaTime { get { return Engine.unscaledDeltaTime; } }
-		public static float realtimeSinceStartup { get { return Engine.unscaledTime; } }
 		public static float fixedTime { get { return Engine.fixedTime; } }
 		public static int frameCount { get { return Engine.frameCount; } }
 

@@ -107,17 +107,6 @@ namespace UnityEngine
 		public int childCount { get { return m_children.Count; } }
 
 		public Transform GetChild(int index) { return m_children[index]; }
-		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null) return;
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { if (m_parent != null) SetSiblingIndex(m_parent.m_children.Count); }
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -179,8 +168,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string name) { return Find(name); }
-
 		public Vector3 TransformPoint(Vector3 position) { return this.position + rotation * Vector3.Scale(lossyScale, position); }
 		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
@@ -197,13 +184,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 		public Vector3 TransformVector(Vector3 vector) { return rotation * Vector3.Scale(lossyScale, vector); }
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 local = Quaternion.Inverse(rotation) * vector;
-			Vector3 s = lossyScale;
-			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
-		}
 
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
@@ -257,8 +237,6 @@ namespace UnityEngine
 			if (relativeTo != null) position += relativeTo.TransformDirection(translation);
 			else position += translation;
 		}
-
-		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
 
 		public Matrix4x4 worldToLocalMatrix
 		{

@@ -23,9 +23,6 @@ namespace UnityEngine.Audio
 			value = 0f;
 			return name != null && m_parameters.TryGetValue(name, out value);
 		}
-
-		// Gives the parameter back to the snapshots.
-		public bool ClearFloat(string name) { return name != null && m_parameters.Remove(name); }
 	}
 
 	public class AudioMixerSnapshot : Object

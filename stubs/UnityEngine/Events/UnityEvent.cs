@@ -26,8 +26,6 @@ namespace UnityEngine.Events
 
 		// A copy, so that a listener may add or remove listeners while the event runs.
 		protected Delegate[] Calls() { return m_listeners.ToArray(); }
-
-		public void RemoveAllListeners() { m_listeners.Clear(); }
 	}
 
 	[Serializable]

@@ -108,14 +108,6 @@ namespace UnityEngine.SceneManagement
 				Engine.EndBatch();
 			}
 		}
-
-		internal static void Unload(SceneData data)
-		{
-			foreach (GameObject go in data.roots.ToArray()) Engine.DestroyNow(go);
-			data.isLoaded = false;
-			Loaded.Remove(data);
-			if (Active == data) Active = Loaded.Count > 0 ? Loaded[0] : new SceneData("");
-		}
 	}
 
 	public struct Scene
@@ -128,7 +120,6 @@ namespace UnityEngine.SceneManagement
 		public bool isLoaded { get { return m_data != null && m_data.isLoaded; } }
 		public int handle { get { return m_data != null ? m_data.handle : 0; } }
 		public bool IsValid() { return m_data != null; }
-		public int rootCount { get { return m_data != null ? m_data.roots.Count : 0; } }
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -147,32 +138,11 @@ namespace UnityEngine.SceneManagement
 
 		public static Scene GetActiveScene() { return new Scene(SceneData.Active); }
 
-		public static Scene GetSceneByName(string name)
-		{
-			return new Scene(SceneData.Loaded.Find(s => s.name == name));
-		}
-
 		public static Scene GetSceneAt(int index) { return new Scene(SceneData.Loaded[index]); }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneData.Request(sceneName, mode, false); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return SceneData.Request(sceneName, mode, true); }
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			SceneData data = SceneData.Loaded.Find(s => s.handle == scene.handle);
-			if (data == null) return false;
-			SceneData.Active = data;
-			return true;
-		}
-
-		public static bool UnloadScene(string sceneName)
-		{
-			SceneData data = SceneData.Loaded.Find(s => s.name == sceneName);
-			if (data == null) return false;
-			SceneData.Unload(data);
-			return true;
-		}
 	}
 }

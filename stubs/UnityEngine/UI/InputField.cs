@@ -57,8 +57,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool isFocused { get { return m_focused; } }
-
 		public void ActivateInputField()
 		{
 			if (!IsActive() || !IsInteractable()) return;

@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 		[SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
 		[SerializeField] Transition m_Transition = Transition.ColorTint;
 		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-		[SerializeField] Graphic m_TargetGraphic;
 		[SerializeField] bool m_Interactable = true;
 
 		static Selectable()
@@ -33,7 +32,6 @@ namespace UnityEngine.UI
 		public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
 		public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
 		// Turning it off drops the selection if this object holds it.
 		public bool interactable
