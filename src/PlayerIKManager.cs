@@ -290,7 +290,7 @@ public class PlayerIKManager : MonoBehaviour
 
     void UpdateLegs()
     {
-        // Air handling applies whenever the player is not grounded or is in the InAir location,
+        // Air handling applies whenever the player is not grounded or is in the Space location,
         // even while touching the ground.
         if (!Player.IsGrounded || Player.LocationType == LocationType.Space)
         {

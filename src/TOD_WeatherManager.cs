@@ -92,13 +92,6 @@ public class TOD_WeatherManager : MonoBehaviour
 	/// </summary>
 	public float transitionTime = 30.0f;
 
-	[Header("Precipitation Effects")]
-	public ParticleSystem rainParticles;
-	public ParticleSystem snowParticles;
-	public float maxRainEmission = 500.0f;
-	public float maxSnowEmission = 300.0f;
-	public float precipitationHeight = 15.0f;
-
 	public float temperature { get; private set; }
 	public float pressure { get; private set; }
 	public float dropEmission { get; private set; }
@@ -154,8 +147,8 @@ public class TOD_WeatherManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called once the local player has spawned: the precipitation effects move to the player and
-	/// the current weather is announced if the player is under the sky.
+	/// Called once the local player has spawned: the current weather is announced if the player is
+	/// under the sky.
 	/// </summary>
 	public void SpawnPlayer()
 	{
@@ -165,7 +158,6 @@ public class TOD_WeatherManager : MonoBehaviour
 		}
 
 		UpdateWeatherValues();
-		UpdatePrecipitationEffects();
 
 		if (HasWeather())
 		{
@@ -218,7 +210,6 @@ public class TOD_WeatherManager : MonoBehaviour
 		}
 
 		UpdateWeatherValues();
-		UpdatePrecipitationEffects();
 	}
 
 	/// <summary>
@@ -352,32 +343,5 @@ public class TOD_WeatherManager : MonoBehaviour
 		particleDensityMod = Player.IsInCave ? caveParticleDensity : 1.0f;
 		particleMaxDistance = Mathf.Max(1.0f, Mathf.Lerp(spaceVisibility, Mathf.Lerp(from.visibility, to.visibility, blend), air));
 		reflectionIntensity = Mathf.Lerp(from.reflection, to.reflection, blend) * Mathf.Lerp(nightReflection, 1.0f, daylight);
-	}
-
-	/// <summary>
-	/// The rain and snow emitters hang above the player and emit as hard as it rains or snows.
-	/// </summary>
-	private void UpdatePrecipitationEffects()
-	{
-		float snowing = 0.0f;
-		if (HasWeather() && weathers.Length > 0 && !Player.IsInCave && Player.Structure == null)
-		{
-			snowing = Mathf.Lerp(weathers[m_previousWeather].snowRate, weathers[m_currentWeather].snowRate, GetBlend()) > 0.0f ? 1.0f - GetThinness() : 0.0f;
-		}
-
-		UpdateEmitter(rainParticles, dropEmission * maxRainEmission);
-		UpdateEmitter(snowParticles, snowing * maxSnowEmission);
-	}
-
-	private void UpdateEmitter(ParticleSystem emitter, float rate)
-	{
-		if (emitter == null)
-			return;
-
-		if (Player.Transform != null)
-		{
-			emitter.transform.position = Player.Transform.position + Vector3.up * precipitationHeight;
-		}
-		emitter.SetEmissionRate(rate);
 	}
 }

@@ -12,7 +12,6 @@ public class WorldObjectHUD : MonoBehaviour
 	public GameObject minimap;
 
 	public HUDState state { get; private set; }
-	public HUDAdditionalData additionalData { get; private set; }
 
 	public void SetHUDState(HUDState newState)
 	{
@@ -27,7 +26,6 @@ public class WorldObjectHUD : MonoBehaviour
 
 	public void SetAdditionalData(HUDAdditionalData newData)
 	{
-		additionalData = newData;
 		if (minimap != null)
 		{
 			minimap.SetActive(newData == HUDAdditionalData.MINIMAP);
