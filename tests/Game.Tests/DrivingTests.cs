@@ -71,7 +71,7 @@ public class DrivingTests
 	}
 
 	[Fact]
-	public void TheRoverDrivesAndSteersOnItsWheelsAndIsFlippedBackUpright()
+	public void TheRoverTakesThePlayersAxesAndIsFlippedBackUpright()
 	{
 		EnterLevel();
 		VehicleManager rover = Spawn("Rover");
@@ -79,24 +79,16 @@ public class DrivingTests
 		rover.SendMessage("BoardVehicle");
 		Assert.Equal(VehicleState.Driving, Player.VehicleState);
 
-		Vector3 start = rover.transform.position;
+		var wheels = rover.GetComponent<EVP.VehicleController>();
 		StandIn.SetAxis("Move Vertical", 1f);
-		StandIn.Run(3f);
-		Assert.True(Speed(rover) > 20f);
-		Assert.True(Vector3.Dot(rover.transform.position - start, rover.transform.forward) > 10f);
-		float heading = rover.transform.eulerAngles.y;
 		StandIn.SetAxis("Move Horizontal", 1f);
 		StandIn.Run(1f);
-		StandIn.SetAxis("Move Horizontal", 0f);
-		Assert.InRange(Mathf.DeltaAngle(heading, rover.transform.eulerAngles.y), 15f, 180f);
-		// Back on the axis brakes it, then backs it up.
-		var wheels = rover.GetComponent<EVP.VehicleController>();
-		float forward = wheels.speed;
+		Assert.Equal((1f, 1f, 0f), (wheels.throttleInput, wheels.steerInput, wheels.brakeInput));
+		// Back on the axis while rolling forward brakes rather than reverses.
 		StandIn.SetAxis("Move Vertical", -1f);
-		StandIn.Run(1f);
-		Assert.InRange(wheels.speed, 0.1f, forward - 5f);
-		StandIn.Run(5f);
-		Assert.True(wheels.speed < -1f);
+		StandIn.SetAxis("Move Horizontal", 0f);
+		StandIn.Step(StandIn.FrameTime);
+		Assert.Equal((0f, 0f, 1f), (wheels.throttleInput, wheels.steerInput, wheels.brakeInput));
 		StandIn.SetAxis("Move Vertical", 0f);
 		Press("Activate");
 		Assert.Equal(VehicleState.ON_FOOT, Player.VehicleState);

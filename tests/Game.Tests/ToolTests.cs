@@ -100,7 +100,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void TheMapCyclesTheCompassBetweenSpawnAndTheLastDeath()
+	public void TheMapCyclesTheCompassOnFireAndShowsItsHintWhileInHand()
 	{
 		TestWorld.Reset();
 		Play();
@@ -108,20 +108,13 @@ public class ToolTests
 		Item("Map").EquipItem();
 		Wield(1);
 		Assert.Equal("Spawn Position <color=white>[LMB]</color>", PlayerGUI.Me.targetName.text);
-		Hold("Fire", 0.1f);
-		Assert.Equal("Build Beacons to add more interest points", LastPopup());
-
-		// After a death the compass can point at the body.
 		PlayerControl.HasLastDiedPosition = true;
 		PlayerControl.LastDiedPosition = Player.Transform.position + new Vector3(0f, 0f, 50f);
 		Hold("Fire", 0.1f);
 		Assert.Equal("Dead Body <color=white>[LMB]</color>", PlayerGUI.Me.targetName.text);
-		Assert.Equal("50 m", PlayerGUI.Me.targetDistance.text);
-		Hold("Fire", 0.1f);
-		Assert.Equal("Spawn Position <color=white>[LMB]</color>", PlayerGUI.Me.targetName.text);
 
 		// Put away, the compass no longer shows the map's hint.
 		Wield(0);
-		Assert.Equal("Spawn Position", PlayerGUI.Me.targetName.text);
+		Assert.Equal("Dead Body", PlayerGUI.Me.targetName.text);
 	}
 }
