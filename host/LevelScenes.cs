@@ -191,6 +191,7 @@ public static class LevelScenes
 			ground.tag = "Terrain";
 			var data = new TerrainData { heightmapResolution = 33, size = GroundSize };
 			ground.AddComponent<Terrain>().terrainData = data;
+			ground.AddComponent<TerrainDetail>();
 			var collider = ground.AddComponent<TerrainCollider>();
 			collider.terrainData = data;
 			world.terrainColliders = new[] { collider };

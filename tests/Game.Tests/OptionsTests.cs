@@ -93,4 +93,28 @@ public class OptionsTests
 		Assert.True(ambientOcclusion.enabled);
 		Assert.True(options.Toggle_AmbientOcclusion.isOn);
 	}
+
+	[Fact]
+	public void TheLevelsTerrainTakesTheTerrainDetailTriedAndSaved()
+	{
+		TestWorld.Reset();
+		PlayerPrefs.SetInt("TerrainDetail", 1);
+		AroundWorld.Launch();
+		Terrain terrain = Object.FindObjectOfType<Terrain>();
+		Assert.Equal(20f, terrain.heightmapPixelError);
+		Assert.Equal(0.5f, terrain.detailObjectDensity);
+
+		PlayerGUI.Me.BringInOptionsMenu();
+		OptionsMenu options = PlayerGUI.Me.optionsMenu;
+		options.SetTerrainDetail(2);
+		options.TestOptions();
+		Assert.Equal(10f, terrain.heightmapPixelError);
+		Assert.Equal(1f, terrain.detailObjectDensity);
+		options.CancelOptions();
+		Assert.Equal(20f, terrain.heightmapPixelError);
+		options.SetTerrainDetail(0);
+		options.SaveOptions();
+		Assert.Equal(50f, terrain.heightmapPixelError);
+		Assert.Equal(0f, terrain.detailObjectDensity);
+	}
 }
