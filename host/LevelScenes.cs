@@ -712,6 +712,7 @@ public static class LevelScenes
 		for (int i = 0; i < height; i++)
 		{
 			GameObject fragment = Solid("Fragment" + (i + 1), root, position + new Vector3(0f, 0.5f + i, 0f), Vector3.one);
+			fragment.tag = "Stone";
 			deposit.natureFragment[i] = fragment.AddComponent<NatureFragment>();
 			deposit.natureFragment[i].type = type;
 		}

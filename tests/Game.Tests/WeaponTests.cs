@@ -237,6 +237,15 @@ public class WeaponTests
 			CombatWorld.AimAt(wall);
 			Assert.Equal("MetalHit+sparks", Hit("Metal", 1f));
 			Assert.Equal("StoneHit+sparks", Hit("Stone", 1f));
+
+			// A blow on a deposit's ore rings as stone, by the ore's own tag.
+			Object.Destroy(wall.gameObject);
+			Transform ore = GameObject.Find("IronDeposit").GetComponent<NatureObject>().natureFragment[0].transform;
+			PlayerControl.Me.TeleportToPosition(ore.position + new Vector3(0f, -0.5f, 1.5f), Quaternion.Euler(0f, 180f, 0f));
+			StandIn.Run(0.5f);
+			wall = ore.GetComponent<BoxCollider>();
+			CombatWorld.AimAt(wall);
+			Assert.Equal("StoneHit+sparks", Hit(ore.tag, 1f));
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
