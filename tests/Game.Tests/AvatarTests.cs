@@ -70,6 +70,22 @@ public class AvatarTests
 	}
 
 	[Fact]
+	public void CharacterSelectShowsTheIconsOfTheDroidVehiclesAndStructuresOwned()
+	{
+		PersistenceWorld.StartNewGame(MenuWorld.Open(), "LocalSinglePlayer");
+		PersistenceWorld.BuildAround(Player.Transform.position + new Vector3(20f, 0f, 20f));
+		StandIn.Run(1f);
+		PersistenceWorld.QuitToMainMenu();
+		MainMenu.Me.BringInLogin();
+		StandIn.Step(StandIn.FrameTime);
+		MainMenu.Me.BringInGameMode("LocalSinglePlayer");
+
+		SelectAvatar select = MenuWorld.Find<SelectAvatar>();
+		Image[] icons = { select.ownedDroidIcons[0], select.ownedVehicleIcons[0], select.ownedStructureIcons[0], select.ownedStructureIcons[1] };
+		Assert.Equal(new[] { "RepairDroid", "Rover", "InflatableDome", null }, icons.Select(i => i.enabled ? i.sprite.name : null));
+	}
+
+	[Fact]
 	public void DeletingTheSelectedAvatarRemovesItFromTheListAndTheDisk()
 	{
 		MainMenu menu = MenuWorld.Open();
