@@ -234,23 +234,26 @@ public static class LevelScenes
 	}
 
 	// The ways out of a level. On a planet, the sky above the ground up to the atmosphere's
-	// height: leaving it through the top takes the player to low orbit. In deep space, the planet
-	// (scaled by the player's distance) with its atmosphere: entering it loads low orbit.
+	// height: leaving it through the top takes the player to low orbit. In low orbit, the same up
+	// to the top of the orbit's band (100 m above its altitude): leaving it upwards goes on to
+	// deep space. In deep space, the planet (scaled by the player's distance) with its
+	// atmosphere: entering it loads low orbit.
 	static void BuildTransitions(Level level, World world, GameObject parent)
 	{
 		Vector3 centre = GroundCorner + new Vector3(GroundSize.x / 2f, 0f, GroundSize.z / 2f);
-		if (level.locationType == LocationType.Planet)
+		bool surface = level.locationType == LocationType.Planet;
+		if (surface || level.locationType == LocationType.LowOrbit)
 		{
-			GameObject sky = Node("ToLowOrbit", parent);
+			GameObject sky = Node(surface ? "ToLowOrbit" : "ToSpace", parent);
 			// The trigger's point, which "upwards" is taken from, is near the top: leaving by the
 			// sides below it leads nowhere.
-			float height = world.atmosphereHeight;
+			float height = surface ? world.atmosphereHeight : world.lowOrbitAltitude + 100f;
 			sky.transform.position = centre + Vector3.up * (height - 100f);
 			var box = sky.AddComponent<BoxCollider>();
 			box.isTrigger = true;
 			box.center = new Vector3(0f, (100f - height) / 2f, 0f);
 			box.size = new Vector3(GroundSize.x, height + 100f, GroundSize.z);
-			sky.AddComponent<LevelManagerTrigger>().eTriggerType = LevelManagerTrigger.ETriggerType.TOLOWORBIT;
+			sky.AddComponent<LevelManagerTrigger>().eTriggerType = surface ? LevelManagerTrigger.ETriggerType.TOLOWORBIT : LevelManagerTrigger.ETriggerType.TOSPACE;
 		}
 		else if (level.locationType == LocationType.Space)
 		{

@@ -108,4 +108,21 @@ public class SceneTransitionTests
 		Assert.Equal(LocationType.LowOrbit, Player.LocationType);
 		Assert.Equal(ship.transform, Player.Vehicle);
 	}
+
+	[Fact]
+	public void LeavingLowOrbitUpwardsGoesOnToDeepSpace()
+	{
+		VehicleManager rover = BoardAt("Debug_LowOrbit_Obdenia");
+		Vector3 start = rover.transform.position;
+		System.Func<bool> inSpace = () => World.CurrentWorld.locationType == LocationType.Space;
+
+		// Within the orbit's band nothing changes; above it the station's scene loads on top.
+		Assert.False(Fly(rover, start + Vector3.up * 2550f, inSpace, 300f));
+		Assert.True(Fly(rover, start + Vector3.up * 2700f, inSpace));
+		StandIn.Run(1f);
+		Assert.Equal("Debug_Space", World.CurrentWorld.locationName);
+		Assert.Single(Object.FindObjectsOfType<World>());
+		Assert.Equal(LocationType.Space, Player.LocationType);
+		Assert.Equal(rover.transform, Player.Vehicle);
+	}
 }
