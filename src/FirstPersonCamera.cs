@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The local player's first person view: the world camera and the near (weapon) camera sit at the
 /// player's eyes and turn with look input, and shakes (shots, hits, landings) are forces on
-/// springs that pull the view back to rest. Only the copy under the local player's PhotonView
-/// keeps itself (Me); it stays inactive until Activate.
+/// springs that pull the view back to rest. The ground's quakes and heavy steps shake the view in
+/// use. Only the copy under the local player's PhotonView keeps itself (Me); it stays inactive
+/// until Activate.
 /// </summary>
 public class FirstPersonCamera : MonoBehaviour
 {
@@ -60,6 +61,15 @@ public class FirstPersonCamera : MonoBehaviour
 	public int landingSoftForceFrames = 4;
 	public float landingMaxSpeed = 30f;
 
+	[Header("Quakes and Stomps")]
+	/// <summary>
+	/// A heavy step shakes the view by its intensity for stompShakeTime, less with distance, not
+	/// at all from stompDistance away.
+	/// </summary>
+	public float stompDistance = 30f;
+	public float stompShakeTime = 0.5f;
+	public float shakeSpeed = 10f;
+
 	// world-space look angles in degrees
 	private float m_Pitch;
 	private float m_Yaw;
@@ -70,6 +80,10 @@ public class FirstPersonCamera : MonoBehaviour
 	private vp_Spring m_RotationSpring;
 	private vp_Spring m_RotationSpring2;
 
+	private float m_ShakeStart;
+	private float m_ShakeTime;
+	private Vector3 m_ShakeAmplitude;
+
 	private void Awake()
 	{
 		// GetComponentInParent must find a PhotonView above this object.
@@ -77,6 +91,8 @@ public class FirstPersonCamera : MonoBehaviour
 		{
 			Me = this;
 			CreateSprings();
+			if (Messenger.use != null)
+				Messenger.use.Listen("gameplay", this);
 			gameObject.SetActive(false);
 		}
 		else
@@ -191,6 +207,34 @@ public class FirstPersonCamera : MonoBehaviour
 		m_RotationSpring2.AddForce(Vector3.right * impact * landingRotationForce);
 	}
 
+	private void _CameraEarthQuake(MessageCameraEarthQuake msg)
+	{
+		Shake(msg.duration, msg.magnitude);
+	}
+
+	private void _CameraGroundStomp(MessageCameraGroundStomp msg)
+	{
+		float strength = (1f - Vector3.Distance(transform.position, msg.position) / stompDistance) * msg.intensity;
+		if (strength > 0f)
+			Shake(stompShakeTime, Vector3.one * strength);
+	}
+
+	/// <summary>
+	/// In third person the third person camera shakes; in first person this view is thrown about
+	/// by up to the amplitude, fading out over the time.
+	/// </summary>
+	private void Shake(float time, Vector3 amplitude)
+	{
+		if (Player.ControlType == ControlType.ThirdPerson)
+		{
+			ThirdPersonCamera.Me.ActivateCameraShake(time, amplitude);
+			return;
+		}
+		m_ShakeStart = Time.time;
+		m_ShakeTime = time;
+		m_ShakeAmplitude = amplitude;
+	}
+
 	private void Update()
 	{
 		if (Player.Transform == null || Player.IsDead)
@@ -241,6 +285,8 @@ public class FirstPersonCamera : MonoBehaviour
 		Quaternion look = Quaternion.Euler(-m_Pitch, m_Yaw, 0f);
 
 		transform.rotation = look * Quaternion.Euler(m_RotationSpring.State + m_RotationSpring2.State);
-		transform.position = eye + look * (m_PositionSpring.State + m_PositionSpring2.State);
+		float shake = m_ShakeTime > 0f ? 1f - Mathf.Clamp01((Time.time - m_ShakeStart) / m_ShakeTime) : 0f;
+		Vector3 shaken = Vector3.Scale(vp_SmoothRandom.GetVector3Centered(shakeSpeed), m_ShakeAmplitude) * shake;
+		transform.position = eye + look * (m_PositionSpring.State + m_PositionSpring2.State + shaken);
 	}
 }

@@ -78,4 +78,24 @@ public class HazardTests
 		Assert.Single(messages.quakes);
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	[Fact]
+	public void TheWormsQuakeShakesTheView()
+	{
+		TestWorld.Reset();
+		string log = AroundWorld.Launch();
+		Transform view = Player.Camera.transform;
+		Vector3 rest = view.position - Player.Transform.position;
+
+		// Stepping onto the worm's ground throws the view about by up to the quake's magnitude.
+		Player.Transform.position = Object.FindObjectOfType<SummonWorm>().transform.position;
+		float shaken = 0f;
+		for (int i = 0; i < 60; i++)
+		{
+			StandIn.Step(StandIn.FrameTime);
+			shaken = Mathf.Max(shaken, Vector3.Distance(view.position - Player.Transform.position, rest));
+		}
+		Assert.InRange(shaken, 0.02f, 1f);
+		Assert.DoesNotContain("Exception", log);
+	}
 }
