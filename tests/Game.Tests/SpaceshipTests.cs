@@ -51,6 +51,10 @@ public class SpaceshipTests
 		Assert.False(gear.activeSelf);
 		Assert.False(body.useGravity);
 		Assert.True(Speed(ship) > 60f);
+		// The exhaust's light burns brightest at full throttle.
+		LightColorAnimation exhaust = ship.GetComponentInChildren<VehicleEngine>().exhaustLight;
+		Assert.True(exhaust.light.enabled);
+		Assert.InRange(exhaust.light.intensity, 5f, 7f);
 		Press("Activate");
 		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
 
