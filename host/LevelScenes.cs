@@ -14,6 +14,10 @@ public static class LevelScenes
 {
 	public const string LoadingScreen = "LoadingScreen_Game";
 
+	// The level that the loading screen loads unless told otherwise (MainMenu.GoToLevel names it):
+	// the player arrives in the escape pod, which crashes on to the scene the menu chose.
+	public const string PodLevel = "Game";
+
 	// What sets one level apart from another, as the level's World holds it.
 	sealed class Level
 	{
@@ -85,6 +89,7 @@ public static class LevelScenes
 		}
 		BuildSky();
 		God god = BuildGod();
+		god.enterInPod = level.scene == PodLevel;
 		BuildWorld(level, god);
 		BuildSupplies(god);
 		BuildChat(god.gameObject);
@@ -178,8 +183,11 @@ public static class LevelScenes
 			Point("Outlander_2", spawns, SpawnCentre + new Vector3(-40f, 0f, 20f)),
 			Point("Outlander_3", spawns, SpawnCentre + new Vector3(-40f, 0f, -20f)),
 		};
-		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 0f, 60f));
-		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 0f, 80f));
+		// Where a level that starts in the escape pod puts the player and the pod: above the
+		// atmosphere, its nose (the up axis) pointing down at the ground ahead of the spawn points.
+		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 1200f, -320f));
+		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 1200f, -320f));
+		world.spaceStationPlayerSpawnPoint.rotation = world.spaceStationVehicleSawnPoint.rotation = Quaternion.Euler(165f, 0f, 0f);
 	}
 
 	static void BuildGround(Level level, World world, GameObject parent)

@@ -159,6 +159,7 @@ public class God : MonoBehaviour
         yield return StartCoroutine("RunLoadLevelQuick");
         if (enterInPod)
         {
+            PrepareEnterInPod();
             loadLevelManager.SetStatusSmall("Complete");
             yield return new WaitForSeconds(0.2f);
             if (playCinematics)

@@ -17,12 +17,18 @@ public class VehicleCapsuleController : MonoBehaviour
 	void Start()
 	{
 		interiorCollider.enabled = false;
+		// The pod that a level starts the player in (God.enterInPod) takes its pilot aboard.
+		if(God.Me.enterInPod)
+		{
+			SendMessage("BoardVehicle");
+		}
 	}
 	
 	
 	void Update()
 	{
-		// Moves along the capsule's own up axis every frame regardless of boarding or physics.
+		// Moves along the capsule's own up axis every frame regardless of boarding or physics,
+		// until it lands.
 		transform.Translate(Vector3.up * Time.deltaTime * speed);
 	}
 
@@ -48,8 +54,8 @@ public class VehicleCapsuleController : MonoBehaviour
     {
     	if(other.tag == "Terrain")
     	{
-    		// Once the capsule touches terrain it stops colliding with it and carves a crater at
-    		// destructionPoint. Disabling the sphere trigger stops repeated cratering.
+    		// Once the capsule touches terrain it stops colliding with it, carves a crater at
+    		// destructionPoint and lands there. Disabling the sphere trigger stops repeated cratering.
     		Physics.IgnoreCollision(other, collisionObject, true);
     		other.gameObject.GetComponent<TerrainDeformer>().DestroyTerrain(
     			destructionPoint.position, 
@@ -57,6 +63,8 @@ public class VehicleCapsuleController : MonoBehaviour
     			terrainDamageRadius
     		);
     		GetComponent<SphereCollider>().enabled = false;
+    		enabled = false;
+    		rb.isKinematic = true;
     	}
     }
 }

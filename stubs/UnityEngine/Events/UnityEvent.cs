@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityAction and UnityEvent, the events of the UI components and of
-// scripts' inspector fields. Only runtime listeners exist here: Invoke calls the listeners added
-// with AddListener, in the order they were added.
+// scripts' inspector fields. Invoke calls the persistent calls that a prefab sets (a target object
+// and the name of its public method without parameters), then the listeners added with
+// AddListener, in the order they were added.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,21 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		readonly List<Delegate> m_listeners = new List<Delegate>();
+
+		[Serializable]
+		class PersistentCall
+		{
+			public Object target;
+			public string methodName;
+		}
+
+		[SerializeField] PersistentCall[] m_PersistentCalls = new PersistentCall[0];
+
+		protected void InvokePersistent()
+		{
+			foreach (PersistentCall call in m_PersistentCalls)
+				call.target.GetType().GetMethod(call.methodName, Type.EmptyTypes).Invoke(call.target, null);
+		}
 
 		protected void AddCall(Delegate call)
 		{
@@ -38,6 +54,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent();
 			foreach (Delegate call in Calls()) ((UnityAction)call)();
 		}
 	}
