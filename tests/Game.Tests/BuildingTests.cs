@@ -28,7 +28,7 @@ public class BuildingTests
 		var structures = BuildWorld.OpenBuildTab("StructuresTab");
 		Assert.Equal(new[] { "Inflatable Dome", "Habitat" }, Names(structures));
 		Assert.Equal("Owned Structures: 0 / 10\nPlanet Structures: 0 / 40", PlayerGUI.Me.structureDetailCount.text);
-		Assert.Equal(new[] { "Solar Panel", "Beacon" }, Names(BuildWorld.OpenBuildTab("UtilitiesTab")));
+		Assert.Equal(new[] { "Solar Panel", "Depository", "Laboratory", "Beacon" }, Names(BuildWorld.OpenBuildTab("UtilitiesTab")));
 		Assert.Equal(new[] { "Oxygenator" }, Names(BuildWorld.OpenBuildTab("FurnitureTab")));
 		Assert.False(PlayerGUI.Me.characterMenu.transform.Find("Structures").gameObject.activeSelf);
 

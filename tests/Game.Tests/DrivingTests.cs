@@ -71,6 +71,40 @@ public class DrivingTests
 	}
 
 	[Fact]
+	public void TheLaboratoryFromTheUtilitiesTabMakesARoverThatIsBoardedAndDriven()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		BuildWorld.Give("Iron", 5);
+		BuildWorld.Give("Copper", 1);
+		BuildWorld.OpenBuildTab("UtilitiesTab").Single(b => b.title == "Laboratory").ActivateBuildObject();
+		StandIn.Run(1f);
+		Press("Activate");
+		BuildWorld.PlayMiniGame(0.1f);
+		Laboratory lab = World.UtilityParent.GetComponentInChildren<Laboratory>();
+		Assert.Equal(2, BuildWorld.Count("Iron"));
+
+		// Its menu opens the build carousel at the rover; Activate pays for it and plays the
+		// mini-game, at whose end the rover stands before the laboratory.
+		BuildWorld.Choose(lab, "Build Vehicle");
+		Assert.True(BuildTreePanel.Me.isShowing);
+		Press("Activate");
+		Assert.Equal("Build Rover", MiniGameController.Me.textTitle.text);
+		Assert.Equal(0, BuildWorld.Count("Iron") + BuildWorld.Count("Copper"));
+		BuildWorld.PlayMiniGame(0.1f);
+		VehicleManager rover = World.VehicleParent.GetComponentInChildren<VehicleManager>();
+		Assert.Equal("Rover", rover.GetComponent<DatabaseVehicle>().type);
+		Assert.InRange(Flat(rover.transform.position, lab.transform.position), 7f, 9f);
+
+		rover.SendMessage("BoardVehicle");
+		Vector3 start = rover.transform.position;
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(3f);
+		StandIn.SetAxis("Move Vertical", 0f);
+		Assert.True(Flat(rover.transform.position, start) > 10f);
+	}
+
+	[Fact]
 	public void TheRoverDrivesAndSteersOnItsWheelsAndIsFlippedBackUpright()
 	{
 		EnterLevel();

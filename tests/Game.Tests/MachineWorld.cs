@@ -73,7 +73,7 @@ public static class MachineWorld
 
 	// A structure with one panel (on the Structure layer) of the given size and health, facing
 	// -z, owned by the given avatar (the player's by default).
-	public static StructureFragment Structure(string name, Vector3 position, int hitPoints, ulong owner = AvatarID, float width = 3f, float height = 3f, bool utility = false)
+	public static StructureFragment Structure(string name, Vector3 position, int hitPoints, ulong owner = AvatarID, float width = 3f, float height = 3f)
 	{
 		var root = new GameObject(name);
 		root.transform.position = position;
@@ -93,22 +93,11 @@ public static class MachineWorld
 
 		var structure = root.AddComponent<StructureObject>();
 		structure.type = name;
-		structure.isUtilityObject = utility;
 		structure.dontSaveToDatabase = true;
 		structure.structureFragment = new[] { panel };
 		structure.structureDoor = new StructureDoor[0];
 		structure.pressurizedSegment = new StructureObject.PressurizedSegment();
 		structure.InitializeBuildable(false, 0, owner, 0, owner == AvatarID ? "Rook" : "Vesper", AvatarFaction.UNE, string.Empty);
 		return panel;
-	}
-
-	// A storage utility of the avatar's: a structure with an inventory.
-	public static ObjectInventory Depository(Vector3 position)
-	{
-		GameObject root = Structure("Depository", position, 10, AvatarID, 3f, 3f, true).transform.parent.gameObject;
-		var inventory = root.AddComponent<ObjectInventory>();
-		inventory.objectName = "Depository";
-		inventory.capacity = 12;
-		return inventory;
 	}
 }

@@ -98,9 +98,18 @@ public class RepairDroidTests
 		RepairDroidController droid = Droid();
 		NatureObject deposit = GameObject.Find("IronDeposit").GetComponent<NatureObject>();
 		Vector3 near = deposit.transform.position + new Vector3(6f, 0f, 6f);
-		ObjectInventory depository = Depository(near + new Vector3(10f, 0f, 0f));
-		Depository(near + new Vector3(200f, 0f, 0f));
 		MovePlayer(near, 0f);
+		Assert.DoesNotContain(droid.interactOptions, o => o.menuName == "Patrol & Mine");
+
+		// The depository from the Utilities tab, placed ahead and built; another far away.
+		BuildWorld.Give("Iron", 2);
+		BuildWorld.OpenBuildTab("UtilitiesTab").Single(b => b.title == "Depository").ActivateBuildObject();
+		StandIn.Run(1f);
+		Press("Activate");
+		BuildWorld.PlayMiniGame(0.1f);
+		ObjectInventory depository = World.UtilityParent.GetComponentInChildren<ObjectInventory>();
+		BuildWorld.SpawnStructure("Depository", near + new Vector3(200f, 0f, 0f), 1f, true);
+		Assert.Contains(droid.interactOptions, o => o.menuName == "Patrol & Mine");
 		droid.transform.position = near + new Vector3(3f, 2f, 0f);
 
 		Command(droid, "CommandWaitForMineTarget");
