@@ -15,7 +15,7 @@ public static class LevelScenes
 	public const string LoadingScreen = "LoadingScreen_Game";
 
 	// The level that the loading screen loads unless told otherwise (MainMenu.GoToLevel names it):
-	// the player arrives in the escape pod, which crashes on to the scene the menu chose.
+	// the player arrives in the escape pod.
 	public const string PodLevel = "Game";
 
 	// What sets one level apart from another, as the level's World holds it.
@@ -184,10 +184,10 @@ public static class LevelScenes
 			Point("Outlander_3", spawns, SpawnCentre + new Vector3(-40f, 0f, -20f)),
 		};
 		// Where a level that starts in the escape pod puts the player and the pod: above the
-		// atmosphere, its nose (the up axis) pointing down at the ground ahead of the spawn points.
-		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 1200f, -320f));
-		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 1200f, -320f));
-		world.spaceStationPlayerSpawnPoint.rotation = world.spaceStationVehicleSawnPoint.rotation = Quaternion.Euler(165f, 0f, 0f);
+		// atmosphere over a point 40 m north of the spawn points, its nose (the up axis) down.
+		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 1200f, 40f));
+		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 1200f, 40f));
+		world.spaceStationPlayerSpawnPoint.rotation = world.spaceStationVehicleSawnPoint.rotation = Quaternion.Euler(180f, 0f, 0f);
 	}
 
 	static void BuildGround(Level level, World world, GameObject parent)

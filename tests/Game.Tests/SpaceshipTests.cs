@@ -119,6 +119,35 @@ public class SpaceshipTests
 	}
 
 	[Fact]
+	public void TheLevelGameStartsInTheEscapePodWhichLandsInItsCraterAndIsLeftOnFoot()
+	{
+		// A local game whose loading screen is sent to the pod's level, as MainMenu.GoToLevel does.
+		TestWorld.Reset();
+		LevelWorld.LaunchLocal(new AvatarSettings(AvatarID, "Rook"));
+		LoadLevel.LevelToLoad = LevelScenes.PodLevel;
+		Assert.True(LevelWorld.RunUntil(() => Player.Transform != null, 30f));
+		StandIn.Step(StandIn.FrameTime);
+		var pod = Player.Vehicle.GetComponent<VehicleCapsuleController>();
+		Assert.Equal(VehicleState.Flighting, Player.VehicleState);
+		Assert.True(pod.transform.position.y > World.CurrentWorld.atmosphereHeight);
+
+		// It falls from above the atmosphere and stops where it craters the ground.
+		Assert.True(LevelWorld.RunUntil(() => !pod.enabled, 20f));
+		Vector3 landed = pod.transform.position;
+		StandIn.Run(2f);
+		Assert.Equal(landed, pod.transform.position);
+		Assert.InRange(landed.y, 0f, 4f);
+		Assert.InRange(TerrainDeformer.Me.GetTerrainPosition(landed).y, -1.01f, -0.5f);
+		Assert.Equal(LevelScenes.PodLevel, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+		Press("Activate");
+		Assert.Equal(VehicleState.ON_FOOT, Player.VehicleState);
+		StandIn.Run(2f);
+		Assert.InRange(Flat(Player.Transform.position, landed), 2f, 4f);
+		Assert.InRange(Player.Transform.position.y, -1f, 0.5f);
+	}
+
+	[Fact]
 	public void TheRocketRestsOnItsPadUntilLitThenLiftsOff()
 	{
 		EnterLevel();
