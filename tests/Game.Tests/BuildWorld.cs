@@ -66,6 +66,15 @@ public static class BuildWorld
 		return buildTab.content.GetComponentsInChildren<UIBuildHint>().ToList();
 	}
 
+	// A utility of the Utilities tab, placed ahead and built with the mini-game.
+	public static void BuildUtility(string title)
+	{
+		OpenBuildTab("UtilitiesTab").Single(b => b.title == title).ActivateBuildObject();
+		StandIn.Run(1f);
+		Press("Activate");
+		PlayMiniGame(0.1f);
+	}
+
 	// A structure or utility as a finished build spawns it (God's RPC to the master), owned by
 	// this player; null if nothing came.
 	public static StructureObject SpawnStructure(string type, Vector3 position, float percentage = 1f, bool utility = false)

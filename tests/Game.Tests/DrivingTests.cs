@@ -77,10 +77,7 @@ public class DrivingTests
 		BuildWorld.Play();
 		BuildWorld.Give("Iron", 5);
 		BuildWorld.Give("Copper", 1);
-		BuildWorld.OpenBuildTab("UtilitiesTab").Single(b => b.title == "Laboratory").ActivateBuildObject();
-		StandIn.Run(1f);
-		Press("Activate");
-		BuildWorld.PlayMiniGame(0.1f);
+		BuildWorld.BuildUtility("Laboratory");
 		Laboratory lab = World.UtilityParent.GetComponentInChildren<Laboratory>();
 		Assert.Equal(2, BuildWorld.Count("Iron"));
 

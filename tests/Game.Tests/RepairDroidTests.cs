@@ -103,10 +103,7 @@ public class RepairDroidTests
 
 		// The depository from the Utilities tab, placed ahead and built; another far away.
 		BuildWorld.Give("Iron", 2);
-		BuildWorld.OpenBuildTab("UtilitiesTab").Single(b => b.title == "Depository").ActivateBuildObject();
-		StandIn.Run(1f);
-		Press("Activate");
-		BuildWorld.PlayMiniGame(0.1f);
+		BuildWorld.BuildUtility("Depository");
 		ObjectInventory depository = World.UtilityParent.GetComponentInChildren<ObjectInventory>();
 		BuildWorld.SpawnStructure("Depository", near + new Vector3(200f, 0f, 0f), 1f, true);
 		Assert.Contains(droid.interactOptions, o => o.menuName == "Patrol & Mine");
