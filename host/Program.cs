@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 public static class Program
@@ -52,6 +53,10 @@ public static class Program
 				break;
 			case "call":
 				Call(words[1], words.Count > 2 ? words[2] : null);
+				StandIn.Step(StandIn.FrameTime);
+				break;
+			case "drag":
+				Drag(words[1], words[2]);
 				StandIn.Step(StandIn.FrameTime);
 				break;
 			case "press":
@@ -99,19 +104,23 @@ public static class Program
 			StandIn.SetKey(key, down);
 			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) StandIn.SetMouseButton(key - KeyCode.Mouse0, down);
 		}
-		else StandIn.SetButton(name, down);
+		StandIn.SetButton(name, down);
 	}
 
 	// What a UI button's persistent listener does: calls the public method on the active object of
 	// that type, else on an inactive one in the loaded scenes (a listener holds its target whether
-	// it is shown or not: a colour button opens the hidden swatch grid).
+	// it is shown or not: a colour button opens the hidden swatch grid); "Type.Method@NAME" on the
+	// one that NAME names.
 	static void Call(string target, string argument)
 	{
+		int at = target.IndexOf('@');
+		string name = at < 0 ? null : target.Substring(at + 1);
+		if (at >= 0) target = target.Substring(0, at);
 		int dot = target.LastIndexOf('.');
 		Type type = typeof(SplashScreen).Assembly.GetType(target.Substring(0, dot), true);
 		string methodName = target.Substring(dot + 1);
-		UnityEngine.Object receiver = UnityEngine.Object.FindObjectOfType(type) ?? FindInactive(type);
-		if (receiver == null) throw new InvalidOperationException("no " + type.Name + " in the scene");
+		UnityEngine.Object receiver = name != null ? Named(type, name) : UnityEngine.Object.FindObjectOfType(type) ?? FindInactive(type);
+		if (receiver == null) throw new InvalidOperationException("no " + type.Name + " " + name + " in the scene");
 		int count = argument == null ? 0 : 1;
 		MethodInfo method = Array.Find(type.GetMethods(BindingFlags.Instance | BindingFlags.Public), m => m.Name == methodName && m.GetParameters().Length == count);
 		if (method == null) throw new MissingMethodException(type.Name, methodName);
@@ -128,6 +137,38 @@ public static class Program
 				if (found.Length > 0) return found[0];
 			}
 		return null;
+	}
+
+	// The component of that type on the object that a name or the end of a path names ("StructuresTab",
+	// "Backpack/Slot3"), or inside it, shown or not; "NAME#2" is the second object so named.
+	static Component Named(Type type, string name)
+	{
+		int hash = name.LastIndexOf('#');
+		int count = hash < 0 ? 1 : int.Parse(name.Substring(hash + 1));
+		if (hash >= 0) name = name.Substring(0, hash);
+		for (int i = 0; i < SceneManager.sceneCount; i++)
+			foreach (GameObject root in SceneManager.GetSceneAt(i).GetRootGameObjects())
+				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+				{
+					Component found = ("/" + PathOf(t)).EndsWith("/" + name) ? t.gameObject.GetComponentInChildren(type, true) : null;
+					if (found != null && --count == 0) return found;
+				}
+		return null;
+	}
+
+	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+	// A drag with the left button from one named object onto another, as the event system sends
+	// it: begin drag to the first's drag handler, drop to the other's drop handler, end drag.
+	static void Drag(string from, string onto)
+	{
+		var drag = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, dragging = true };
+		var dragged = Named(typeof(IBeginDragHandler), from);
+		var target = Named(typeof(IDropHandler), onto);
+		if (dragged == null || target == null) throw new InvalidOperationException("nothing to drag from " + from + " onto " + onto);
+		((IBeginDragHandler)dragged).OnBeginDrag(drag);
+		((IDropHandler)target).OnDrop(drag);
+		((IEndDragHandler)dragged).OnEndDrag(drag);
 	}
 
 	// An argument for an object parameter names the active GameObject (or its component of that type).
