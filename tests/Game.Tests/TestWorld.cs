@@ -41,6 +41,13 @@ public static class TestWorld
 		StandIn.Step(StandIn.FrameTime);
 	}
 
+	// A typed command through the host's own command loop, as the program reads it from a line.
+	public static void Command(string line)
+	{
+		object words = typeof(Program).GetMethod("Split", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
+		typeof(Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(List<string>) }, null).Invoke(null, new[] { words });
+	}
+
 	// The scripts keep state in static fields (singletons, the signed-in user, the game mode):
 	// each goes back to the value it had when its class was first used; a collection that was
 	// there from the start gets its first contents back.
