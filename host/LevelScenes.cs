@@ -14,6 +14,10 @@ public static class LevelScenes
 {
 	public const string LoadingScreen = "LoadingScreen_Game";
 
+	// The level that the loading screen loads unless told otherwise (MainMenu.GoToLevel names it):
+	// the player arrives in the escape pod.
+	public const string PodLevel = "Game";
+
 	// What sets one level apart from another, as the level's World holds it.
 	sealed class Level
 	{
@@ -85,6 +89,7 @@ public static class LevelScenes
 		}
 		BuildSky();
 		God god = BuildGod();
+		god.enterInPod = level.scene == PodLevel;
 		BuildWorld(level, god);
 		BuildSupplies(god);
 		BuildChat(god.gameObject);
@@ -178,8 +183,11 @@ public static class LevelScenes
 			Point("Outlander_2", spawns, SpawnCentre + new Vector3(-40f, 0f, 20f)),
 			Point("Outlander_3", spawns, SpawnCentre + new Vector3(-40f, 0f, -20f)),
 		};
-		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 0f, 60f));
-		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 0f, 80f));
+		// Where a level that starts in the escape pod puts the player and the pod: above the
+		// atmosphere over a point 40 m north of the spawn points, its nose (the up axis) down.
+		world.spaceStationPlayerSpawnPoint = Point("SpaceStationPlayer", spawns, SpawnCentre + new Vector3(0f, 1200f, 40f));
+		world.spaceStationVehicleSawnPoint = Point("SpaceStationVehicle", spawns, SpawnCentre + new Vector3(0f, 1200f, 40f));
+		world.spaceStationPlayerSpawnPoint.rotation = world.spaceStationVehicleSawnPoint.rotation = Quaternion.Euler(180f, 0f, 0f);
 	}
 
 	static void BuildGround(Level level, World world, GameObject parent)
@@ -191,6 +199,7 @@ public static class LevelScenes
 			ground.tag = "Terrain";
 			var data = new TerrainData { heightmapResolution = 33, size = GroundSize };
 			ground.AddComponent<Terrain>().terrainData = data;
+			ground.AddComponent<TerrainDetail>();
 			var collider = ground.AddComponent<TerrainCollider>();
 			collider.terrainData = data;
 			world.terrainColliders = new[] { collider };
@@ -233,23 +242,26 @@ public static class LevelScenes
 	}
 
 	// The ways out of a level. On a planet, the sky above the ground up to the atmosphere's
-	// height: leaving it through the top takes the player to low orbit. In deep space, the planet
-	// (scaled by the player's distance) with its atmosphere: entering it loads low orbit.
+	// height: leaving it through the top takes the player to low orbit. In low orbit, the same up
+	// to the top of the orbit's band (100 m above its altitude): leaving it upwards goes on to
+	// deep space. In deep space, the planet (scaled by the player's distance) with its
+	// atmosphere: entering it loads low orbit.
 	static void BuildTransitions(Level level, World world, GameObject parent)
 	{
 		Vector3 centre = GroundCorner + new Vector3(GroundSize.x / 2f, 0f, GroundSize.z / 2f);
-		if (level.locationType == LocationType.Planet)
+		bool surface = level.locationType == LocationType.Planet;
+		if (surface || level.locationType == LocationType.LowOrbit)
 		{
-			GameObject sky = Node("ToLowOrbit", parent);
+			GameObject sky = Node(surface ? "ToLowOrbit" : "ToSpace", parent);
 			// The trigger's point, which "upwards" is taken from, is near the top: leaving by the
 			// sides below it leads nowhere.
-			float height = world.atmosphereHeight;
+			float height = surface ? world.atmosphereHeight : world.lowOrbitAltitude + 100f;
 			sky.transform.position = centre + Vector3.up * (height - 100f);
 			var box = sky.AddComponent<BoxCollider>();
 			box.isTrigger = true;
 			box.center = new Vector3(0f, (100f - height) / 2f, 0f);
 			box.size = new Vector3(GroundSize.x, height + 100f, GroundSize.z);
-			sky.AddComponent<LevelManagerTrigger>().eTriggerType = LevelManagerTrigger.ETriggerType.TOLOWORBIT;
+			sky.AddComponent<LevelManagerTrigger>().eTriggerType = surface ? LevelManagerTrigger.ETriggerType.TOLOWORBIT : LevelManagerTrigger.ETriggerType.TOSPACE;
 		}
 		else if (level.locationType == LocationType.Space)
 		{
@@ -712,6 +724,7 @@ public static class LevelScenes
 		for (int i = 0; i < height; i++)
 		{
 			GameObject fragment = Solid("Fragment" + (i + 1), root, position + new Vector3(0f, 0.5f + i, 0f), Vector3.one);
+			fragment.tag = "Stone";
 			deposit.natureFragment[i] = fragment.AddComponent<NatureFragment>();
 			deposit.natureFragment[i].type = type;
 		}
