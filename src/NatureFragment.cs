@@ -100,6 +100,7 @@ public class NatureFragment : MonoBehaviour, IDamageable, IHUDable {
 	// public apis
 	public ItemPair DroidDestroy() {
         // Gives the reward directly to the droid caller; no pickup is spawned on this path.
+        hitPoints = 0;
         natureObject.FragmentDestroyed(ID);
         SetActive(false);
         PlayDestroySound();

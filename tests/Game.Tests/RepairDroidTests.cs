@@ -115,12 +115,11 @@ public class RepairDroidTests
 		Assert.Contains("Droid Received Command Mine In Zone", Popups());
 		Assert.True(LevelWorld.RunUntil(() => Popups().Any(p => p.StartsWith("Droid: Dropped off")), 60f));
 
-		// It came back once it held twelve or the deposit was spent, and its load went into the
-		// nearer depository.
+		// The ore it took is gone from the deposit, which is spent (the pieces above fell with it),
+		// and its load went into the nearer depository.
 		int carried = depository.items.Where(i => i.type == "Iron").Sum(i => i.amount);
-		Assert.True(carried >= 12 || deposit.GetFirstLivingFragment() == null);
+		Assert.Null(deposit.GetFirstLivingFragment());
 		Assert.Contains("Droid: Dropped off " + carried + " Iron at Depository", Popups());
-		Assert.Contains(deposit.natureFragment, f => f.hasNoHealth);
 	}
 
 	[Fact]
