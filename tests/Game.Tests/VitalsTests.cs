@@ -97,6 +97,22 @@ public class VitalsTests
 	}
 
 	[Fact]
+	public void TheDomesSupplyLookedAtOffersFAndRefillsOxygenCompletingItsMission()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(0f, 20f));
+		Health.currentOxygen = 40f;
+		BuildWorld.Walk(dome.transform.position + new Vector3(0f, 0.2f, -1.5f), 1f);
+		Assert.Equal("[F] Activate", PlayerGUI.Me.actionMessage.text);
+		Assert.Equal("+ 99 oxygen", dome.transform.Find("Supply/Panel/Details").GetComponent<Text>().text);
+
+		CombatWorld.Press(KeyCode.F);
+		Assert.Equal(99f, Health.currentOxygen);
+		Assert.True(MissionSystem.Me.missions.Find(m => m.key == "ReplenishInDome").completed);
+	}
+
+	[Fact]
 	public void HitsLowerHealthAndTheLastLeavesACorpseAndTheRetryPanel()
 	{
 		TestWorld.Reset();
