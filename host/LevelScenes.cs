@@ -80,11 +80,12 @@ public static class LevelScenes
 
 	static void BuildLevel(Level level)
 	{
-		// A level loaded on top of a running one (a scene transition) adds its World only: God,
-		// the narrator and the sky are the running game's.
+		// A level loaded on top of a running one (a scene transition) adds its World (and deep
+		// space its station) only: God, the narrator and the sky are the running game's.
 		if (World.CurrentWorld != null)
 		{
 			BuildWorld(level, God.Me);
+			if (level.locationType == LocationType.Space) BuildSpaceStation();
 			return;
 		}
 		BuildSky();

@@ -124,5 +124,6 @@ public class SceneTransitionTests
 		Assert.Single(Object.FindObjectsOfType<World>());
 		Assert.Equal(LocationType.Space, Player.LocationType);
 		Assert.Equal(rover.transform, Player.Vehicle);
+		Assert.NotEmpty(Object.FindObjectsOfType<SpaceStationModule>());
 	}
 }
