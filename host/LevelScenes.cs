@@ -330,6 +330,12 @@ public static class LevelScenes
 		narator.textAnnouncement = Child<Text>(root, "TextAnnouncement");
 		narator.image_BG = Child<Image>(root, "BG");
 		narator.RetryPanel = Node("RetryPanel", root);
+		Button respawn = Child<Button>(narator.RetryPanel, "Respawn");
+		respawn.onClick.AddListener(narator.RespawnPlayer);
+		Child<Text>(respawn.gameObject, "Text").text = "Respawn";
+		Button quit = Child<Button>(narator.RetryPanel, "QuitToMain");
+		quit.onClick.AddListener(narator.QuitToMain);
+		Child<Text>(quit.gameObject, "Text").text = "Quit to Main Menu";
 		GameObject info = Node("LocationInfoPanel", root);
 		narator.LocationInfoPanel = info;
 		narator.textZone = Child<Text>(info, "TextZone");

@@ -19,10 +19,11 @@ public class CameraEffectsTests
 		TestWorld.Reset();
 		string log = AroundWorld.Launch();
 		Camera first = FirstPersonCamera.Me.mainCamera;
-		// The defaults, saved on the first run: all but depth of field.
+		// The defaults, saved when the options page first opens: all but depth of field.
+		PlayerGUI.Me.BringInOptionsMenu();
+		StandIn.Step(StandIn.FrameTime);
 		Assert.Equal(new[] { true, true, false, true }, Effects(first));
 
-		PlayerGUI.Me.BringInOptionsMenu();
 		OptionsMenu options = PlayerGUI.Me.optionsMenu;
 		options.SetAmbientOcclusion(false);
 		options.SetDirtyLense(false);

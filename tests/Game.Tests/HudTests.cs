@@ -96,6 +96,38 @@ public class HudTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// Issue 31: the pause menu's labelled buttons, each clicked; the options page is hidden in play.
+	[Fact]
+	public void ThePauseMenusFourButtonsAreLabelledAndEachDoesItsPart()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			PlayerGUI gui = PlayerGUI.Me;
+			Assert.False(gui.optionsMenu.gameObject.activeInHierarchy);
+			CombatWorld.Press("Pause");
+			StandIn.Run(1f);
+			Button[] buttons = gui.playerMenu.GetComponentsInChildren<Button>();
+			Assert.Equal(new[] { "Resume", "Options", "Quit to Main Menu", "Quit Game" }, buttons.Select(b => b.GetComponentInChildren<Text>().text));
+			Assert.Same(buttons[0].gameObject, gui.playerMenuFirstActiveElement);
+
+			buttons[1].OnSubmit(null);
+			Assert.True(gui.optionsMenu.gameObject.activeInHierarchy);
+			CombatWorld.Press("Pause");
+			buttons[2].OnSubmit(null);
+			Assert.StartsWith("Are you sure you want to quit to main menu?", gui.confirmBoxManager.textMessage.text);
+			gui.confirmBoxManager.OnSelectCancel();
+			buttons[3].OnSubmit(null);
+			Assert.StartsWith("Are you sure you want to quit the game?", gui.confirmBoxManager.textMessage.text);
+			gui.confirmBoxManager.OnSelectCancel();
+			buttons[0].OnSubmit(null);
+			Assert.False(PlayerGUI.IsInMenu);
+			Assert.False(gui.playerMenu.activeSelf);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	[Fact]
 	public void QuitToMainMenuAsksFirstAndOnYesSavesAndReturnsToTheMenu()
 	{

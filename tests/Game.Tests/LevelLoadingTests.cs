@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // J12: from the menu's launch of a local game, the loading screen, the level, the player and the
@@ -96,5 +97,36 @@ public class LevelLoadingTests
 		Assert.Equal("Obdenia", Narator.Me.textPlanet.text);
 		Assert.Equal("Day 05", Narator.Me.textPlayerDay.text);
 		Assert.DoesNotContain("Exception:", log);
+	}
+
+	// Issue 31: the retry panel's labelled buttons; the respawned player has the only HUD and its
+	// character menu opens.
+	[Fact]
+	public void AfterADeathTheRetryPanelsButtonsRespawnWithOneHudOrQuit()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(string.Empty);
+		log += LevelWorld.Log(() =>
+		{
+			PlayerHealth.Me.KillPlayer();
+			Assert.True(LevelWorld.RunUntil(() => Narator.Me.RetryPanel.activeSelf, 15f));
+			Button[] buttons = Narator.Me.RetryPanel.GetComponentsInChildren<Button>();
+			Assert.Equal(new[] { "Respawn", "Quit to Main Menu" }, buttons.Select(b => b.GetComponentInChildren<Text>().text));
+
+			buttons[0].OnSubmit(null);
+			Assert.True(LevelWorld.RunUntil(() => !Player.IsDead, 5f));
+			StandIn.Run(2f);
+			Assert.Single(Object.FindObjectsOfType<PlayerGUI>());
+			AroundWorld.Press("Menu");
+			StandIn.Run(2f);
+			Assert.True(PlayerGUI.Me.characterMenu.activeSelf);
+
+			AroundWorld.Press("Menu");
+			PlayerHealth.Me.KillPlayer();
+			Assert.True(LevelWorld.RunUntil(() => Narator.Me.RetryPanel.activeSelf, 15f));
+			buttons[1].OnSubmit(null);
+			Assert.True(LevelWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5f));
+		});
+		Assert.DoesNotContain("Exception", log);
 	}
 }

@@ -91,6 +91,9 @@ public class PickupTests
 		Assert.True(apple == null);
 		Assert.True(kit != null);
 
+		// Left standing that long, the player has died of thirst: the one respawned takes the kit.
+		Narator.Me.RespawnPlayer();
+		StandIn.Run(2f);
 		kit.PickUp();
 		StandIn.Step(1f);
 		Assert.True(kit == null);
