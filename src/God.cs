@@ -523,7 +523,7 @@ public class God : MonoBehaviour
 
     public void SavePlayerLocation(Vector3 position, Quaternion rotation, bool isSafeLocation = false, bool showMessage = false)
     {
-		if (quickLevelTest || UserStats.PlayerAvatar == null || MainMenu.CurrentGameMode == GameMode.ONLINE_COLONYDEFENSE)
+		if (quickLevelTest || enterInPod || UserStats.PlayerAvatar == null || MainMenu.CurrentGameMode == GameMode.ONLINE_COLONYDEFENSE)
         {
             return;
         }

@@ -269,6 +269,7 @@ public class Narator : MonoBehaviour
 		if (String.IsNullOrEmpty (MainMenu.SceneToLoad)) {
 			MainMenu.SceneToLoad = "Proteus2";
 		}
+		MultiplayerController.Me.roomToJoin = MultiplayerController.Me.universe + "_" + MainMenu.SceneToLoad;
 
 		print ("Joining Level: " + MainMenu.SceneToLoad);
 	

@@ -52,10 +52,11 @@ public class VehicleCapsuleController : MonoBehaviour
 
     void OnTriggerEnter (Collider other)
     {
-    	if(other.tag == "Terrain")
+    	if(other.tag == "Terrain" && enabled)
     	{
     		// Once the capsule touches terrain it stops colliding with it, carves a crater at
-    		// destructionPoint and lands there. Disabling the sphere trigger stops repeated cratering.
+    		// destructionPoint and lands there. Landed (disabled), it carves no more, whichever of
+    		// its triggers touches the terrain.
     		Physics.IgnoreCollision(other, collisionObject, true);
     		other.gameObject.GetComponent<TerrainDeformer>().DestroyTerrain(
     			destructionPoint.position, 

@@ -123,11 +123,34 @@ public class SpaceshipTests
 	}
 
 	[Fact]
+	public void ANewAvatarsPodSentFromTheMenuBringsItToTheCrashSite()
+	{
+		// Straight after the avatar is made, the menu's GoToLevel sends it to the pod's level with
+		// no room chosen yet; the pod's front is steered down to the ground before it lands.
+		MainMenu menu = MenuWorld.Open();
+		menu.BringInGameMode("LocalSinglePlayer");
+		MenuWorld.CreateAvatar("Ana");
+		menu.GoToLevel(LevelScenes.PodLevel);
+		Assert.True(LevelWorld.RunUntil(() => Player.Vehicle != null && Player.Vehicle.position.y < 400f, 40f));
+		StandIn.SetAxis("Move Vertical", 1f);
+		Assert.True(LevelWorld.RunUntil(() => World.CurrentWorld.locationName == "Proteus2" && Player.Transform != null, 40f));
+
+		StandIn.Run(5f);
+		Assert.True(God.Me.enterAtCrashSite);
+		Assert.Contains(World.CurrentWorld.playerOutlanderSpawnPoint, p => Flat(p.position, Player.Transform.position) <= 10.01f);
+		Assert.Equal(0f, Player.Transform.position.y, 1);
+		Assert.NotEmpty(World.PickupParent.GetComponentsInChildren<InventoryPickup>());
+	}
+
+	[Fact]
 	public void TheLevelGameStartsInTheEscapePodWhichLandsInItsCraterAndIsLeftOnFoot()
 	{
-		// A local game whose loading screen is sent to the pod's level, as MainMenu.GoToLevel does.
+		// A local game whose loading screen is sent to the pod's level, as MainMenu.GoToLevel does,
+		// for an avatar that has played on the planet: the pod's level keeps its place.
 		TestWorld.Reset();
-		LevelWorld.LaunchLocal(new AvatarSettings(AvatarID, "Rook"));
+		var avatar = new AvatarSettings(AvatarID, "Rook");
+		avatar.SetLastPlayedLocation(LevelWorld.Universe + "_Proteus2", PlayerWorld.StandingPoint, Quaternion.identity, true);
+		LevelWorld.LaunchLocal(avatar);
 		LoadLevel.LevelToLoad = LevelScenes.PodLevel;
 		Assert.True(LevelWorld.RunUntil(() => Player.Transform != null, 30f));
 		StandIn.Step(StandIn.FrameTime);
@@ -149,6 +172,7 @@ public class SpaceshipTests
 		StandIn.Run(2f);
 		Assert.InRange(Flat(Player.Transform.position, landed), 2f, 4f);
 		Assert.InRange(Player.Transform.position.y, -1f, 0.5f);
+		Assert.Equal(PlayerWorld.StandingPoint, UserStats.PlayerAvatar.position);
 	}
 
 	[Fact]
