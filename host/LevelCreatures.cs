@@ -2,7 +2,7 @@
 // traps (its prefabs from src/Resources/Creatures), the obstacle-avoidance graph with one
 // obstacle cluster, and east of the spawn points a creature zone, a trap, a taming cage, a hiding
 // spot, a flying creature and a hive (a cave under a hole in the ground, with its entrance, nest,
-// exit and floor).
+// exit and floor, and a rim at the hole).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -134,7 +134,8 @@ public static class LevelCreatures
 	}
 
 	// The hive: falling through the hole in the ground passes the entrance into the cave, where
-	// the nest's crabs rise; the exit's HUD tells whether the hive is still infested.
+	// the nest's crabs rise; the exit's HUD tells whether the hive is still infested, and walking
+	// into the exit brings the player back up to the rim of the hole.
 	static void BuildHive(GameObject parent, GameObject natureGroups, TerrainCollider terrain)
 	{
 		GameObject root = Node("Hive", parent);
@@ -155,7 +156,7 @@ public static class LevelCreatures
 		entrance.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
 		var entranceBox = entrance.AddComponent<BoxCollider>();
 		entranceBox.isTrigger = true;
-		entranceBox.size = new Vector3(8f, 8f, 2f);
+		entranceBox.size = new Vector3(14f, 14f, 2f);
 		entrance.AddComponent<HiveEntranceTrigger>().caveObjects = chamber;
 
 		root.AddComponent<CaveEvent>().objectsToTurnOffInCave = new[] { natureGroups };
@@ -166,6 +167,15 @@ public static class LevelCreatures
 		floor.AddComponent<BoxCollider>().size = new Vector3(80f, 10f, 80f);
 
 		BuildTrap(root, "Nest", HiveCentre + new Vector3(0f, HiveFloor + 1f, 0f), 8f, 20f);
+
+		// The rim of the hole on the exit's side, where the exit brings the player up, facing
+		// away from the hole.
+		GameObject rim = Node("Rim", root);
+		rim.layer = LevelScenes.GroundLayer;
+		rim.transform.localPosition = new Vector3(0f, 0f, 5f);
+		var rimBox = rim.AddComponent<BoxCollider>();
+		rimBox.center = new Vector3(0f, -0.5f, 0f);
+		rimBox.size = new Vector3(4f, 1f, 6f);
 
 		GameObject exit = Node("Exit", root);
 		exit.transform.localPosition = new Vector3(0f, HiveFloor + 2f, 30f);
@@ -179,7 +189,7 @@ public static class LevelCreatures
 		readout.minimap = Node("Minimap", hud);
 		var hiveTrigger = exit.AddComponent<HiveTrigger>();
 		hiveTrigger.HUD = hud;
-		hiveTrigger.TeleportPoint = hole.transform;
+		hiveTrigger.TeleportPoint = rim.transform;
 		hiveTrigger.TeleportLocation = LocationType.Planet;
 		root.AddComponent<HiveManager>().hiveTrigger = hiveTrigger;
 	}

@@ -22,7 +22,9 @@ public class CaveTrigger : MonoBehaviour
 
     public void OnTriggerEnter(Collider other)
     {
-        if (Player.IsInCave)
+        // A trigger collider (the player's feet) never rests on the terrain; it would only take
+        // the one isInTrigger flag from the body that does.
+        if (Player.IsInCave || other.isTrigger)
             return;
 
         if (isInTrigger == true)
@@ -42,7 +44,7 @@ public class CaveTrigger : MonoBehaviour
 
     public void OnTriggerExit(Collider other)
     {
-        if (Player.IsInCave)
+        if (Player.IsInCave || other.isTrigger)
             return;
 
 

@@ -21,17 +21,25 @@ public class HiveTrigger : MonoBehaviour {
 	
 	public void OnTriggerEnter(Collider other) 
 	{
-		if (!other.gameObject.CompareTag("Player") && other.gameObject.CompareTag("FPSPlayer"))
+		if (other.transform == Player.Transform)
 		{
-
+			PlayerControl.Me.TeleportToPosition(TeleportPoint.position, TeleportPoint.rotation, -1);
+			Player.LocationType = TeleportLocation;
 		}
 	}
 	
 	public void OnTriggerExit(Collider other) 
 	{
-		if (!other.gameObject.CompareTag("Player") && other.gameObject.CompareTag("FPSPlayer"))
+		if (other.transform == Player.Transform)
 		{
+			new MessageExitCave();
+			Player.IsInCave = false;
 
+			foreach (Terrain terrain in Terrain.activeTerrains)
+			{
+				terrain.drawHeightmap = true;
+				terrain.drawTreesAndFoliage = true;
+			}
 		}
 	}
 

@@ -3,7 +3,7 @@ using Xunit;
 
 // J38: dropping through the hole into the hive is entering a cave (the surface switched off, the
 // cave switched on), climbing back out is leaving it; the hive's exit shows it infested until the
-// crabs of its nest are killed, then cleared.
+// crabs of its nest are killed, then cleared, and brings the player back up to the surface.
 public class CaveAndHiveTests
 {
 	// The player carried up the shaft (as on a ladder) a little each frame and stepped aside onto
@@ -74,7 +74,34 @@ public class CaveAndHiveTests
 		}
 		StandIn.Step(StandIn.FrameTime);
 		Assert.Equal("HIVE EXIT\nstatus: CLEARED", HUDText(hive.hiveTrigger));
-		Assert.True(hive.hiveTrigger.Cleared);
-		Assert.False(hive.hiveTrigger.HiveTriggercollider.enabled);
+
+		// The exit brings the player up to the hole's rim, out of the cave; walking on leaves the
+		// hole behind, on the ground.
+		CreatureWorld.Teleport(hive.hiveTrigger.transform.position);
+		Assert.False(Player.IsInCave);
+		Assert.True(hive.GetComponent<CaveEvent>().objectsToTurnOffInCave[0].activeSelf);
+		Assert.Equal(0f, Vector3.Distance(hive.hiveTrigger.TeleportPoint.position, Player.Transform.position), 1);
+		StandIn.SetAxis("Move Vertical", 1f);
+		StandIn.Run(4f);
+		StandIn.SetAxis("Move Vertical", 0f);
+		StandIn.Run(1f);
+		Assert.False(Player.IsInCave);
+		Assert.True(CreatureWorld.Flat(Player.Transform.position, hive.transform.position) > 10f);
+		Assert.Equal(0f, Player.Transform.position.y, 1);
+	}
+
+	[Fact]
+	public void APlayerWhoDiesInTheHiveLeavesItInfested()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		var hive = Object.FindObjectOfType<HiveManager>();
+		CreatureWorld.Teleport(hive.transform.position);
+		Assert.True(LevelWorld.RunUntil(() => CreatureWorld.Creatures().Count == 2, 5f));
+
+		// Without their prey the crabs wander, and in time they are removed unkilled.
+		CreatureWorld.Health.KillPlayer();
+		Assert.True(LevelWorld.RunUntil(() => CreatureWorld.Creatures().Count == 0, 180f));
+		Assert.Equal("HIVE EXIT\nstatus: INFESTED", HUDText(hive.hiveTrigger));
 	}
 }
