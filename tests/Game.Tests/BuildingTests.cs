@@ -163,4 +163,20 @@ public class BuildingTests
 		Assert.Equal(2, BuildWorld.Count("Iron"));
 		Assert.Equal(0, World.StructureParent.childCount);
 	}
+
+	[Fact]
+	public void ABeaconBuiltFromTheUtilitiesTabIsTheMapCompasssNextTarget()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		BuildWorld.Give("Iron", 1);
+		BuildWorld.BuildUtility("Beacon");
+		StructureObject beacon = World.GetOwnedUtilities("Beacon").Single();
+		Assert.Equal(0, BuildWorld.Count("Iron"));
+
+		InventoryWorld.Wield(2);
+		BuildWorld.Press("Fire");
+		StandIn.Run(0.2f);
+		Assert.StartsWith(beacon.worldName, PlayerGUI.Me.targetName.text);
+	}
 }

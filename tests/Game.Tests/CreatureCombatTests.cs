@@ -127,4 +127,24 @@ public class CreatureCombatTests
 		});
 		Assert.DoesNotContain("Exception", log);
 	}
+
+	[Fact]
+	public void ACorpseWalkedUpToAndLookedAtIsRaidedWithFOnce()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		LandCreatureBrain crab = CreatureWorld.Spawn(Player.Transform.position + Player.Transform.forward * 6f, null);
+		CreatureWorld.Shoot(CreatureWorld.Segment(crab, "Body"), 100);
+		StandIn.SetAxis("Move Vertical", 0.5f);
+		Assert.True(LevelWorld.RunUntil(() => Player.InputState == InputState.InDynamicMenuControl, 10f));
+		StandIn.SetAxis("Move Vertical", 0f);
+		Assert.Equal("[F] Raid Dead Creature", PlayerGUI.Me.actionMessage.text);
+
+		CombatWorld.Press(KeyCode.F);
+		int gold = PlayerInventory.Me.GetInventoryItemCount("Gold");
+		Assert.InRange(gold, 1, 3);
+		StandIn.Run(1f);
+		CombatWorld.Press(KeyCode.F);
+		Assert.Equal(gold, PlayerInventory.Me.GetInventoryItemCount("Gold"));
+	}
 }

@@ -162,4 +162,29 @@ public class DrivingTests
 		}
 		Assert.InRange(Vector3.Distance(Player.Transform.position, mech.vehicleSeating.pilot.seatTarget.position), 0f, 0.5f);
 	}
+
+	[Fact]
+	public void TheHovercraftLookedAtIsRepairedWithTheToolAndBoardedWithF()
+	{
+		EnterLevel();
+		VehicleManager hovercraft = Spawn("Hovercraft");
+		StandIn.Run(3f);
+		Collider hull = hovercraft.transform.Find("Hull").GetComponent<Collider>();
+		VehicleSystem part = hull.GetComponent<VehicleCollisionObject>().damageableSystem;
+		part.systemCondition.hitPoints = 50f;
+		MovePlayer(new Vector3(hull.bounds.center.x, 0f, hull.bounds.center.z) - Player.Transform.forward * 4f, Player.Transform.eulerAngles.y);
+		InventoryWorld.Wield(1);
+		CombatWorld.AimAt(hull);
+		StandIn.Run(1f);
+		Assert.Equal("Repair", PlayerTargetHUDDisplay.Me.options[0].name.text);
+		StandIn.SetKey(KeyCode.F, true);
+		Assert.True(LevelWorld.RunUntil(() => part.systemCondition.hitPoints > 50f, 3f));
+		StandIn.SetKey(KeyCode.F, false);
+
+		InventoryWorld.Wield(2);
+		StandIn.Run(1f);
+		Assert.Equal("Board Vehicle", PlayerTargetHUDDisplay.Me.options[0].name.text);
+		CombatWorld.Press(KeyCode.F);
+		Assert.Same(hovercraft.transform, Player.Vehicle);
+	}
 }

@@ -208,4 +208,57 @@ public class PowerTests
 		StandIn.Run(0.5f);
 		Assert.Null(ActionTrigger.ActiveActionTrigger);
 	}
+
+	[Fact]
+	public void TheAirlockCyclesInOnActivateAndResetsOnceThePlayerPassesTheInnerDoor()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		Vector3 at = BuildWorld.Ahead(0f, 30f);
+		StructureObject habitat = Habitat(at);
+		StructureDoor outer = Door(habitat, "OuterDoor"), inner = Door(habitat, "InnerDoor");
+		System.Action<float> walk = x =>
+		{
+			MachineWorld.MovePlayer(at + new Vector3(x, 0f, 0f), -90f);
+			StandIn.Run(0.5f);
+		};
+		System.Action cycleIn = () =>
+		{
+			walk(9.2f);
+			walk(6.6f);
+			Assert.Equal("[F] Cycle Airlock", PlayerGUI.Me.actionMessage.text);
+			BuildWorld.Press("Activate");
+			Assert.Equal("Locked", outer.text_locked.text);
+			StandIn.Run(2.5f);
+			Assert.Equal(1, inner.state);
+			walk(5f);
+			walk(2f);
+			Assert.Equal(0, inner.state);
+		};
+
+		cycleIn();
+		// Back out through the inner door, the airlock is ready again and the outer door opens.
+		walk(4.5f);
+		Assert.Equal("Unlocked", outer.text_locked.text);
+		Assert.Equal("Locked", inner.text_locked.text);
+		walk(6.6f);
+		walk(9.2f);
+		Assert.Equal(1, outer.state);
+		walk(11f);
+		cycleIn();
+	}
+
+	[Fact]
+	public void TheSolarPanelWalkedUpToOpensItsChartOnActivate()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		SolarPanel solar = BuildWorld.SpawnStructure("SolarPanel", BuildWorld.Ahead(0f, 10f), 1f, true).GetComponent<SolarPanel>();
+		BuildWorld.Walk(solar.transform.position + new Vector3(0f, 0f, -1.5f));
+		Assert.Equal("[F] Reconfigure", PlayerGUI.Me.actionMessage.text);
+
+		BuildWorld.Press("Activate");
+		StandIn.Run(1f);
+		Assert.True(PlayerGUI.Me.powerChart.gameObject.activeSelf);
+	}
 }
