@@ -165,7 +165,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void ABeaconBuiltFromTheUtilitiesTabIsTheMapCompasssNextTarget()
+	public void ABeaconBuiltFromTheUtilitiesTabIsTheMapCompassNextTarget()
 	{
 		TestWorld.Reset();
 		BuildWorld.Play();
