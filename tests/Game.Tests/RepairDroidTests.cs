@@ -123,6 +123,29 @@ public class RepairDroidTests
 	}
 
 	[Fact]
+	public void EveryLoadIsDroppedOffThoughTheDropPointLiesBesideWhereTheDroidMines()
+	{
+		EnterLevel();
+		RepairDroidController droid = Droid();
+		NatureObject iron = GameObject.Find("IronDeposit").GetComponent<NatureObject>();
+		NatureObject copper = GameObject.Find("CopperDeposit").GetComponent<NatureObject>();
+		Vector3 near = iron.transform.position + new Vector3(6f, 0f, 6f);
+		MovePlayer(near, 0f);
+		ObjectInventory depository = BuildWorld.SpawnStructure("Depository", iron.transform.position + new Vector3(1f, 0f, 5f), 1f, true).GetComponent<ObjectInventory>();
+		droid.transform.position = near + new Vector3(3f, 2f, 0f);
+		Command(droid, "CommandWaitForMineTarget");
+		Press("Activate");
+		// The player goes off, so that the droid is not stopped by being looked at.
+		MovePlayer(near + new Vector3(0f, 0f, -80f), 180f);
+
+		// It mines the iron, then the copper, and leaves each load in the depository.
+		Assert.True(LevelWorld.RunUntil(() => copper.GetFirstLivingFragment() == null && droid.eBehaviourState == RepairDroidController.EBehaviourState.PATROL_AREA, 120f));
+		Assert.Null(iron.GetFirstLivingFragment());
+		Assert.Contains(depository.items, i => i.type == "Iron" && i.amount > 0);
+		Assert.Contains(depository.items, i => i.type == "Copper" && i.amount > 0);
+	}
+
+	[Fact]
 	public void WithoutADepositoryOfItsOwnerTheMinerSaysSoAndStops()
 	{
 		EnterLevel();

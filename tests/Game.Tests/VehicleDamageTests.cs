@@ -60,6 +60,25 @@ public class VehicleDamageTests
 	}
 
 	[Fact]
+	public void TheHovercraftRidesOverFlatGroundUnharmedAndAWallDamagesIt()
+	{
+		EnterLevel();
+		VehicleManager hovercraft = Spawn("Hovercraft");
+		StandIn.Run(1f);
+		hovercraft.SendMessage("BoardVehicle");
+		SyncVehicle sync = hovercraft.GetComponent<SyncVehicle>();
+
+		// Its hull clears the ground however it bobs and pitches, so driving costs it nothing.
+		StandIn.SetAxis("Move Vertical", 1f);
+		Assert.False(LevelWorld.RunUntil(() => sync.overallVehicleHealthPercentage < 1f, 30f));
+
+		Vector3 ahead = hovercraft.transform.forward;
+		Rock(hovercraft.transform.position + new Vector3(ahead.x, 0f, ahead.z).normalized * 30f, ahead);
+		Assert.True(LevelWorld.RunUntil(() => sync.overallVehicleHealthPercentage < 1f, 6f));
+		StandIn.SetAxis("Move Vertical", 0f);
+	}
+
+	[Fact]
 	public void TheHovercraftCannonFiresAtTheCameraAimAndItsBoltDamagesWhatItHits()
 	{
 		EnterLevel();
