@@ -131,6 +131,9 @@ public static class LevelCreatures
 		var cage = root.AddComponent<CreatureCage>();
 		cage.animator = root.AddComponent<Animator>();
 		cage.highlighters = new HighlightingSystem.Highlighter[0];
+		var hud = root.AddComponent<IHudableObject>();
+		hud.displayName = "Creature Cage";
+		hud.interactGameObject = root;
 	}
 
 	// The hive: falling through the hole in the ground passes the entrance into the cave, where

@@ -80,6 +80,22 @@ public class HazardTests
 	}
 
 	[Fact]
+	public void TheWormBreakingOutUnderACrabHurtsIt()
+	{
+		TestWorld.Reset();
+		string log = AroundWorld.Launch();
+		log += LevelWorld.Log(() =>
+		{
+			// A crab rising on the worm's ground wakes it; the worm comes down through the crab.
+			LandCreatureBrain crab = CreatureWorld.Spawn(Object.FindObjectOfType<SummonWorm>().transform.position, null);
+			var health = crab.GetComponent<CreatureHealth>();
+			Assert.Equal(1f, health.OverallHealthPercentage());
+			Assert.True(LevelWorld.RunUntil(() => health.OverallHealthPercentage() < 1f, 10f));
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	[Fact]
 	public void TheWormsQuakeShakesTheView()
 	{
 		TestWorld.Reset();

@@ -311,13 +311,13 @@ public class HudTests
 		string log = CombatWorld.Launch(Loadout);
 		log += LevelWorld.Log(() =>
 		{
-			// The fade panel covers the screen; the radar's labels give the player's latitude and longitude and those of its edges.
+			// The fade panel is off; the radar's labels give the player's latitude and longitude and those of its edges.
 			Collider crate = GameObject.Find("World/SupplyCrate").GetComponent<Collider>();
 			Player.Transform.position = crate.transform.position - new Vector3(0f, 0.5f, 4f);
 			StandIn.Run(0.5f);
 			Transform radar = PlayerGUI.Me.transform.Find("Upper/Radar");
 			Assert.Equal(new[] { "35.2°", "36.2°", "34.2°", "-20.1°", "-19.1°", "-21.1°" }, radar.GetComponentsInChildren<Text>().Select(t => t.text));
-			Assert.Equal(new Vector2(Screen.width, Screen.height), PlayerGUI.Me.fadePanel.GetComponent<RectTransform>().sizeDelta);
+			Assert.False(PlayerGUI.Me.fadePanel.gameObject.activeSelf);
 
 			// Looking at the supply crate names it and offers to open it; F opens it.
 			PlayerTargetHUDDisplay display = PlayerTargetHUDDisplay.Me;

@@ -132,10 +132,14 @@ public class SpaceshipTests
 		MenuWorld.CreateAvatar("Ana");
 		menu.GoToLevel(LevelScenes.PodLevel);
 		Assert.True(LevelWorld.RunUntil(() => Player.Vehicle != null && Player.Vehicle.position.y < 400f, 40f));
+		Assert.False(PlayerGUI.Me.fadePanel.gameObject.activeSelf);
 		StandIn.SetAxis("Move Vertical", 1f);
+		// The crash fades the screen out; the crash site's HUD starts with no fade panel.
+		Assert.True(LevelWorld.RunUntil(() => PlayerGUI.Me.fadePanel.gameObject.activeSelf, 40f));
 		Assert.True(LevelWorld.RunUntil(() => World.CurrentWorld.locationName == "Proteus2" && Player.Transform != null, 40f));
 
 		StandIn.Run(5f);
+		Assert.False(PlayerGUI.Me.fadePanel.gameObject.activeSelf);
 		Assert.True(God.Me.enterAtCrashSite);
 		Assert.Contains(World.CurrentWorld.playerOutlanderSpawnPoint, p => Flat(p.position, Player.Transform.position) <= 10.01f);
 		Assert.Equal(0f, Player.Transform.position.y, 1);
