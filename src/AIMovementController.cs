@@ -469,7 +469,7 @@ public class AIMovementController:MonoBehaviour
 		if (Vector3.Dot(transform.up, Vector3.up) < 0) m_steerAmount *= -1;
 
 		// Only a delta for this step; ApplyRotation multiplies it onto the ground rotation.
-		m_steerRotation = Quaternion.Euler(transform.up * m_steerAmount * m_rotationSpeed * mod * Time.deltaTime);
+		m_steerRotation = Quaternion.AngleAxis(m_steerAmount * m_rotationSpeed * mod * Time.deltaTime, Vector3.up * Mathf.Sign(transform.up.y));
 	}
 
 
