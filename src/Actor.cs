@@ -171,7 +171,7 @@ public class Actor : MonoBehaviour
         if (Vector3.Distance(transform.position, currNode) < 0.75f)
         {
             nodeIndex += 1;
-            if (m_target == currNode)
+            if (m_target == currNode || nodeIndex >= path.Count)
             {
                 ChangeState(State.Idle);
             }
