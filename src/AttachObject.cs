@@ -55,12 +55,15 @@ public class AttachObject : MonoBehaviour
 		{
 			NextUpdate = Time.time + UpdateRate;
 			//loop  through the target array and update the masterobj index with rotation and position of real target
-			for(int i=0;i<ColliderObj.Length;i++)
+			for(int i=0;i<limbList.Count;i++)
 			{
+				Transform limb = (Transform)limbList[i];
+				Transform target = (Transform)targetList[i];
+				Vector3 offset = (Vector3)offsetList[i];
 				// The offset is in the target's local axes, so (0,0,1) stays one unit along the
 				// target's forward as it turns. TransformDirection ignores scale.
-				ColliderObj[i].position = Target[i].position + Target[i].TransformDirection(Offset[i]);
-				ColliderObj[i].rotation = Target[i].rotation;
+				limb.position = target.position + target.TransformDirection(offset);
+				limb.rotation = target.rotation;
 			}
 		}
 	}
