@@ -210,6 +210,10 @@ public class CameraCompositor : MonoBehaviour
             {
                 BackgroundCamera.targetTexture = backgroundRenderTexture;
             }
+            if (WeaponCamera.targetTexture == null)
+            {
+                WeaponCamera.targetTexture = weaponRenderTexture;
+            }
             if (useWeaponCam)
             {
                 PostProcessMaterial.SetTexture("_Weapon", weaponRenderTexture);
