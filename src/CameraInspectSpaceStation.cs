@@ -45,7 +45,8 @@ public class CameraInspectSpaceStation : MonoBehaviour
             m_mouseDelta = Input.mousePosition - m_prevMousePosition;
             // Yaw turns about world up and pitch about the camera's own right axis, which keeps
             // the horizon from rolling.
-            transform.Rotate((Vector3.up * m_mouseDelta.x - transform.right * m_mouseDelta.y) * rotateSpeed * Time.deltaTime);
+            transform.Rotate(Vector3.up, m_mouseDelta.x * rotateSpeed * Time.deltaTime, Space.World);
+            transform.Rotate(Vector3.right, -m_mouseDelta.y * rotateSpeed * Time.deltaTime, Space.Self);
             m_prevMousePosition = Input.mousePosition;
         }
     }
