@@ -93,7 +93,7 @@ public class CharacterAnimationSimple : CharacterAnimationBase
 			{//strafe left
 				strafeSpeed = moveSpeedBackward.Evaluate(-strafeDirection);
 			}
-            worldDirection = characterController.transform.TransformDirection(characterController.animState.moveDirection);//world space strafed direction vector we should move
+            worldDirection = characterController.transform.TransformDirection(characterController.animState.moveDirection).normalized;//world space strafed direction vector we should move
             // Strafe movement uses the raw input magnitude. The curves only feed the animator's
             // strafe value.
             moveSpeed = characterController.animState.moveDirection.magnitude;//magnitude of strafe directional input, no matter if left or right
