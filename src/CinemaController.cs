@@ -71,6 +71,7 @@ public class CinemaController : MonoBehaviour {
 		}else if(dismissOnStart){
 			DismissCinemaController();
 		}
+		dismissOnStart = false;
 
 		// These subscriptions are removed in OnDestroy; both sets must stay in step or a destroyed
 		// controller keeps receiving events.
