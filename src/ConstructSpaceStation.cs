@@ -296,7 +296,7 @@ public class ConstructSpaceStation : MonoBehaviour
 			// chose odd door pivot module:
 			foreach (var pivotModuleDesign in pivotModules)
 			{
-				if (pivotModuleDesign.modulePrefab.pivotDoors.Length % 2 == 1)
+				if (pivotModuleDesign != null && pivotModuleDesign.modulePrefab.pivotDoors.Length % 2 == 1)
 				{
 					idxOfPivotModuleWithCentrifuge = pivotModuleDesign.designIndex;
 					break;
@@ -339,7 +339,7 @@ public class ConstructSpaceStation : MonoBehaviour
 			// chose even door pivot module:
 			foreach (var pivotModuleDesign in pivotModules)
 			{
-				if (pivotModuleDesign.modulePrefab.pivotDoors.Length % 2 == 0)
+				if (pivotModuleDesign != null && pivotModuleDesign.modulePrefab.pivotDoors.Length % 2 == 0)
 				{
 					idxOfPivotModuleWithCentrifuge = pivotModuleDesign.designIndex;
 					break;
@@ -410,15 +410,21 @@ public class ConstructSpaceStation : MonoBehaviour
 				if (listValidDynamicModules.Count <= 0)
 				{
 					Debug.Log ("No valid pipeline modules where found. Either pipelineModules array is empty, or the maxOccurance has been reached on all available modules.");
+					currentIdx++;
+					continue;
 				}
 				randomIdx = Random.Range(0, listValidDynamicModules.Count);
 			
 				selectedDynamicModule = listValidDynamicModules[randomIdx];
 				
-				// A plain pipeline prefab flagged as a pivot still gets branches, since the loop
-				// designs them when it reaches this slot.
+				// A plain pipeline prefab flagged as a pivot still gets branches, designed here
+				// without a centrifuge.
 				m_design[currentIdx] = new ModuleDesign(selectedDynamicModule.prefab, selectedDynamicModule.prefab.isPivotModule);
 				selectedDynamicModule.Add();
+				if (m_design[currentIdx].isBranch)
+				{
+					DesignBranches(m_design[currentIdx], 0);
+				}
 			}
 
 			currentIdx++;
@@ -430,7 +436,7 @@ public class ConstructSpaceStation : MonoBehaviour
 	{
 		foreach (var byProduct in products)
 		{
-			if (byProduct.designIndex == Index)
+			if (byProduct != null && byProduct.designIndex == Index)
 			{
 				return true;
 			}
@@ -538,9 +544,13 @@ public class ConstructSpaceStation : MonoBehaviour
 						randomIdx = Random.Range(0, listValidDynamicModules.Count);
 						selectedDynamicModule = listValidDynamicModules[randomIdx];
 					}
+					else
+					{
+						continue;
+					}
 				
-					// If no module is valid, the previous selection is reused, or null on the
-					// first pass, which throws.
+					// If no module is valid, this slot is skipped, so a fresh selection is always
+					// used here.
 					BranchModule.designBranches[i].Add(selectedDynamicModule.prefab);
 					selectedDynamicModule.Add();
 					
