@@ -9,6 +9,8 @@ public class CreatureCage : MonoBehaviour, IInteractable
     public float distanceToActivate = 1f;
 
     private bool m_cageActive;
+    private Transform m_caged;
+    private Transform m_released;
 
     public GameObject messageObject
     {
@@ -58,14 +60,25 @@ public class CreatureCage : MonoBehaviour, IInteractable
         if (brain == null)
             return;
 
+        // A creature let out of the cage is not trapped again until it leaves the trigger.
+        if (other.transform == m_released)
+            return;
+
         // Horizontal distance only, so height difference does not prevent trapping.
         if (Vector3.Distance(transform.position.NoHeight(), other.transform.position.NoHeight()) < distanceToActivate)
         {
             // The creature is notified before the cage closes.
             brain.CreatureTrappedInCage(this);
+            m_caged = other.transform;
             ActivateCage();
         }
 
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.transform == m_released)
+            m_released = null;
     }
 
     private void ActivateCage()
@@ -77,6 +90,9 @@ public class CreatureCage : MonoBehaviour, IInteractable
     public void DeactivateCage()
     {
         m_cageActive = false;
+        if (m_caged != null)
+            m_released = m_caged;
+        m_caged = null;
         animator.Play("DeactivateCage");
     }
 
@@ -86,6 +102,7 @@ public class CreatureCage : MonoBehaviour, IInteractable
         // happens.
         if (Vector3.Distance(transform.position.NoHeight(), creature.position.NoHeight()) < distanceToActivate)
         {
+            m_caged = creature;
             ActivateCage();
         }
     }

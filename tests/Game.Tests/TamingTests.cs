@@ -79,19 +79,33 @@ public class TamingTests
 		Assert.InRange(CreatureWorld.Flat(Player.Transform.position, crab.transform.position), 2f, 4f);
 		Assert.Equal("Mount", Option(body.interactableComponent).menuName);
 
-		// The cage stays shut once its crab has been ridden away; looked at, it offers to open, and
-		// F opens it, so that it cages the next crab that walks over it.
-		Assert.Equal("Deactivate Cage", Option(cage).menuName);
+		// Mounting opened the cage, and it stays open once its crab has been ridden away; looked
+		// at, it offers to shut, and it cages the next crab that walks over it.
+		Assert.Equal("Activate Cage", Option(cage).menuName);
 		CreatureWorld.Teleport(cage.transform.position - new Vector3(0f, 0f, 2.5f));
 		CombatWorld.AimAt(cage.GetComponent<Collider>());
 		StandIn.Run(0.6f);
 		Assert.Equal("Creature Cage", PlayerTargetHUDDisplay.Me.textName.text);
-		Assert.Equal("[F] Deactivate Cage", PlayerGUI.Me.actionMessage.text);
-		CombatWorld.Press(KeyCode.F);
-		Assert.Equal("Activate Cage", Option(cage).menuName);
+		Assert.Equal("[F] Activate Cage", PlayerGUI.Me.actionMessage.text);
 		CreatureWorld.Teleport(cage.transform.position + new Vector3(0f, 0f, 40f));
 		LandCreatureBrain second = CreatureWorld.Spawn(cage.transform.position + new Vector3(0f, 0f, -20f), Player.GameObject);
 		Assert.True(LevelWorld.RunUntil(() => second.cage != null, 15f));
 		Assert.True(second.isTamed);
+
+		// F opens the cage on it, and the crab standing in it is not caged again, also once F has
+		// shut and opened the cage again.
+		Assert.Equal("Deactivate Cage", Option(cage).menuName);
+		CreatureWorld.Teleport(cage.transform.position - new Vector3(0f, 0f, 2.5f));
+		CombatWorld.AimAt(cage.GetComponent<Collider>());
+		StandIn.Run(0.6f);
+		Assert.Equal("[F] Deactivate Cage", PlayerGUI.Me.actionMessage.text);
+		CombatWorld.Press(KeyCode.F);
+		StandIn.Run(1f);
+		Assert.Equal("Activate Cage", Option(cage).menuName);
+		CombatWorld.Press(KeyCode.F);
+		Assert.Equal("Deactivate Cage", Option(cage).menuName);
+		CombatWorld.Press(KeyCode.F);
+		StandIn.Run(1f);
+		Assert.Equal("Activate Cage", Option(cage).menuName);
 	}
 }
