@@ -514,7 +514,7 @@ public class CreatureHealth : MonoBehaviour {
             ambientColorInstance = (Color)stream.ReceiveNext();
 
             if (!creatureLevelInit && levelInit) {
-                SetupCreatureWithNewLevel();
+                ReplicateCreatureSetup();
             }
             if (!init) { Start(); }
 
