@@ -410,7 +410,7 @@ public class CreatureRagdoll : MonoBehaviour, IHUDable, IInteractable
         else
         {
             bool raided = (bool)stream.ReceiveNext();
-            m_startTime = (float)stream.ReceiveNext();
+            stream.ReceiveNext(); // start time stays on the local clock set in Activate
 
             // This replays the raid effects locally but gives no prize, because the prize belongs
             // to the raiding client.
