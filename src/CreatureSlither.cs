@@ -60,8 +60,7 @@ public class CreatureSlither : MonoBehaviour
     /// </summary>
     public void RevertBones ()
     {
-        // Setting this stops both the wobble and the FixedUpdate tail, though the Update and
-        // LateUpdate paths still call UpdateTail.
+        // Setting this stops both the wobble and the tail update on every update path.
         m_dead = true;
 
         for (int i = 0; i < bones.Length; i ++)
@@ -118,7 +117,7 @@ public class CreatureSlither : MonoBehaviour
 
     void Update()
     {
-        if (updateMode == UpdateMode.Update)
+        if (updateMode == UpdateMode.Update && !m_dead)
         {
             UpdateTail();
         }
@@ -126,7 +125,7 @@ public class CreatureSlither : MonoBehaviour
 
     void LateUpdate()
     {
-        if (updateMode == UpdateMode.LateUpdate)
+        if (updateMode == UpdateMode.LateUpdate && !m_dead)
         {
             UpdateTail();
         }
