@@ -38,7 +38,7 @@ public class CreatureSound : MonoBehaviour
     {
         // The clip falls back to this when the tag is none of the cases below; an empty array for
         // a matched tag throws.
-        AudioClip clip = new AudioClip();
+        AudioClip clip = null;
 
         switch (hitObject.tag)
         {
@@ -61,7 +61,10 @@ public class CreatureSound : MonoBehaviour
         }
 
         //play recorded clip
-        footSource.PlayOneShot(clip, 1.0f);
+        if (clip != null)
+        {
+            footSource.PlayOneShot(clip, 1.0f);
+        }
     }
 
     /// <summary>
