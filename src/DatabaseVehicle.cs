@@ -292,6 +292,7 @@ public class DatabaseVehicle : MonoBehaviour
                     StartCoroutine(RemoveVehicleObjectFromDatabase());
                     break;
                 case GameMode.ONLINE_COLONYDEFENSE:
+                    Destroy(gameObject);
                     break;
                 case GameMode.LOCAL_SINGLEPLAYER:
                     DestroyLocalVehicle();
