@@ -147,7 +147,7 @@ public class DroidChipAttackCreatures : DroidChip
             attackTarget = nearbyCreatures[shortestDistanceIndex].transform;
             Activate();
         }
-        else
+        else if (droidController.IsActiveChip(this))
         {
             Deactivate();
         }
