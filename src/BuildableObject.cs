@@ -179,17 +179,17 @@ public abstract class BuildableObject : MonoBehaviour
   {
     if (stream.isWriting)
     {
-      stream.SendNext((object) this.ID);
-      stream.SendNext((object) this.avatarID);
-      stream.SendNext((object) this.colonyID);
+      stream.SendNext((object) (long) this.ID);
+      stream.SendNext((object) (long) this.avatarID);
+      stream.SendNext((object) (int) this.colonyID);
       stream.SendNext((object) this.ownerName);
       stream.SendNext((object) (int) this.faction);
     }
     else
     {
-      this.ID = (ulong) stream.ReceiveNext();
-      this.avatarID = (ulong) stream.ReceiveNext();
-      this.colonyID = (uint) stream.ReceiveNext();
+      this.ID = (ulong) (long) stream.ReceiveNext();
+      this.avatarID = (ulong) (long) stream.ReceiveNext();
+      this.colonyID = (uint) (int) stream.ReceiveNext();
       this.ownerName = (string) stream.ReceiveNext();
       this.faction = (AvatarFaction) (int) stream.ReceiveNext();
     }

@@ -348,15 +348,15 @@ public class DroidHealth : MonoBehaviour, IDamageable, IHUDable
     {
         if (stream.isWriting)
         {
-            stream.SendNext(avatarID);
-            stream.SendNext(colonyID);
+            stream.SendNext((long)avatarID);
+            stream.SendNext((int)colonyID);
             stream.SendNext(ownerName);
             stream.SendNext((int)faction);
         }
         else
         {
-            avatarID = (ulong)stream.ReceiveNext();
-            colonyID = (uint)stream.ReceiveNext();
+            avatarID = (ulong)(long)stream.ReceiveNext();
+            colonyID = (uint)(int)stream.ReceiveNext();
             ownerName = (string)stream.ReceiveNext();
             faction = (AvatarFaction)(int)stream.ReceiveNext();
         }

@@ -168,9 +168,9 @@ public class SyncVehicle : MonoBehaviour
         {
             stream.SendNext(isBoarded);
 			
-            stream.SendNext(databaseVehicle.ID);
-            stream.SendNext(databaseVehicle.avatarID);
-            stream.SendNext(databaseVehicle.colonyID);
+            stream.SendNext((long)databaseVehicle.ID);
+            stream.SendNext((long)databaseVehicle.avatarID);
+            stream.SendNext((int)databaseVehicle.colonyID);
             stream.SendNext(databaseVehicle.ownerName);
             // Faction is sent as int and cast back on read, so both sides need the same enum
             // values.
@@ -189,9 +189,9 @@ public class SyncVehicle : MonoBehaviour
         {
             isBoarded = (bool)stream.ReceiveNext();
 
-            databaseVehicle.ID = (ulong)stream.ReceiveNext();
-            databaseVehicle.avatarID = (ulong)stream.ReceiveNext();
-            databaseVehicle.colonyID = (uint)stream.ReceiveNext();
+            databaseVehicle.ID = (ulong)(long)stream.ReceiveNext();
+            databaseVehicle.avatarID = (ulong)(long)stream.ReceiveNext();
+            databaseVehicle.colonyID = (uint)(int)stream.ReceiveNext();
             databaseVehicle.ownerName = (string)stream.ReceiveNext();
             databaseVehicle.faction = (AvatarFaction)(int)stream.ReceiveNext();
 
