@@ -150,12 +150,9 @@ namespace EVP
                 return;
             }
 
-            if (isFiring)
+            // While the autoFire cooldown runs only firing is skipped; steer, throttle and brake are still written below.
+            if (isFiring && !(autoFire && Time.time < nextFire))
             {
-                // Returning here also leaves steer, throttle and brake at last frame's values.
-                if (autoFire && Time.time < nextFire)
-                    return;
-
                 nextFire = Time.time + autoFireRate;
 
                 if (PlayerInput.RewiredPlayer.GetButton("Zoom"))
