@@ -101,7 +101,8 @@ public class FXManager : MonoBehaviour
 			break;
 				
 		case "Droid":
-			MetalHit(isProjectile, pkt.position, pkt.normal, "droid");
+			viewID = pkt.hitGO.GetComponentInParent<PhotonView>().viewID;
+			MetalHit(isProjectile, pkt.position, pkt.normal, "droid", viewID);
 			break;
 				
 		case "Dirt":
