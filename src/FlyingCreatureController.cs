@@ -232,6 +232,8 @@ public class FlyingCreatureController : MonoBehaviour {
 		
 		case State.Pursue:
 			currentSpeed = pursueSpeed;
+			RefreshPursueTarget();
+			SetTargetValues();
 			break;
 		
 		case State.Attack:
