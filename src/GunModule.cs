@@ -25,9 +25,9 @@ public class GunModule : MonoBehaviour
 
     public void RotatePitch(Transform target)
     {
-        // Works in the gun's local frame with x zeroed, so only pitch changes and the owner's
+        // Works in the owner's local frame with x zeroed, so only pitch changes and the owner's
         // turning handles yaw.
-        m_desiredForward = transform.InverseTransformDirection(target.position - transform.position);
+        m_desiredForward = gunModuleOwner.transform.InverseTransformDirection(target.position - transform.position);
         m_desiredForward.x = 0;
         m_desiredForward.Normalize();
     }
