@@ -25,6 +25,10 @@ public class GunScope : MonoBehaviour
         {
             // Keeps polling every frame until the compositor has created its texture.
             worldCamRT = CameraCompositor.Me.backgroundRenderTexture;
+            if (worldCamRT != null && material != null)
+            {
+                material.SetTexture("_MainTex", worldCamRT);
+            }
         }
     }
 }
