@@ -315,7 +315,7 @@ public class InventoryItemSlot : Selectable, IPointerDownHandler,IDropHandler {
 
     public void DropItemIntoSlot(InventoryItem newItem)
     {
-        if (item == null)
+        if (item == null || eType == EType.EQUIP_SLAVE)
         {
             item = newItem;
         }

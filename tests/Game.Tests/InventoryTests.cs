@@ -63,6 +63,21 @@ public class InventoryTests
 		Assert.Equal("100|RepairTool|1|1|;101|Map|1|1|;103|Apple|2|1|;0|Shovel|1|1|;1|Iron|9|1|;", UserStats.PlayerAvatar.profile.inventory);
 	}
 
+	// A stack dropped on a HUD mirror of an equip slot holding the same item stays where it was.
+	[Fact]
+	public void AStackDroppedOnTheHudMirrorOfAnEquipSlotStaysInTheBackpack()
+	{
+		TestWorld.Reset();
+		Play();
+		PlayerInventory.Me.AddInventory("Apple", 2);
+		Item("Apple").EquipItem();
+		PlayerInventory.Me.AddInventory("Apple", 3);
+		Assert.Equal("Apple 3", Show(Backpack));
+		Drag(Backpack[0].item, Slots(PlayerGUI.Me.equipSlots)[2]);
+		Assert.Equal("Apple 3", Show(Backpack));
+		Assert.Equal("Repair Tool 1, Map 1, Apple 2", Show(Slots(PlayerGUI.Me.equipSlots)));
+	}
+
 	static float Forward()
 	{
 		StandIn.SetAxis("Move Vertical", 1f);
