@@ -1147,13 +1147,13 @@ public class God : MonoBehaviour
                 string[] lines = info.Split('\n');
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    ParseStringToItem(lines[i]);
+                    ParseStringToItem(lines[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
     }
 
-    void ParseStringToItem(string info)
+    void ParseStringToItem(string info, IFormatProvider format = null)
     {
         if (string.IsNullOrEmpty(info))
         {
@@ -1165,11 +1165,11 @@ public class God : MonoBehaviour
             ulong ID = ulong.Parse(split[0]);
             string item = split[1];
             string[] posString = split[2].Split('|');
-            Vector3 pos = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+            Vector3 pos = new Vector3(float.Parse(posString[0], format), float.Parse(posString[1], format), float.Parse(posString[2], format));
             string[] rotString = split[3].Split('|');
-            Quaternion rot = new Quaternion(float.Parse(rotString[0]), float.Parse(rotString[1]), float.Parse(rotString[2]), float.Parse(rotString[3]));
+            Quaternion rot = new Quaternion(float.Parse(rotString[0], format), float.Parse(rotString[1], format), float.Parse(rotString[2], format), float.Parse(rotString[3], format));
             int amount = int.Parse(split[4]);
-            float durability = float.Parse(split[5]);
+            float durability = float.Parse(split[5], format);
             string storageItem = split[6];
             string timeStamp = split[7] + ":" + split[8] + ":" + split[9];
             InstantiatePersistantItem(ID, item, pos, rot, amount, durability, storageItem, timeStamp, false, false);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using HighlightingSystem;
 
 [RequireComponent(typeof (Rigidbody))]
@@ -352,10 +353,10 @@ public class InventoryPickup : MonoBehaviour, IHUDable, IInteractable
 		    + "?ID=" + ID
             + "&type=" + info.type
 		    + "&location=" + WWW.EscapeURL(MultiplayerController.SaveRoomName)
-            + "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z
-            + "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w
+            + "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture)
+            + "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture)
             + "&amount=" + info.amount
-	        + "&durability=" + durability
+	        + "&durability=" + durability.ToString(CultureInfo.InvariantCulture)
 	        + "&storageType=" + storageType;
 
         print(url);
