@@ -132,12 +132,14 @@ public class Laboratory : MonoBehaviour, IHUDable, IInteractable {
 	/// builds.
 	/// </summary>
 	public void OnChangeOption(BuildState buildState) {
-		OnHide();
+		foreach(GameObject go in meshes) go.SetActive(false);
 		meshes[buildState.id].SetActive(true);
 	}
 
 	public void OnHide() {
 		foreach(GameObject go in meshes) go.SetActive(false);
+		CancelInvoke("CheckPlayerPosition");
+		if(ActiveLaboratory == this) ActiveLaboratory = null;
 	}
 
 	void CheckPlayerPosition() {
