@@ -1148,6 +1148,12 @@ public abstract class LandCreatureBrain : AIBrain {
 		if ( cachedDist < distanceToBite ) {
 			StartBite();
 		} else if ( Time.time > m_startChargeAttackTime + chargeTime ) {
+			UnlockPose();
+			baseMovement.SetNewHeight(engageBodyHeight, transitionTimeToEngageHeight);
+			landCreatureMovement.SetNewPitch(engageBodyPitch, transitionTimeToEngagePitch);
+			if (animator != null) {
+				animator.SetBool("IsAttacking", false);
+			}
 			RecoverFromAttack();
 		}
 	}
