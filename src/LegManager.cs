@@ -310,6 +310,7 @@ public class LegManager : MonoBehaviour
     {
         StopAllCoroutines();
         numStepCoroutinesActive = 0;
+        isPerformingTell = false;
         isStriking = true;
         m_canStrike = false;
 
