@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -723,7 +724,7 @@ public class MainMenu : MonoBehaviour
 
 			// The server reply is trimmed and parsed as a float. Any reply that does not parse is
 			// treated as a server error.
-			if(float.TryParse(info, out World.LatestVersionNumber))
+			if(float.TryParse(info, NumberStyles.Float, CultureInfo.InvariantCulture, out World.LatestVersionNumber))
 			{
 				// Any published version above this fixed value marks this build as old and blocks
 				// online play.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -137,6 +138,30 @@ public class MainMenuTests
 
 			menu.BringInGameMode("LocalSinglePlayer");
 			Assert.True(menu.CustomizePlayerPanel.activeSelf);
+		}
+	}
+
+	// A comma-decimal system locale reads the server's "0.976" as this build, not a newer one.
+	[Fact]
+	public void TheVersionCheckReadsTheServersNumberWhateverTheSystemLocale()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			MenuWorld.Reset();
+			using (new MenuWorld.Server("0.976"))
+			{
+				MainMenu menu = MenuWorld.Load();
+				menu.BringInGameMode("OnlineCampaign");
+				MenuWorld.Until(() => menu.CustomizePlayerPanel.activeSelf || menu.warning.text != string.Empty, "the version check");
+				Assert.Equal(string.Empty, menu.warning.text);
+				Assert.False(World.IsPlayingOldBuild);
+			}
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = before;
 		}
 	}
 
