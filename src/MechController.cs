@@ -217,9 +217,9 @@ public class MechController : MonoBehaviour
 
     private void Move(Vector3 direction)
     {
-        // While sprinting, the deadline is scaled by 0.6 before comparing, so a step is allowed
+        // While sprinting, the step interval is scaled by 0.6 before comparing, so a step is allowed
         // earlier than the stored next step time.
-        if (Time.time > (isSprinting ? m_nextStepTime * 0.6f : m_nextStepTime))
+        if (Time.time > (isSprinting ? m_nextStepTime - stepRate * 0.4f : m_nextStepTime))
         {
             ProceduralLegManager furthestLeg = GetFurthestLeg(direction);
             if (furthestLeg.StepInDirection(direction))
