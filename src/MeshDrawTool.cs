@@ -208,7 +208,7 @@ public class MeshDrawTool : MonoBehaviour {
 
             // The callback fires once, on the first empty update after data was flowing; isEmpty
             // prevents it firing every tick.
-            for (int i = dataTranslateAmountPerUpdate; i > 0; i--)
+            for (int i = Mathf.Min(dataTranslateAmountPerUpdate, segments.Length); i > 0; i--)
             {
                 segments[segments.Length - i].dataValue = 0;
                 segments[segments.Length - i].noise = Random.Range(noiseRange.x, noiseRange.y);
