@@ -224,7 +224,7 @@ public class MultiplayerController : MonoBehaviour {
         PhotonNetwork.autoJoinLobby = true;
         // The version formatted to three decimals, e.g. "0.976", is the game version string;
         // clients with different strings are kept apart.
-        PhotonNetwork.ConnectUsingSettings(VERSION_NUMBER.ToString("F3"));
+        PhotonNetwork.ConnectUsingSettings(VERSION_NUMBER.ToString("F3", System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public void OnConnectedToMaster()
