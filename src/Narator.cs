@@ -54,7 +54,7 @@ public class Narator : MonoBehaviour
 		this.RetryPanel.SetActive (false);
 		this.LocationInfoPanel.SetActive (true);
 
-		image_BG.gameObject.SetActive (false);
+		image_BG.gameObject.SetActive (true);
 		// CrossFadeAlpha with zero duration sets alpha at once, so every later fade starts from
 		// fully transparent.
 		image_BG.CrossFadeAlpha (0, 0, true);
