@@ -220,13 +220,15 @@ public class NewsManager : MonoBehaviour {
 				ErrorLoadingNews();
 				yield break;
 			}
-			// Each line must hold title|detail|date. A line with fewer than three fields throws
-			// and stops the coroutine without setting either state. Stories are appended without
+			// Each line must hold title|detail|date. A line with fewer than three fields is
+			// skipped. Stories are appended without
 			// clearing, so a second successful load repeats the list.
 			string[] lines = info.Split ('\n');
 			for (int i = 0; i < lines.Length; i++)
 			{
 				string[] part = lines[i].Split ('|');
+				if (part.Length < 3)
+					continue;
 				currentNews.Add (new NewsStory(part[0], part[1], part[2]));
 			}
 
