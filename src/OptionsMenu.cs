@@ -139,8 +139,8 @@ public class OptionsMenu : MonoBehaviour
 		{
 			if (SceneManager.GetActiveScene().name == "MainMenu")
 			{
-				optionsResolution = (int)value;
-				Text_Resolution.text = resolutions[(int)value].ToString();
+				optionsResolution = Mathf.Clamp( (int)value, 0, resolutions.Length - 1 );
+				Text_Resolution.text = resolutions[optionsResolution].ToString();
 			}
 		}
 	}
