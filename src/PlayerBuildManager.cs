@@ -305,6 +305,9 @@ public class PlayerBuildManager : MonoBehaviour
             return;
 
 
+        foreach (var trigger in m_currentNearbyTriggers)
+            trigger.Deactivate();
+
         m_currentStructureObject = null;
         m_currentNearbyTriggers.Clear();
     }
