@@ -302,10 +302,12 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 		oxygenState = VitalState.NORMAL;
 
 		currentThirst = maxThirst;
+		targetThirst = currentThirst;
 		nextThirst = Time.time + Random.Range( thirstRateRange.x, thirstRateRange.y );
 		thirstState = VitalState.NORMAL;
 
 		currentHunger = maxHunger;
+		targetHunger = currentHunger;
 		nextHunger = Time.time + Random.Range( hungerRateRange.x, hungerRateRange.y );
 		hungerState = VitalState.NORMAL;
 
@@ -414,6 +416,7 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 				else 
 				{
 					currentHunger = maxHunger;
+					targetHunger = currentHunger;
 					print ("--REPLENISH HUNGER: " + currentHunger);
 				}
 			}
@@ -428,6 +431,7 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 				else 
 				{
 					currentThirst = maxThirst;
+					targetThirst = currentThirst;
 					print ("--REPLENISH THIRST: " + currentThirst);
 				}
 			}
@@ -657,7 +661,10 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 		{
 			nextThirst = Time.time + UnityEngine.Random.Range(thirstRateRange.x, thirstRateRange.y);
 			targetThirst = currentThirst - UnityEngine.Random.Range(thirstUsageRange.x, thirstUsageRange.y);
-			
+		}
+
+		if (currentThirst > targetThirst)
+		{
 			currentThirst = Mathf.Lerp(currentThirst, targetThirst, Time.deltaTime * 5);
 			currentThirst = Mathf.Clamp(currentThirst, 0.0f, maxThirst);
 		}
@@ -689,7 +696,10 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 		{
 			nextHunger = Time.time + UnityEngine.Random.Range(hungerRateRange.x, hungerRateRange.y);
 			targetHunger = currentHunger - UnityEngine.Random.Range(hungerUsageRange.x, hungerUsageRange.y);
+		}
 
+		if (currentHunger > targetHunger)
+		{
 			currentHunger = Mathf.Lerp(currentHunger, targetHunger, Time.deltaTime * 5);
 			currentHunger = Mathf.Clamp(currentHunger, 0.0f, maxHunger);
 		}
@@ -849,6 +859,7 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 			currentHunger = Mathf.Clamp(currentHunger + fillAmount, 0.0f, maxHunger);
 		}
 
+		targetHunger += currentHunger - prevAmount;
 		return currentHunger - prevAmount;
 	}
 
@@ -865,6 +876,7 @@ public class PlayerHealth : MonoBehaviour, IDamageable, IHUDable
 			currentThirst = Mathf.Clamp(currentThirst + fillAmount, 0.0f, maxThirst);
 		}
 
+		targetThirst += currentThirst - prevAmount;
 		return currentThirst - prevAmount;
 	}
 

@@ -186,7 +186,7 @@ public class VitalsTests
 		TestWorld.Reset();
 		PlayerWorld.Spawn();
 		StandIn.Run(60f);
-		Assert.InRange(Health.currentThirst, 88f, 99.5f);
+		Assert.InRange(Health.currentThirst, 88f, 98.5f);
 		Assert.InRange(Health.currentHunger, 94f, 99.5f);
 		Assert.Equal(Health.optimalSuitTemperature, Health.suitTemperature, 1);
 		Assert.Equal(Health.optimalSuitPressure, Health.suitPressure, 1);
