@@ -612,9 +612,9 @@ public class PlayerInventory : MonoBehaviour {
         // The URL is built from the difference against the previous snapshot, so the snapshot must
         // be replaced only after this line. Replacing it first would produce an empty difference.
         string url = Config.PHP.PostAvatarProfileUpdate + "?ID=" + UserStats.AvatarID + UserStats.PlayerAvatar.profile.GeneratePostString(lastSavedProfile, false);
-        // The snapshot advances before the request returns, so a failed request is not retried by
-        // the periodic check unless the profile changes again.
-        lastSavedProfile = new AvatarProfile(UserStats.PlayerAvatar.profile);
+        // The snapshot advances only after the request succeeds, so a failed request is retried by
+        // the periodic check.
+        AvatarProfile sentProfile = new AvatarProfile(UserStats.PlayerAvatar.profile);
         print(url);
         Debug.Log("Saving Avatar Profile");
         WWW info_get = new WWW(url);
@@ -624,6 +624,7 @@ public class PlayerInventory : MonoBehaviour {
         }
         else {
             Debug.Log(info_get.text);
+            lastSavedProfile = sentProfile;
         }
 
         if (onCompleteSaveAvatarProfile != null) {

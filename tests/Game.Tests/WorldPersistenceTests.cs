@@ -128,6 +128,24 @@ public class WorldPersistenceTests
 		Assert.Contains("There was an error: ", log);
 	}
 
+	// A profile save the backend never got stays unsaved for the next try; quitting still works.
+	[Fact]
+	public void AProfileSaveThatFailsIsKeptForTheNextTryAndQuitStillReturnsToTheMenu()
+	{
+		MenuWorld.Reset();
+		using (var server = new MenuWorld.Server("0.976"))
+		{
+			PersistenceWorld.StartNewGame(MenuWorld.Load(), "OnlineCampaign");
+			PersistenceWorld.WaitForPlayer();
+			server.Dispose();
+			UserStats.PlayerAvatar.profile.credits += 5;
+			PlayerInventory.Me.UpdateProfileOnChange();
+			StandIn.Run(2f);
+			Assert.False(UserStats.PlayerAvatar.profile.Equals(PlayerInventory.Me.lastSavedProfile));
+			PersistenceWorld.QuitToMainMenu();
+		}
+	}
+
 	// Issue 12, run 6: after a death the retry panel comes up; Respawn puts a new player at the
 	// last safe place (the dome), Quit returns to the main menu.
 	[Fact]
