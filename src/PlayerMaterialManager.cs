@@ -177,6 +177,10 @@ public class PlayerMaterialManager : MonoBehaviour {
 		}
 		remoteActive = true;
 		characterParts.SetThirdPersonRenderers ();
+		characterParts.SetMaterialColors (playerAvatarSettings);
+		if (World.CurrentWorld != null) {
+			characterParts.SetSnowColor (World.CurrentWorld.snowColor);
+		}
 	}
 
 	public void RemoteHide () {
