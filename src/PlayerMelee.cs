@@ -191,6 +191,9 @@ public class PlayerMelee : PlayerWeapon{
 	
 	
 	private void DetectMeleeImpact(){
+		if(!m_isAttacking){
+			return;
+		}
 		RaycastHit meleeHit = new RaycastHit();
 		
 		Ray fireRay = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));

@@ -191,6 +191,26 @@ public class WeaponTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// Close enough for the blade to reach, a swing still lands only once.
+	[Fact]
+	public void AMeleeSwingThatReachesWithItsBladeStillLandsOnce()
+	{
+		TestWorld.Reset();
+		string log = CombatWorld.Launch(Loadout);
+		log += LevelWorld.Log(() =>
+		{
+			CombatWorld.Wield(KeyCode.Alpha3);
+			InventoryItem chisel = PlayerInventory.Me.GetEquippedItem();
+			DroidHealth droid = DroidAhead(1.2f);
+			CombatWorld.Press("Fire");
+			StandIn.Run(0.3f);
+			Assert.Equal(46, droid.currentHealth);
+			Assert.Equal(0.95f, chisel.durability, 3);
+			Assert.Equal(10f, UserStats.PlayerAvatar.profile.meleeXP);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	[Fact]
 	public void InThirdPersonTheSwingsClipOpensItsHitWindowAndTheChiselBreaksRock()
 	{
