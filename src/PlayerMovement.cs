@@ -173,9 +173,9 @@ public class PlayerMovement : MonoBehaviour {
 
 
         // Falls off linearly with distance: at half of m_MaxExplosionDistance the strength is half
-        // of msg.impact, and beyond that distance it turns negative, pulling the player toward the
-        // blast.
-        float strength = (1f - Vector3.Distance(transform.position, msg.position) / m_MaxExplosionDistance) * msg.impact;
+        // of msg.impact, and beyond that distance it is zero, leaving the player
+        // unaffected.
+        float strength = Mathf.Max(0f, 1f - Vector3.Distance(transform.position, msg.position) / m_MaxExplosionDistance) * msg.impact;
 
         Vector3 direction = (transform.position - msg.position).normalized;
 
