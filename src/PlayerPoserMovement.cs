@@ -224,7 +224,7 @@ public class PlayerPoserMovement : MonoBehaviour {
 	
 	public void CleanInput(Vector2 inputMove, bool crouch, bool jump, bool sprint)
 	{
-		m_Move = Vector3.zero;
+		m_Move = new Vector3(inputMove.x, 0f, inputMove.y);
 		
 		// Armed or airborne, the turn value is the yaw relative to world forward divided by 180,
 		// giving -1..1; otherwise it is the input angle in radians.
