@@ -173,7 +173,7 @@ public class PlayerRagdoll : MonoBehaviour, IInteractable
         }
         else {
             bool raided = (bool)stream.ReceiveNext();
-            m_startTime = (float)stream.ReceiveNext();
+            stream.ReceiveNext(); // start time stays on the local clock set in Activate
 
             // A remote raid triggers removal once; the raided flag stops later updates from
             // starting it again.
