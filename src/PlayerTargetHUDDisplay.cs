@@ -590,7 +590,7 @@ public class PlayerTargetHUDDisplay : MonoBehaviour
 				OnDeactivateInteraction ();
 			}
 			
-			m_actionCount = nextCount;
+			m_actionCount = Mathf.Min (nextCount, options.Length);
 		
 			// Keeps the selection within range when the option list shrinks. options[0] is then
 			// highlighted even when no options exist.
