@@ -102,9 +102,6 @@ public class PrivateServerDatabaseInterface : MonoBehaviour
     {
         onCompleteInviteToUniverse = callback;
         StartCoroutine(SendInviteRoutine(universeID, userID));
-
-        if (callback != null)
-            callback(false);
     }
 
     public void CreatePrivateUniverse(OnCompleteCreatePrivateUniverse callback)
