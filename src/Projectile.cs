@@ -23,7 +23,7 @@ public class Projectile : MonoBehaviour {
 	private Vector3 TargetPos;
 	
 	public ContactPoint contact;
-	private Quaternion rotation;
+	private Quaternion rotation = Quaternion.identity;
 	
 	private Transform Target;
 	
@@ -70,7 +70,7 @@ public class Projectile : MonoBehaviour {
 		
 		// Looks 20 units ahead each physics step so fast projectiles hit before passing through
 		// thin colliders.
-		if(Physics.Raycast(vec, dir, out hit, 20, layerMask)){
+		if(destroyDelay <= 0 && Physics.Raycast(vec, dir, out hit, 20, layerMask)){
 			print(hit.collider.tag);
 			if(hit.collider.CompareTag("Enemy") || hit.collider.CompareTag("Player")){
 				GameObject target = hit.collider.gameObject;
