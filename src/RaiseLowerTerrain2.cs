@@ -46,14 +46,14 @@ public class RaiseLowerTerrain2 : MonoBehaviour {
         int x = (int)((point.x / myTerrain.terrainData.size.x) * xResolution);
         int z = (int)((point.z / myTerrain.terrainData.size.z) * zResolution);
 
-        float height = heights[x,z];
+        float height = heights[z,x];
 
         // 0.001 is a step in the normalized 0 to 1 height range, not in world units.
         height = height + 0.001f;
 
         float[,] heightMap = new float[1,1];
         heightMap[0,0] = height;
-        heights[x, z] = height;
+        heights[z, x] = height;
 
         myTerrain.terrainData.SetHeights(x,z,heightMap);
     }
@@ -63,13 +63,13 @@ public class RaiseLowerTerrain2 : MonoBehaviour {
         int x = (int)((point.x / myTerrain.terrainData.size.x) * xResolution);
         int z = (int)((point.z / myTerrain.terrainData.size.z) * zResolution);
 
-        float height = heights[x, z];
+        float height = heights[z, x];
 
         height = height - 0.001f;
 
         float[,] heightMap = new float[1, 1];
         heightMap[0, 0] = height;
-        heights[x, z] = height;
+        heights[z, x] = height;
 
         myTerrain.terrainData.SetHeights(x, z, heightMap);
     }
