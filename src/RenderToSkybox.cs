@@ -16,6 +16,7 @@ public class RenderToSkybox : MonoBehaviour {
     public RenderTexture rt;
     public Material material;
     public RenderTextureFormat RTFormat = RenderTextureFormat.DefaultHDR;
+    private bool createdRT;
 
 
     void OnEnable()
@@ -40,7 +41,22 @@ public class RenderToSkybox : MonoBehaviour {
     {
         // The size is taken from the screen when the texture is created and is not changed later.
         rt = new RenderTexture(Screen.width, Screen.height, depth, RTFormat);
+        createdRT = true;
         cam.targetTexture = rt;
+    }
+
+    void OnDestroy()
+    {
+        if (createdRT && rt != null)
+        {
+            if (cam != null && cam.targetTexture == rt)
+            {
+                cam.targetTexture = null;
+            }
+            rt.Release();
+            Destroy(rt);
+            rt = null;
+        }
     }
 
     /// <summary>

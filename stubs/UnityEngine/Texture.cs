@@ -106,6 +106,9 @@ namespace UnityEngine
 		public bool useMipMap { get; set; }
 
 		public bool Create() { return m_Width > 0 && m_Height > 0; }
+
+		// Frees the texture's memory on the graphics card in Unity; nothing is held here.
+		public void Release() { }
 	}
 
 	public sealed class Cubemap : Texture
