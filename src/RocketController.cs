@@ -20,6 +20,7 @@ public class RocketController : MonoBehaviour
     private float m_Torque;
     private float m_StartTime;
     private Vector3 m_RandomDirection;
+    private bool m_IgnitePressed;
 
     private void Awake()
     {
@@ -48,11 +49,18 @@ public class RocketController : MonoBehaviour
         }
     }
 
+    private void Update()
+    {
+        if(Input.GetKeyDown(KeyCode.L))
+            m_IgnitePressed = true;
+    }
+
     private void FixedUpdate()
     {
-        // Reads a one-frame key press inside FixedUpdate, so a press can be missed on frames where
-        // no physics step runs.
-        if(Input.GetKeyDown(KeyCode.L) && !isIgnited)
+        // Uses the key press latched in Update, so a press is kept until the next physics step.
+        bool ignitePressed = m_IgnitePressed;
+        m_IgnitePressed = false;
+        if(ignitePressed && !isIgnited)
         {
             isIgnited = true;
 

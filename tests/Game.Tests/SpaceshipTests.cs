@@ -196,4 +196,18 @@ public class SpaceshipTests
 		StandIn.Run(3f);
 		Assert.InRange(rocket.transform.position.y - pad.y, 50f, 150f);
 	}
+
+	// L pressed on a short frame that runs no physics step still lights the rocket.
+	[Fact]
+	public void TheRocketLightsWhenLIsPressedOnAFrameWithoutAPhysicsStep()
+	{
+		EnterLevel();
+		RocketController rocket = Object.FindObjectOfType<RocketController>();
+		StandIn.Step(Time.fixedTime + Time.fixedDeltaTime - Time.time);
+		StandIn.SetKey(KeyCode.L, true);
+		StandIn.Step(0.005f);
+		StandIn.SetKey(KeyCode.L, false);
+		StandIn.Step(StandIn.FrameTime);
+		Assert.True(rocket.isIgnited);
+	}
 }
