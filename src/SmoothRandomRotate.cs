@@ -35,9 +35,9 @@ public class SmoothRandomRotate : MonoBehaviour {
 	{
 		if (rigid != null)
 		{
-			// Rigidbodies are driven in physics steps; the accumulated speed is used as an
-			// absolute rotation.
-			rigid.MoveRotation(Quaternion.Euler(rotateSpeed));
+			// Rigidbodies are driven in physics steps; the accumulated speed is applied as a
+			// rotation relative to the current orientation.
+			rigid.MoveRotation(rigid.rotation * Quaternion.Euler(rotateSpeed));
 		}
 	}
 }
