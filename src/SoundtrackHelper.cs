@@ -44,7 +44,7 @@ public class SoundtrackHelper : MonoBehaviour
         {
             // When resuming, cancel the pending fade-out so its oncomplete does not pause the
             // music again.
-            iTween.Stop("fadeout");
+            iTween.StopByName(gameObject, "fadeout");
         }
 
         // Play clip

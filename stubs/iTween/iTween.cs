@@ -122,13 +122,12 @@ public class iTween : MonoBehaviour
 		foreach (iTween tween in s_tweens.ToArray()) tween.Dispose();
 	}
 
-	// Stops the tweens with this "name", or of this kind ("move", "scale", "rotate", "fade",
-	// "audio", "value").
-	public static void Stop(string name)
+	// Stops the tweens on this object that were given this "name".
+	public static void StopByName(GameObject target, string name)
 	{
 		foreach (iTween tween in s_tweens.ToArray())
 		{
-			if (string.Equals(tween.m_name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(tween.m_kind.ToString(), name, StringComparison.OrdinalIgnoreCase))
+			if (tween.gameObject == target && tween.m_name == name)
 				tween.Dispose();
 		}
 	}
