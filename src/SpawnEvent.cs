@@ -323,10 +323,8 @@ public class SpawnEvent : MonoBehaviour
 
     Vector3 GetOptimalSpawnPoint(Vector3 preyPos)
     {
-        // Turning forward toward back by a random angle in -π to π gives a random heading.
-        // RotateTowards uses only the angle's size, so the negative half repeats the positive and
-        // every heading lies on one side.
-        Vector3 direction = Vector3.RotateTowards(Vector3.forward, -Vector3.forward, UnityEngine.Random.Range(-Mathf.PI, Mathf.PI), 0);
+        // Turning forward about the up axis by a random angle in 0 to 360 degrees gives a random heading.
+        Vector3 direction = Quaternion.Euler(0, UnityEngine.Random.Range(0f, 360f), 0) * Vector3.forward;
 
         // For example, a radius of 300 places the point 300 units from the prey, with a height of
         // zero.
@@ -334,9 +332,9 @@ public class SpawnEvent : MonoBehaviour
         direction.y = 0;
 
         RaycastHit hit;
-        // Casts down from y = 0, so it only finds ground below that height; otherwise the point
-        // stays at height zero.
-        if (Physics.Raycast(direction, -Vector3.up, out hit, Mathf.Infinity, groundMask))
+        // Casts down from above the prey by the maximum spawn radius, so it finds ground above
+        // zero too; otherwise the point stays at height zero.
+        if (Physics.Raycast(direction + Vector3.up * (preyPos.y + spawnRadiusFromPrey.y), -Vector3.up, out hit, Mathf.Infinity, groundMask))
             direction = hit.point;
 
 

@@ -42,6 +42,22 @@ public class CreatureSpawnTests
 		}
 	}
 
+	// With the ground raised above height zero, the night hunters still come up on it.
+	[Fact]
+	public void OnGroundAboveHeightZeroTheNightHuntersComeUpOnIt()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		GameObject.Find("Terrain").transform.position += Vector3.up * 30f;
+		CreatureWorld.Teleport(Player.Transform.position + Vector3.up * 30f);
+
+		Dictionary<LandCreatureBrain, float> hunters = RunHours(24, 8);
+		Assert.NotEmpty(hunters);
+		StandIn.Run(5f);
+		foreach (LandCreatureBrain hunter in hunters.Keys)
+			Assert.True(hunter.transform.position.y > 28f);
+	}
+
 	[Fact]
 	public void AUniverseWithFewAliensSendsNoNightHunters()
 	{
