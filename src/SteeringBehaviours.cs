@@ -118,9 +118,8 @@ public class SteeringBehaviours : MonoBehaviour
 		
 		float lookAheadTime = toTarget.magnitude / target.velocity.magnitude * lookAheadMultiplier;
 		
-		// The offset affects only the look-ahead time; the predicted point itself does not include
-		// it.
-		return SeekResult( target.transform.position + target.velocity * lookAheadTime );
+		// The offset affects both the look-ahead time and the predicted point.
+		return SeekResult( target.transform.position + offset + target.velocity * lookAheadTime );
 	}
 
 	public SteeringResult EvadeResult(GameObject targetGO)
