@@ -153,11 +153,11 @@ public class StructureDoor : MonoBehaviour
     /// <param name="position">The world position of the approacher.</param>
     bool IsLockedFromHere(Vector3 position)
     {
-        // In this mode the lock flag is ignored: every approach from the forward side is refused
-        // and every other side is allowed.
+        // In this mode the lock applies only to approaches from the forward side; every other
+        // side is allowed.
         if (onlyLockInForwardDirection)
         {
-            return ApproachingFromForwardDirection(position);
+            return m_isLocked && ApproachingFromForwardDirection(position);
         }
         else
         {
