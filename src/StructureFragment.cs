@@ -359,6 +359,10 @@ public class StructureFragment : MonoBehaviour, IDamageable, ICustomizable, IHUD
             return;
         }
 
+        if ( structureObject.type == "InflatableDome" ) {
+            God.Me.SpawnNewItem( "InflatableDomeKit", structureObject.transform.position + Vector3.up * 1.0f, UnityEngine.Random.rotation, 1, 1.0f, string.Empty, false, false );
+        }
+
         // fire and forget
         TakeDamage( maxHitPoints );
     }
@@ -373,12 +377,7 @@ public class StructureFragment : MonoBehaviour, IDamageable, ICustomizable, IHUD
     }
 
     public void PackUp() {
-        // The kit is spawned before the confirm box, so the kit appears even if the player then
-        // answers No.
-        if ( structureObject.type == "InflatableDome" ) {
-            God.Me.SpawnNewItem( "InflatableDomeKit", structureObject.transform.position + Vector3.up * 1.0f, UnityEngine.Random.rotation, 1, 1.0f, string.Empty, false, false );
-        }
-
+        // The kit is spawned in OnConfirmRemove, so it appears only if the player answers Yes.
         Remove();
     }
 
@@ -514,7 +513,7 @@ public class StructureFragment : MonoBehaviour, IDamageable, ICustomizable, IHUD
 
         if ( fragmentVariations[buildState.id].materials != null && fragmentVariations[buildState.id].materials.Length > 0 ) {
             // Blueprint materials are used whenever the variant has normal materials, and the loop
-            // below tints only as many slots as there are normal materials.
+            // below tints only slots present in both material lists.
             Material[] newMats = new Material[fragmentVariations[buildState.id].blueprintMaterials.Length];
             for ( int i = 0; i < newMats.Length; ++i ) {
                 newMats[i] = fragmentVariations[buildState.id].blueprintMaterials[i];
@@ -535,7 +534,7 @@ public class StructureFragment : MonoBehaviour, IDamageable, ICustomizable, IHUD
                     pulsator.SetPulseOffNoColor();
                 }
 
-                for ( int i = 0; i < fragmentVariations[buildState.id].materials.Length; ++i ) {
+                for ( int i = 0; i < Mathf.Min( fragmentVariations[buildState.id].materials.Length, newMats.Length ); ++i ) {
                     renderer.materials[i].SetColor( "_Color", (buildState.costIsSatisfied) ? FXManager.Me.blueprintValidColor : FXManager.Me.blueprintInvalidColor );
                     renderer.materials[i].SetColor( "_EmissionColor", (buildState.costIsSatisfied) ? FXManager.Me.blueprintValidColor * 0.5f : FXManager.Me.blueprintInvalidColor * 0.5f );
                 }

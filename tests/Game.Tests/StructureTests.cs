@@ -198,6 +198,25 @@ public class StructureTests
 	}
 
 	[Fact]
+	public void DecliningToPackUpTheDomeKeepsItAndGivesNoKit()
+	{
+		TestWorld.Reset();
+		BuildWorld.Play();
+		StructureObject dome = BuildWorld.SpawnStructure("InflatableDome", BuildWorld.Ahead(0f, 20f));
+		StructureFragment membrane = dome.structureFragment[0];
+
+		var before = World.PickupParent.GetComponentsInChildren<InventoryPickup>().ToList();
+		BuildWorld.Choose(membrane, "Pack up");
+		PlayerGUI.Me.confirmBoxManager.OnSelectCancel();
+		StandIn.Run(1f);
+
+		Assert.True(dome != null);
+		Assert.Contains("InflatableDome", BuildWorld.Saved("Structures"));
+		Assert.Empty(World.PickupParent.GetComponentsInChildren<InventoryPickup>().Except(before));
+		Assert.False(PlayerGUI.IsInMenu);
+	}
+
+	[Fact]
 	public void SteppingIntoTheDomeThroughItsDoorSavesWhereThePlayerIs()
 	{
 		TestWorld.Reset();
