@@ -10,6 +10,7 @@ public class StructureFrame : MonoBehaviour, IDamageable, IHUDable, IInteractabl
 
     public Highlighter frameHighlighter;
     private StructureObject m_structure;
+    private bool m_packUpRequested;
 
     public StructureObject structure {
         get {
@@ -154,14 +155,15 @@ public class StructureFrame : MonoBehaviour, IDamageable, IHUDable, IInteractabl
     }
 
     public void OnConfirmRemove() {
+        if ( m_packUpRequested && structure.type == "InflatableDome" ) {
+            God.Me.SpawnNewItem( "InflatableDomeKit", structure.transform.position + Vector3.up * 1.0f, UnityEngine.Random.rotation, 1, 1.0f, string.Empty, false, false );
+        }
         structure.DestroyFrame();
     }
 
     public void PackUp() {
-        // The kit is spawned before confirmation, so it appears even if removal is declined.
-        if ( structure.type == "InflatableDome" ) {
-            God.Me.SpawnNewItem( "InflatableDomeKit", structure.transform.position + Vector3.up * 1.0f, UnityEngine.Random.rotation, 1, 1.0f, string.Empty, false, false );
-        }
+        // The kit is spawned only once removal is confirmed.
+        m_packUpRequested = true;
 
         Remove();
     }
