@@ -42,6 +42,8 @@ public class SummonWorm : MonoBehaviour
 		// collider entering the trigger counts, not only the player.
 		if (Time.time <= nextAllowedActivationTime || Player.IsInCave)
 			return;
+		if (PhotonNetwork.connected && !PhotonNetwork.isMasterClient)
+			return;
 
 		StartCoroutine ("ReleaseTheWorm", other);
 	}
@@ -54,13 +56,16 @@ public class SummonWorm : MonoBehaviour
 			ActivateWormGroundShake (other.transform.position);
 		
 		// Fixed gap between the ground shake and the worm appearing.
+		Vector3 lastPosition = other.transform.position;
 		yield return new WaitForSeconds (5.0f);
+		if (other != null)
+			lastPosition = other.transform.position;
 
 		//Spawn Worm at 2nd position
 		if (PhotonNetwork.connected)
-			photonView.RPC ("ActivateWorm", PhotonTargets.All, other.transform.position + Helpers.RandomOnUnitCircle() * targetRadius);
+			photonView.RPC ("ActivateWorm", PhotonTargets.All, lastPosition + Helpers.RandomOnUnitCircle() * targetRadius);
 		else
-			ActivateWorm (other.transform.position + Helpers.RandomOnUnitCircle() * targetRadius);
+			ActivateWorm (lastPosition + Helpers.RandomOnUnitCircle() * targetRadius);
 		
 		yield break;
 	}
