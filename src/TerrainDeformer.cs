@@ -156,9 +156,13 @@ public class TerrainDeformer : MonoBehaviour
 
 		int xBase = (int) (tempCoord.x - craterWidth / 2);
 		int yBase = (int) (tempCoord.z - craterLength / 2);
-		
+		int xStart = Mathf.Max(xBase, 0);
+		int yStart = Mathf.Max(yBase, 0);
+		int blockWidth = Mathf.Min(xBase + craterWidth, hmWidth) - xStart;
+		int blockLength = Mathf.Min(yBase + craterLength, hmHeight) - yStart;
+		if(blockWidth <= 0 || blockLength <= 0) return;
 
-		float[,] heights = terr.terrainData.GetHeights(xBase, yBase, craterWidth, craterLength); 
+		float[,] heights = terr.terrainData.GetHeights(xStart, yStart, blockWidth, blockLength); 
 		
 		float x, y, distanceFromHypotenuse;
 		// Heights are normalised to size.y, so this depth equals craterSize * deformationAmount
@@ -166,13 +170,13 @@ public class TerrainDeformer : MonoBehaviour
 		float depth_in_meter = craterSizeInMeters/terr.terrainData.size.y*deformationAmount;
 		float modifier;
 		//Go through our heightmap and deform the terrain at the desired spot
-		for(int i = 0; i <= (craterLength-1); i++)
+		for(int i = 0; i <= (blockLength-1); i++)
 		{
-			for(int ii = 0; ii <= (craterWidth-1); ii++)
+			for(int ii = 0; ii <= (blockWidth-1); ii++)
 			{
 				// x and y are offsets in metres from the centre of the block.
-				x = (ii - craterWidth/2)/(hmWidth / terr.terrainData.size.x);
-				y = (i - craterLength/2)/(hmHeight / terr.terrainData.size.z);
+				x = (ii + xStart - xBase - craterWidth/2)/(hmWidth / terr.terrainData.size.x);
+				y = (i + yStart - yBase - craterLength/2)/(hmHeight / terr.terrainData.size.z);
 				
 				distanceFromHypotenuse = Mathf.Abs(Mathf.Sqrt(x*x + y*y));
 				
@@ -198,7 +202,7 @@ public class TerrainDeformer : MonoBehaviour
 		}
 		
 		// Written back at the same origin. Samples outside the circle keep the values read above.
-		terr.terrainData.SetHeights(xBase, yBase, heights);
+		terr.terrainData.SetHeights(xStart, yStart, heights);
 	}
 	
 	
@@ -209,19 +213,24 @@ public class TerrainDeformer : MonoBehaviour
 		int craterLength = (int) (craterSizeInMeters * (alphaMapHeight / terr.terrainData.size.z));
 		int xBase = (int) (tempCoord.x - craterWidth / 2);
 		int yBase = (int) (tempCoord.z - craterLength / 2);
+		int xStart = Mathf.Max(xBase, 0);
+		int yStart = Mathf.Max(yBase, 0);
+		int blockWidth = Mathf.Min(xBase + craterWidth, alphaMapWidth) - xStart;
+		int blockLength = Mathf.Min(yBase + craterLength, alphaMapHeight) - yStart;
+		if(blockWidth <= 0 || blockLength <= 0) return;
 		
 		// get the normalized data
-		float[ , ,] data = terr.terrainData.GetAlphamaps(xBase,yBase,craterWidth,craterLength);
+		float[ , ,] data = terr.terrainData.GetAlphamaps(xStart,yStart,blockWidth,blockLength);
 		
 		float x, y, distanceFromHypotenuse;
 		
 		//Go through our texture map and change textures so it looks like there's damage to the terrain
-		for(int i = 0; i < craterLength ; i++)
+		for(int i = 0; i < blockLength ; i++)
 		{
-			for(int ii = 0; ii < craterWidth; ii++)
+			for(int ii = 0; ii < blockWidth; ii++)
 			{
-				x = (ii - craterWidth/2)/(alphaMapWidth / terr.terrainData.size.x);
-				y = (i - craterLength/2)/(alphaMapHeight / terr.terrainData.size.z);
+				x = (ii + xStart - xBase - craterWidth/2)/(alphaMapWidth / terr.terrainData.size.x);
+				y = (i + yStart - yBase - craterLength/2)/(alphaMapHeight / terr.terrainData.size.z);
 				distanceFromHypotenuse = Mathf.Abs(Mathf.Sqrt(x*x + y*y));
 				
 				if(distanceFromHypotenuse < (craterSizeInMeters/2f))
@@ -241,7 +250,7 @@ public class TerrainDeformer : MonoBehaviour
 				}
 			}
 		}
-		terr.terrainData.SetAlphamaps(xBase,yBase,data);
+		terr.terrainData.SetAlphamaps(xStart,yStart,data);
 	}
 	
 	

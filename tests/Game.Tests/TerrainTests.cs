@@ -52,6 +52,22 @@ public class TerrainTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
+	// A crater 1 m inside the terrain's corner is dug and painted where it overlaps the terrain.
+	[Fact]
+	public void ACraterAtTheTerrainsCornerIsMade()
+	{
+		TestWorld.Reset();
+		string log = AroundWorld.Launch();
+		Terrain terrain = Object.FindObjectOfType<Terrain>();
+		Vector3 corner = terrain.transform.position + new Vector3(1f, 0f, 1f);
+
+		TerrainDeformer.Me.DestroyTerrain(corner, 10f, 10f);
+
+		Assert.InRange(TerrainDeformer.Me.GetTerrainPosition(corner + new Vector3(4f, 0f, 4f)).y, -1.01f, -0.9f);
+		Assert.Equal(1f, Paint(terrain, corner)[0, 0, 1]);
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	static float[,,] Paint(Terrain terrain, Vector3 world)
 	{
 		TerrainData data = terrain.terrainData;
