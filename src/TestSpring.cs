@@ -26,7 +26,7 @@ public class TestSpring : MonoBehaviour
 
         velocity = velocity + (force / mass) * Time.deltaTime;
 
-        // Velocity is added per frame without deltaTime, so the motion rate depends on frame rate.
-        transform.position = new Vector3(transform.position.x, transform.position.y + velocity, transform.position.z);
+        // Velocity is scaled by deltaTime, so the motion rate does not depend on frame rate.
+        transform.position = new Vector3(transform.position.x, transform.position.y + velocity * Time.deltaTime, transform.position.z);
     }
 }
