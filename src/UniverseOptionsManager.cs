@@ -349,6 +349,15 @@ public class UniverseOptionsManager : MonoBehaviour
 		{
 			inputFieldUniverseName.interactable = true;
 			InitializeSettings("Osiris");
+			sliderAlienAmount.interactable				= true;
+			sliderAlienAttack.interactable				= true;
+			sliderAlienHealth.interactable				= true;
+			sliderResourceModifier.interactable			= true;
+			sliderResourceRecharge.interactable			= true;
+			sliderSpecialDrop.interactable				= true;
+			sliderPlayerXPModifier.interactable			= true;
+			sliderPlayerProficiencyModifier.interactable= true;
+			sliderPlayerLevelPoints.interactable		= true;
 		}
 		else
 		{
