@@ -165,7 +165,7 @@ public class VehicleAudio : MonoBehaviour
 		}
 
 		// Each impact gets its own positioned 3D source, parented to the vehicle and destroyed
-		// after the clip length.
+		// after the clip length scaled by its pitch.
 		GameObject go = new GameObject("One shot audio");
 		go.transform.parent = transform;
 		go.transform.position = position;
@@ -175,6 +175,6 @@ public class VehicleAudio : MonoBehaviour
 		source.volume = volume;
 		source.pitch = pitch;
 		source.Play();
-		Destroy(go, clip.length);
+		Destroy(go, clip.length / pitch);
 	}
 }
