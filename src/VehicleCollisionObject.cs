@@ -120,9 +120,9 @@ public class VehicleCollisionObject : MonoBehaviour, IHUDable, IInteractable
         // m/s gives 0.01 * 100 = 1.
         if (Time.time > m_NextImpact && impactVelocity.sqrMagnitude > impactThreshold)
         {
-            // The random factor ranges over plus or minus 0.2, so the next hit can be accepted
-            // within 0.06 s, or at once.
-            m_NextImpact = Time.time + impactInterval * UnityEngine.Random.Range(0f - impactIntervalRandom, impactIntervalRandom);
+            // The interval varies by plus or minus 20 percent, so the next hit is accepted after
+            // 0.24 to 0.36 s.
+            m_NextImpact = Time.time + impactInterval * (1f + UnityEngine.Random.Range(0f - impactIntervalRandom, impactIntervalRandom));
             damageableSystem.HandleImpact(0.01f * impactVelocity.sqrMagnitude);
         }
     }
