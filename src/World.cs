@@ -417,7 +417,7 @@ public class World : MonoBehaviour
 			
 			// A failed parse leaves IsPlayingOldBuild unchanged, so checking goes on at the normal
 			// rate. Once the flag is true, Update stops checking.
-			if(float.TryParse(info, out LatestVersionNumber))
+			if(float.TryParse(info, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out LatestVersionNumber))
 			{
 				// The server number is compared with the version built into this code. Only a
 				// strictly greater number marks this build as old.
