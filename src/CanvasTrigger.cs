@@ -230,9 +230,8 @@ public class CanvasTrigger : ActionTrigger {
             m_canvas.transform.localScale = origScale * Mathf.Clamp01(1.0f - distance / maxDistance) * curveModifier;
         }
 
-        // Faces the canvas along the reversed camera forward so world-space UI reads the right way
-        // round.
-        m_canvas.transform.forward = -Player.Camera.transform.forward;
+        // Faces the canvas along the camera forward so world-space UI reads the right way round.
+        m_canvas.transform.forward = Player.Camera.transform.forward;
 
         // The state check message is throttled to one send per updateCheckRate seconds.
         if(updateCheckState && Time.time > nextUpdateCheckTime) {

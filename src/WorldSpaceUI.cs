@@ -86,7 +86,7 @@ public class WorldSpaceUI : MonoBehaviour {
 		}
 		// Points along the camera's view axis rather than at the camera, so all panels stay
 		// parallel to the screen.
-		transform.forward = -currentCamera.transform.forward;
+		transform.forward = currentCamera.transform.forward;
 	}
 
 	private float curveModifier {
