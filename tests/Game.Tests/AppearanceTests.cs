@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J27: the avatar's class and colours on the player's model, the flashlight, the voice and the
+// The avatar's class and colours on the player's model, the flashlight, the voice and the
 // footsteps.
 public class AppearanceTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J6 avatar creation, J7 character select and delete.
+// Avatar creation, character select and delete.
 public class AvatarTests
 {
 	static string SaveFolder(string avatar)

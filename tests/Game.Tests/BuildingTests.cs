@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// J30: the build menu in the character menu, build mode with the buildable's icon, the placement
+// The build menu in the character menu, build mode with the buildable's icon, the placement
 // rules, the build mini-game, the cost taken and the structure spawned.
 public class BuildingTests
 {

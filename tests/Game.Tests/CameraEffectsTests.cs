@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityStandardAssets.CinematicEffects;
 using Xunit;
 
-// J48: the player's camera effects in the level: the in-game graphics options switch ambient
+// The player's camera effects in the level: the in-game graphics options switch ambient
 // occlusion, the dirty lens, depth of field and anti-aliasing on the cameras (tried, cancelled,
 // saved); low oxygen and entering the atmosphere set the vignette and the blur.
 public class CameraEffectsTests

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J38: dropping through the hole into the hive is entering a cave (the surface switched off, the
+// Dropping through the hole into the hive is entering a cave (the surface switched off, the
 // cave switched on), climbing back out is leaving it; the hive's exit shows it infested until the
 // crabs of its nest are killed, then cleared, and brings the player back up to the surface.
 public class CaveAndHiveTests

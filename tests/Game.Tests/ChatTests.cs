@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// J28: Return opens the chat field, a typed line goes to the room and the panel shows the last
+// Return opens the chat field, a typed line goes to the room and the panel shows the last
 // five lines, newest first.
 public class ChatTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J11 colony defense: the lobby, the match in the arena and its end. The other player, Zed, is a
+// Colony defense: the lobby, the match in the arena and its end. The other player, Zed, is a
 // client of the networking stand-in.
 public class ColonyDefenseTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J29: founding a colony from the character menu's header, inviting and being invited by another
+// Founding a colony from the character menu's header, inviting and being invited by another
 // player in the room, and leaving a colony; saved on the backend online, locally in single player.
 public class ColonyTests
 {

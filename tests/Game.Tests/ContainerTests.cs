@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryWorld;
 
-// J19: a container in the level (an ObjectInventory): opening it shows its slots beside the
+// A container in the level (an ObjectInventory): opening it shows its slots beside the
 // backpack, items move in and out, Take All, its contents string, and the busy flag while another
 // player has it open.
 public class ContainerTests

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryWorld;
 
-// J21: at the crafting table the player's recipes list what they make; a recipe whose materials
+// At the crafting table the player's recipes list what they make; a recipe whose materials
 // the player carries makes the item into the table's slots and takes the cost, one without them
 // is refused and takes nothing.
 public class CraftingTests

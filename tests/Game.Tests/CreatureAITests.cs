@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Behaviour = LandCreatureBrain.EBehaviourState;
 
-// J34: what a creature does by itself: idle and wander in its zone, hunt and bite the player,
+// What a creature does by itself: idle and wander in its zone, hunt and bite the player,
 // flee when hurt, stalk from behind a hiding spot, walk around an obstacle cluster; its legs step
 // as it walks; a flying creature wanders in its height band.
 public class CreatureAITests

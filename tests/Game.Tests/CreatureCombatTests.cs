@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J35: shots at a creature's segments go through its RPC to the segment and the creature's
+// Shots at a creature's segments go through its RPC to the segment and the creature's
 // health; a leg drops at 0 and two lost legs kill it; a kill gives XP and leaves a corpse to raid
 // that sinks and is removed; the universe's alien settings scale health and bite.
 public class CreatureCombatTests

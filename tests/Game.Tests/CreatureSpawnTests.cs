@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J36: the spawner's night hunters, a creature zone's crab and its respawn, a trap's crabs and
+// The spawner's night hunters, a creature zone's crab and its respawn, a trap's crabs and
 // its wait.
 public class CreatureSpawnTests
 {

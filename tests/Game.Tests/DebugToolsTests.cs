@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J49: the level's debug tools: F12 shows and hides the debug overlay with the frame rate, the
+// The level's debug tools: F12 shows and hides the debug overlay with the frame rate, the
 // screenshot key writes PNG files under the data path, and the cheat keys do nothing unless God's
 // cheat flag is set, which the sign-in stand-in's user never has.
 public class DebugToolsTests

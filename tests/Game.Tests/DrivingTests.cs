@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static MachineWorld;
 
-// J40: boarding, driving and leaving a vehicle.
+// Boarding, driving and leaving a vehicle.
 public class DrivingTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryWorld;
 
-// J33: the mineral deposits of the level's nature group: a hit breaks a fragment and the pieces
+// The mineral deposits of the level's nature group: a hit breaks a fragment and the pieces
 // above it collapse; the player gets the reward the universe's resource setting gives, and the
 // pieces drop as pickups; the deposit grows back after its timer.
 public class GatheringTests

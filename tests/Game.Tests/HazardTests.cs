@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J44: the planet's hazards in the level: a meteor shower aimed near the player, and the worm
+// The planet's hazards in the level: a meteor shower aimed near the player, and the worm
 // that breaks out of the ground under whoever walks onto its ground, each with its shake.
 public class HazardTests
 {

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J25: the player's HUD and its menus: what the player looks at and what it offers, the pause
+// The player's HUD and its menus: what the player looks at and what it offers, the pause
 // menu with its confirm box, popups, the compass and tooltips.
 public class HudTests
 {
@@ -96,7 +96,7 @@ public class HudTests
 		Assert.DoesNotContain("Exception", log);
 	}
 
-	// Issue 31: the pause menu's labelled buttons, each clicked; the options page is hidden in play.
+	// The pause menu's labelled buttons, each clicked; the options page is hidden in play.
 	[Fact]
 	public void ThePauseMenusFourButtonsAreLabelledAndEachDoesItsPart()
 	{

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryWorld;
 
-// J18: the player's backpack and equip slots in the level: stacks, splits, swaps, equipping,
+// The player's backpack and equip slots in the level: stacks, splits, swaps, equipping,
 // weight and encumbrance, consumables, and the inventory saved with the avatar.
 public class InventoryTests
 {

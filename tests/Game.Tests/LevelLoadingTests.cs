@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J12: from the menu's launch of a local game, the loading screen, the level, the player and the
+// From the menu's launch of a local game, the loading screen, the level, the player and the
 // repair droid, and the narrator's zone and day text.
 public class LevelLoadingTests
 {
@@ -99,7 +99,7 @@ public class LevelLoadingTests
 		Assert.DoesNotContain("Exception:", log);
 	}
 
-	// Issue 31: the retry panel's labelled buttons; the respawned player has the only HUD and its
+	// The retry panel's labelled buttons; the respawned player has the only HUD and its
 	// character menu opens.
 	[Fact]
 	public void AfterADeathTheRetryPanelsButtonsRespawnWithOneHudOrQuit()

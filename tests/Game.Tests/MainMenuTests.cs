@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J2 sign-in, J3 main menu and game modes, J5 news ticker.
+// Sign-in, main menu and game modes, news ticker.
 public class MainMenuTests
 {
 	const string OldBuildWarning = "New build available on Steam.\nUpdate to version 0.980 to continue playing online.";

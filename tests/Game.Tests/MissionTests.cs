@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J46: the start-up missions of a new avatar: the current mission on the HUD, completed by the
+// The start-up missions of a new avatar: the current mission on the HUD, completed by the
 // game's own calls with its XP and the "Mission Complete" message, the details (M), skipping
 // (Q), and the progress kept in the profile's mission log across a restart.
 public class MissionTests

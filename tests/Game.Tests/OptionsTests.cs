@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 
-// J4 options.
+// Options.
 public class OptionsTests
 {
 	static OptionsMenu OpenOptions(MainMenu menu)

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryWorld;
 
-// J20: items in the world: dropped from the backpack, picked up, tossed, expiring, saved when
+// Items in the world: dropped from the backpack, picked up, tossed, expiring, saved when
 // persistent, scattered at the crash site; the gem that vanishes at a touch.
 public class PickupTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J17: the spawned player walks, sprints, crouches, jumps and fires its jetpack from the input
+// The spawned player walks, sprints, crouches, jumps and fires its jetpack from the input
 // actions, seen through the first or the third person camera.
 public class PlayerMovementTests
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J32: doors and their owners, the airlock and the habitat's pressure, furniture in the interior
+// Doors and their owners, the airlock and the habitat's pressure, furniture in the interior
 // slots, the solar panel's power chart and the structures' energy, the biodome bin.
 public class PowerTests
 {

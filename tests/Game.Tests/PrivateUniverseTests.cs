@@ -3,7 +3,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-// J9 private universes: the player's own universe and those it is invited to, kept by the backend.
+// Private universes: the player's own universe and those it is invited to, kept by the backend.
 public class PrivateUniverseTests
 {
 	const ulong Kim = 76561197960287931UL;

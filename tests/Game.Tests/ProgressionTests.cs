@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J24: XP raises the level and gives stat points, which the character menu's stats panel spends;
+// XP raises the level and gives stat points, which the character menu's stats panel spends;
 // proficiency XP levels its proficiency.
 public class ProgressionTests
 {

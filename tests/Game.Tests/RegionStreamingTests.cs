@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J16: the World keeps only the scenery around the player active (the 10 x 10 grid of 200 m
+// The World keeps only the scenery around the player active (the 10 x 10 grid of 200 m
 // cells), and online it asks the backend for the latest build every five minutes.
 public class RegionStreamingTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static MachineWorld;
 
-// J39: the repair droid that comes with the player, commanded from its menu.
+// The repair droid that comes with the player, commanded from its menu.
 public class RepairDroidTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J10 rooms and the server list of the online campaign.
+// Rooms and the server list of the online campaign.
 public class RoomTests
 {
 	// The server list, reached as the player goes there: the online campaign with a new avatar.

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J15: flying out of a level loads the next one on top of it; the vehicle and its pilot carry over
+// Flying out of a level loads the next one on top of it; the vehicle and its pilot carry over
 // into the new World and the player takes its location type.
 public class SceneTransitionTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J50: the scenery helpers, run by the engine on the objects of a scene that use them.
+// The scenery helpers, run by the engine on the objects of a scene that use them.
 public class SceneryHelpersTests
 {
 	static T Add<T>(string name, Vector3 position) where T : Component

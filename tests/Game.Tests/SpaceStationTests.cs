@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J45: the space station in the space level: built from its module prefabs at the start, joined
+// The space station in the space level: built from its module prefabs at the start, joined
 // with fixed joints, the same for the same seed; a hazard strikes it after a while; its system
 // failures set modules on fire one after another, blow them up and detach them.
 public class SpaceStationTests

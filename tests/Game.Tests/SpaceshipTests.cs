@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static MachineWorld;
 
-// J42: the spaceship's flight from hover to orbit and back, and the escape pod's fall.
+// The spaceship's flight from hover to orbit and back, and the escape pod's fall.
 public class SpaceshipTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J1: the splash scene that the program starts with.
+// The splash scene that the program starts with.
 public class SplashScreenTests
 {
 	static float Visible(Image image) { return image.color.a * image.canvasRenderer.GetAlpha(); }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J31: structures take damage panel by panel and then at the frame, owners do not hurt their own,
+// Structures take damage panel by panel and then at the frame, owners do not hurt their own,
 // repair, customisation, packing up the dome, making a structure public to the colony, and the
 // local save of each change.
 public class StructureTests

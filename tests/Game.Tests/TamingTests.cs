@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J37: a crab that walks into the open cage is caged and tamed; "Mount" puts the player on it,
+// A crab that walks into the open cage is caged and tamed; "Mount" puts the player on it,
 // the move input walks it, Sprint runs it, and Activate puts the player back on foot.
 public class TamingTests
 {

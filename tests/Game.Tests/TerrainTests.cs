@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J43: an impact craters the level's terrain and paints its damage texture; what building
+// An impact craters the level's terrain and paints its damage texture; what building
 // placement reads (the deformer's heights, rays onto the ground) follows the crater.
 public class TerrainTests
 {

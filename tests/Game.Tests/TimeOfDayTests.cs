@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J47: the level's day cycle and its music: the clock's sunrise, sunset, hours and days, the
+// The level's day cycle and its music: the clock's sunrise, sunset, hours and days, the
 // reflection blend that follows the hour, the soundtracks that the cinema controller switches by
 // place, weather, combat and death, and a countdown timer that loads its level.
 public class TimeOfDayTests

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static InventoryWorld;
 
-// J26: the tools in hand: the shovel digs sand from the ground, the glass container fills at a
+// The tools in hand: the shovel digs sand from the ground, the glass container fills at a
 // puddle and the barrel at a geyser (the contents' "Drink" passes through, "Empty Out" empties),
 // the map cycles the compass targets.
 public class ToolTests

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J8 universe settings.
+// Universe settings.
 public class UniverseOptionsTests
 {
 	static string UniverseFile(string avatar)

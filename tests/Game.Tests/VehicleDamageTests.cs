@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static MachineWorld;
 
-// J41: crash damage to a vehicle's parts, their repair, and the vehicle weapons.
+// Crash damage to a vehicle's parts, their repair, and the vehicle weapons.
 public class VehicleDamageTests
 {
 	[Fact]

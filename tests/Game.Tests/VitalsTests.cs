@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J23: the spawned player's vitals as its HUD shows them: oxygen, replenishing, damage and death,
+// The spawned player's vitals as its HUD shows them: oxygen, replenishing, damage and death,
 // hunger and thirst, and the suit against the weather.
 public class VitalsTests
 {

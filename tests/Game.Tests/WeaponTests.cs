@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J22: weapons and combat with the spawned player: guns, their ammunition and charge, the
+// Weapons and combat with the spawned player: guns, their ammunition and charge, the
 // reticle, melee swings, hit effects, damage numbers and proficiency.
 public class WeaponTests
 {

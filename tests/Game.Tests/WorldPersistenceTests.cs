@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J13 and J14: the world and the avatar are kept (by the backend online, in files in single
+// The world and the avatar are kept (by the backend online, in files in single
 // player) and come back when the avatar plays again; and the retry panel after a death.
 public class WorldPersistenceTests
 {
@@ -146,7 +146,7 @@ public class WorldPersistenceTests
 		}
 	}
 
-	// Issue 12, run 6: after a death the retry panel comes up; Respawn puts a new player at the
+	// After a death the retry panel comes up; Respawn puts a new player at the
 	// last safe place (the dome), Quit returns to the main menu.
 	[Fact]
 	public void AfterADeathTheRetryPanelRespawnsAtTheLastSafePlaceOrQuits()
