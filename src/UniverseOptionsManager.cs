@@ -405,51 +405,51 @@ public class UniverseOptionsManager : MonoBehaviour
 	/// before it reaches the slider and the statics, so stored values outside the range cannot
 	/// index past the labels.
 	/// </summary>
-	void InitializeSettings(	string name, int a1 = DEFAULT_ALIEN_AMOUNT, 
-								int a2 = DEFAULT_ALIEN_ATTACK, int a3 = DEFAULT_ALIEN_HEALTH, 
-								int r1 = DEFAULT_RESOURCE_MODIFIER, int r2 = DEFAULT_RESOURCE_RECHARGE, 
-								int r3 = DEFAULT_SPECIAL_DROP, int p1 = DEFAULT_PLAYER_XP_MODIFIER, 
-								int p2 = DEFAULT_PLAYER_PROFICIENCY_MODIFIER, int p3 = DEFAULT_PLAYER_LEVEL_POINTS)
+	void InitializeSettings(	string name, int alienAmount = DEFAULT_ALIEN_AMOUNT, 
+								int alienAttack = DEFAULT_ALIEN_ATTACK, int alienHealth = DEFAULT_ALIEN_HEALTH, 
+								int resourceModifier = DEFAULT_RESOURCE_MODIFIER, int resourceRecharge = DEFAULT_RESOURCE_RECHARGE, 
+								int specialDrop = DEFAULT_SPECIAL_DROP, int playerXPModifier = DEFAULT_PLAYER_XP_MODIFIER, 
+								int playerProficiencyModifier = DEFAULT_PLAYER_PROFICIENCY_MODIFIER, int playerLevelPoints = DEFAULT_PLAYER_LEVEL_POINTS)
 	{
 		inputFieldUniverseName.text = name;
 		SetUniverseName(name);
 		
 		// Alien amount has four steps (0..3), while every other setting has five.
-		a1 = Mathf.Clamp(a1, 0, 3);
-		sliderAlienAmount.value = a1;
-		SetAlienAmount(a1);
+		alienAmount = Mathf.Clamp(alienAmount, 0, 3);
+		sliderAlienAmount.value = alienAmount;
+		SetAlienAmount(alienAmount);
 		
-		a2 = Mathf.Clamp(a2, 0, 4);
-		sliderAlienAttack.value = a2;
-		SetAlienAttack(a2);
+		alienAttack = Mathf.Clamp(alienAttack, 0, 4);
+		sliderAlienAttack.value = alienAttack;
+		SetAlienAttack(alienAttack);
 		
-		a3 = Mathf.Clamp(a3, 0, 4);
-		sliderAlienHealth.value = a3;
-		SetAlienHealth(a3);
+		alienHealth = Mathf.Clamp(alienHealth, 0, 4);
+		sliderAlienHealth.value = alienHealth;
+		SetAlienHealth(alienHealth);
 		
-		r1 = Mathf.Clamp(r1, 0, 4);
-		sliderResourceModifier.value = r1;
-		SetResourceModifier(r1);
+		resourceModifier = Mathf.Clamp(resourceModifier, 0, 4);
+		sliderResourceModifier.value = resourceModifier;
+		SetResourceModifier(resourceModifier);
 		
-		r2 = Mathf.Clamp(r2, 0, 4);
-		sliderResourceRecharge.value = r2;
-		SetResourceRecharge(r2);
+		resourceRecharge = Mathf.Clamp(resourceRecharge, 0, 4);
+		sliderResourceRecharge.value = resourceRecharge;
+		SetResourceRecharge(resourceRecharge);
 		
-		r3 = Mathf.Clamp(r3, 0, 4);
-		sliderSpecialDrop.value = r3;
-		SetSpecialDrop(r3);
+		specialDrop = Mathf.Clamp(specialDrop, 0, 4);
+		sliderSpecialDrop.value = specialDrop;
+		SetSpecialDrop(specialDrop);
 		
-		p1 = Mathf.Clamp(p1, 0, 4);
-		sliderPlayerXPModifier.value = p1;
-		SetPlayerXPModifier(p1);
+		playerXPModifier = Mathf.Clamp(playerXPModifier, 0, 4);
+		sliderPlayerXPModifier.value = playerXPModifier;
+		SetPlayerXPModifier(playerXPModifier);
 		
-		p2 = Mathf.Clamp(p2, 0, 4);
-		sliderPlayerProficiencyModifier.value = p2;
-		SetPlayerProficiencyModifier(p2);
+		playerProficiencyModifier = Mathf.Clamp(playerProficiencyModifier, 0, 4);
+		sliderPlayerProficiencyModifier.value = playerProficiencyModifier;
+		SetPlayerProficiencyModifier(playerProficiencyModifier);
 		
-		p3 = Mathf.Clamp(p3, 0, 4);
-		sliderPlayerLevelPoints.value = p3;
-		SetPlayerLevelPoints(p3);
+		playerLevelPoints = Mathf.Clamp(playerLevelPoints, 0, 4);
+		sliderPlayerLevelPoints.value = playerLevelPoints;
+		SetPlayerLevelPoints(playerLevelPoints);
 	}
 	
 	public void SetUniverseName(string name)
