@@ -226,16 +226,16 @@ public class Gun : MonoBehaviour {
 			
 			// Adjust our gun barrels to look up and down
 			Quaternion target = Quaternion.Euler (0, tiltAroundZ, 0);
-			// Top and neck angles derive from pitch, e.g. tiltAroundX 10 gives top 50 and neck 60;
+			// Neck and top angles derive from pitch, e.g. tiltAroundX 10 gives neck 50 and top 60;
 			// both are cut to whole degrees before clamping.
-			var gunTopRate = tiltAroundX * 2 + 30;
-			var gunNeckRate = tiltAroundX + gunTopRate;
+			var gunNeckRate = tiltAroundX * 2 + 30;
+			var gunTopRate = tiltAroundX + gunNeckRate;
 			// Clamp our gun barrel angles
-			gunNeckRate = Mathf.Clamp((int)gunNeckRate, 0, 90);
-			gunTopRate = Mathf.Clamp((int)gunTopRate, 30, 90);
+			gunTopRate = Mathf.Clamp((int)gunTopRate, 0, 90);
+			gunNeckRate = Mathf.Clamp((int)gunNeckRate, 30, 90);
 			// Set our gun barrel angles in the engine
-			gunNeck.localEulerAngles = new Vector3(-gunTopRate, 0, 0);
-			gunTop.localEulerAngles = new Vector3(gunNeckRate, 0, 0);
+			gunNeck.localEulerAngles = new Vector3(-gunNeckRate, 0, 0);
+			gunTop.localEulerAngles = new Vector3(gunTopRate, 0, 0);
 			
 			// Smooth adjust the gun's left/right movement
 			transform.localRotation = Quaternion.Slerp ( transform.localRotation, target, Time.deltaTime * 10);
