@@ -78,7 +78,7 @@ public class VehicleCollision : MonoBehaviour
             colliders[i].GetComponent<VehicleCollisionObject>().Init(i, component);
             // Hides the renderers of collider objects so they stay invisible when
             // turnOffColliderRenderers is set.
-            if (turnOffColliderRenderers && (UnityEngine.Object)colliders[i].GetComponent<Renderer>() != (UnityEngine.Object)null)
+            if (turnOffColliderRenderers && colliders[i].GetComponent<Renderer>() != null)
             {
                 colliders[i].GetComponent<Renderer>().enabled = false;
             }
@@ -125,65 +125,65 @@ public class VehicleCollision : MonoBehaviour
     /// </summary>
     private void ProcessContacts(Collision col, bool forceImpact)
     {
-        int num = 0;
-        Vector3 vector = Vector3.zero;
-        Vector3 vector2 = Vector3.zero;
-        float num2 = 0f;
-        int num3 = 0;
-        Vector3 vector3 = Vector3.zero;
-        Vector3 vector4 = Vector3.zero;
-        float num4 = 0f;
+        int impactCount = 0;
+        Vector3 impactPosition = Vector3.zero;
+        Vector3 impactVelocity = Vector3.zero;
+        float impactFriction = 0f;
+        int dragCount = 0;
+        Vector3 dragPosition = Vector3.zero;
+        Vector3 dragVelocity = Vector3.zero;
+        float dragFriction = 0f;
         // Squared so it can be compared with sqrMagnitude without a square root, e.g. 2 m/s gives
         // 4.
-        float num5 = impactMinSpeed * impactMinSpeed;
+        float impactMinSpeedSqr = impactMinSpeed * impactMinSpeed;
         ContactPoint[] contacts = col.contacts;
         foreach (ContactPoint contactPoint in contacts)
         {
             Collider otherCollider = contactPoint.otherCollider;
             // A collider with no physic material is treated as having friction 0.6.
-            float num6 = (!((UnityEngine.Object)otherCollider.sharedMaterial != (UnityEngine.Object)null)) ? 0.6f : otherCollider.sharedMaterial.staticFriction;
+            float friction = (!(otherCollider.sharedMaterial != null)) ? 0.6f : otherCollider.sharedMaterial.staticFriction;
             Vector3 pointVelocity = m_rigidbody.GetPointVelocity(contactPoint.point);
-            if ((UnityEngine.Object)otherCollider.attachedRigidbody != (UnityEngine.Object)null)
+            if (otherCollider.attachedRigidbody != null)
             {
                 // Makes the velocity relative when the other body moves too.
                 pointVelocity -= otherCollider.attachedRigidbody.GetPointVelocity(contactPoint.point);
             }
-            float num7 = Vector3.Dot(pointVelocity, contactPoint.normal);
-            if (num7 < 0f - impactThreeshold || (forceImpact && col.relativeVelocity.sqrMagnitude > num5))
+            float normalSpeed = Vector3.Dot(pointVelocity, contactPoint.normal);
+            if (normalSpeed < 0f - impactThreeshold || (forceImpact && col.relativeVelocity.sqrMagnitude > impactMinSpeedSqr))
             {
-                num++;
-                vector += contactPoint.point;
-                vector2 += col.relativeVelocity;
-                num2 += num6;
+                impactCount++;
+                impactPosition += contactPoint.point;
+                impactVelocity += col.relativeVelocity;
+                impactFriction += friction;
             }
-            else if (num7 < impactThreeshold)
+            else if (normalSpeed < impactThreeshold)
             {
-                num3++;
-                vector3 += contactPoint.point;
-                vector4 += pointVelocity;
-                num4 += num6;
+                dragCount++;
+                dragPosition += contactPoint.point;
+                dragVelocity += pointVelocity;
+                dragFriction += friction;
             }
         }
-        if (num > 0)
+        if (impactCount > 0)
         {
-            float num8 = 1f / (float)num;
-            vector *= num8;
-            vector2 *= num8;
-            num2 *= num8;
+            float inverseImpactCount = 1f / impactCount;
+            impactPosition *= inverseImpactCount;
+            impactVelocity *= inverseImpactCount;
+            impactFriction *= inverseImpactCount;
             m_sumImpactCount++;
             // Each call adds one averaged sample in local space, and HandleImpacts later divides
             // by the number of samples.
-            m_sumImpactPosition += m_transform.InverseTransformPoint(vector);
-            m_sumImpactVelocity += m_transform.InverseTransformDirection(vector2);
-            m_sumImpactFriction += num2;
+            m_sumImpactPosition += m_transform.InverseTransformPoint(impactPosition);
+            m_sumImpactVelocity += m_transform.InverseTransformDirection(impactVelocity);
+            m_sumImpactFriction += impactFriction;
         }
-        if (num3 > 0)
+        if (dragCount > 0)
         {
-            float num9 = 1f / (float)num3;
-            vector3 *= num9;
-            vector4 *= num9;
-            num4 *= num9;
-            UpdateDragState(m_transform.InverseTransformPoint(vector3), m_transform.InverseTransformDirection(vector4), num4);
+            float inverseDragCount = 1f / dragCount;
+            dragPosition *= inverseDragCount;
+            dragVelocity *= inverseDragCount;
+            dragFriction *= inverseDragCount;
+            UpdateDragState(m_transform.InverseTransformPoint(dragPosition), m_transform.InverseTransformDirection(dragVelocity), dragFriction);
         }
         HandleImpacts();
     }
@@ -194,10 +194,10 @@ public class VehicleCollision : MonoBehaviour
         // of every call since the last one.
         if (Time.time - m_lastImpactTime >= impactInterval && m_sumImpactCount > 0)
         {
-            float num = 1f / (float)m_sumImpactCount;
-            m_sumImpactPosition *= num;
-            m_sumImpactVelocity *= num;
-            m_sumImpactFriction *= num;
+            float inverseCount = 1f / m_sumImpactCount;
+            m_sumImpactPosition *= inverseCount;
+            m_sumImpactVelocity *= inverseCount;
+            m_sumImpactFriction *= inverseCount;
             if (onImpact != null)
             {
                 // The impact sound is sent only when an onImpact listener exists.
