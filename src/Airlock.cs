@@ -59,7 +59,7 @@ public class Airlock : MonoBehaviour
       this.m_nextColorIdx = 0;
       this.InvokeRepeating("AirlockLightFX", 0f, this.lightStrobeSpeed);
     }
-    yield return (object) new WaitForSeconds(this.airlockSequenceTime);
+    yield return new WaitForSeconds(this.airlockSequenceTime);
     if ((Object) this.airlockSoundFX != (Object) null)
       this.airlockSoundFX.Stop();
     this.CancelInvoke("AirlockLightFX");

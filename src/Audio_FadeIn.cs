@@ -10,7 +10,7 @@ public class Audio_FadeIn : MonoBehaviour
   public IEnumerator Start()
   {
     this.GetComponent<AudioSource>().volume = 0.0f;
-    yield return (object) new WaitForSeconds(this.Delay);
+    yield return new WaitForSeconds(this.Delay);
     this.GetComponent<AudioSource>().Play();
     iTween.AudioTo(this.gameObject, this.TargetVolume, 1f, this.FadeLength);
   }

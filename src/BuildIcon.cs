@@ -130,7 +130,7 @@ public class BuildIcon : MonoBehaviour
         this.UpdateUprightStructure();
       if (Input.GetKeyDown(KeyCode.P))
       {
-        Debug.Log((object) ("Current Limits: " + (object) this.m_limits + ", Height Diff: " + (float) ((double) this.m_limits.y - (double) this.m_limits.x)));
+        Debug.Log("Current Limits: " + this.m_limits + ", Height Diff: " + (this.m_limits.y - this.m_limits.x));
         Debug.Break();
       }
     }
@@ -298,12 +298,12 @@ public class BuildIcon : MonoBehaviour
   {
     if (stream.isWriting)
     {
-      stream.SendNext((object) this.m_desiredPosition);
-      stream.SendNext((object) this.m_desiredRotation);
-      stream.SendNext((object) this.m_desiredOrientation);
-      stream.SendNext((object) this.m_locked);
-      stream.SendNext((object) this.transform.position);
-      stream.SendNext((object) this.transform.rotation);
+      stream.SendNext(this.m_desiredPosition);
+      stream.SendNext(this.m_desiredRotation);
+      stream.SendNext(this.m_desiredOrientation);
+      stream.SendNext(this.m_locked);
+      stream.SendNext(this.transform.position);
+      stream.SendNext(this.transform.rotation);
     }
     else
     {

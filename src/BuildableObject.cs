@@ -49,7 +49,7 @@ public abstract class BuildableObject : MonoBehaviour
     get
     {
       if (this.showIDNumber)
-        return this.displayName + " " + (object) this.ID;
+        return this.displayName + " " + this.ID;
       return this.displayName;
     }
   }
@@ -86,7 +86,7 @@ public abstract class BuildableObject : MonoBehaviour
     {
       if (!string.IsNullOrEmpty(this.colonyName))
         return this.colonyName;
-      return "Colony " + (object) this.colonyID;
+      return "Colony " + this.colonyID;
     }
   }
 
@@ -114,7 +114,7 @@ public abstract class BuildableObject : MonoBehaviour
       if (!string.IsNullOrEmpty(this.ownerName))
         str = "Owned by " + this.ownerName;
       else
-        str = "Owned by Avatar " + (object) this.avatarID;
+        str = "Owned by Avatar " + this.avatarID;
       return str;
     }
   }
@@ -139,7 +139,7 @@ public abstract class BuildableObject : MonoBehaviour
 
   public virtual void ConvertToColony(uint colonyID, string colonyName)
   {
-    this.photonView.RPC("SendConvertToColony", PhotonTargets.All, (object) colonyID, (object) colonyName);
+    this.photonView.RPC("SendConvertToColony", PhotonTargets.All, colonyID, colonyName);
   }
 
   public bool IsOwnedByAvatar(ulong avatarID)
@@ -179,11 +179,11 @@ public abstract class BuildableObject : MonoBehaviour
   {
     if (stream.isWriting)
     {
-      stream.SendNext((object) (long) this.ID);
-      stream.SendNext((object) (long) this.avatarID);
-      stream.SendNext((object) (int) this.colonyID);
-      stream.SendNext((object) this.ownerName);
-      stream.SendNext((object) (int) this.faction);
+      stream.SendNext((long) this.ID);
+      stream.SendNext((long) this.avatarID);
+      stream.SendNext((int) this.colonyID);
+      stream.SendNext(this.ownerName);
+      stream.SendNext((int) this.faction);
     }
     else
     {
