@@ -48,11 +48,11 @@ public abstract class ActionTrigger : MonoBehaviour
   {
     get
     {
-      while (ActionTrigger.NearbyActionTriggers.Count > 0 && ActionTrigger.NearbyActionTriggers[0] == (Object) null)
+      while (ActionTrigger.NearbyActionTriggers.Count > 0 && ActionTrigger.NearbyActionTriggers[0] == null)
         ActionTrigger.NearbyActionTriggers.RemoveAt(0);
       if (ActionTrigger.NearbyActionTriggers.Count <= 0)
         return false;
-      return (Object) this == (Object) ActionTrigger.NearbyActionTriggers[0];
+      return this == ActionTrigger.NearbyActionTriggers[0];
     }
   }
 
@@ -60,8 +60,8 @@ public abstract class ActionTrigger : MonoBehaviour
   {
     get
     {
-      if ((Object) ActionTrigger.ActiveActionTrigger != (Object) null)
-        return (Object) this == (Object) ActionTrigger.ActiveActionTrigger;
+      if (ActionTrigger.ActiveActionTrigger != null)
+        return this == ActionTrigger.ActiveActionTrigger;
       return false;
     }
   }
@@ -83,48 +83,48 @@ public abstract class ActionTrigger : MonoBehaviour
   {
     if (PlayerGUI.IsInMenu || PlayerTargetHUDDisplay.IsDisplayingInteractMenu)
     {
-      if ((Object) ActionTrigger.ActiveActionTrigger == (Object) null)
+      if (ActionTrigger.ActiveActionTrigger == null)
         return;
       ActionTrigger.ActiveActionTrigger.Deactivate();
     }
     else
     {
-      float num1 = 100000f;
-      ActionTrigger activeActionTrigger = (ActionTrigger) null;
+      float closestSqrDistance = 100000f;
+      ActionTrigger activeActionTrigger = null;
       for (int index = 0; index < ActionTrigger.NearbyActionTriggers.Count; ++index)
       {
-        if ((Object) ActionTrigger.NearbyActionTriggers[index] == (Object) null)
+        if (ActionTrigger.NearbyActionTriggers[index] == null)
         {
           ActionTrigger.NearbyActionTriggers.RemoveAt(index);
           --index;
         }
         else if (ActionTrigger.NearbyActionTriggers[index].canBeActivated)
         {
-          float num2 = 0.5f;
+          float facingThreshold = 0.5f;
           Vector3 forward = Player.Camera.transform.forward;
           Vector3 normalized = (ActionTrigger.NearbyActionTriggers[index].lookAtPosition - Player.Camera.transform.position).normalized;
-          if ((double) Vector3.Dot(forward, normalized) > (double) num2)
+          if (Vector3.Dot(forward, normalized) > facingThreshold)
           {
             float sqrMagnitude = (Player.Transform.position - ActionTrigger.NearbyActionTriggers[index].lookAtPosition).sqrMagnitude;
-            if ((double) sqrMagnitude < (double) num1)
+            if (sqrMagnitude < closestSqrDistance)
             {
-              num1 = sqrMagnitude;
+              closestSqrDistance = sqrMagnitude;
               activeActionTrigger = ActionTrigger.NearbyActionTriggers[index];
             }
           }
         }
       }
-      if ((Object) activeActionTrigger == (Object) null)
+      if (activeActionTrigger == null)
       {
-        if ((Object) ActionTrigger.ActiveActionTrigger == (Object) null)
+        if (ActionTrigger.ActiveActionTrigger == null)
           return;
         ActionTrigger.ActiveActionTrigger.Deactivate();
       }
       else
       {
-        if (!((Object) ActionTrigger.ActiveActionTrigger == (Object) null) && !((Object) activeActionTrigger != (Object) ActionTrigger.ActiveActionTrigger))
+        if (!(ActionTrigger.ActiveActionTrigger == null) && !(activeActionTrigger != ActionTrigger.ActiveActionTrigger))
           return;
-        if ((Object) ActionTrigger.ActiveActionTrigger != (Object) null)
+        if (ActionTrigger.ActiveActionTrigger != null)
         {
           ActionTrigger.ActiveActionTrigger.Deactivate();
         }
@@ -135,16 +135,16 @@ public abstract class ActionTrigger : MonoBehaviour
 
   protected virtual void OnTriggerEnter(Collider other)
   {
-    if (!((Object) other.transform == (Object) Player.Transform))
+    if (!(other.transform == Player.Transform))
       return;
     this.QueueActionTrigger(true);
   }
 
   protected virtual void OnTriggerStay(Collider other)
   {
-    if (!((Object) other.transform == (Object) Player.Transform))
+    if (!(other.transform == Player.Transform))
       return;
-    if ((Object) ActionTrigger.ActiveActionTrigger == (Object) null)
+    if (ActionTrigger.ActiveActionTrigger == null)
     {
       if (!this.isFirstActionTrigger)
         return;
@@ -160,7 +160,7 @@ public abstract class ActionTrigger : MonoBehaviour
 
   protected virtual void OnTriggerExit(Collider other)
   {
-    if (!((Object) other.transform == (Object) Player.Transform))
+    if (!(other.transform == Player.Transform))
       return;
     this.QueueActionTrigger(false);
   }
@@ -182,16 +182,16 @@ public abstract class ActionTrigger : MonoBehaviour
   private void Activate()
   {
     ActionTrigger.ActiveActionTrigger = this;
-    string str = this.OnActivate();
-    if (!string.IsNullOrEmpty(str))
-      PlayerGUI.Me.ShowActionMessage(str);
+    string message = this.OnActivate();
+    if (!string.IsNullOrEmpty(message))
+      PlayerGUI.Me.ShowActionMessage(message);
     else
       PlayerGUI.Me.DismissActionMessage();
   }
 
   private void Deactivate()
   {
-    ActionTrigger.ActiveActionTrigger = (ActionTrigger) null;
+    ActionTrigger.ActiveActionTrigger = null;
     PlayerGUI.Me.DismissActionMessage();
     this.OnDeactivate();
   }
