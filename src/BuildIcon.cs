@@ -72,7 +72,7 @@ public class BuildIcon : MonoBehaviour
         return false;
       for (int index = 0; index < this.overlappingStructures.Count; ++index)
       {
-        if ((Object) this.overlappingStructures[index] == (Object) null)
+        if (this.overlappingStructures[index] == null)
         {
           this.overlappingStructures.RemoveAt(index);
           --index;
@@ -98,7 +98,7 @@ public class BuildIcon : MonoBehaviour
 
   private void Start()
   {
-    if (!((Object) this.buildManager != (Object) null) && this.hasReceivedFirstPhotonUpdate)
+    if (!(this.buildManager != null) && this.hasReceivedFirstPhotonUpdate)
       return;
     this.m_desiredPosition = this.transform.position;
     this.m_desiredRotation = this.transform.rotation;
@@ -119,12 +119,12 @@ public class BuildIcon : MonoBehaviour
   {
     if (this.m_locked)
       return;
-    if ((Object) this.buildManager != (Object) null)
+    if (this.buildManager != null)
     {
       this.CheckForBlockingStructure();
       this.m_desiredPosition.x = Mathf.Round(this.groundPosition.x / this.buildManager.gridSpacing.x) * this.buildManager.gridSpacing.x;
       this.m_desiredPosition.z = Mathf.Round(this.groundPosition.z / this.buildManager.gridSpacing.z) * this.buildManager.gridSpacing.z;
-      if (this.orientToGround && (Object) this.icon != (Object) null)
+      if (this.orientToGround && this.icon != null)
         this.UpdateOrientedStructure();
       else
         this.UpdateUprightStructure();
@@ -136,7 +136,7 @@ public class BuildIcon : MonoBehaviour
     }
     this.transform.position = Vector3.Lerp(this.transform.position, this.m_desiredPosition, Time.deltaTime * this.movementSpeed);
     this.transform.rotation = Quaternion.Slerp(this.transform.rotation, this.m_desiredRotation, Time.deltaTime * this.rotationSpeed);
-    if (!this.orientToGround || !((Object) this.icon != (Object) null))
+    if (!this.orientToGround || !(this.icon != null))
       return;
     this.icon.transform.rotation = Quaternion.Slerp(this.icon.transform.rotation, this.m_desiredOrientation, Time.deltaTime * this.rotationSpeed);
   }
@@ -148,7 +148,7 @@ public class BuildIcon : MonoBehaviour
     List<StructureObject> immediateChildrenComponents = World.StructureParent.GetImmediateChildrenComponents<StructureObject>();
     for (int index = 0; index < immediateChildrenComponents.Count; ++index)
     {
-      if (immediateChildrenComponents[index].type != this.blockingStructure || (double) Vector3.Distance(immediateChildrenComponents[index].transform.position, this.transform.position) > (double) this.blockingDistance)
+      if (immediateChildrenComponents[index].type != this.blockingStructure || Vector3.Distance(immediateChildrenComponents[index].transform.position, this.transform.position) > this.blockingDistance)
       {
         immediateChildrenComponents.RemoveAt(index);
         --index;
@@ -156,8 +156,8 @@ public class BuildIcon : MonoBehaviour
     }
     if (immediateChildrenComponents.Count > this.blockingSpheres.Count)
     {
-      int num = immediateChildrenComponents.Count - this.blockingSpheres.Count;
-      for (int index = 0; index < num; ++index)
+      int missingSpheres = immediateChildrenComponents.Count - this.blockingSpheres.Count;
+      for (int index = 0; index < missingSpheres; ++index)
       {
         this.blockingSpheres.Add(UnityEngine.Object.Instantiate((UnityEngine.Object) this.blockingSpherePrefab, Vector3.zero, Quaternion.identity) as Transform);
         this.blockingSpheres[this.blockingSpheres.Count - 1].parent = this.transform;
@@ -193,19 +193,19 @@ public class BuildIcon : MonoBehaviour
 
   private void UpdateOrientedStructure()
   {
-    if (this.raycastTargets.Length > 0 && (double) Time.time > (double) this.m_nextUpdateTime)
+    if (this.raycastTargets.Length > 0 && Time.time > this.m_nextUpdateTime)
     {
       this.m_nextUpdateTime = Time.time + this.updateRate;
       this.UpdateOrientation();
     }
     this.m_desiredPosition.y = this.m_desiredHeight;
-    this.m_desiredRotation = Quaternion.AngleAxis((float) this.buildManager.userRotation, Vector3.up);
+    this.m_desiredRotation = Quaternion.AngleAxis(this.buildManager.userRotation, Vector3.up);
     this.m_desiredOrientation = Quaternion.FromToRotation(Vector3.up, this.m_desiredNormal) * this.m_desiredRotation;
     if (this.isOverlapping || this.isNearBlockingStructure)
       this.buildManager.SetInvalidBuild(this.invalidReason, false);
     else if (this.buildType != PlayerBuildManager.EBuildType.JOINT)
     {
-      if ((double) Vector3.Dot(this.desiredNormal, Vector3.up) < 0.75)
+      if (Vector3.Dot(this.desiredNormal, Vector3.up) < 0.75)
         this.buildManager.SetInvalidBuild(this.invalidReason, false);
       else
         this.buildManager.SetValidBuild(false);
@@ -214,11 +214,11 @@ public class BuildIcon : MonoBehaviour
 
   private void UpdateUprightStructure()
   {
-    if ((bool) ((Object) TerrainDeformer.Me))
+    if (TerrainDeformer.Me)
     {
       this.m_limits = TerrainDeformer.Me.GetMinMaxHeights(this.transform.position, this.boxDiameter);
-      float num = (Object) this.groundNode != (Object) null ? this.transform.position.y - this.groundNode.position.y : 0.0f;
-      this.m_desiredPosition.y = Mathf.Ceil((this.m_limits.y + num) / this.buildManager.gridSpacing.y) * this.buildManager.gridSpacing.y;
+      float groundNodeOffset = this.groundNode != null ? this.transform.position.y - this.groundNode.position.y : 0.0f;
+      this.m_desiredPosition.y = Mathf.Ceil((this.m_limits.y + groundNodeOffset) / this.buildManager.gridSpacing.y) * this.buildManager.gridSpacing.y;
       if (this.isOverlapping || this.isNearBlockingStructure)
         this.buildManager.SetInvalidBuild(this.invalidReason, false);
       else if (this.buildType != PlayerBuildManager.EBuildType.JOINT)
@@ -235,7 +235,7 @@ public class BuildIcon : MonoBehaviour
       this.m_desiredPosition.y = Mathf.Round(this.m_desiredPosition.y / this.buildManager.gridSpacing.y) * this.buildManager.gridSpacing.y;
       this.buildManager.SetInvalidBuild("Cannot load terrain data", false);
     }
-    this.m_desiredRotation = Quaternion.AngleAxis((float) this.buildManager.userRotation, Vector3.up);
+    this.m_desiredRotation = Quaternion.AngleAxis(this.buildManager.userRotation, Vector3.up);
     this.m_desiredOrientation = this.m_desiredRotation;
   }
 
@@ -251,32 +251,32 @@ public class BuildIcon : MonoBehaviour
 
   private float GetAverageHeight(Vector3[] positions)
   {
-    float num = 0.0f;
+    float heightSum = 0.0f;
     for (int index = 0; index < positions.Length; ++index)
-      num += positions[index].y;
-    return num / (float) positions.Length;
+      heightSum += positions[index].y;
+    return heightSum / positions.Length;
   }
 
   private Vector3 GetPlaneNormal(Vector3[] positions)
   {
-    Vector3 vector3 = Vector3.up;
+    Vector3 normal = Vector3.up;
     for (int index = 0; index < positions.Length; ++index)
     {
       Vector3 from = positions[index] - this.transform.position;
       Vector3 onNormal = this.transform.up;
-      Vector3 vector = from;
-      Vector3.OrthoNormalize(ref onNormal, ref vector);
-      Quaternion quaternion = Quaternion.FromToRotation(vector, from);
-      vector3 = quaternion * vector3;
+      Vector3 flattened = from;
+      Vector3.OrthoNormalize(ref onNormal, ref flattened);
+      Quaternion tilt = Quaternion.FromToRotation(flattened, from);
+      normal = tilt * normal;
     }
-    return vector3;
+    return normal;
   }
 
   public void UpdatePosition(RaycastHit hit, bool useGroundNodeOffset)
   {
     this.m_locked = false;
     this.groundPosition = hit.point;
-    if (useGroundNodeOffset && (Object) this.groundNode != (Object) null)
+    if (useGroundNodeOffset && this.groundNode != null)
       this.groundPosition += this.transform.position - this.groundNode.position;
     if (!this.orientToGround || this.raycastTargets.Length > 0)
       return;
@@ -287,7 +287,7 @@ public class BuildIcon : MonoBehaviour
   public bool LockAtCoupler(out string reason)
   {
     this.m_locked = true;
-    if ((Object) this.icon != (Object) null)
+    if (this.icon != null)
       this.icon.localRotation = Quaternion.identity;
     this.CheckForBlockingStructure();
     reason = this.invalidReason;
@@ -311,17 +311,17 @@ public class BuildIcon : MonoBehaviour
       this.m_desiredRotation = (Quaternion) stream.ReceiveNext();
       this.m_desiredOrientation = (Quaternion) stream.ReceiveNext();
       this.m_locked = (bool) stream.ReceiveNext();
-      Vector3 vector3 = (Vector3) stream.ReceiveNext();
-      Quaternion quaternion = (Quaternion) stream.ReceiveNext();
+      Vector3 position = (Vector3) stream.ReceiveNext();
+      Quaternion rotation = (Quaternion) stream.ReceiveNext();
       if (!this.m_locked)
       {
         if (this.hasReceivedFirstPhotonUpdate)
           return;
       }
       this.hasReceivedFirstPhotonUpdate = true;
-      this.transform.position = vector3;
-      this.transform.rotation = quaternion;
-      if (!((Object) this.icon != (Object) null))
+      this.transform.position = position;
+      this.transform.rotation = rotation;
+      if (!(this.icon != null))
         return;
       this.icon.localRotation = Quaternion.identity;
     }
