@@ -30,9 +30,9 @@ public class Airlock : MonoBehaviour
   private void Start()
   {
     this.innerDoor.Lock();
-    if ((Object) this.airlockFXLeft != (Object) null)
+    if (this.airlockFXLeft != null)
       this.airlockFXLeft.Stop();
-    if ((Object) this.airlockFXRight != (Object) null)
+    if (this.airlockFXRight != null)
       this.airlockFXRight.Stop();
     this.defaultLightColor = this.airlockLight.color;
   }
@@ -48,11 +48,11 @@ public class Airlock : MonoBehaviour
 
   private IEnumerator AirlockSequence()
   {
-    if ((Object) this.airlockFXLeft != (Object) null)
+    if (this.airlockFXLeft != null)
       this.airlockFXLeft.Play();
-    if ((Object) this.airlockFXRight != (Object) null)
+    if (this.airlockFXRight != null)
       this.airlockFXRight.Play();
-    if ((Object) this.airlockSoundFX != (Object) null)
+    if (this.airlockSoundFX != null)
       this.airlockSoundFX.Play();
     if (this.flashRenderers != null && this.flashRenderers.Length > 0)
     {
@@ -60,7 +60,7 @@ public class Airlock : MonoBehaviour
       this.InvokeRepeating("AirlockLightFX", 0f, this.lightStrobeSpeed);
     }
     yield return new WaitForSeconds(this.airlockSequenceTime);
-    if ((Object) this.airlockSoundFX != (Object) null)
+    if (this.airlockSoundFX != null)
       this.airlockSoundFX.Stop();
     this.CancelInvoke("AirlockLightFX");
     this.SetRendererColor(this.structureObject.normalColor);
@@ -85,9 +85,9 @@ public class Airlock : MonoBehaviour
     this.innerDoor.Unlock();
     this.innerDoor.OpenDoor();
     this.airlockLight.color = this.defaultLightColor;
-    if ((Object) this.airlockFXLeft != (Object) null)
+    if (this.airlockFXLeft != null)
       this.airlockFXLeft.Stop();
-    if ((Object) this.airlockFXRight != (Object) null)
+    if (this.airlockFXRight != null)
       this.airlockFXRight.Stop();
   }
 
