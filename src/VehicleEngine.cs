@@ -60,7 +60,7 @@ public class VehicleEngine : VehicleSystem
     public override void ActivateVehicle()
     {
         base.ActivateVehicle();
-        if ((UnityEngine.Object)exhaustLight != (UnityEngine.Object)null)
+        if (exhaustLight != null)
         {
             exhaustLight.enabled = true;
             exhaustLight.light.enabled = true;
@@ -72,7 +72,7 @@ public class VehicleEngine : VehicleSystem
                 exhaustParticle[i].particleSystem.Play();
             }
         }
-        if ((UnityEngine.Object)dustParticle != (UnityEngine.Object)null)
+        if (dustParticle != null)
         {
             dustParticle.Play();
         }
@@ -82,7 +82,7 @@ public class VehicleEngine : VehicleSystem
     public override void DeactivateVehicle()
     {
         base.DeactivateVehicle();
-        if ((UnityEngine.Object)exhaustLight != (UnityEngine.Object)null)
+        if (exhaustLight != null)
         {
             exhaustLight.enabled = false;
             exhaustLight.light.enabled = false;
@@ -94,7 +94,7 @@ public class VehicleEngine : VehicleSystem
                 exhaustParticle[i].particleSystem.Stop();
             }
         }
-        if ((UnityEngine.Object)dustParticle != (UnityEngine.Object)null)
+        if (dustParticle != null)
         {
             dustParticle.Stop();
         }
@@ -150,7 +150,7 @@ public class VehicleEngine : VehicleSystem
 
     private void Update()
     {
-        if ((UnityEngine.Object)exhaustLight != (UnityEngine.Object)null)
+        if (exhaustLight != null)
         {
             exhaustLight.offset = Mathf.Lerp(minMaxLight.x, minMaxLight.y, Mathf.Clamp01(vehicleInput.ThrottlePercentage));
         }
@@ -164,20 +164,20 @@ public class VehicleEngine : VehicleSystem
                 exhaustParticle[i].particleSystem.startSpeed = exhaustParticle[i].startSpeed * Mathf.Sign(vehicleInput.ThrottlePercentage);
             }
         }
-        if ((UnityEngine.Object)dustParticle != (UnityEngine.Object)null)
+        if (dustParticle != null)
         {
             if (Player.LocationType == LocationType.Planet)
             {
-                RaycastHit[] array;
-                RaycastHit[] array2 = (array = new RaycastHit[1]);
+                RaycastHit[] groundHits;
+                RaycastHit[] groundHitsOut = (groundHits = new RaycastHit[1]);
                 // Casts along the engine's back direction, since exhaust is assumed to point down
                 // toward the ground.
-                if (Physics.Raycast(base.transform.position, -base.transform.forward, out array2[0], 100f, groundMask))
+                if (Physics.Raycast(base.transform.position, -base.transform.forward, out groundHitsOut[0], 100f, groundMask))
                 {
-                    dustParticle.transform.position = array[0].point;
+                    dustParticle.transform.position = groundHits[0].point;
                     // Full rate within 5 m of the ground, then falling linearly: at 55 m the rate
                     // is half of dustRate, and nothing is emitted beyond 100 m.
-                    dustParticle.SetEmissionRate((1f - Mathf.Clamp01((array[0].distance - 5f) / 100f)) * dustRate);
+                    dustParticle.SetEmissionRate((1f - Mathf.Clamp01((groundHits[0].distance - 5f) / 100f)) * dustRate);
                 }
                 else
                 {
