@@ -68,13 +68,13 @@ public class VehicleGUI : MonoBehaviour
     private void Update()
     {
         // Converts m/s to km/h (times 3.6); speedMax is in the same unit.
-        float num = rigidbody.velocity.magnitude * 3.6f;
-        if ((UnityEngine.Object)sliderVelocity != (UnityEngine.Object)null)
+        float speedKmh = rigidbody.velocity.magnitude * 3.6f;
+        if (sliderVelocity != null)
         {
-            sliderVelocity.value = num / speedMax;
+            sliderVelocity.value = speedKmh / speedMax;
         }
-        textSpeed.text = num.ToString("F1");
-        if ((UnityEngine.Object)textExtra != (UnityEngine.Object)null && (UnityEngine.Object)spaceshipControl != (UnityEngine.Object)null)
+        textSpeed.text = speedKmh.ToString("F1");
+        if (textExtra != null && spaceshipControl != null)
         {
             if (spaceshipControl.EnterAtmosphere)
             {
@@ -89,18 +89,18 @@ public class VehicleGUI : MonoBehaviour
                 textExtra.text = string.Empty;
             }
         }
-        if ((UnityEngine.Object)sliderThrottle != (UnityEngine.Object)null)
+        if (sliderThrottle != null)
         {
             sliderThrottle.value = vehicleInput.ThrottlePercentage;
         }
-        if ((UnityEngine.Object)sliderHover != (UnityEngine.Object)null)
+        if (sliderHover != null)
         {
             // Assumes spaceshipControl is set whenever sliderHover is assigned.
             sliderHover.value = spaceshipControl.HoverAmount;
         }
         meterOverallHealth.fillAmount = vehicleManager.sync.overallVehicleHealthPercentage;
         meterOverallPower.fillAmount = vehicleManager.vehicleModule.powerPercentage;
-        if ((UnityEngine.Object)redicle != (UnityEngine.Object)null)
+        if (redicle != null)
         {
             // The reticle fades out while Sprint is held and comes back over about a third of a
             // second.
