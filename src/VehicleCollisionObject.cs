@@ -33,7 +33,7 @@ public class VehicleCollisionObject : MonoBehaviour, IHUDable, IInteractable
         private set;
     }
 
-    public bool hudIsValid => (UnityEngine.Object)this != (UnityEngine.Object)null;
+    public bool hudIsValid => this != null;
 
     /// <summary>
     /// Tool mode shows the part; otherwise the whole vehicle is shown.
@@ -92,10 +92,10 @@ public class VehicleCollisionObject : MonoBehaviour, IHUDable, IInteractable
     {
         get
         {
-            List<MenuOption> list = new List<MenuOption>();
-            list.Add(new HoldMenuOption("Repair", "RequestRepair"));
-            list.Add(new MenuOption("Customize", "Customize"));
-            return list;
+            List<MenuOption> options = new List<MenuOption>();
+            options.Add(new HoldMenuOption("Repair", "RequestRepair"));
+            options.Add(new MenuOption("Customize", "Customize"));
+            return options;
         }
     }
 
@@ -150,7 +150,7 @@ public class VehicleCollisionObject : MonoBehaviour, IHUDable, IInteractable
     {
         if (PlayerTargetHUDDisplay.Me.toolMode)
         {
-            if ((UnityEngine.Object)highlighter != (UnityEngine.Object)null)
+            if (highlighter != null)
             {
                 highlighter.ConstantOn(FXManager.Me.validColor, FXManager.Me.highlightFadeTime);
             }
@@ -165,7 +165,7 @@ public class VehicleCollisionObject : MonoBehaviour, IHUDable, IInteractable
     {
         if (PlayerTargetHUDDisplay.Me.toolMode)
         {
-            if ((UnityEngine.Object)highlighter != (UnityEngine.Object)null)
+            if (highlighter != null)
             {
                 highlighter.ConstantOff(FXManager.Me.highlightFadeTime);
             }
