@@ -110,12 +110,12 @@ public abstract class BuildableObject : MonoBehaviour
         return "Unowned";
       if (this.IsOwnedByAvatar(UserStats.AvatarID))
         return "Owned by Me";
-      string str;
+      string ownership;
       if (!string.IsNullOrEmpty(this.ownerName))
-        str = "Owned by " + this.ownerName;
+        ownership = "Owned by " + this.ownerName;
       else
-        str = "Owned by Avatar " + this.avatarID;
-      return str;
+        ownership = "Owned by Avatar " + this.avatarID;
+      return ownership;
     }
   }
 
@@ -163,7 +163,7 @@ public abstract class BuildableObject : MonoBehaviour
 
   public void OnBuild()
   {
-    if (!((UnityEngine.Object) this.soundController != (UnityEngine.Object) null))
+    if (!(this.soundController != null))
       return;
     this.soundController.OnBuild();
   }
