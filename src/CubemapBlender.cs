@@ -39,9 +39,9 @@ public class CubemapBlender : MonoBehaviour
     {
         if (!(probe == null))
         {
-            float num = (Player.IsInCave ? caveIntensity : TOD_WeatherManager.Me.reflectionIntensity);
+            float targetIntensity = (Player.IsInCave ? caveIntensity : TOD_WeatherManager.Me.reflectionIntensity);
             // The rate is Time.deltaTime, so intensity covers roughly all of the gap per second.
-            probe.intensity = Mathf.Lerp(probe.intensity, num, Time.deltaTime);
+            probe.intensity = Mathf.Lerp(probe.intensity, targetIntensity, Time.deltaTime);
             // In a cave the blend is fixed at 1, the value the default timeBlend curve gives at
             // hour 12.
             blend = (Player.IsInCave ? 1f : timeBlend.Evaluate(TOD_Sky.Instance.Cycle.Hour));
