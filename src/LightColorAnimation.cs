@@ -24,14 +24,14 @@ public class LightColorAnimation : MonoBehaviour
 
     private float EvalWave()
     {
-        float num = (Time.time + phase) * frequency;
+        float cyclePosition = (Time.time + phase) * frequency;
         // Keeps only the fraction, the position within one cycle from 0 to 1. For example, time
         // 3.5 at frequency 0.5 gives 1.75, which becomes 0.75.
-        num -= Mathf.Floor(num);
+        cyclePosition -= Mathf.Floor(cyclePosition);
         // Triangle rises from -1 to 1 over the first half and falls back over the second. Square
         // is ±1, saw and inverted saw run 0 to 1, noise samples Perlin noise, and any other value
         // gives 1.
-        float num2 = ((waveFunction != enWaveFunctions.sinus) ? ((waveFunction != enWaveFunctions.triangle) ? ((waveFunction != enWaveFunctions.square) ? ((waveFunction == enWaveFunctions.sawtooth) ? num : ((waveFunction != enWaveFunctions.inverted_saw) ? ((waveFunction == enWaveFunctions.noise) ? Mathf.PerlinNoise(num, phase) : 1f) : (1f - num))) : ((num < 0.5f) ? 1f : (-1f))) : ((!(num < 0.5f)) ? (-4f * num + 3f) : (4f * num - 1f))) : Mathf.Sin(num * 2f * (float)Math.PI));
-        return num2 * amplitude;
+        float wave = ((waveFunction != enWaveFunctions.sinus) ? ((waveFunction != enWaveFunctions.triangle) ? ((waveFunction != enWaveFunctions.square) ? ((waveFunction == enWaveFunctions.sawtooth) ? cyclePosition : ((waveFunction != enWaveFunctions.inverted_saw) ? ((waveFunction == enWaveFunctions.noise) ? Mathf.PerlinNoise(cyclePosition, phase) : 1f) : (1f - cyclePosition))) : ((cyclePosition < 0.5f) ? 1f : (-1f))) : ((!(cyclePosition < 0.5f)) ? (-4f * cyclePosition + 3f) : (4f * cyclePosition - 1f))) : Mathf.Sin(cyclePosition * 2f * (float)Math.PI));
+        return wave * amplitude;
     }
 }
