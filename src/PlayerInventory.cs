@@ -895,10 +895,10 @@ public class PlayerInventory : MonoBehaviour {
 			slotToAdd = GetAvailableInventorySlot(info.type);
 		}
 
-		// num is how many were actually placed. A partial fit still counts as success, and the
+		// amountPlaced is how many were actually placed. A partial fit still counts as success, and the
 		// part that did not fit is dropped without a message.
-		int num = amount - info.count;
-		if (num <= 0) {
+		int amountPlaced = amount - info.count;
+		if (amountPlaced <= 0) {
 			if (showPopupMsg) {
                 PlayerGUI.Me.SpawnPopupMessage("No room for " + info.displayName, FXManager.Me.invalidColor);
 			}
@@ -906,7 +906,7 @@ public class PlayerInventory : MonoBehaviour {
 		}
 		else {
 			if (showPopupMsg) {
-                PlayerGUI.Me.SpawnPopupMessage("Added +" + num + " " + info.displayName + " to backpack");
+                PlayerGUI.Me.SpawnPopupMessage("Added +" + amountPlaced + " " + info.displayName + " to backpack");
             }
             SaveInventory();
             return true;
