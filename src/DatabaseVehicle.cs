@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using OsirisNewDawn.Core;
 
@@ -191,8 +192,8 @@ public class DatabaseVehicle : MonoBehaviour
         FormatInfoArrays();
 
         string url = Config.PHP.PostVehicle + "?location=" + WWW.EscapeURL(MultiplayerController.SaveRoomName) + "&type=" + type +
-            "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z +
-            "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w +
+            "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture) +
+            "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture) +
             "&slots=" + slotArray + "&avatarID=" + avatarID + "&colonyID=" + colonyID;
 
         Debug.Log(url);
@@ -258,8 +259,8 @@ public class DatabaseVehicle : MonoBehaviour
 
         string url = Config.PHP.PostVehicleUpdate + "?ID=" + ID +
             "&location=" + WWW.EscapeURL(MultiplayerController.SaveRoomName) +
-            "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z +
-            "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w +
+            "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture) +
+            "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture) +
             "&slots=" + slotArray;
 
         print(url);

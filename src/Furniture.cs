@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using OsirisNewDawn.Core;
 
@@ -265,8 +266,8 @@ public class Furniture : BuildableObject, IDamageable, ICustomizable, IHUDable, 
             + "?ID=" + this.ID
             + "&type=" + this.type
             + "&location=" + WWW.EscapeURL(MultiplayerController.SaveRoomName)
-            + "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z
-            + "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w
+            + "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture)
+            + "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture)
             + "&health=" + health
             + "&avatarID=" + avatarID
             + "&colonyID=" + colonyID
@@ -371,8 +372,8 @@ public class Furniture : BuildableObject, IDamageable, ICustomizable, IHUDable, 
 
         string url = Config.PHP.PostFurnitureObjectUpdate
             + "?ID=" + this.ID
-            + "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z
-            + "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w
+            + "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture)
+            + "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture)
             + "&health=" + health
             + "&colonyID=" + colonyID
             + "&inventory=" + inventory;

@@ -811,12 +811,12 @@ public class God : MonoBehaviour
             string[] lines = info.Split('\n');
             for (int i = 0; i < lines.Length; i++)
             {
-               ParseStringToStructure(lines[i]);
+               ParseStringToStructure(lines[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         }
     }
 
-    void ParseStringToStructure(string info)
+    void ParseStringToStructure(string info, IFormatProvider format = null)
     {
         if (string.IsNullOrEmpty(info))
         {
@@ -828,9 +828,9 @@ public class God : MonoBehaviour
             ulong ID = ulong.Parse(split[0]);
             string type = split[1];
             string[] posString = split[2].Split('|');
-            Vector3 pos = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+            Vector3 pos = new Vector3(float.Parse(posString[0], format), float.Parse(posString[1], format), float.Parse(posString[2], format));
             string[] rotString = split[3].Split('|');
-            Quaternion rot = new Quaternion(float.Parse(rotString[0]), float.Parse(rotString[1]), float.Parse(rotString[2]), float.Parse(rotString[3]));
+            Quaternion rot = new Quaternion(float.Parse(rotString[0], format), float.Parse(rotString[1], format), float.Parse(rotString[2], format), float.Parse(rotString[3], format));
             string fragments = split[4];
             string variants = split[5];
             string timeStamp = split[6] + ":" + split[7] + ":" + split[8];
@@ -896,13 +896,13 @@ public class God : MonoBehaviour
                 string[] lines = info.Split('\n');
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    ParseStringToUtility(lines[i]);
+                    ParseStringToUtility(lines[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
     }
 
-    void ParseStringToUtility(string info)
+    void ParseStringToUtility(string info, IFormatProvider format = null)
     {
         if (string.IsNullOrEmpty(info))
         {
@@ -914,9 +914,9 @@ public class God : MonoBehaviour
             ulong ID = ulong.Parse(split[0]);
             string type = split[1];
             string[] posString = split[2].Split('|');
-            Vector3 pos = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+            Vector3 pos = new Vector3(float.Parse(posString[0], format), float.Parse(posString[1], format), float.Parse(posString[2], format));
             string[] rotString = split[3].Split('|');
-            Quaternion rot = new Quaternion(float.Parse(rotString[0]), float.Parse(rotString[1]), float.Parse(rotString[2]), float.Parse(rotString[3]));
+            Quaternion rot = new Quaternion(float.Parse(rotString[0], format), float.Parse(rotString[1], format), float.Parse(rotString[2], format), float.Parse(rotString[3], format));
             string fragments = split[4];
             string variants = split[5];
             string timeStamp = split[6] + ":" + split[7] + ":" + split[8];
@@ -981,13 +981,13 @@ public class God : MonoBehaviour
                 string[] lines = info.Split('\n');
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    ParseStringToFurniture(lines[i]);
+                    ParseStringToFurniture(lines[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
     }
 
-    void ParseStringToFurniture(string info)
+    void ParseStringToFurniture(string info, IFormatProvider format = null)
     {
         if (string.IsNullOrEmpty(info))
         {
@@ -999,9 +999,9 @@ public class God : MonoBehaviour
             ulong ID = ulong.Parse(split[0]);
             string type = split[1];
             string[] posString = split[2].Split('|');
-            Vector3 pos = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+            Vector3 pos = new Vector3(float.Parse(posString[0], format), float.Parse(posString[1], format), float.Parse(posString[2], format));
             string[] rotString = split[3].Split('|');
-            Quaternion rot = new Quaternion(float.Parse(rotString[0]), float.Parse(rotString[1]), float.Parse(rotString[2]), float.Parse(rotString[3]));
+            Quaternion rot = new Quaternion(float.Parse(rotString[0], format), float.Parse(rotString[1], format), float.Parse(rotString[2], format), float.Parse(rotString[3], format));
             int health = int.Parse(split[4]);
             ulong avatarID = ulong.Parse(split[5]);
             uint colonyID = uint.Parse(split[6]);
@@ -1064,13 +1064,13 @@ public class God : MonoBehaviour
                 string[] lines = info.Split('\n');
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    ParseStringToVehicle(lines[i]);
+                    ParseStringToVehicle(lines[i], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
     }
 
-    void ParseStringToVehicle(string info)
+    void ParseStringToVehicle(string info, IFormatProvider format = null)
     {
         if (string.IsNullOrEmpty(info))
         {
@@ -1082,9 +1082,9 @@ public class God : MonoBehaviour
             ulong ID = ulong.Parse(split[0]);
             string type = split[1];
             string[] posString = split[2].Split('|');
-            Vector3 pos = new Vector3(float.Parse(posString[0]), float.Parse(posString[1]), float.Parse(posString[2]));
+            Vector3 pos = new Vector3(float.Parse(posString[0], format), float.Parse(posString[1], format), float.Parse(posString[2], format));
             string[] rotString = split[3].Split('|');
-            Quaternion rot = new Quaternion(float.Parse(rotString[0]), float.Parse(rotString[1]), float.Parse(rotString[2]), float.Parse(rotString[3]));
+            Quaternion rot = new Quaternion(float.Parse(rotString[0], format), float.Parse(rotString[1], format), float.Parse(rotString[2], format), float.Parse(rotString[3], format));
             string inventory = split[4];
             ulong avatarID = ulong.Parse(split[5]);
             uint colonyID = uint.Parse(split[6]);

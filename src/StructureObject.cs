@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using HighlightingSystem;
 
 public class StructureObject : BuildableObject {
@@ -359,8 +360,8 @@ public class StructureObject : BuildableObject {
                  "?isUtility=" + (isUtilityObject ? "1" : "0") +
                  "&type=" + type +
                  "&location=" + WWW.EscapeURL(MultiplayerController.SaveRoomName) +
-                 "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z +
-                 "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w +
+                 "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture) +
+                 "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture) +
                  "&health=" + healthArray +
                  "&variantID=" + variantArray +
                  "&avatarID=" + avatarID +
@@ -441,8 +442,8 @@ public class StructureObject : BuildableObject {
                  "&ID=" + ID +
                  "&type=" + type +
                  "&location=" + WWW.EscapeURL(MultiplayerController.SaveRoomName) +
-                 "&position=" + transform.position.x + "|" + transform.position.y + "|" + transform.position.z +
-                 "&rotation=" + transform.rotation.x + "|" + transform.rotation.y + "|" + transform.rotation.z + "|" + transform.rotation.w +
+                 "&position=" + transform.position.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.position.z.ToString(CultureInfo.InvariantCulture) +
+                 "&rotation=" + transform.rotation.x.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.y.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.z.ToString(CultureInfo.InvariantCulture) + "|" + transform.rotation.w.ToString(CultureInfo.InvariantCulture) +
                  "&health=" + healthArray +
                  "&variantID=" + variantArray +
                  "&avatarID=" + avatarID +
