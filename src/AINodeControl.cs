@@ -26,9 +26,10 @@ public class AINodeControl : MonoBehaviour
 
     /// <summary>
     /// Returns the intermediate waypoints only: empty means go straight. The IOAS object carries
-    /// avoidance state between calls and is changed here.
+    /// avoidance state between calls and is changed here, and endPos is moved out of a cluster it
+    /// lies in.
     /// </summary>
-    private List<Vector3>GetBestPath(Vector3 startPos, Vector3 endPos, IOAS_struct IOAS)
+    private List<Vector3>GetBestPath(Vector3 startPos, ref Vector3 endPos, IOAS_struct IOAS)
     {
         endPos = SetTargetToClosestValidPosition(startPos, endPos, IOAS.raycast_legspan);
 
@@ -504,15 +505,15 @@ public class AINodeControl : MonoBehaviour
         
 
     /// <summary>
-    /// The path always runs from start, through any waypoints, to end, so path[1] is the first
-    /// waypoint or the end itself.
+    /// The path always runs from start, through any waypoints, to end (moved out of a cluster it
+    /// lies in), so path[1] is the first waypoint or the end itself.
     /// </summary>
     public List<Vector3> GetPathToTarget(Vector3 startPos, Vector3 endPos, IOAS_struct IOAS)
     {
         List<Vector3> path = new List<Vector3>();
 
         path.Add(startPos);
-        path.AddRange(GetBestPath(startPos, endPos, IOAS));
+        path.AddRange(GetBestPath(startPos, ref endPos, IOAS));
         path.Add(endPos);
 
         IOAS.nextPosition = path[1];

@@ -62,6 +62,7 @@ public class FlashlightController : MonoBehaviour {
 			// keeps the component running.
 			if ( currentCurve.Evaluate(Time.time - startTime) == 0 && currentCurve == lightEndCurve ) {
 				lightActive = false;
+				flashlight.enabled = false;
 				enabled = false;
 			}
 		} else {

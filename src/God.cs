@@ -383,7 +383,6 @@ public class God : MonoBehaviour
                 yield return new WaitForSeconds(0.25f);
                 loadLevelManager.SetDesiredProgress(1.0f);
                 loadLevelManager.SetStatusSmall("Loading Persistent Droids");
-                SpawnPlayerDroids();
                 while (!loadLevelManager.isStateComplete)
                 {
                     yield return null;

@@ -951,17 +951,20 @@ public class PlayerControl : MonoBehaviour, IInteractable
 	
 	public void ActivateDeathSequence()
 	{
-		if (Player.VehicleState != VehicleState.ON_FOOT)
+		if (photonView.isMine && Player.VehicleState != VehicleState.ON_FOOT)
 		{
 			ExitVehicle();
 		}
 		
 		// save location for respawn
 		
-		HasLastDiedPosition = true;
-		LastDiedPosition = transform.position;
-		
-		God.Me.SavePlayerLocation(avatarSettings.safePosition, avatarSettings.safeRotation);
+		if (photonView.isMine)
+		{
+			HasLastDiedPosition = true;
+			LastDiedPosition = transform.position;
+			
+			God.Me.SavePlayerLocation(avatarSettings.safePosition, avatarSettings.safeRotation);
+		}
 		
 		GetComponentInChildren<PlayerMaterialManager>().ActivateDeathSequence();
 		

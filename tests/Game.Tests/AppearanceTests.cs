@@ -69,6 +69,7 @@ public class AppearanceTests
 		StandIn.Run(0.7f);
 		Assert.InRange(light.intensity, -0.3f, 0.3f);
 		Assert.False(light.GetComponentInParent<FlashlightController>().enabled);
+		Assert.False(light.enabled);
 	}
 
 	[Fact]

@@ -113,6 +113,16 @@ public class CreatureAITests
 	}
 
 	[Fact]
+	public void APathToATargetInsideAnObstacleClusterEndsOutsideIt()
+	{
+		TestWorld.Reset();
+		CreatureWorld.Launch();
+		Vector3 centre = LevelCreatures.ObstacleCentre;
+		List<Vector3> path = AINodeControl.Instance.GetPathToTarget(centre + new Vector3(0f, 0f, -50f), centre + new Vector3(0f, 0f, 5f), new IOAS_struct());
+		Assert.True(CreatureWorld.Flat(path[path.Count - 1], centre) > 20f);
+	}
+
+	[Fact]
 	public void AFlyingCreatureWandersWithinItsHeightBand()
 	{
 		TestWorld.Reset();

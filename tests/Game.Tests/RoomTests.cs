@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -84,9 +85,14 @@ public class RoomTests
 				menu.JoinServer();
 				Assert.True(LevelWorld.RunUntil(() => PhotonNetwork.room != null, 30f));
 				StandIn.Run(1f);
+				Assert.True(LevelWorld.RunUntil(() => Player.Transform != null, 30f));
 			});
 			Assert.Equal("Debug_PlanetSurface", SceneManager.GetActiveScene().name);
 			Assert.Contains("PHOTON - In Room: Server1_Debug_PlanetSurface with 1 other players", log);
+			// Zed is the master: the player's droid is sent for once, beside where the player spawns.
+			Assert.Single(Regex.Matches(log, "SpawnPlayerDroids"));
+			RepairDroidController droid = Assert.Single(Object.FindObjectsOfType<RepairDroidController>());
+			Assert.InRange(MachineWorld.Flat(droid.transform.position, Player.Transform.position), 0f, 35f);
 
 			MultiplayerController.Me.ReturnToMainMenu();
 			Assert.True(LevelWorld.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && MainMenu.Me != null && MainMenu.Me.MainPanel.activeSelf, 5f));

@@ -166,6 +166,26 @@ public class VitalsTests
 	}
 
 	[Fact]
+	public void AnotherPlayersDeathLeavesThePlayerInHisVehicleAndMarksNoPlaceOfDeath()
+	{
+		MenuWorld.Reset();
+		using (new MenuWorld.Server("0.976"))
+		{
+			PlayerWorld.SpawnOnline();
+			VehicleManager hovercraft = MachineWorld.Spawn("Hovercraft");
+			StandIn.Run(8f);
+			hovercraft.SendMessage("BoardVehicle");
+			PhotonPlayer zed = PhotonStandIn.Join("Zed", PhotonNetwork.room.name);
+			GameObject zeds = PhotonStandIn.Instantiate(zed, "Player", Player.Transform.position + Vector3.forward * 30f, Quaternion.identity);
+			PhotonStandIn.Serialize(zeds.GetComponent<PhotonView>(), new AvatarSettings(77, "Zed").GetSerializedString(), false, false, false, false, false, false, Vector3.zero, 0f, 5, 1f, string.Empty, false, 0f, false, string.Empty);
+			PhotonStandIn.RPC(zed, zeds.GetComponent<PhotonView>(), "SendKill", false, -1);
+			StandIn.Step(StandIn.FrameTime);
+			Assert.Equal(VehicleState.Hovering, Player.VehicleState);
+			Assert.False(PlayerControl.HasLastDiedPosition);
+		}
+	}
+
+	[Fact]
 	public void ADeathInFirstPersonWithNothingToLootLogsNoErrorOnceTheBodyIsRemoved()
 	{
 		TestWorld.Reset();
